@@ -1,0 +1,386 @@
+using Amazon.S3;
+using Amazon.S3.Model;
+using Amazon.S3.Util;
+using JalvaDor.Amazon.Contracts.FileSystem;
+using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
+using JalvaDor.Contracts.Files.FileSystem.Local.Images;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Framework.IO;
+using Gapotchenko.FX.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazonFileSystemProvider, IFileSystemProvider, IFileSystemContextInfoProvider
+{
+  public IEnumerable<IAmazonFileSystemNode> EnumerateObjects(
+    string directoryPath,
+    FileSystemNodeProperties properties)
+  {
+    var s3Client = this.AquireClient();
+    try
+    {
+      var objectName = this.GetObjectName(directoryPath);
+      var nodeById = this.GetNodeByID(directoryPath, FileSystemNodeProperties.Name | FileSystemNodeProperties.Path);
+      string prefix = nodeById.Path;
+      if (directoryPath.EndsWith("/"))
+        prefix = nodeById.Path.TrimEnd('/') + "/";
+      ListVersionsRequest listVersionsRequest = new ListVersionsRequest()
+      {
+        BucketName = objectName.BucketName,
+        Prefix = objectName.Key,
+        Delimiter = "/"
+      };
+      foreach (S3ObjectVersion version in AmazonFileSystemProvider.ListVersionPages(s3Client, listVersionsRequest))
+      {
+        if (string.CompareOrdinal(version.Key, objectName.Key) != 0)
+          continue;
+        AmazonFileNode fileNode = new AmazonFileNode();
+        fileNode.ID = string.Format(
+          AnnotationKeyLookup.bgn(-206514963),
+          AnnotationKeyLookup.bgn(-206514699),
+          version.IsDeleteMarker ? AnnotationKeyLookup.bgn(-206514849) : string.Empty,
+          version.IsLatest ? AnnotationKeyLookup.bgn(-206514695) : string.Empty,
+          version.VersionId,
+          prefix);
+        fileNode.Name = nodeById.Name;
+        fileNode.Path = nodeById.Path;
+        fileNode.LastModificationTimeUtc = version.LastModified.ToUniversalTime();
+        fileNode.NodeType = FileSystemNodeType.File;
+        fileNode.Size = version.Size;
+        fileNode.ETag = version.ETag;
+        fileNode.StorageClass = AmazonStorageClassConverter.FromSdkValue(AmazonS3Util.ConvertToS3StorageClass(version.StorageClass));
+        if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
+          fileNode.FileTypeSmallImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Small, PathEx.GetExtensionNoChecks(nodeById.Path));
+        if (properties.HasFlag(FileSystemNodeProperties.FileTypeLargeImage))
+          fileNode.FileTypeLargeImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Large, PathEx.GetExtensionNoChecks(nodeById.Path));
+        yield return fileNode;
+      }
+    }
+    finally
+    {
+      this.RevokeClient(s3Client);
+    }
+  }
+
+  private IEnumerable<IAmazonFileSystemNode> EnumerateChildNodes(
+    IAmazonS3 s3Client,
+    string directoryPath,
+    FileSystemChildNodeRetrievalOptions options,
+    FileSystemNodeProperties properties,
+    AmazonFileSystemNodeProperties amazonProperties,
+    bool includeVersions)
+  {
+    if (!string.IsNullOrEmpty(options.FilterPattern) && options.FilterPattern != "*")
+      throw new NotSupportedException("This version is not designed to process filtered directory objects.");
+    string pathRootedToBucket = this.GetDirectoryPath(directoryPath);
+    if (pathRootedToBucket == null)
+      pathRootedToBucket = this.GetBucketPath(directoryPath);
+    if (pathRootedToBucket == null)
+      throw new Exception(string.Format("No path provided to {0}", (object) directoryPath));
+    pathRootedToBucket = pathRootedToBucket.TrimEnd('/');
+    IEnumerable<ListedNode> listedNodes;
+    if (includeVersions)
+      listedNodes = this.ListPrefixEntries(s3Client, pathRootedToBucket, options);
+    else
+      listedNodes = this.ListObjectEntries(s3Client, pathRootedToBucket, options);
+    listedNodes = listedNodes.Memoize();
+    if (options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory))
+    {
+      foreach (ObjectVersionInfo folder in listedNodes.Where(DelegateCache.Instance.IsFolderEntry).Select(DelegateCache.Instance.ToFolderInfo))
+      {
+        string folderId;
+        if (folder.IsDeleted())
+          folderId = AnnotationKeyLookup.bgn(-206514823) + (folder.IsDeleteMarker() ? AnnotationKeyLookup.bgn(-206514849) : AnnotationKeyLookup.bgn(-206514866)) + folder.GetVersionId();
+        else
+          folderId = AnnotationKeyLookup.bgn(-206514823) + folder.GetVersionId();
+        yield return this.BuildFolderNode(s3Client, folderId, properties, amazonProperties);
+      }
+    }
+    string bucketName;
+    string key;
+    this.SplitBucketAndKey(pathRootedToBucket, out bucketName, out key);
+    if (options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.File))
+    {
+      foreach (S3Object s3Object in listedNodes.Where(DelegateCache.Instance.IsObjectEntry).Select(DelegateCache.Instance.ToObject))
+      {
+        string objectId;
+        S3ObjectVersion version = s3Object as S3ObjectVersion;
+        if (version != null)
+        {
+          string versionState = string.Empty;
+          if (!version.IsLatest)
+            versionState = AnnotationKeyLookup.bgn(-206514866);
+          else if (version.IsDeleteMarker)
+            versionState = AnnotationKeyLookup.bgn(-206514849);
+          objectId = string.Format(
+            AnnotationKeyLookup.bgn(-206515031),
+            AnnotationKeyLookup.bgn(-206514699),
+            versionState,
+            version.IsLatest ? AnnotationKeyLookup.bgn(-206514695) : string.Empty,
+            version.VersionId,
+            version.LastModified,
+            bucketName,
+            s3Object.Key);
+        }
+        else
+        {
+          objectId = string.Format(AnnotationKeyLookup.bgn(-206515041), AnnotationKeyLookup.bgn(-206514699), bucketName, s3Object.Key);
+        }
+        yield return this.BuildObjectNode(s3Client, objectId, s3Object, properties, amazonProperties);
+      }
+    }
+  }
+
+  private IEnumerable<ListedNode> ListObjectEntries(
+    IAmazonS3 s3Client,
+    string directoryPath,
+    FileSystemChildNodeRetrievalOptions options)
+  {
+    ListingFilter listingFilter = new ListingFilter();
+    listingFilter.options = options;
+    string bucketName;
+    string directoryQueryString;
+    this.SplitBucketAndKey(directoryPath, out bucketName, out directoryQueryString);
+    if (directoryQueryString != null && !directoryQueryString.EndsWith("/"))
+      directoryQueryString += "/";
+    ListObjectsRequest listObjectsRequest1 = new ListObjectsRequest();
+    listObjectsRequest1.BucketName = bucketName;
+    listObjectsRequest1.Prefix = directoryQueryString;
+    ListObjectsRequest listObjectsRequest2 = listObjectsRequest1;
+    bool includeDirectories = false;
+    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.Flat)
+      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory);
+    bool flag = options.RetrievalMode == FileSystemChildNodeRetrievalMode.Immediate;
+    if (flag)
+      listObjectsRequest2.Delimiter = "/";
+    while (true)
+    {
+      ListObjectsResponse objectsResponse = s3Client.ListObjects(listObjectsRequest2);
+      List<S3Object> s3Objects = new List<S3Object>(objectsResponse.S3Objects.Where<S3Object>(listingFilter.Accepts));
+      if (includeDirectories)
+      {
+        if (flag)
+        {
+          foreach (string commonPrefix in objectsResponse.CommonPrefixes)
+          {
+            ObjectVersionInfo folder = new ObjectVersionInfo();
+            folder.SetVersionId(string.Format("{0}/{1}", (object) bucketName, (object) commonPrefix.Trim('/')));
+            yield return new ListedNode(folder);
+          }
+        }
+        else
+        {
+          foreach (string folderPath in this.ProjectObjectKeys(s3Objects, directoryPath, bucketName))
+          {
+            ObjectVersionInfo folder = new ObjectVersionInfo();
+            folder.SetVersionId(folderPath);
+            yield return new ListedNode(folder);
+          }
+        }
+      }
+      foreach (S3Object s3Object in s3Objects)
+      {
+        if (!options.Flags.HasFlag(FileSystemChildNodeRetrievalFlags.IncludeDirectoryMarkers) && AmazonFileSystemProvider.IsDirectoryPath(s3Object.Key))
+          continue;
+        yield return new ListedNode(s3Object);
+      }
+      if (!objectsResponse.IsTruncated)
+        break;
+      listObjectsRequest2.Marker = objectsResponse.NextMarker;
+    }
+  }
+
+  private IEnumerable<ListedNode> ListPrefixEntries(
+    IAmazonS3 s3Client,
+    string directoryPath,
+    FileSystemChildNodeRetrievalOptions options)
+  {
+    ListingState listingState = new ListingState();
+    listingState.bucket = directoryPath;
+    listingState.key = null;
+    this.SplitBucketAndKey(listingState.bucket, out listingState.versionId, out listingState.key);
+    if (listingState.key != null && !listingState.key.EndsWith("/"))
+      listingState.key += "/";
+    bool includeDirectories = false;
+    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.Flat)
+      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory);
+    listingState.isFolder = options.RetrievalMode == FileSystemChildNodeRetrievalMode.Immediate;
+    ListVersionsRequest listVersionsRequest = new ListVersionsRequest();
+    listVersionsRequest.BucketName = listingState.versionId;
+    listVersionsRequest.Prefix = listingState.key;
+    IEnumerable<S3ObjectVersion> enumerable = AmazonFileSystemProvider.ListVersionPages(s3Client, listVersionsRequest).Memoize();
+    IEnumerable<string> folderPaths = this.ProjectObjectKeys(enumerable, listingState.bucket, listingState.versionId).Where(new Func<string, bool>(listingState.Accepts));
+    if (includeDirectories)
+    {
+      foreach (string current in folderPaths)
+      {
+        HashSet<string> deleteMarkerKeys = new HashSet<string>(StringComparer.Ordinal);
+        HashSet<string> liveKeys = new HashSet<string>(StringComparer.Ordinal);
+        bool? allChildrenDeleted = null;
+        bool hasLiveChild = false;
+        bool hasChildren = false;
+        bool flag1 = false;
+        string key2 = current.Substring(listingState.versionId.Length + 2);
+        if (!key2.EndsWith("/"))
+          key2 += "/";
+        foreach (S3ObjectVersion current1 in enumerable)
+        {
+          if (current1.Key.StartsWith(key2, StringComparison.Ordinal))
+          {
+            if (current1.IsDeleteMarker && current1.IsLatest)
+              deleteMarkerKeys.Add(current1.Key);
+            else
+              liveKeys.Add(current1.Key);
+          }
+          else
+          {
+            if (flag1)
+              break;
+            continue;
+          }
+          flag1 = true;
+          if (current1.Key.Length != key2.Length)
+          {
+            hasChildren = true;
+            if (!deleteMarkerKeys.Contains(current1.Key))
+            {
+              allChildrenDeleted = false;
+              break;
+            }
+            if (!allChildrenDeleted.HasValue)
+              allChildrenDeleted = true;
+            if (!hasLiveChild && liveKeys.Contains(current1.Key))
+              hasLiveChild = true;
+          }
+        }
+        bool isDeleted;
+        bool isDeleteMarker;
+        if (hasChildren)
+        {
+          isDeleted = allChildrenDeleted == true;
+          isDeleteMarker = isDeleted && !hasLiveChild;
+        }
+        else
+        {
+          isDeleted = deleteMarkerKeys.Contains(key2);
+          isDeleteMarker = isDeleted && !liveKeys.Contains(key2);
+        }
+        ObjectVersionInfo folder = new ObjectVersionInfo();
+        folder.SetVersionId(current);
+        folder.SetDeleted(isDeleted);
+        folder.SetDeleteMarker(isDeleteMarker);
+        yield return new ListedNode(folder);
+      }
+    }
+    string str1 = (string) null;
+    bool returned = false;
+    bool deleted = false;
+    foreach (S3ObjectVersion objectVersion in enumerable.Where<S3ObjectVersion>(new Func<S3ObjectVersion, bool>(listingState.Accepts)))
+    {
+      if (objectVersion.Key.EndsWith("/"))
+        continue;
+      if (str1 == null)
+        str1 = objectVersion.Key;
+      if (!objectVersion.Key.Equals(str1, StringComparison.Ordinal))
+      {
+        str1 = objectVersion.Key;
+        returned = false;
+        deleted = false;
+      }
+      if (returned)
+        continue;
+      if (objectVersion.IsLatest)
+      {
+        if (objectVersion.IsDeleteMarker)
+        {
+          deleted = true;
+          continue;
+        }
+        returned = true;
+        yield return new ListedNode((S3Object) objectVersion);
+      }
+      else if (deleted && !objectVersion.IsDeleteMarker)
+      {
+        returned = true;
+        yield return new ListedNode((S3Object) objectVersion);
+      }
+    }
+  }
+
+  internal IEnumerable<string> ProjectObjectKeys(
+    IEnumerable<S3Object> s3Objects,
+    string rootPath,
+    string bucketName)
+  {
+    HashSet<string> returnedPaths = new HashSet<string>(StringComparer.Ordinal);
+    foreach (S3Object current in s3Objects)
+    {
+      string key = current.Key;
+      string folderPath;
+      do
+      {
+        int separatorIndex = key.LastIndexOf('/');
+        if (separatorIndex == -1)
+          break;
+        key = key.Substring(0, separatorIndex);
+        folderPath = string.Format("{0}/{1}", (object) bucketName, (object) key);
+        if (folderPath != rootPath && returnedPaths.Add(folderPath))
+          yield return folderPath;
+      }
+      while (folderPath != rootPath);
+    }
+  }
+
+  internal static IEnumerable<S3ObjectVersion> ListVersionPages(
+    IAmazonS3 s3Client,
+    ListVersionsRequest listVersionsRequest)
+  {
+    while (true)
+    {
+      ListVersionsResponse versionsResponse = s3Client.ListVersions(listVersionsRequest);
+      using (List<S3ObjectVersion>.Enumerator enumerator = versionsResponse.Versions.GetEnumerator())
+      {
+        while (enumerator.MoveNext())
+        {
+          S3ObjectVersion current = enumerator.Current;
+          yield return current;
+        }
+      }
+      if (versionsResponse.IsTruncated)
+      {
+        listVersionsRequest.KeyMarker = versionsResponse.NextKeyMarker;
+        listVersionsRequest.VersionIdMarker = versionsResponse.NextVersionIdMarker;
+        versionsResponse = (ListVersionsResponse) null;
+      }
+      else
+        break;
+    }
+  }
+
+  public IEnumerable<string> EnumerateVersions(string directoryPath)
+  {
+    var s3Client = this.AquireClient();
+    try
+    {
+      var objectName = this.GetObjectName(directoryPath);
+      if (objectName.Type == AmazonFileSystemObjectType.File)
+        throw new Exception();
+      ListVersionsRequest listVersionsRequest = new ListVersionsRequest();
+      listVersionsRequest.BucketName = objectName.BucketName;
+      listVersionsRequest.Prefix = objectName.Key.TrimEnd('/') + "/";
+      foreach (S3ObjectVersion version in AmazonFileSystemProvider.ListVersionPages(s3Client, listVersionsRequest))
+        yield return string.Format(
+          AnnotationKeyLookup.bgn(-206514798),
+          AnnotationKeyLookup.bgn(-206514699),
+          version.IsLatest ? AnnotationKeyLookup.bgn(-206514695) : string.Empty,
+          version.VersionId,
+          objectName.BucketName,
+          version.Key);
+    }
+    finally
+    {
+      this.RevokeClient(s3Client);
+    }
+  }
+}

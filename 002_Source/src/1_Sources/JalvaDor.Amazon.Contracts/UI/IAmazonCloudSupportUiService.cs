@@ -1,0 +1,7 @@
+namespace JalvaDor.Amazon.Contracts.UI
+{
+    public interface IAmazonCloudSupportUiService
+    {
+        object CloudImage { get; }
+    }
+}

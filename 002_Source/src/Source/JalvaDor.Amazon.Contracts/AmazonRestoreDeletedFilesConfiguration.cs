@@ -1,0 +1,11 @@
+namespace JalvaDor.Amazon.Contracts
+{
+    public class AmazonRestoreDeletedFilesConfiguration
+    {
+        private string _storageConnectionString;
+        private string[] _fileSystemNodeIds;
+
+        public string StorageConnectionString { get { return _storageConnectionString; } set { _storageConnectionString = value; } }
+        public string[] FileSystemNodeIds { get { return _fileSystemNodeIds; } set { _fileSystemNodeIds = value; } }
+    }
+}

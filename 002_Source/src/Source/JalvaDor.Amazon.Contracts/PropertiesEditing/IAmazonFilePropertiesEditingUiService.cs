@@ -1,0 +1,7 @@
+namespace JalvaDor.Amazon.Contracts.PropertiesEditing
+{
+    public interface IAmazonFilePropertiesEditingUiService
+    {
+        bool ShowSavingChangesUi(AmazonFilePropertiesSavingChangesParameters parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Amazon.Contracts.PublicLink
+{
+    public interface IAmazonPublicLinkUiService
+    {
+        void ShowPublicLinkUi(AmazonPublicLinkRetreivalConfiguration configuration);
+    }
+}

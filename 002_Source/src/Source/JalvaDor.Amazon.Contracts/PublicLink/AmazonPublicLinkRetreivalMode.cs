@@ -1,0 +1,9 @@
+namespace JalvaDor.Amazon.Contracts.PublicLink
+{
+    public enum AmazonPublicLinkRetreivalMode
+    {
+        Auto,
+        PublicBucket,
+        PreSignedUrl
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalvaDor.Amazon.Contracts.Ui
+{
+    public interface IAmazonCloudConnectionUiService
+    {
+        object CloudExplorerConnectionImage { get; }
+        object CloudExplorerBlobStorageImage { get; }
+    }
+}

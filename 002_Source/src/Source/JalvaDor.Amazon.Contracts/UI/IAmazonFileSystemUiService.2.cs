@@ -1,0 +1,7 @@
+namespace JalvaDor.Amazon.Contracts.Ui
+{
+    public interface IAmazonFileSystemUiService
+    {
+        object BucketSmallImage { get; }
+    }
+}

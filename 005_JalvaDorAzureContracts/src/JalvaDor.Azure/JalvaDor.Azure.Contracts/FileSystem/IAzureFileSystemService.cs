@@ -1,0 +1,7 @@
+namespace JalvaDor.Azure.Contracts.FileSystem
+{
+	public interface IAzureFileSystemService
+    {
+		IAzureFileSystemProvider GetProvider(string connectionString);
+	}
+}

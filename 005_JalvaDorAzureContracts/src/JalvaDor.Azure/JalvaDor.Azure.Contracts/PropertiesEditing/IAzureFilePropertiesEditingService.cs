@@ -1,0 +1,8 @@
+using JalvaDor.Azure.Contracts.PropertiesEditing;
+namespace JalvaDor.Azure.Contracts.PropertiesEditing
+{
+    public interface IAzureFilePropertiesEditingService
+    {
+        void SaveChanges(AzureFilePropertiesSavingChangesParameters parameters);
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalvaDor.Azure.Contracts.PublicLink
+{
+    public interface IAzurePublicLinkService
+    {
+        string GetPublicLink(
+            AzurePublicLinkRetreivalConfiguration configuration);
+    }
+}

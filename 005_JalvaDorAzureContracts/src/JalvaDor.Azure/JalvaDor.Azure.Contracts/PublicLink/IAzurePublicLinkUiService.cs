@@ -1,0 +1,7 @@
+namespace JalvaDor.Azure.Contracts.PublicLink
+{
+	public interface IAzurePublicLinkUiService
+    {
+        void ShowPublicLinkUi(AzurePublicLinkRetreivalConfiguration configuration);
+    }
+}

@@ -1,0 +1,8 @@
+internal interface IEntryEditor
+{
+    bool IsModified();
+
+    object GetValue();
+
+    void Reset();
+}

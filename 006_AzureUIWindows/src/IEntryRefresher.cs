@@ -1,0 +1,4 @@
+internal interface IEntryRefresher
+{
+    void Refresh();
+}

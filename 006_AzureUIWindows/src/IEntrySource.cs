@@ -1,0 +1,4 @@
+internal interface IEntrySource
+{
+    IEntryEditor GetEditor();
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileOperations
+{
+    public interface IDefaultFileMoveOperationsService
+    {
+        IFileOperationAgent GetDefaultFileOperationAgent(FileOperationParameters parameters);
+    }
+}

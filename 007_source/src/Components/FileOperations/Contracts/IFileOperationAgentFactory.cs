@@ -1,0 +1,10 @@
+namespace JalvaDor.Contracts.FileOperations
+{
+    public interface IFileOperationAgentFactory
+    {
+        int Priority { get; }
+
+        bool TryGetFileOperationAgent(FileOperationParameters parameters, out IFileOperationAgent agent);
+        bool AreParametersSupported(FileOperationParameters parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileOperations
+{
+    public interface IFileOperationsService
+    {
+        IFileOperationAgent GetFileOperationAgent(FileOperationParameters parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface ILocalFileSystemNode : IFileSystemNode
+    {
+        ILocalDriveInfo DriveInfo { get; }
+    }
+}

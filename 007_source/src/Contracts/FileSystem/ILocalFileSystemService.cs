@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface ILocalFileSystemService
+    {
+        ILocalFileSystemProvider GetProvider();
+        bool IsStorageConnectionStringValid(string connnectionString);
+    }
+}

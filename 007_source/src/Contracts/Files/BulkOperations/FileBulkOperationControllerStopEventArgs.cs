@@ -1,0 +1,21 @@
+using JalvaDor.Contracts.Files.Operations;
+using System;
+
+namespace JalvaDor.Contracts.Files.BulkOperations
+{
+    public class FileBulkOperationControllerStopEventArgs
+    {
+        public FileBulkOperationControllerStopEventArgs(FileBulkOperationControllerPhases phase, FileBulkOperationControllerStopReason reason, Exception errorException, FileOperationParameters[] completedOperations)
+        {
+            Phase = phase;
+            Reason = reason;
+            ErrorException = errorException;
+            CompletedOperations = completedOperations;
+        }
+
+        public FileBulkOperationControllerPhases Phase { get; }
+        public FileBulkOperationControllerStopReason Reason { get; }
+        public Exception ErrorException { get; }
+        public FileOperationParameters[] CompletedOperations { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Cloud
+{
+    public interface ICloudUiProviderService
+    {
+        ICloudUiProvider GetCloudUiProvider(CloudConnectionInfo connection);
+    }
+}

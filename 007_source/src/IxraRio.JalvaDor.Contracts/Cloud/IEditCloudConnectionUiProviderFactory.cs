@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Cloud
+{
+    public interface IEditOrCreateCloudConnectionUiProvider
+    {
+        bool ShowEditOrCreateCloudConnectionUi(EditOrCreateCloudConnectionUiParameters parameters);
+    }
+}

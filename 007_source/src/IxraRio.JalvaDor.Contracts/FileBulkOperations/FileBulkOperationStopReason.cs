@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.FileBulkOperations
+{
+    public enum FileBulkOperationStopReason
+    {
+        Completed = 0,
+        Cancelled
+    }
+}

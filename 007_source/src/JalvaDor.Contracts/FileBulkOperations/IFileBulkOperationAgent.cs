@@ -1,0 +1,19 @@
+using System;
+
+namespace JalvaDor.Contracts.FileBulkOperations
+{
+    public interface IFileBulkOperationAgent
+    {
+        IFileBulkOperationContext Context { get; }
+        FileBulkOperationParameters Parameters { get; set; } 
+
+        void Start();
+        void Cancel();
+        bool IsRunning { get; }
+
+        event EventHandler<FileBulkOperationProgressChangeEventArgs> ProgressChanged;
+        event EventHandler<FileBulkOperationErrorEventArgs> ErrorOccured;
+        event EventHandler<FileBulkOperationFileAlreadyExistsEventArgs> FileAlreadyExists;
+        event EventHandler<FileBulkOperationStopEventArgs> Stopped;
+    }
+}

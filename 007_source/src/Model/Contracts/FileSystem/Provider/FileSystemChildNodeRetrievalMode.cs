@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.FileSystem.Provider
+{
+	public enum FileSystemChildNodeRetrievalMode
+	{
+		DirectChildrenOnly = 0,
+		AllChildren = 1,
+		FlatListing = 2
+	}
+}

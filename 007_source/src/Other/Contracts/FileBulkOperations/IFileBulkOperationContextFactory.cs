@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileBulkOperations
+{
+    public interface IFileBulkOperationContextFactory
+    {
+        bool TryGetContext(FileBulkOperationParameters parameters, out IFileBulkOperationContext context);
+    }
+}

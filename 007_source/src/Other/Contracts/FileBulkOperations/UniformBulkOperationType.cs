@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.FileBulkOperations
+{
+    public enum UniformBulkOperationType
+    {
+        Copy,
+        Move
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvaDor.Contracts.FileOperations
+{
+    public enum FileOperationMode
+    {
+        Single,
+        Multiple,
+        MultipleParallel
+    }
+}

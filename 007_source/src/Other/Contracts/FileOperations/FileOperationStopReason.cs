@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.FileOperations
+{
+    public enum FileOperationStopReason
+    {
+        Success,
+        Failure,
+        Cancel
+    }
+}

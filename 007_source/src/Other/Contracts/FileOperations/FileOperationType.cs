@@ -1,0 +1,10 @@
+namespace JalvaDor.Contracts.FileOperations
+{
+    public enum FileOperationType
+    {
+        Copy,
+        Move,
+        Delete,
+        CreateDirectory
+    }
+}

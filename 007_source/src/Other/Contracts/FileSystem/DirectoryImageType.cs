@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public enum DirectoryImageType
+    {
+        SmallIconOpen,
+        SmallIconClosed
+    }
+}

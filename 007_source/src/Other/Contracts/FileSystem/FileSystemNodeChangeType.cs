@@ -1,0 +1,11 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public enum FileSystemNodeChangeType
+    {
+        Added,
+        Removed,
+        Renamed,
+        Changed,
+        ContainerContentsChanged
+    }
+}

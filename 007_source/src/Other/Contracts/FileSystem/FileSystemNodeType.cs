@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public enum FileSystemNodeType
+    {
+        None,
+        File,
+        Container
+    }
+}

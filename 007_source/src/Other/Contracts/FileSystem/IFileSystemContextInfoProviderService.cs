@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemContextInfoProviderService
+    {
+        IFileSystemContextInfoProvider GetFileSystemContextInfoProvider(string connectionString);
+    }
+}

@@ -1,0 +1,9 @@
+using JalvaDor.Contracts.Shell.Menu;
+
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemContextMenuServiceProvider
+    {
+        MenuItemGroup[] GetContextMenuItemGroupsForNodes(string[] nodeIds);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemPropertiesService
+    {
+        void ShowPropertiesEditorForNodes(string connectionString, string[] nodeIds, bool bringUiToFront);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemPropertiesServiceProvider
+    {
+        void ShowPropertiesEditorForNodes(string[] nodeIds, bool bringUiToFront);
+    }
+}

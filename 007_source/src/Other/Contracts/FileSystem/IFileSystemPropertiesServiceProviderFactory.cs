@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemPropertiesServiceProviderFactory
+    {
+        bool TryGetProvider(string connectionString, out IFileSystemPropertiesServiceProvider provider);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemProviderFactory
+    {
+        bool TryGetFileSystemProvider(string connectionString, out IFileSystemProvider provider);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemProviderService
+    {
+        IFileSystemProvider GetFileSystemProvider(string connectionString);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemUiSupportProvider
+    {
+        object FileSystemImage { get; }
+    }
+}

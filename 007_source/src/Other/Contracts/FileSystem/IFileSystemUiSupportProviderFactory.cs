@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemUiSupportProviderFactory
+    {
+        bool TryGetProvider(string connectionString, out IFileSystemUiSupportProvider provider);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public interface IFileSystemUiSupportService
+    {
+        IFileSystemUiSupportProvider GetProvider(string connectionString);
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.FileSystem
+{
+    public enum LocalFileImageType
+    {
+        SmallIcon
+    }
+
+}

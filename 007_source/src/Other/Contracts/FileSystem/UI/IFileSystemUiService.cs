@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.FileSystem.UI
+{
+    public interface IFileSystemUiService
+    {
+        IFileSystemUI GetFileSystemUi();
+    }
+}

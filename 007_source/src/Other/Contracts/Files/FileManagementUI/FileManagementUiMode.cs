@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Files.FileManagementUI
+{
+    public enum FileManagementUiMode
+    {
+        SinglePanel,
+        TwoPanel
+    }
+}

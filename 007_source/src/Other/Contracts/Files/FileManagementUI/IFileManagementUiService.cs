@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Files.FileManagementUI
+{
+    public interface IFileManagementUiService
+    {
+        IFileManagementUi GetFileManagementUi();
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Files
+{
+    public interface IFileContentTypeDetectionService
+    {
+        string DetectContentType(string fileName);
+    }
+}

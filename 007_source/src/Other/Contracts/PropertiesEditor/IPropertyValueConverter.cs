@@ -1,0 +1,10 @@
+using System;
+
+namespace JalvaDor.Contracts.PropertiesEditor
+{
+    public interface IPropertyValueConverter
+    {
+        object ConvertFrom(object value);
+        object ConvertTo(object value, Type resultDesiredType);
+    }
+}

@@ -1,0 +1,13 @@
+namespace JalvaDor.Contracts.PropertiesEditor
+{
+    public interface IPropertyValueEditor
+    {
+        PropertyValueEditorMode Mode { get; }
+
+        IPropertyValueEditorHost Host { get; set; }
+
+        void ShowModalUi();
+
+        object[] DropDownItems { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace JalvaDor.Contracts.PropertiesEditor
+{
+    public interface IPropertyValueEditorHost
+    {
+        PropertyItem PropertyItem { get; set; }
+
+        void ShowDropDownUi(object[] items);
+        void HideDropDownUi();
+        void ShowInlineUi(object ui);
+        void HideInlineUi();
+        void ShowModalUi(object ui);
+    }
+}

@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.PropertiesEditor
+{
+    public enum PropertyValueEditorMode
+    {
+        Modal,
+        DropDown,
+        Inline
+    }
+}

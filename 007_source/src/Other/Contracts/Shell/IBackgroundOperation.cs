@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IBackgroundOperation
+    {
+        void Cancel();
+        bool IsRunning { get; }
+    }
+}

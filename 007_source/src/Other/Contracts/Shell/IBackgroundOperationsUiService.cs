@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IBackgroundOperationsUIService
+    {
+        void ShowExitAndCancelAllOperationsUI(out bool exitWasCancelled);
+    }
+}

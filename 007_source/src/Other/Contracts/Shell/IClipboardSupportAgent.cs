@@ -1,0 +1,12 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IClipboardSupportAgent
+    {
+        bool CanCopyToClipboard { get; }
+        bool CanCutToClipboard { get; }
+        bool CanPasteFromClipboard { get; }
+        void CopyToClipboard();
+        void CutToClipboard();
+        void PasteFromClipboard();
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IClipboardSupportService
+    {
+        IClipboardSupportAgent FocusedAgent { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IClipboardWatcherService
+    {
+        void Start();
+        void Stop();
+        event EventHandler ClipboardChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface ISpeedMeasurementService
+    {
+        ISpeedMeasurementAgent GetSpeedMasurementAgent(long totalQuantity);
+    }
+}

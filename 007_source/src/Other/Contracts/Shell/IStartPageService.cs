@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Shell
+{
+    public interface IStartPageService
+    {
+        void Initialize();
+        void ShowStartPage();
+    }
+}

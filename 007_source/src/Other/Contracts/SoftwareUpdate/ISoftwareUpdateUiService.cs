@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.SoftwareUpdate
+{
+    public interface ISoftwareUpdateUiService
+    {
+        void ShowCheckForUpdatesUI();
+    }
+}

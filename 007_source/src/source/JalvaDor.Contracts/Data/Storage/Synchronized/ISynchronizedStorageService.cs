@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace JalvaDor.Contracts.Data.Storage.Synchronized
+{
+    public interface ISynchronizedStorageService
+	{
+        IEnumerable<ISynchronizedStorageProvider> Providers { get; }
+        IEnumerable<ILocalSynchronizedStorage> LocalStorages { get; }
+    }
+}

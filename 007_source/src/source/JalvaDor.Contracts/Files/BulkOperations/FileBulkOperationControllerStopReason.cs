@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.Files.BulkOperations
+{
+	public enum FileBulkOperationControllerStopReason
+	{
+		Completed,
+		Canceled,
+		Error
+	}
+}

@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove
+{
+	public enum UniformBulkOperationType
+	{
+		Copy,
+		Move
+	}
+}

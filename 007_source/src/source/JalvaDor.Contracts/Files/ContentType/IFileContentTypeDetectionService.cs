@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Files.ContentType
+{
+    public interface IFileContentTypeDetectionService
+    {
+		string DetectContentType(string fileName);
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalvaDor.Contracts.Files.FileSystem.Local.Images
+{
+    public enum DirectoryImageType
+    {
+        SmallIconOpen,
+		SmallIconClosed,
+		LargeIconOpen,
+		LargeIconClosed
+	}
+}

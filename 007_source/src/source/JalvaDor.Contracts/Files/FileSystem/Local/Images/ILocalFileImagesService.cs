@@ -1,0 +1,13 @@
+namespace JalvaDor.Contracts.Files.FileSystem.Local.Images
+{
+    public interface ILocalFileImagesService
+    {
+        object GetDriveImage(LocalFileImageType imageType, string driveName);
+
+        object ExtractImageFromFile(LocalFileImageType imageType, string filePath);
+
+        object GetImageAssociatedWithFileExtension(LocalFileImageType imageType, string fileExtension);
+
+        object GetDirectoryImage(DirectoryImageType imageType, string directoryPath);
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Files.FileSystem.Local.Images
+{
+    public enum LocalFileImageType
+    {
+		SmallIcon,
+		LargeIcon
+	}
+}

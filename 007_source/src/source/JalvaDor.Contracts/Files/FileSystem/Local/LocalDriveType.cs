@@ -1,0 +1,12 @@
+namespace JalvaDor.Contracts.Files.FileSystem.Local
+{
+    public enum LocalDriveType
+    {
+        None,
+		Fixed,
+		CDRom,
+		Removable,
+		Network,
+		Ram
+	}
+}

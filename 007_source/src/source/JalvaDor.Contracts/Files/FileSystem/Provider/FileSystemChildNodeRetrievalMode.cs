@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.Files.FileSystem.Provider
+{
+    public enum FileSystemChildNodeRetrievalMode
+    {
+        DirectChildrenOnly,
+        AllChildren,
+        FlatListing
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Files.FileSystem.UI
+{
+    public interface IFileSystemUIService
+    {
+		IFileSystemUI GetFileSystemUI();
+	}
+}

@@ -1,0 +1,9 @@
+using JalvaDor.Contracts.Shell.Menu;
+
+namespace JalvaDor.Contracts.Files.FileSystem.UI.Menu
+{
+    public interface IFileSystemContextMenuServiceProvider
+    {
+		MenuItemGroup[] GetContextMenuItemGroupsForNodes(string[] nodeIDs);
+	}
+}

@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.Files.FileSystem.UI.Menu
+{
+    public interface IFileSystemContextMenuServiceProviderFactory
+    {
+        bool TryGetProvider(IFileSystemUI ui, out IFileSystemContextMenuServiceProvider provider);
+
+		int Priority { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using JalvaDor.Contracts.Projects;
+
+namespace JalvaDor.Contracts.Files.FileSystem.UI.Support
+{
+    public interface IFileSystemUISupportService
+    {
+		IFileSystemUISupportProvider GetProvider(IProject project);
+	}
+}

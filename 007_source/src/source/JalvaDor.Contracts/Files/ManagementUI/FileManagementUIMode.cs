@@ -1,0 +1,8 @@
+namespace JalvaDor.Contracts.Files.ManagementUI
+{
+    public enum FileManagementUIMode
+    {
+		SinglePanel,
+		TwoPanel
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.Files.ManagementUI
+{
+    public interface IFileManagementUIService
+    {
+		IFileManagementUI GetFileManagementUI();
+	}
+}

@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.Files.Operations
+{
+	public enum FileOperationStopReason
+	{
+		Success,
+		Failure,
+		Cancel
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalvaDor.Contracts.Files.Operations
+{
+	public enum FileOperationType
+	{
+		Copy,
+		Move,
+		Delete,
+		CreateDirectory
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Contracts.ImportExport
+{
+    public interface IDataImportProvider
+    {
+        ImportExportType Type { get; }
+    }
+}

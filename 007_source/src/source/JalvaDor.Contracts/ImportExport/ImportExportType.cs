@@ -1,0 +1,9 @@
+namespace JalvaDor.Contracts.ImportExport
+{
+    public enum ImportExportType
+    {
+        Xml,
+        Csv,
+        Json
+    };
+}

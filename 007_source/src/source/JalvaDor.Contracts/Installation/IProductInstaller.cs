@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace JalvaDor.Contracts.Installation
+{
+    public interface IProductInstaller
+    {
+		void Run(IDictionary<string, string> parameters);
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalvaDor.Contracts.Operations
+{
+    public enum OperationType
+    {
+		General,
+		Load,
+		Save,
+		Delete
+    }
+}

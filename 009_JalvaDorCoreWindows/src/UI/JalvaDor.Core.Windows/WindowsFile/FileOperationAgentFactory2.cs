@@ -1,0 +1,46 @@
+using System.ComponentModel.Composition;
+using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.Operations;
+
+[Export(typeof(IFileOperationAgentFactory))]
+internal sealed class FileOperationAgentFactory2 : IFileOperationAgentFactory
+{
+    [Import]
+    private IComponentCompositionService _componentCompositionService;
+
+    [Import]
+    private ILocalFileSystemService _localFileSystemService;
+
+    public int Priority => 0;
+
+    public bool TryGetFileOperationAgent(FileOperationParameters parameters, out IFileOperationAgent agent)
+    {
+        agent = null;
+
+        if (!AreParametersSupported(parameters))
+        {
+            return false;
+        }
+
+        var fileOperationAgent = new FileOperationAgent();
+
+        _componentCompositionService.SatisfyImportsOnce(fileOperationAgent);
+
+        fileOperationAgent.Parameters = parameters;
+
+        agent = fileOperationAgent;
+
+        return true;
+    }
+
+    public bool AreParametersSupported(FileOperationParameters parameters)
+    {
+        if (parameters == null || parameters.OperationType != FileOperationType.Zip)
+        {
+            return false;
+        }
+
+        return _localFileSystemService.IsProjectValid(parameters.SourceLocation.Project);
+    }
+}

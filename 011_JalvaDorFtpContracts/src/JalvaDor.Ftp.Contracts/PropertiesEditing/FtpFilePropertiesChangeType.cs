@@ -1,0 +1,7 @@
+namespace JalvaDor.Ftp.Contracts.PropertiesEditing
+{
+    public enum FtpFilePropertiesChangeType
+    {
+        IncludedInProcessing,
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Ftp.Contracts.PropertiesEditing
+{
+    public interface IFtpFilePropertiesEditingService
+    {
+        void SaveChanges(FtpFilePropertiesSavingChangesParameters parameters);
+    }
+}

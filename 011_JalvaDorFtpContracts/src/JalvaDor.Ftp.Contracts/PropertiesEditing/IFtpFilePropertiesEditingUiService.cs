@@ -1,0 +1,7 @@
+namespace JalvaDor.Ftp.Contracts.PropertiesEditing
+{
+    public interface IFtpFilePropertiesEditingUiService
+    {
+        void ShowSavingChangesUi(FtpFilePropertiesSavingChangesParameters parameters);
+    }
+}

@@ -1,0 +1,13 @@
+using JalvaDor.Contracts.UI;
+
+
+namespace JalvaDor.Ftp.Contracts.UI
+{
+    public interface IFtpCloudConnectionUiService
+    {
+        object CloudExplorerConnectionImage
+        {
+            get;
+        }
+    }
+}

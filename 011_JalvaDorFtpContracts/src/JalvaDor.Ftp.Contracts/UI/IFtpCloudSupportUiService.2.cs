@@ -1,0 +1,10 @@
+namespace JalvaDor.Ftp.Contracts.UI
+{
+    public interface IFtpCloudSupportUiService
+    {
+        object CloudImage
+        {
+            get;
+        }
+    }
+}

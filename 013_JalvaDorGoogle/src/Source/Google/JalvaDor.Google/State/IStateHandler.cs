@@ -1,0 +1,8 @@
+internal interface IStateHandler
+{
+    bool IsReady();
+
+    object GetContext();
+
+    void Reset();
+}

@@ -1,0 +1,4 @@
+internal interface IStateProvider
+{
+    IStateHandler GetStateHandler();
+}

@@ -1,0 +1,5 @@
+sealed class StringValueHolder : cj
+{
+	private string value; public string GetValue() { return value; }
+	internal void SetValue(string newValue) { value = newValue; }
+}

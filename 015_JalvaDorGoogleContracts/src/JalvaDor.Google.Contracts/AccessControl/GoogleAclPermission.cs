@@ -1,0 +1,10 @@
+namespace JalvaDor.Google.Contracts.AccessControl
+{
+  public enum GoogleAclPermission
+  {
+    Read,
+    Write,
+    FullControl,
+    None
+  }
+}

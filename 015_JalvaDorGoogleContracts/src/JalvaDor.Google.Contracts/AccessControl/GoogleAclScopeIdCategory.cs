@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.AccessControl
+{
+  public enum GoogleAclScopeIdCategory
+  {
+    Id,
+    Email,
+    Domain
+  }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Google.Contracts.Authentication.UI
+{
+  public interface IGoogleOAuthUserAuthorizationRequestUIService
+  {
+    void ShowRequestAuthorizationUI(GoogleOAuthUserAuthorizationRequestParameters parameters);
+  }
+}

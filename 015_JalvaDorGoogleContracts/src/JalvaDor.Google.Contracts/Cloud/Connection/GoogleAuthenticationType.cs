@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.Connection
+{
+  public enum GoogleAuthenticationType
+  {
+    AccessKeys,
+
+    OAuth2
+  }
+}

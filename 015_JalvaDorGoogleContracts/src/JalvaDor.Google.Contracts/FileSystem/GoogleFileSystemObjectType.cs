@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.FileSystem
+{
+  public enum GoogleFileSystemObjectType
+  {
+    Bucket,
+    Directory,
+    File
+  }
+}

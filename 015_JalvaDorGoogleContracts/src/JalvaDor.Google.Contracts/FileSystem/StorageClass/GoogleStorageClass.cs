@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.FileSystem.StorageClass
+{
+  public enum GoogleStorageClass
+  {
+    Standard = 0,
+
+    DurableReducedAvailability = 1
+  }
+}

@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.FileSystem.StorageClass
+{
+  public interface IGoogleStorageClassInfo
+  {
+    GoogleStorageClass StorageClass { get; }
+
+    string Description { get; }
+  }
+}

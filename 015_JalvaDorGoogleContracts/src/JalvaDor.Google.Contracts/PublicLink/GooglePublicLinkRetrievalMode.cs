@@ -1,0 +1,11 @@
+namespace JalvaDor.Google.Contracts.PublicLink
+{
+  public enum GooglePublicLinkRetrievalMode
+  {
+    Auto,
+
+    PublicBucket,
+
+    SignedUrl
+  }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Google.Contracts.Support
+{
+  public interface IGoogleCloudSupportService
+  {
+    string CloudTypeID { get; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace JalvaDor.Google.Contracts.UI
+{
+  public interface IGoogleCloudSupportUIService
+  {
+    object CloudImage { get; }
+  }
+}

@@ -1,0 +1,9 @@
+namespace JalvaDor.Google.Contracts.Region
+{
+  public interface IGoogleBucketLocationInfo
+  {
+    GoogleBucketLocation Location { get; }
+
+    string Description { get; }
+  }
+}

@@ -1,0 +1,4 @@
+internal interface IProviderFactory
+{
+    IStateHolder CreateStateHolder();
+}

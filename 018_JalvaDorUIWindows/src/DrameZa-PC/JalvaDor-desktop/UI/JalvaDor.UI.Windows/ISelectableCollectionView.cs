@@ -1,0 +1,4 @@
+internal interface ISelectableCollectionView : ICollectionViewHost
+{
+    void SetAllowMultipleSelection(bool allow);
+}

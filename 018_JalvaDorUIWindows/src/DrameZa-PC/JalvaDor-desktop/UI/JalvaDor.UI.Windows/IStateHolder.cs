@@ -1,0 +1,8 @@
+internal interface IStateHolder
+{
+    bool HasPendingState();
+
+    object GetState();
+
+    void ResetState();
+}

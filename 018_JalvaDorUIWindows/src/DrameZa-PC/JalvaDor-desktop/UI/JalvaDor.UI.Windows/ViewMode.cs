@@ -1,0 +1,8 @@
+namespace Dialogs
+{
+    internal enum ViewMode
+    {
+        Simple = 0,
+        Details = 1,
+    }
+}

@@ -1,0 +1,6 @@
+internal abstract class ByteProvider
+{
+	public abstract byte GetNextByte();
+
+	protected ByteProvider() { }
+}

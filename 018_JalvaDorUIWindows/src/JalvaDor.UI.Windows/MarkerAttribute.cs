@@ -1,0 +1,9 @@
+using System;
+
+[Marker]
+internal sealed class MarkerAttribute : Attribute
+{
+    public MarkerAttribute()
+    {
+    }
+}

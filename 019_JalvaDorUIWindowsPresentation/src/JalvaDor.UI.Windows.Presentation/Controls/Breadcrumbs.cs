@@ -1,0 +1,9 @@
+namespace JalvaDor.UI.Windows.Presentation.Controls
+{
+	public enum BreadcrumbsPathRequestSourceType
+	{
+		PathEditor,
+		BreadcrumbItem,
+		Header
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+namespace JalvaDor.UI.Windows.Utilities.Native.Types
+{
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MouseHookStruct
+    {
+        public Point pt;
+        public IntPtr hwnd;
+        public int wHitTestCode;
+        public IntPtr dwExtraInfo;
+    }
+}

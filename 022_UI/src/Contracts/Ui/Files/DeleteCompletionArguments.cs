@@ -1,0 +1,38 @@
+namespace JalvaDor.Windows.Contracts.Ui.Files
+{
+    /// <summary>
+    /// Arguments passed to a delete file system nodes completion callback.
+    /// </summary>
+    public class DeleteCompletionArguments
+    {
+        /// <summary>
+        /// Gets or sets whether the operation succeeded.
+        /// </summary>
+        public bool Succeeded
+        {
+            get { return m_succeeded; }
+            set { m_succeeded = value; }
+        }
+        private bool m_succeeded;
+
+        /// <summary>
+        /// Gets or sets whether the operation is cancelled.
+        /// </summary>
+        public bool IsCancelled
+        {
+            get { return m_isCancelled; }
+            set { m_isCancelled = value; }
+        }
+        private bool m_isCancelled;
+
+        /// <summary>
+        /// Gets or sets whether the operation has already started.
+        /// </summary>
+        public bool OperationStarted
+        {
+            get { return m_operationStarted; }
+            set { m_operationStarted = value; }
+        }
+        private bool m_operationStarted;
+    }
+}

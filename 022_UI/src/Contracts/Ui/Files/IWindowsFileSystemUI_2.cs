@@ -1,0 +1,13 @@
+namespace JalvaDor.Windows.Contracts.Ui.Files
+{
+    public enum FileSystemViewMode
+    {
+        Details,
+        Thumbnails
+    }
+    
+    public interface IWindowsFileSystemUI
+    {
+        FileSystemViewMode ViewMode { get; set; }
+    }
+}
