@@ -1,6 +1,6 @@
 using System;
 
-namespace JalvaDor.Contracts.CloudExplorer
+namespace JalvaDor.Contracts.Cloud.Explorer
 {
     [Flags]
     public enum CloudExplorerNodeDragEffect

@@ -129,7 +129,7 @@ namespace JalvaDor.Core
 
     static IEnumerable<String> GetComponentFiles(String pth)
     {
-      var lead = "Cloud*.dll";
+      var lead = "JalvaDor.*.dll";
       var f = Directory.EnumerateFiles(pth, lead);
 
       var opt = Path.Combine(pth, "Operations");

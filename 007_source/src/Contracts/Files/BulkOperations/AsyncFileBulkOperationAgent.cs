@@ -23,6 +23,16 @@ namespace JalvaDor.Contracts.Files.BulkOperations
             this.isCancellable = isCancellable;
         }
 
+        protected AsyncFileBulkOperationAgent(Func<Task<FileBulkOperationParameters>> task)
+            : this(task == null ? null : new Func<CancellationToken, Task<FileBulkOperationParameters>>(_ => task()), false)
+        {
+        }
+
+        protected AsyncFileBulkOperationAgent(Func<CancellationToken, Task<FileBulkOperationParameters>> task)
+            : this(task, true)
+        {
+        }
+
         public TParameters Parameters { get; set; }
 
         public async void Start()

@@ -1,4 +1,4 @@
-namespace JalvaDor.Contracts.Cloud
+namespace JalvaDor.Contracts.Cloud.RecentConnection
 {
 	public class RecentConnectionDescriptor
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace JalvaDor.Contracts.Cloud
+namespace JalvaDor.Contracts.Cloud.RecentConnection
 {
 	public class RecentConnectionsChangedEventArgs : EventArgs
 	{

@@ -1,7 +1,7 @@
 using System;
 using JalvaDor.Contracts.Shell.Commands;
 
-namespace JalvaDor.Contracts.PropertiesEditor
+namespace JalvaDor.Contracts.PropertyEditor
 {
     public interface IPropertiesEditorService
     {

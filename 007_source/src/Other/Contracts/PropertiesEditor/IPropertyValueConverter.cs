@@ -1,6 +1,6 @@
 using System;
 
-namespace JalvaDor.Contracts.PropertiesEditor
+namespace JalvaDor.Contracts.PropertyEditor
 {
     public interface IPropertyValueConverter
     {

@@ -1,4 +1,4 @@
-namespace JalvaDor.Contracts.PropertiesEditor
+namespace JalvaDor.Contracts.PropertyEditor
 {
     public interface IPropertyValueEditorHost
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace JalvaDor.Contracts.Shell
+namespace JalvaDor.Contracts.Shell.Clipboard
 {
     public interface IClipboardWatcherService
     {

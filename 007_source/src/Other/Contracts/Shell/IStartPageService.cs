@@ -1,4 +1,4 @@
-namespace JalvaDor.Contracts.Shell
+namespace JalvaDor.Contracts.Shell.StartPage
 {
     public interface IStartPageService
     {

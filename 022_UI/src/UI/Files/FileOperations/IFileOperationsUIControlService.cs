@@ -1,4 +1,3 @@
-using JalvaDor.Contracts.Files.FileOperations;
 using System.Windows;
 using JalvaDor.Contracts.Projects;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using JalvaDor.Contracts.Files.FileOperations;
 using JalvaDor.Contracts.Projects;
 
 namespace JalvaDor.Windows.Contracts.UI.Files.FileOperations {

@@ -1,6 +1,5 @@
 using System;
 using JalvaDor.Contracts.Projects;
-using JalvaDor.Contracts.Shell.Operations;
 
 namespace JalvaDor.Contracts.Cloud.Explorer
 {

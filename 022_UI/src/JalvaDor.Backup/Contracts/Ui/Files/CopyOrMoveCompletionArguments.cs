@@ -1,4 +1,4 @@
-namespace JalvaDor.Windows.Contracts.Ui.Files
+namespace JalvaDor.Windows.Contracts.UI.Files.FileOperations
 {
     /// <summary>
     /// Arguments passed to the file operation completion callback.

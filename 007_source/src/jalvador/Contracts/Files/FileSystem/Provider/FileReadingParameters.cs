@@ -23,5 +23,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 			get;
 			set;
 		}
+
+		public Annotations Annotations { get; set; } = new Annotations();
 	}
 }

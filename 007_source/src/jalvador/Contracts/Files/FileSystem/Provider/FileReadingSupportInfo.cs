@@ -51,5 +51,9 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 			get;
 			set;
 		}
+
+		public bool ReadFailureIsCritical { get; set; }
+
+		public Annotations Annotations { get; set; } = new Annotations();
 	}
 }

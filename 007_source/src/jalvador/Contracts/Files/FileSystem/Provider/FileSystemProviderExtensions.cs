@@ -190,6 +190,14 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 		}
 		#endregion ' GetNodeByIDAsync '
 
+		/// <summary>
+		/// Gets a list of child file system nodes that reside under specified parent node.
+		/// </summary>
+		public static List<IFileSystemNode> GetChildNodesList(this IFileSystemProvider provider, string parentID, FileSystemChildNodeRetrievalOptions options, FileSystemNodeProperties requiredProperties)
+		{
+			return new List<IFileSystemNode>(provider.GetChildNodes(parentID, options, requiredProperties));
+		}
+
 		#region ' GetChildNodesListAsync '
 
 		/// <summary>

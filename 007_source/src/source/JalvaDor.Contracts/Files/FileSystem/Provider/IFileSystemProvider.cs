@@ -58,5 +58,9 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 
         Task<Stream> OpenFileForReadingAsync(FileReadingParameters parameters, CancellationToken cancellationToken = default);
         Task<FileReadingSupportInfo> GetFileReadingSupportInfoAsync(string fileNodeID, CancellationToken cancellationToken = default);
+
+        string GetRootNodeID();
+        string GetNewContainerName(string parentID, uint index);
+        string GetDuplicatedNodeID(string nodeID, uint index);
     }
 }
