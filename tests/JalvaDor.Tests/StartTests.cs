@@ -1,0 +1,24 @@
+using JalvaDor.Contracts;
+using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Core;
+using Xunit;
+
+namespace JalvaDor.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void LoadPackagesComposesTheProductAssembliesBesideTheCore()
+        {
+            using (var chassis = new ChassisService { CommandLineArguments = new[] { "/install" } })
+            {
+                chassis.LoadPackages();
+
+                var composition = chassis.ComponentCompositionService;
+                Assert.NotNull(composition);
+                Assert.Same(chassis, composition.Resolve<IChassisService>());
+                Assert.Same(composition, composition.Resolve<IComponentCompositionService>());
+            }
+        }
+    }
+}
