@@ -44,8 +44,8 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
     {
         var children = provider.GetChildNodes(nodeID, new FileSystemChildNodeRetrievalOptions()
             {
-                RetrievalMode = FileSystemChildNodeRetrievalMode.Contents,
-                Flags = FileSystemChildNodeRetrievalFlags.IncludeFiles | FileSystemChildNodeRetrievalFlags.IncludeFolders
+                RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly,
+                NodeTypeFilter = FileSystemNodeType.All
             },
             FileSystemNodeProperties.ID | FileSystemNodeProperties.Type | FileSystemNodeProperties.Size | FileSystemNodeProperties.Attributes);
 
@@ -53,7 +53,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
         var childEntries = new List<PendingNode>();
         foreach (var i in children)
         {
-            if (i.NodeType == FileSystemNodeType.Folder) // handle subfolder
+            if (i.NodeType == FileSystemNodeType.Container) // handle subfolder
             {
                 if (WalkDirectory(provider, childEntries, i.ID, sourceBaseContainerNodeID, targetBaseContainerNodeID, targetProvider, null))
                     add = true;
@@ -100,7 +100,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
         var absolutePath = targetProvider.GetAbsolutePathFromRelativePath(containerPath, relativePath);
 
         return targetProvider.GetNodeIDFromPath(absolutePath,
-            i.IsFolder ? FileSystemNodeType.Folder : FileSystemNodeType.File);
+            i.IsFolder ? FileSystemNodeType.Container : FileSystemNodeType.File);
     }
 
     HashSet<string> m_DuplicateTargetFolderIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -204,7 +204,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
                     {
                         deletionOpParams.Add(new FileOperationParameters()
                         {
-                            OperationType = FileOperationType.DeleteFolder,
+                            OperationType = FileOperationType.Delete,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = parameters.SourceProject,
@@ -215,13 +215,13 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
 
                         var childNodeIDs = sourceProvider.GetChildNodeIDs(sourceNodeID, new FileSystemChildNodeRetrievalOptions()
                         {
-                            RetrievalMode = FileSystemChildNodeRetrievalMode.TreeRecursion,
-                            NodeTypeFilter = FileSystemNodeType.Folder
+                            RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
+                            NodeTypeFilter = FileSystemNodeType.Container
                         });
 
                         deletionOpParams.AddRange(childNodeIDs.Select(id => new FileOperationParameters()
                         {
-                            OperationType = FileOperationType.Remove,
+                            OperationType = FileOperationType.Delete,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = parameters.SourceProject,
@@ -283,7 +283,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
                         // Construct the absolute target path
                         var absoluteNodeID = BuildRelativeTargetID(sourceProvider, baseFolderPath, srcNodePath, targetProvider, targetFilesBasePath);
                         targetNodeID = targetProvider.GetNodeIDFromPath(absoluteNodeID,
-                            i.IsFolder ? FileSystemNodeType.Folder : FileSystemNodeType.File);
+                            i.IsFolder ? FileSystemNodeType.Container : FileSystemNodeType.File);
 
                         if (makeDuplicatedAndSameFilesBasePath && i.TargetContainerId == null)
                             targetNodeID = CreateNewFolder(targetProvider, targetContextInfoProvider, targetNodeID);
@@ -297,12 +297,12 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
                     {
                         if (i.Disposition == SubFileIncludeState.IncludeReady &&
                             (targetProvider.GetNodeByID(targetNodeID, FileSystemNodeProperties.Attributes).Attributes &
-                            FileSystemNodeAttributes.Badge) == FileSystemNodeAttributes.Badge)
+                            FileSystemNodeAttributes.VirtualDirectory) == FileSystemNodeAttributes.VirtualDirectory)
                             continue;
 
                         itemParams = new FileOperationParameters()
                         {
-                            OperationType = FileOperationType.EnsureTargetFolder,
+                            OperationType = FileOperationType.CreateDirectory,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = parameters.TargetProject,
@@ -396,13 +396,13 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
             return operations;
 
         var sourceBaseContainerNode = fileSystemProvider.GetNodeByID(p.SourceBaseContainerNodeID, FileSystemNodeProperties.Attributes);
-        if ((sourceBaseContainerNode.Attributes & FileSystemNodeAttributes.Badge) != FileSystemNodeAttributes.Badge)
+        if ((sourceBaseContainerNode.Attributes & FileSystemNodeAttributes.VirtualDirectory) != FileSystemNodeAttributes.VirtualDirectory)
             return operations;
 
         var parent = new HashSet<string>(fileSystemProvider.GetChildNodeIDs(p.SourceBaseContainerNodeID, new FileSystemChildNodeRetrievalOptions()
             {
-                RetrievalMode = FileSystemChildNodeRetrievalMode.Contents
-            }).Take(p.SourceFilesNodeIDsHint.Length + 1), FileSystemProviderExtensions.GetNodeIDComparer(fileSystemProvider, IDComparisonType.OrdinalIgnoreCase));
+                RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly
+            }).Take(p.SourceFilesNodeIDsHint.Length + 1), FileSystemProviderExtensions.GetNodeIDComparer(fileSystemProvider, IDComparisonType.Normalized));
 
         // When the source base container has some files that aren't subject of this operation
         if (parent.Count > p.SourceFilesNodeIDsHint.Length || parent.Except(p.SourceFilesNodeIDsHint).Any())
@@ -410,7 +410,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
 
         var operation = new FileOperationParameters()
         {
-            OperationType = FileOperationType.EnsureTargetFolder,
+            OperationType = FileOperationType.CreateDirectory,
             SourceLocation = new FileOperationLocation()
             {
                 Project = p.SourceProject,
@@ -472,9 +472,9 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
                 else
                     groupable = true;
             }
-            else if (op.OperationType == FileOperationType.EnsureTargetFolder &&
+            else if (op.OperationType == FileOperationType.CreateDirectory &&
                 (provider.GetNodeByID(op.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.Attributes).Attributes &
-                FileSystemNodeAttributes.Badge) == FileSystemNodeAttributes.Badge)
+                FileSystemNodeAttributes.VirtualDirectory) == FileSystemNodeAttributes.VirtualDirectory)
                 groupable = true;
 
             if (groupable)
@@ -515,7 +515,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
 
         var r = new FileOperationParameters()
         {
-            Mode = FileOperationMode.Group,
+            Mode = FileOperationMode.Multiple,
             OperationType = operationType,
             SourceLocation = new FileOperationLocation()
             {

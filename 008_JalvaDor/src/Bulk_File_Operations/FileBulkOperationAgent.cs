@@ -3,7 +3,7 @@ using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Data.Statistics.SpeedMeasurement;
-using JalvaDor.Contracts.Shell.BackgroundOperations;
+using JalvaDor.Contracts.Shell;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,8 +20,8 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 {
 	[Import]
 	private ISpeedMeasurementService speedMeasurementService;
-	[Import]
-	private IBackgroundOperationService backgroundOperationService;
+	[Import(AllowDefault = true)]
+	private IBackgroundOperationsService backgroundOperationService;
 	[Import]
 	private IFileOperationsService fileOperationsService;
 	[Import]
@@ -99,18 +99,17 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 			OnStopped(
 				new FileBulkOperationStopEventArgs
 				{
-					Reason = FileBulkOperationStopReason.Successful
+					Reason = FileBulkOperationStopReason.Completed
 				});
 			return;
 		}
 
 		Thread thread = new Thread(Run) { IsBackground = true };
-		thread.Start(Parameters);
-
 		lock (this)
 			workerThread = thread;
 
 		isRunning = true;
+		thread.Start(Parameters);
 	}
 
 	private void CalculateTotals(
@@ -139,14 +138,13 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		{
 			FileOperationParameters fileOperationParameters = operations[index];
 
-			if (fileOperationParameters.OperationType == FileOperationType.CreateDirectory ||
-				fileOperationParameters.OperationType == FileOperationType.CreateFile)
+			if (fileOperationParameters.OperationType == FileOperationType.CreateDirectory)
 			{
 				totalCount += 1;
 				continue;
 			}
 
-			if (fileOperationParameters.Mode == FileOperationMode.Recursive)
+			if (fileOperationParameters.Mode != FileOperationMode.Single)
 			{
 				CalculateTotals(
 					fileSystemProvider,
@@ -161,7 +159,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 			else
 			{
 				Int64? fileSize =
-					fileOperationParameters.Annotations.TryGetValue(ResourceStrings.GetResourceText(461352982), out object sizeAnnotation) ?
+					fileOperationParameters.Annotations.TryGetValue(PropertyKeys.FileSize, out object sizeAnnotation) ?
 					(Int64)sizeAnnotation :
 					(Int64?)null;
 
@@ -173,10 +171,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 
 					try
 					{
-						FileSystemNodeProperties requestedFilePropertySet = FileSystemNodeProperties.Basic;
-
-						if (requestSubNodeCount)
-							requestedFilePropertySet |= FileSystemNodeProperties.SubNodeCount;
+						FileSystemNodeProperties requestedFilePropertySet = FileSystemNodeProperties.Type | FileSystemNodeProperties.Size;
 
 						fileSystemNode = fileSystemProvider.GetNodeByID(fileOperationParameters.SourceLocation.FileSystemNodeID, requestedFilePropertySet);
 					}
@@ -196,7 +191,6 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 							switch (ebea.Resolution)
 							{
 								case FileBulkOperationErrorResolution.Cancel:
-								case FileBulkOperationErrorResolution.CancelAll:
 									Thread.CurrentThread.Abort();
 									break;
 
@@ -216,7 +210,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 					}
 
 					if (fileSystemNode != null &&
-						fileSystemNode.NodeType == FileSystemNodeType.Directory)
+						fileSystemNode.NodeType == FileSystemNodeType.File)
 					{
 						isDirectory = true;
 						fileSize = fileSystemNode.Size;
@@ -249,7 +243,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 	{
 		var operations = new List<FileOperationParameters>();
 
-		if (operation.Mode == FileOperationMode.Recursive)
+		if (operation.Mode != FileOperationMode.Single)
 			operations.AddRange(operation.Operations ?? new FileOperationParameters[0]);
 		else
 			operations.Add(operation);
@@ -263,8 +257,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 			if (Parameters.OperationType == FileBulkOperationType.Move ||
 				Parameters.OperationType == FileBulkOperationType.Copy)
 			{
-				if (item.OperationType == FileOperationType.CreateDirectory ||
-					item.OperationType == FileOperationType.CreateFile)
+				if (item.OperationType == FileOperationType.CreateDirectory)
 				{
 					totalProcessedSize = 1;
 				}
@@ -323,9 +316,174 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 			});
 	}
 
+	// Written anew: the obfuscator replaced the original body.
 	private void Run(object state)
 	{
-		VirtualizedCode.GetRuntime().Invoke(VirtualizedCode.GetEntryPoint(), "", new object[] { this, state });
+		var bulkParameters = (FileBulkOperationParameters)state;
+		var stopEventArgs = new FileBulkOperationStopEventArgs { Reason = FileBulkOperationStopReason.Completed };
+		bool isCopyOrMove = bulkParameters.OperationType == FileBulkOperationType.Copy || bulkParameters.OperationType == FileBulkOperationType.Move;
+
+		backgroundOperationService?.RegisterOperation(this);
+		try
+		{
+			IFileSystemProvider sourceProvider = fileSystemProviderService.GetProvider(bulkParameters.SourceProject, bulkParameters.SourceServiceName);
+			IFileSystemProvider targetProvider = isCopyOrMove ? fileSystemProviderService.GetProvider(bulkParameters.TargetProject, bulkParameters.TargetServiceName) : null;
+
+			context?.OnStart();
+
+			totalFilesCount = bulkParameters.OperationItems.Sum(item => item.Mode == FileOperationMode.Single ? 1 : item.Operations?.Length ?? 0);
+			if (isCopyOrMove)
+				CalculateTotals(sourceProvider, bulkParameters, out totalBytes, out totalQuantity);
+
+			speedProbe = new SpeedProbe(speedMeasurementService.GetSpeedMeasurementAgent(totalBytes));
+
+			bool overwriteAll = false;
+			bool skipAll = false;
+
+			foreach (FileOperationParameters operation in bulkParameters.OperationItems)
+			{
+				String sourceNodeID = GetSourceNodeID(operation);
+
+				if (sourceNodeID != null && skippedSources.Contains(sourceNodeID))
+				{
+					ReportSkippedOperation(operation);
+					continue;
+				}
+
+				// A move keeps the source folders that still hold a file it did not move (skipped or failed).
+				if (bulkParameters.OperationType == FileBulkOperationType.Move && operation.OperationType == FileOperationType.Delete && sourceNodeID != null &&
+					sourceProvider.GetNodeByID(sourceNodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.Container &&
+					sourceProvider.GetChildNodes(sourceNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren, NodeTypeFilter = FileSystemNodeType.File, Flags = FileSystemChildNodeRetrievalFlags.Hidden | FileSystemChildNodeRetrievalFlags.System }, FileSystemNodeProperties.ID).Any())
+				{
+					ReportSkippedOperation(operation);
+					continue;
+				}
+
+				if (isCopyOrMove)
+				{
+					if (operation.Mode == FileOperationMode.Single)
+					{
+						if (!ResolveTargetConflict(targetProvider, operation, overwriteAll, ref overwriteAll, ref skipAll, null, null))
+							continue;
+					}
+					else if (operation.Operations != null)
+					{
+						var skippedOperations = new List<FileOperationParameters>();
+
+						foreach (FileOperationParameters item in operation.Operations)
+							ResolveTargetConflict(targetProvider, item, overwriteAll, ref overwriteAll, ref skipAll, null, skippedOperations);
+
+						operation.Operations = operation.Operations.Except(skippedOperations).ToArray();
+
+						if (operation.Operations.Length == 0)
+							continue;
+					}
+				}
+
+				context?.OnBeforeOperation(operation);
+				RunOperationWithRetry(operation);
+			}
+
+			context?.OnFinish();
+		}
+		catch (ThreadAbortException)
+		{
+			Thread.ResetAbort();
+
+			foreach (IFileOperationAgent agent in runningAgents.Values.ToArray())
+			{
+				agent.ProgressChanged -= OnOperationProgressChanged;
+				agent.Stopped -= OnOperationStopped;
+				agent.Cancel();
+			}
+
+			context?.OnCancel();
+			stopEventArgs.Reason = FileBulkOperationStopReason.Cancelled;
+		}
+		catch (Exception ex)
+		{
+			stopEventArgs.Reason = FileBulkOperationStopReason.Error;
+			stopEventArgs.Exception = ex;
+		}
+		finally
+		{
+			backgroundOperationService?.UnregisterOperation(this);
+		}
+
+		stopEventArgs.CompletedOperations = processedOperations.ToArray();
+		isRunning = false;
+		OnStopped(stopEventArgs);
+	}
+
+	private void RunOperationWithRetry(FileOperationParameters operation)
+	{
+		do
+		{
+			retryRequested = false;
+			RunOperation(operation);
+		}
+		while (retryRequested);
+	}
+
+	private void RunOperation(FileOperationParameters operation)
+	{
+		IFileOperationAgent agent = null;
+		Exception startException = null;
+
+		lock (completionLock)
+			operationCompleted = false;
+
+		try
+		{
+			agent = fileOperationsService.GetFileOperationAgent(operation);
+		}
+		catch (Exception ex)
+		{
+			startException = ex;
+		}
+
+		// A group no agent takes as a whole runs one operation at a time.
+		if (agent == null && operation.Mode != FileOperationMode.Single && operation.Operations != null)
+		{
+			foreach (FileOperationParameters item in operation.Operations)
+				RunOperationWithRetry(item);
+			return;
+		}
+
+		currentOperation = operation;
+
+		if (agent != null)
+		{
+			runningAgents[operation] = agent;
+			agent.ProgressChanged += OnOperationProgressChanged;
+			agent.Stopped += OnOperationStopped;
+
+			try
+			{
+				agent.Start();
+			}
+			catch (Exception ex)
+			{
+				agent.ProgressChanged -= OnOperationProgressChanged;
+				agent.Stopped -= OnOperationStopped;
+				startException = ex;
+			}
+		}
+
+		if (startException != null)
+			OnOperationStopped(agent, new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = startException, Operation = operation });
+
+		lock (completionLock)
+		{
+			while (!operationCompleted)
+				Monitor.Wait(completionLock);
+		}
+
+		if (agent != null)
+		{
+			agent.ProgressChanged -= OnOperationProgressChanged;
+			agent.Stopped -= OnOperationStopped;
+		}
 	}
 
 	private bool ResolveTargetConflict(
@@ -367,7 +525,6 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		switch (val.Resolution)
 		{
 			case FileBulkOperationFileAlreadyExistsResolution.Cancel:
-			case FileBulkOperationFileAlreadyExistsResolution.CancelAll:
 				Thread.CurrentThread.Abort();
 				return false;
 
@@ -402,13 +559,13 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		if (operation.TargetLocation == null)
 			return false;
 
-		if (fileSystemProvider.GetNodeByID(operation.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Basic).NodeType == FileSystemNodeType.File)
+		if (fileSystemProvider.GetNodeByID(operation.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.File)
 			return false;
 
 		if (overwrittenTargets.Contains(operation.TargetLocation.FileSystemNodeID))
 			return false;
 
-		if (fileSystemProvider.CompareNodesByID(operation.SourceLocation.FileSystemNodeID, operation.TargetLocation.FileSystemNodeID, IDComparisonType.Exact))
+		if (fileSystemProvider.CompareNodesByID(operation.SourceLocation.FileSystemNodeID, operation.TargetLocation.FileSystemNodeID, IDComparisonType.Default))
 			return false;
 
 		if (existingTargetIDs != null)
@@ -488,7 +645,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 					if (nodesWithUnknownSize.Remove(sourceNodeID))
 					{
 						totalBytes += currentProgress.TotalBytes;
-						speedProbe.Agent().TotalQuantity = totalBytes;
+						speedProbe.Agent.TotalQuantity = totalBytes;
 
 						totalQuantity += currentProgress.TotalBytes - 1;
 						fileSizes[sourceNodeID] = currentProgress.TotalBytes;
@@ -563,7 +720,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 
 		switch (e.Reason)
 		{
-			case FileOperationStopReason.Successful:
+			case FileOperationStopReason.Success:
 				{
 					if (batchStop == null)
 						operations.Add(currentOperation);
@@ -575,8 +732,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 						{
 							foreach (FileOperationParameters fileOperationParameters in operations)
 							{
-								if (fileOperationParameters.OperationType == FileOperationType.CreateDirectory ||
-									fileOperationParameters.OperationType == FileOperationType.CreateFile)
+								if (fileOperationParameters.OperationType == FileOperationType.CreateDirectory)
 								{
 									processedQuantity += 1;
 									continue;
@@ -601,7 +757,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 						}
 					}
 
-					if (currentOperation.Mode == FileOperationMode.NonRecursive)
+					if (currentOperation.Mode == FileOperationMode.Single)
 						processedFilesCount += 1;
 					else
 						processedFilesCount += batchStop?.GetProcessedCount() ?? currentOperation.Operations.Length;
@@ -610,7 +766,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 				}
 				break;
 
-			case FileOperationStopReason.Error:
+			case FileOperationStopReason.Failure:
 				{
 					if (skipAllErrors)
 					{
@@ -636,7 +792,6 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 					switch (ebea.Resolution)
 					{
 						case FileBulkOperationErrorResolution.Cancel:
-						case FileBulkOperationErrorResolution.CancelAll:
 							CompleteOperation(operations, false);
 							Cancel();
 							break;
@@ -657,7 +812,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 				}
 				break;
 
-			case FileOperationStopReason.Canceled:
+			case FileOperationStopReason.Cancel:
 				CompleteOperation(operations, false);
 				Cancel();
 				break;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using JalvaDor.Core.Windows;
+using JalvaDor.Core.Windows.Resources;
 using JalvaDor.Framework;
 
 /// <summary>

@@ -40,7 +40,7 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
         catch (Exception ex)
         {
             isRunning = false;
-            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failed, Exception = ex });
+            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
     }
 
@@ -52,7 +52,7 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
             var operationParameters = (FileOperationParameters)state;
             var provider = localFileSystemService.GetProvider();
             string nodeId = operationParameters.SourceLocation.FileSystemNodeID;
-            var node = ((IFileSystemProvider)provider).GetNodeByID(nodeId, FileSystemNodeProperties.Path | FileSystemNodeProperties.NodeType);
+            var node = ((IFileSystemProvider)provider).GetNodeByID(nodeId, FileSystemNodeProperties.Path | FileSystemNodeProperties.Type);
             bool toRecycleBin = operationParameters.Annotations.ContainsKey(StringResolver.GetString(-1741631810));
 
             if (node.NodeType == FileSystemNodeType.File)
@@ -61,7 +61,7 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
                 {
                     if (toRecycleBin)
                     {
-                        FileSystem.DeleteFile(node.Path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
+                        SendFileToRecycleBin(node.Path);
                     }
                     else
                     {
@@ -83,7 +83,7 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
             {
                 if (toRecycleBin)
                 {
-                    FileSystem.DeleteDirectory(node.Path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
+                    SendDirectoryToRecycleBin(node.Path);
                 }
                 else
                 {
@@ -106,15 +106,15 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
             }
 
             OnProgressChanged(new FileOperationProgressChangeEventArgs { CompletionPercentage = 100 });
-            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Completed });
+            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Success });
         }
         catch (ThreadAbortException)
         {
-            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Canceled });
+            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Cancel });
         }
         catch (Exception ex)
         {
-            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failed, Exception = ex });
+            OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
         finally
         {
@@ -154,4 +154,11 @@ internal sealed class FileDeleteOperationAgent : IFileOperationAgent
     public event EventHandler<FileOperationStopEventArgs> Stopped;
 
     public event EventHandler<FileOperationProgressChangeEventArgs> ProgressChanged;
+
+    // Kept out of Run, so that Run compiles where Microsoft.VisualBasic (the Recycle Bin) is missing (Mono).
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static void SendFileToRecycleBin(string path) => FileSystem.DeleteFile(path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static void SendDirectoryToRecycleBin(string path) => FileSystem.DeleteDirectory(path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
 }

@@ -9,7 +9,7 @@ internal sealed class DpapiDataProtectionProvider : IDataProtectionProvider
 {
   public DataProtectionScope SupportedScopes
   {
-    get { return DataProtectionScope.CurrentUser | DataProtectionScope.ThisMachine; }
+    get { return DataProtectionScope.CurrentUser | DataProtectionScope.LocalMachine; }
   }
 
   private static Byte[] GetEntropy()
@@ -23,7 +23,7 @@ internal sealed class DpapiDataProtectionProvider : IDataProtectionProvider
     {
       case DataProtectionScope.CurrentUser:
         return System.Security.Cryptography.DataProtectionScope.CurrentUser;
-      case DataProtectionScope.ThisMachine:
+      case DataProtectionScope.LocalMachine:
         return System.Security.Cryptography.DataProtectionScope.LocalMachine;
       default:
         throw new ArgumentException();

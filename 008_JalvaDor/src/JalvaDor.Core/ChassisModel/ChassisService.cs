@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Runtime.CompilerServices;
 using JalvaDor.Contracts.ComponentModel.Composition;
@@ -143,6 +144,19 @@ namespace JalvaDor.Core
 
       return f;
     }
+
+    static bool IsComposable(Type type)
+    {
+      try
+      {
+        new TypeCatalog(type).Parts.ToArray();
+        return true;
+      }
+      catch (Exception)
+      {
+        return false;
+      }
+    }
     #endregion
 
     /// <summary>
@@ -190,6 +204,19 @@ namespace JalvaDor.Core
       var catList = asmList.Select((cat) =>
       {
         var asmCat = new AssemblyCatalog(cat);
+
+        try
+        {
+          asmCat.Parts.ToArray();
+        }
+        catch (Exception)
+        {
+          // Without WPF (Mono), the types that need it stay out; the other parts compose.
+          Type[] types;
+          try { types = asmCat.Assembly.GetTypes(); }
+          catch (ReflectionTypeLoadException e) { types = e.Types; }
+          return (ComposablePartCatalog)new TypeCatalog(types.Where(t => t != null && IsComposable(t)));
+        }
 
         return asmCat;
       });

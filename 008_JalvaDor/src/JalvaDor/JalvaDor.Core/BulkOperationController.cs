@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
-using JalvaDor.Contracts.Shell.BackgroundOperations;
+using JalvaDor.Contracts.Shell;
 using JalvaDor.Contracts.Files.Operations;
 
 internal sealed class BulkOperationController
@@ -18,7 +18,7 @@ internal sealed class BulkOperationController
         preparationAgent = prepAgent;
 
         SetPhase(
-            FileBulkOperationControllerPhases.None);
+            FileBulkOperationControllerPhases.NotStarted);
     }
 
     public void Start()
@@ -41,7 +41,7 @@ internal sealed class BulkOperationController
     public void Cancel()
     {
         RaisePhaseChanging(
-            FileBulkOperationControllerPhases.None);
+            FileBulkOperationControllerPhases.NotStarted);
 
         var prepAgent = preparationAgent;
 
@@ -54,7 +54,7 @@ internal sealed class BulkOperationController
             agent.Cancel();
 
         SetPhase(
-            FileBulkOperationControllerPhases.None);
+            FileBulkOperationControllerPhases.NotStarted);
     }
 
     public bool IsRunning
@@ -78,7 +78,7 @@ internal sealed class BulkOperationController
             // The execution was cancelled.
             reason = new FileBulkOperationControllerStopEventArgs(
                 FileBulkOperationControllerPhases.Preparation,
-                FileBulkOperationControllerStopReason.Cancelled);
+                FileBulkOperationControllerStopReason.Canceled);
         }
         else
         if (e.ErrorException != null)
@@ -86,7 +86,7 @@ internal sealed class BulkOperationController
             // An exception has occurred during execution.
             reason = new FileBulkOperationControllerStopEventArgs(
                 FileBulkOperationControllerPhases.Preparation,
-                FileBulkOperationControllerStopReason.Failure,
+                FileBulkOperationControllerStopReason.Error,
                 e.ErrorException);
         }
 
@@ -99,7 +99,7 @@ internal sealed class BulkOperationController
             Stopped?.Invoke(this, reason);
 
             SetPhase(
-                FileBulkOperationControllerPhases.None);
+                FileBulkOperationControllerPhases.NotStarted);
 
             return;
         }
@@ -121,7 +121,7 @@ internal sealed class BulkOperationController
         FileBulkOperationStopEventArgs e)
     {
         RaisePhaseChanging(
-            FileBulkOperationControllerPhases.None);
+            FileBulkOperationControllerPhases.NotStarted);
 
         isRunning = false;
         operationAgent.Stopped -= OnOperationAgentStopped;
@@ -132,13 +132,13 @@ internal sealed class BulkOperationController
         {
             case FileBulkOperationStopReason.Cancelled:
                 {
-                    reason = FileBulkOperationControllerStopReason.Cancelled;
+                    reason = FileBulkOperationControllerStopReason.Canceled;
                     break;
                 }
 
-            case FileBulkOperationStopReason.Failure:
+            case FileBulkOperationStopReason.Error:
                 {
-                    reason = FileBulkOperationControllerStopReason.Failure;
+                    reason = FileBulkOperationControllerStopReason.Error;
                     break;
                 }
         }
@@ -152,7 +152,7 @@ internal sealed class BulkOperationController
                 e.CompletedOperations));
 
         SetPhase(
-            FileBulkOperationControllerPhases.None);
+            FileBulkOperationControllerPhases.NotStarted);
     }
 
     //

@@ -8,11 +8,9 @@ using JalvaDor.UI.Windows.Utilities;
 using JalvaDor.UI.Windows.Utilities.Native;
 using JalvaDor.UI.Windows.Utilities.Native.Constants;
 using JalvaDor.UI.Windows.Utilities.Native.Types;
-using JalvaDor.UI.Windows.Utilities.Shell.Icons;
 using JalvaDor.UI.Windows.Utilities.Win32;
 using Buffer = System.Buffer;
 
-[Export(typeof(ILocalFileImagesService))]
 sealed partial class LocalFileImagesService : ILocalFileImagesService, IDisposable
 {
 	static IEnumerable<GRPICONDIRENTRY> EnumerateIconDirectoryEntries(IntPtr moduleHandle, IntPtr grpIconResourceName, IntPtr resourceType)

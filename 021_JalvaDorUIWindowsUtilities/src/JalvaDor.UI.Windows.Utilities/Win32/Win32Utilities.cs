@@ -8,7 +8,7 @@ using JalvaDor.UI.Windows.Utilities.Native.Constants;
 
 namespace JalvaDor.UI.Windows.Utilities.Win32
 {
-    public static class Win32Utilities
+    public static partial class Win32Utilities
     {
         #region Methods
 

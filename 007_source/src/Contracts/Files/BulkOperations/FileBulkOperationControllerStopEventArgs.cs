@@ -5,7 +5,7 @@ namespace JalvaDor.Contracts.Files.BulkOperations
 {
     public class FileBulkOperationControllerStopEventArgs
     {
-        public FileBulkOperationControllerStopEventArgs(FileBulkOperationControllerPhases phase, FileBulkOperationControllerStopReason reason, Exception errorException, FileOperationParameters[] completedOperations)
+        public FileBulkOperationControllerStopEventArgs(FileBulkOperationControllerPhases phase, FileBulkOperationControllerStopReason reason, Exception errorException = null, FileOperationParameters[] completedOperations = null)
         {
             Phase = phase;
             Reason = reason;

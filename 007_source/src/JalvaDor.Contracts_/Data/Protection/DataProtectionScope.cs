@@ -8,6 +8,9 @@ namespace JalvaDor.Contracts.Data.Protection
     [Flags]
     public enum DataProtectionScope
     {
+        /// <summary>No scope.</summary>
+        None = 0,
+
         /// <summary>
         /// Protect the data so that only the current user can access it.
         /// </summary>

@@ -1,6 +1,6 @@
-namespace JalvaDor.Contracts.Shell
+namespace JalvaDor.Contracts.Shell.ResourceLocation
 {
-    public interface IResourceLocatorService
+    public interface IShellResourceLocationService
     {
         string SettingsDirectoryPath { get; }
         string TemporaryDirectoryPath { get; }

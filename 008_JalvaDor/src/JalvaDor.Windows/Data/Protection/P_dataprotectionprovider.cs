@@ -18,7 +18,7 @@ namespace Services
         #region interfaces
 
 
-        public DataProtectionScope SupportedScopes => DataProtectionScope.AllMachines;
+        public DataProtectionScope SupportedScopes => DataProtectionScope.Application;
 
         public byte[] Protect(byte[] userData, DataProtectionScope scope) => ProcessData(userData, true);
 
@@ -29,7 +29,7 @@ namespace Services
         #region entities
 
         private static byte[] ProcessData(byte[] data, bool encrypt) =>
-            (byte[])jm.bum().cny(jm.buo(), "I!pHSY^(PA", new object[] { data, encrypt });
+            PortableDataProtection.Process(data, encrypt);
 
         #endregion
     }

@@ -137,10 +137,10 @@ namespace Services
                 case DataProtectionScope.CurrentUser:
                     prefix = ResourceStrings.GetResourceText(461341771);
                     break;
-                case DataProtectionScope.CurrentMachine:
+                case DataProtectionScope.LocalMachine:
                     prefix = ResourceStrings.GetResourceText(461341808);
                     break;
-                case DataProtectionScope.AllMachines:
+                case DataProtectionScope.Application:
                     prefix = ResourceStrings.GetResourceText(461341821);
                     break;
                 default:
@@ -154,9 +154,9 @@ namespace Services
             if (str.StartsWith(ResourceStrings.GetResourceText(461341771), StringComparison.Ordinal))
                 scope = DataProtectionScope.CurrentUser;
             else if (str.StartsWith(ResourceStrings.GetResourceText(461341808), StringComparison.Ordinal))
-                scope = DataProtectionScope.CurrentMachine;
+                scope = DataProtectionScope.LocalMachine;
             else if (str.StartsWith(ResourceStrings.GetResourceText(461341821), StringComparison.Ordinal))
-                scope = DataProtectionScope.AllMachines;
+                scope = DataProtectionScope.Application;
             else
                 throw new Exception(ResourceStrings.GetResourceText(461341718));
 

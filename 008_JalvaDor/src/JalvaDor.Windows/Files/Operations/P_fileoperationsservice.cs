@@ -26,7 +26,7 @@ namespace Services
 
         public IFileOperationAgent GetFileOperationAgent(FileOperationParameters parameters)
         {
-            var factories = _compositionService.ResolveAll<IFileOperationAgentFactory>().OrderBy(t => t.Precedence);
+            var factories = _compositionService.ResolveAll<IFileOperationAgentFactory>().OrderBy(t => t.Priority);
             foreach (var factory in factories)
             {
                 if (factory.TryGetFileOperationAgent(parameters, out var agent))

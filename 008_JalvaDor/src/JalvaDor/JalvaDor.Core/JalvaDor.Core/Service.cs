@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.IO;
 
+using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Data.Properties;
 using JalvaDor.Contracts.Data.Protection;
 using JalvaDor.Contracts.Data.Storage.Sliced;
@@ -22,6 +23,8 @@ namespace Services
         IFileSystemProviderService,
         IFileSystemContextInfoProviderService
     {
+        [Import] IComponentCompositionService ServiceLocator;
+
         IFileSystemProvider IFileSystemProviderService.GetProvider(IProject project, string @by)
         {
             var factories = ServiceLocator.ResolveAll<IFileSystemProviderFactory>();
@@ -94,7 +97,6 @@ namespace Services
         }
     }
 
-    [Export(typeof(IPasswordManagerService))]
     sealed partial class PasswordManagerService :
         IPasswordManagerService
     {
@@ -125,12 +127,12 @@ namespace Services
                 string key, value;
 
                 if (c.Value.StoredName == null)
-                    c.Value.StoredName = protectionService.Value.Protect(c.Key, DataProtectionScope.User);
+                    c.Value.StoredName = protectionService.Value.Protect(c.Key, DataProtectionScope.CurrentUser);
 
                 key = c.Value.StoredName;
 
                 if (c.Value.ProtectedPassword == null)
-                    c.Value.ProtectedPassword = protectionService.Value.SecureProtect(c.Value.Password, DataProtectionScope.User);
+                    c.Value.ProtectedPassword = protectionService.Value.SecureProtect(c.Value.Password, DataProtectionScope.CurrentUser);
 
                 value = c.Value.ProtectedPassword;
 
@@ -148,7 +150,6 @@ namespace Services
         }
     }
 
-    [Export(typeof(ISlicedDataStorageService))]
     sealed partial class SlicedDataStorageService :
         ISlicedDataStorageService
     {
@@ -188,6 +189,8 @@ namespace Services
         ITablesProviderService,
         ITablesContextInfoProviderService
     {
+        [Import] IComponentCompositionService Locator;
+
         ITablesProvider ITablesProviderService.GetProvider(IProject project)
         {
             var factories = Locator.ResolveAll<ITablesProviderFactory>();

@@ -106,7 +106,7 @@ static partial class NodeTreeHelpers
 							parent.Value,
 							new FileSystemChildNodeRetrievalOptions
 							{
-								RetrievalMode = FileSystemChildNodeRetrievalMode.Default
+								RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly
 							}),
 						idComparer);
 

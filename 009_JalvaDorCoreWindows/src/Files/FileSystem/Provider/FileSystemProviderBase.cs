@@ -109,7 +109,7 @@ abstract partial class FileSystemProviderBase : IFileSystemProvider, IFileSystem
 	/// </returns>
 	/// <exception cref="ArgumentNullException">nodeID is <c>null</c>.</exception>
 	public virtual string GetNodeIDComparisonKey(string nodeID,
-		IDComparisonType comparisonType = IDComparisonType.General)
+		IDComparisonType comparisonType = IDComparisonType.Default)
 	{
 		return nodeID;
 	}
@@ -313,7 +313,7 @@ abstract partial class FileSystemProviderBase : IFileSystemProvider, IFileSystem
 			throw new ArgumentNullException(StringResolver.GetString(-1741632603));
 
 		var parentNodeID = GetParentNodeID(nodeID);
-		var node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.NodeType);
+		var node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.Type);
 
 		// Construct the new relative path.
 		string relativePath = null;
@@ -458,7 +458,7 @@ abstract partial class FileSystemProviderBase : IFileSystemProvider, IFileSystem
 	{
 		var parentNodeID = GetParentNodeID(nodeID);
 
-		if (GetNodeByID(nodeID, FileSystemNodeProperties.NodeType).NodeType == FileSystemNodeType.File)
+		if (GetNodeByID(nodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.File)
 			return GetChildFileTerm(parentNodeID, flags);
 		else
 			return GetChildContainerTerm(parentNodeID, flags);

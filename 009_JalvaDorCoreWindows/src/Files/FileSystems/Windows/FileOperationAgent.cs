@@ -41,7 +41,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
       isRunning = false;
       OnStopped(new FileOperationStopEventArgs
       {
-        Reason = FileOperationStopReason.Exception,
+        Reason = FileOperationStopReason.Failure,
         Exception = ex
       });
     }
@@ -58,7 +58,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
         Directory.CreateDirectory(path);
       var attributes = FileAttributes.Normal;
       var nodeAttributes = operationParameters.Annotations.GetValueOrDefault<FileSystemNodeAttributes>(StringResolver.GetString(-1741631783));
-      if ((nodeAttributes & FileSystemNodeAttributes.ReadOnly) == FileSystemNodeAttributes.ReadOnly)
+      if ((nodeAttributes & FileSystemNodeAttributes.Readonly) == FileSystemNodeAttributes.Readonly)
         attributes |= FileAttributes.ReadOnly;
       if ((nodeAttributes & FileSystemNodeAttributes.System) == FileSystemNodeAttributes.System)
         attributes |= FileAttributes.System;
@@ -76,13 +76,13 @@ internal sealed class FileOperationAgent : IFileOperationAgent
     }
     catch (ThreadAbortException)
     {
-      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Canceled });
+      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Cancel });
     }
     catch (Exception ex)
     {
       OnStopped(new FileOperationStopEventArgs
       {
-        Reason = FileOperationStopReason.Exception,
+        Reason = FileOperationStopReason.Failure,
         Exception = ex
       });
     }

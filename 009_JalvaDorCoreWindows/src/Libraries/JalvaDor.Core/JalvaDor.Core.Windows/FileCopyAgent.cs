@@ -62,7 +62,7 @@ internal sealed class FileCopyAgent
                 report => progress.Report(new FileOperationProgress
                 {
                     BytesTransferred = report.TotalBytesTransferred,
-                    CompletionPercentage = report.CompletionPercentage.Value
+                    CompletionPercentage = report.CompletionPercentage ?? 100 // none for an empty file
                 })
             );
         }
@@ -122,7 +122,10 @@ internal sealed class FileCopyAgent
                 foreach (Stream stream in openStreams.Values)
                 {
                     using (stream)
+                    {
+                        stream.SetLength(sourceSupportInfo.FileSize.Value); // a longer target file is cut to the copied size
                         await stream.FlushAsync(cancellationToken).ConfigureAwait(false);
+                    }
                 }
 
                 openStreams.Clear();
@@ -131,9 +134,9 @@ internal sealed class FileCopyAgent
                 fileAttributes = FileAttributes.Normal;
 
                 FileSystemNodeAttributes nodeAttributes;
-                nodeAttributes = operationParameters.Annotations.GetValueOrDefault<FileSystemNodeAttributes>(FileOperationParameters.FileSystemNodeAttributes);
+                nodeAttributes = operationParameters.Annotations.GetValueOrDefault<FileSystemNodeAttributes>(StringResolver.GetString(-1741631783));
 
-                if (nodeAttributes.HasFlag(FileSystemNodeAttributes.ReadOnly))
+                if (nodeAttributes.HasFlag(FileSystemNodeAttributes.Readonly))
                     fileAttributes |= FileAttributes.ReadOnly;
 
                 if (nodeAttributes.HasFlag(FileSystemNodeAttributes.System))

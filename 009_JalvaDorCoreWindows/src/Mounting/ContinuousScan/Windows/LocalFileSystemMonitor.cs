@@ -36,12 +36,14 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       StartWatchers();
       isStarted = true;
     }
-    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { EventType = LocalFileSystemMonitoringEventType.Started });
+    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { EventType = LocalFileSystemMonitoringEventType.ServiceStarted });
   }
 
   private void StartWatchers()
   {
     AddAllDriveWatchers();
+    if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+      return; // no WMI here (Mono: its watcher throws, even from its finalizer), so no drive arrival or removal events
     StartDeviceWatchers();
     StartVolumeWatcher();
   }
@@ -123,13 +125,13 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
 
   private void OnVolumeMounted(string driveName)
   {
-    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { DriveName = driveName, EventType = LocalFileSystemMonitoringEventType.VolumeMounted });
+    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { DriveName = driveName, EventType = LocalFileSystemMonitoringEventType.RemovableMediaInserted });
     AddDriveWatchers(driveName);
   }
 
   private void OnVolumeUnmounted(string driveName)
   {
-    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { DriveName = driveName, EventType = LocalFileSystemMonitoringEventType.VolumeUnmounted });
+    RaiseEventArrived(new LocalFileSystemMonitoringEventArgs { DriveName = driveName, EventType = LocalFileSystemMonitoringEventType.RemovableMediaEjected });
     RemoveDriveWatchers(driveName);
   }
 
@@ -215,7 +217,7 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
         OldPath = e.OldFullPath,
         Path = e.FullPath,
         IsFile = ((FileSystemWatcher)sender).NotifyFilter.HasFlag(NotifyFilters.FileName),
-        EventType = LocalFileSystemMonitoringEventType.ObjectRenamed
+        EventType = LocalFileSystemMonitoringEventType.Renamed
       });
     }
     catch (PathTooLongException)
@@ -232,7 +234,7 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       {
         Path = e.FullPath,
         IsFile = ((FileSystemWatcher)sender).NotifyFilter.HasFlag(NotifyFilters.FileName),
-        EventType = LocalFileSystemMonitoringEventType.ObjectRemoved
+        EventType = LocalFileSystemMonitoringEventType.Deleted
       });
     }
     catch (PathTooLongException)
@@ -249,7 +251,7 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       {
         Path = e.FullPath,
         IsFile = ((FileSystemWatcher)sender).NotifyFilter.HasFlag(NotifyFilters.FileName),
-        EventType = LocalFileSystemMonitoringEventType.ObjectCreated
+        EventType = LocalFileSystemMonitoringEventType.Created
       });
     }
     catch (PathTooLongException)
@@ -266,7 +268,7 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       {
         Path = e.FullPath,
         IsFile = ((FileSystemWatcher)sender).NotifyFilter.HasFlag(NotifyFilters.FileName),
-        EventType = LocalFileSystemMonitoringEventType.ObjectUpdated
+        EventType = LocalFileSystemMonitoringEventType.Changed
       });
     }
     catch (PathTooLongException)
@@ -280,12 +282,17 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
     var drive = FindDrive(driveName);
     if (!drive.IsReady || drive.DriveType == DriveType.Network || drive.DriveType == DriveType.CDRom || drive.DriveType == DriveType.Unknown)
       return;
+    AddWatchers(drive.Name, drive.RootDirectory.Name);
+  }
+
+  private void AddWatchers(string key, string rootPath)
+  {
     var fileWatcher = new FileSystemWatcher
     {
       InternalBufferSize = 65536,
       NotifyFilter = NotifyFilters.FileName | NotifyFilters.Size | NotifyFilters.LastWrite,
       IncludeSubdirectories = true,
-      Path = drive.RootDirectory.Name,
+      Path = rootPath,
       Filter = StringResolver.GetString(-1741632258),
       EnableRaisingEvents = true
     };
@@ -295,13 +302,13 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       InternalBufferSize = 65536,
       NotifyFilter = NotifyFilters.DirectoryName | NotifyFilters.LastWrite,
       IncludeSubdirectories = true,
-      Path = drive.RootDirectory.Name,
+      Path = rootPath,
       Filter = StringResolver.GetString(-1741632258),
       EnableRaisingEvents = true
     };
     SubscribeWatcher(directoryWatcher);
     lock (driveWatchers)
-      driveWatchers.Add(drive.Name, new DriveWatchers
+      driveWatchers.Add(key, new DriveWatchers
       {
         fileWatcher = fileWatcher,
         directoryWatcher = directoryWatcher
@@ -326,6 +333,11 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
 
   private void AddAllDriveWatchers()
   {
+    if (Path.DirectorySeparatorChar == '/')
+    {
+      AddUnixFolderWatchers();
+      return;
+    }
     foreach (var drive in DriveInfo.GetDrives())
       AddDriveWatchers(drive.Name);
   }

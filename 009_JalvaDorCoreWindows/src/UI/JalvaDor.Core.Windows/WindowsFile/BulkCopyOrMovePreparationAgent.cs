@@ -57,7 +57,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
 
             var result = new FileBulkOperationParameters
             {
-                OperationType = FileBulkOperationType.Zip,
+                OperationType = FileBulkOperationType.Move,
                 SourceProject = parameters.SourceProject,
                 SourceServiceName = parameters.SourceServiceName,
                 TargetProject = parameters.TargetProject,
@@ -84,13 +84,13 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                 }
 
                 // Add the files contained in this directory.
-                if (fileNodeInformation.Type == FileSystemNodeType.Directory)
+                if (fileNodeInformation.Type == FileSystemNodeType.Container)
                 {
                     var childNodes =
                         localFileSystemProvider.GetChildNodes(fileNodeInformation.ID,
                             new FileSystemChildNodeRetrievalOptions
                             {
-                                RetrievalMode = FileSystemChildNodeRetrievalMode.Recursive,
+                                RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
                                 NodeTypeFilter = FileSystemNodeType.File
                             }, FileSystemNodeProperties.ID | FileSystemNodeProperties.Path | FileSystemNodeProperties.Type).Select(fileNode => NodeInfo.Create(fileNode)).ToArray();
 
@@ -124,7 +124,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                         localFileSystemProvider.GetNodeIDFromPath(computedAbsoluteTargetPath, childNode.Type);
                     fileOperationParameters.Add(new FileOperationParameters
                     {
-                        OperationType = FileOperationType.Copy,
+                        OperationType = FileOperationType.Move,
                         SourceLocation = new FileOperationLocation
                         {
                             Project = parameters.SourceProject,
@@ -140,7 +140,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                     });
                 }
 
-                if (fileNodeInformation.Type == FileSystemNodeType.Directory)
+                if (fileNodeInformation.Type == FileSystemNodeType.Container)
                 {
                     fileOperationParameters.Add(new FileOperationParameters
                     {
@@ -225,7 +225,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
         Stopped?.Invoke(this, e);
     }
 
-    public FileBulkOperationType? OperationType => FileBulkOperationType.Zip;
+    public FileBulkOperationType? OperationType => FileBulkOperationType.Move;
 
     private sealed class NodeInfo
     {
@@ -242,7 +242,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                 ID = node.ID,
                 OriginalPath = node.Path,
                 Path = node.Path,
-                Type = node.Type
+                Type = node.NodeType
             };
         }
     }

@@ -36,7 +36,7 @@ internal sealed class FileOperationAgentFactory2 : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters == null || parameters.OperationType != FileOperationType.Zip)
+        if (parameters == null || parameters.OperationType != FileOperationType.CreateDirectory)
         {
             return false;
         }

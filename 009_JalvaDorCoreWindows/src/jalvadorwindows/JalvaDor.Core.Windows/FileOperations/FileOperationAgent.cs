@@ -34,7 +34,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 		catch (Exception ex)
 		{
 			isRunning = false;
-			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Error, Exception = ex});
+			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Failure, Exception = ex});
 		}
 	}
 
@@ -61,7 +61,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 					throw new IOException(Win32Utilities.GetErrorMessage(error), error);
 				}
 			}
-			else if (fsProvider.GetNodeByID(parameters.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.NodeType).NodeType == FileSystemNodeType.Directory)
+			else if (fsProvider.GetNodeByID(parameters.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.Container)
 				// ReSharper disable once AssignNullToNotNullAttribute
 				Directory.Move(sourcePath, targetPath);
 			else
@@ -80,7 +80,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 			}
 
 			StartCore(new FileOperationProgressChangeEventArgs {CompletionPercentage = 100});
-			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Completed});
+			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Success});
 		}
 		catch (ThreadAbortException)
 		{
@@ -99,7 +99,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 			{
 			}
 
-			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Canceled});
+			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Cancel});
 		}
 		catch (Exception ex)
 		{
@@ -117,7 +117,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 			catch
 			{
 			}
-			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Error, Exception = ex});
+			StartCore(new FileOperationStopEventArgs {Reason = FileOperationStopReason.Failure, Exception = ex});
 		}
 		finally
 		{

@@ -3,10 +3,9 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using JalvaDor.Contracts.Files.FileSystem.Monitoring.Local;
 
-[Export(typeof(ILocalFileSystemMonitoringService))]
 internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitoringService, IDisposable
 {
-    void OnEventHandlerInvocationError<T>(EventHandler<T> invocationList, object sender, T e) where T : EventArgs
+    void InvokeHandlersSafely<T>(EventHandler<T> invocationList, object sender, T e) where T : EventArgs
     {
         foreach (var target in invocationList.GetInvocationList())
         {

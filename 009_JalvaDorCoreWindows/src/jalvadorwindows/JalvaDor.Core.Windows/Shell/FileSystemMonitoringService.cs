@@ -3,10 +3,9 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using JalvaDor.Contracts.Files.FileSystem.Monitoring;
 
-[Export(typeof(IFileSystemMonitoringService))]
 internal sealed partial class FileSystemMonitor : IFileSystemMonitoringService
 {
-    void OnEventHandlerInvocationError<T>(EventHandler<T> invocationList, object sender, T e) where T : EventArgs
+    void InvokeHandlersSafely<T>(EventHandler<T> invocationList, object sender, T e) where T : EventArgs
     {
         foreach (var target in invocationList.GetInvocationList())
         {

@@ -39,7 +39,7 @@ internal sealed class FileOperationAgent : JalvaDor.Contracts.Files.Operations.I
       agent.ProgressChanged -= OnInnerProgressChanged;
       agent.Stopped -= OnCopyStopped;
 
-      if (e.Reason == JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Normal)
+      if (e.Reason == JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Success)
       {
         StartDelete();
         return;
@@ -127,7 +127,7 @@ internal sealed class FileOperationAgent : JalvaDor.Contracts.Files.Operations.I
         _isRunning = false;
         OnStopped(new JalvaDor.Contracts.Files.Operations.FileOperationStopEventArgs
         {
-          Reason = JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Exception,
+          Reason = JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Failure,
           Exception = ex
         });
       }

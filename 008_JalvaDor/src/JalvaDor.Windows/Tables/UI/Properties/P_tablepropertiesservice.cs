@@ -44,7 +44,7 @@ namespace Services
         public void EditProperties(IProject project, IReadOnlyList<ITableEntityID> entityIDs, ITablePropertyCache cache = null, string title = null)
         {
             LoadEditor(project, null,
-                (provider, ct) => provider.GetLoadEntityPropertiesResultAsync(entityIDs, cache, title, ct),
+                (provider, ct) => provider.LoadProperties(entityIDs, cache, title, ct),
                 title);
         }
 

@@ -86,7 +86,7 @@ namespace Services
 
         public IUniformCopyOrMoveFileListBuilder GetUniformCopyOrMoveFileListBuilder(UniformBulkCopyOrMoveParameters parameters)
         {
-            var builderFactories = m_ComponentCompositionService.ResolveAll<IUniformCopyOrMoveFileListBuilderFactory>().OrderBy(x => x.Order);
+            var builderFactories = m_ComponentCompositionService.ResolveAll<IUniformCopyOrMoveFileListBuilderFactory>().OrderBy(x => x.Priority);
 
             foreach (var builderFactory in builderFactories)
             {

@@ -9,8 +9,7 @@ using PropertyList;
 
 namespace Services
 {
-    [Export(typeof(IPropertyStoreService))]
-    internal sealed class PropertyStoreService : IPropertyStoreService
+    internal sealed partial class PropertyStoreService : IPropertyStoreService
     {
         #region Services
 

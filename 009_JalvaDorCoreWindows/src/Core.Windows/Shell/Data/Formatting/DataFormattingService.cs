@@ -8,21 +8,28 @@ using JalvaDor.Contracts.Data.Formatting;
 /// Provides formatting of data units.
 /// </summary>
 [Export (typeof (ISystemDataFormattingService))]
-sealed class DataFormattingService : ISystemDataFormattingService
+sealed partial class DataFormattingService : ISystemDataFormattingService
 {
-    public SystemDataFormattingCapabilities Capabilities => SystemDataFormattingCapabilities.DataSize;
+    public SystemDataFormattingCapabilities Capabilities => SystemDataFormattingCapabilities.FormatDataSize;
 
     public string FormatDataSize (long byteSize, DataSizeFormat format)
     {
         var sb = new StringBuilder (50);
         var shortFormat = false;
-        if (format == DataSizeFormat.ByteMetric && byteSize < 1024)
+        if (format == DataSizeFormat.StartFromKB && byteSize < 1024)
             shortFormat = true;
 
+        try
+        {
         if (shortFormat)
             ShlwapiNative.StrFormatKBSize (byteSize, sb, sb.Capacity);
         else
             ShlwapiNative.StrFormatByteSize (byteSize, sb, sb.Capacity);
+        }
+        catch (System.DllNotFoundException) // no Shlwapi (Mono on Linux)
+        {
+            return FormatDataSizeManaged (byteSize, shortFormat);
+        }
         return sb.ToString ();
 	}
 

@@ -30,88 +30,88 @@ sealed partial class FileSystemMonitor : IFileSystemMonitoringService
     {
         switch (e.EventType)
         {
-            case LocalFileSystemMonitoringEventType.Change:
+            case LocalFileSystemMonitoringEventType.Changed:
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Change,
+                        ChangeType = FileSystemNodeChangeType.Changed,
                         FileNodeID = provider.GetNodeIDFromPath(
                             e.Path,
                             e.IsFile ?
                                 FileSystemNodeType.File :
-                                FileSystemNodeType.Directory),
+                                FileSystemNodeType.Container),
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.Creation:
+            case LocalFileSystemMonitoringEventType.Created:
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Creation,
+                        ChangeType = FileSystemNodeChangeType.Added,
                         FileNodeID = provider.GetNodeIDFromPath(
                             e.Path,
                             e.IsFile ?
                                 FileSystemNodeType.File :
-                                FileSystemNodeType.Directory),
+                                FileSystemNodeType.Container),
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.Deletion:
+            case LocalFileSystemMonitoringEventType.Deleted:
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Deletion,
+                        ChangeType = FileSystemNodeChangeType.Removed,
                         FileNodeID = provider.GetNodeIDFromPath(
                             e.Path,
                             e.IsFile ?
                                 FileSystemNodeType.File :
-                                FileSystemNodeType.Directory),
+                                FileSystemNodeType.Container),
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.Renaming:
+            case LocalFileSystemMonitoringEventType.Renamed:
                 var ntype = e.IsFile ?
                     FileSystemNodeType.File :
-                    FileSystemNodeType.Directory;
+                    FileSystemNodeType.Container;
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Renaming,
+                        ChangeType = FileSystemNodeChangeType.Renamed,
                         OldFileNodeID = provider.GetNodeIDFromPath(e.OldPath, ntype),
                         FileNodeID = provider.GetNodeIDFromPath(e.Path, ntype),
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.DriveAddition:
+            case LocalFileSystemMonitoringEventType.DriveAdded:
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Creation,
+                        ChangeType = FileSystemNodeChangeType.Added,
                         FileNodeID = provider.GetNodeIDFromPath(
                             e.DriveName,
-                            FileSystemNodeType.Directory),
+                            FileSystemNodeType.Container),
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.DriveRemoval:
+            case LocalFileSystemMonitoringEventType.DriveRemoved:
                 RaiseFileSystemNodeChangeEvent(
                     new FileSystemNodeChangedEventArgs
                     {
                         Project = provider.Project,
-                        ChangeType = FileSystemNodeChangeType.Deletion,
+                        ChangeType = FileSystemNodeChangeType.Removed,
                         FileNodeID = provider.GetNodeIDFromPath(
                             e.DriveName,
-                            FileSystemNodeType.Directory),
+                            FileSystemNodeType.Container),
                     }
                     );
                 RaiseContainerBecameUnavailable(
@@ -119,19 +119,19 @@ sealed partial class FileSystemMonitor : IFileSystemMonitoringService
                     {
                         ContainerNodeID = provider.GetNodeIDFromPath(
                             e.DriveName,
-                            FileSystemNodeType.Directory),
+                            FileSystemNodeType.Container),
                         Project = provider.Project,
                     }
                     );
                 break;
 
-            case LocalFileSystemMonitoringEventType.DriveUnavailable:
+            case LocalFileSystemMonitoringEventType.RemovableMediaEjected:
                 RaiseContainerBecameUnavailable(
                     new FileSystemContainerBecameUnavailableEventArgs
                     {
                         ContainerNodeID = provider.GetNodeIDFromPath(
                             e.DriveName,
-                            FileSystemNodeType.Directory),
+                            FileSystemNodeType.Container),
                         Project = provider.Project,
                     }
                     );

@@ -34,7 +34,7 @@ namespace Services
 
 		public void EditProperties(IProject project, string uri, string[] paths, string title = null)
 		{
-			LoadEditor(project, uri, (pp, cancellationToken) => pp.LoadAsync(paths, SR.Categories_Language), title);
+			LoadEditor(project, uri, (pp, cancellationToken) => pp.LoadPropertiesAsync(paths, title, cancellationToken), title);
 		}
 	}
 }

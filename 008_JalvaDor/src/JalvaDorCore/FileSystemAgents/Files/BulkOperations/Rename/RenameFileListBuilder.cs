@@ -66,7 +66,7 @@ internal sealed class RenameFileListBuilder :
         try
         {
             var request = (RenameFileListBuilderParameters)parameters;
-            var result = new FileBulkOperationParameters { OperationType = FileBulkOperationType.FileRename,
+            var result = new FileBulkOperationParameters { OperationType = FileBulkOperationType.Rename,
                                                            SourceProject = request.Project,
                                                            SourceServiceName = request.ServiceName,
                                                            TargetProject = request.Project,
@@ -81,7 +81,7 @@ internal sealed class RenameFileListBuilder :
             var initialOperationItems = new List<FileOperationParameters>();
             var followingOperationItems = new List<FileOperationParameters>();
 
-            if (thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.SourceFileNodeID, FileSystemNodeProperties.NodeType).NodeType == FileSystemNodeType.File)
+            if (thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.SourceFileNodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.File)
                 initialOperationItems.Add(new FileOperationParameters { OperationType = FileOperationType.Move,
                                                              SourceLocation = new FileOperationLocation { Project             = thisSnapshot.Parameters.Project,
                                                                                                             ServiceName           = thisSnapshot.Parameters.ServiceName,
@@ -94,10 +94,10 @@ internal sealed class RenameFileListBuilder :
                 var SourceNode          = thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.SourceFileNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes);
                 var TargetNode         = thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.TargetFileNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes);
                 var SourceNodeDeletable        = ContextInfoProvider.CanDeleteNonEmpty(thisSnapshot.Parameters.SourceFileNodeID);
-                var SourceNodeChildren         = thisSnapshot.FileSystemProvider.GetChildNodes(thisSnapshot.Parameters.SourceFileNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.DetectTypeByRequestedProperties,
-                                                                                                                                       NodeTypeFilter   = FileSystemNodeType.Unknown,
-                                                                                                                                       Flags            = FileSystemChildNodeRetrievalFlags.SkipError }, FileSystemNodeProperties.Path | FileSystemNodeProperties.NodeType | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes).ToArray();
-                var SourceNodeDirectories = SourceNodeChildren.Where(node           => node.NodeType == FileSystemNodeType.Directory || node.NodeType == FileSystemNodeType.ArchiveDirectory).ToList();
+                var SourceNodeChildren         = thisSnapshot.FileSystemProvider.GetChildNodes(thisSnapshot.Parameters.SourceFileNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
+                                                                                                                                       NodeTypeFilter   = FileSystemNodeType.None,
+                                                                                                                                       Flags            = FileSystemChildNodeRetrievalFlags.None }, FileSystemNodeProperties.Path | FileSystemNodeProperties.Type | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes).ToArray();
+                var SourceNodeDirectories = SourceNodeChildren.Where(node           => node.NodeType == FileSystemNodeType.Container || node.NodeType == FileSystemNodeType.Container).ToList();
                 var fileNodeOperationItems = new List<FileOperationParameters>();
 
                 SourceNodeDirectories.Insert(0, SourceNode);
@@ -108,7 +108,7 @@ internal sealed class RenameFileListBuilder :
                                                                                             ServiceName      = thisSnapshot.Parameters.ServiceName,
                                                                                             FileSystemNodeID = thisSnapshot.Parameters.SourceFileNodeID } } );
                 else
-                    fileNodeOperationItems.AddRange(SourceNodeDirectories.Where(node => node.NodeType == FileSystemNodeType.Directory)
+                    fileNodeOperationItems.AddRange(SourceNodeDirectories.Where(node => node.NodeType == FileSystemNodeType.Container)
                                                                          .Select(node => new FileOperationParameters { OperationType = FileOperationType.Delete,
                                                                                                                        SourceLocation = new FileOperationLocation { Project        = thisSnapshot.Parameters.Project,
                                                                                                                                                                     ServiceName      = thisSnapshot.Parameters.ServiceName,
@@ -117,9 +117,9 @@ internal sealed class RenameFileListBuilder :
                 mainOperationItems.AddRange(from node in fileNodeOperationItems orderby node.OperationType descending select node);
 
 
-                var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Directory && node.NodeType != FileSystemNodeType.ArchiveDirectory).ToArray();
+                var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Container && node.NodeType != FileSystemNodeType.Container).ToArray();
 
-                var reparsePoints = new HashSet<IFileSystemNode>(from node in SourceNodeDirectories where node.Attributes.HasFlag(FileSystemNodeAttributes.ReparsePoint) select node);
+                var reparsePoints = new HashSet<IFileSystemNode>(from node in SourceNodeDirectories where node.Attributes.HasFlag(FileSystemNodeAttributes.VirtualDirectoryFile) select node);
 
                 foreach (var pathNode in SourceNodeDirectories)
                 {
@@ -135,25 +135,25 @@ internal sealed class RenameFileListBuilder :
                     {
                         var childRelativePath    = thisSnapshot.FileSystemProvider.GetRelativePathFromAbsolutePath(SourceNode.Path, pathNode.Path);
                         var absoluteChildPath = thisSnapshot.FileSystemProvider.GetAbsolutePathFromRelativePath(TargetNode.Path, childRelativePath);
-                        targetNodeID = thisSnapshot.FileSystemProvider.GetNodeIDFromPath(absoluteChildPath, FileSystemNodeType.Directory);
+                        targetNodeID = thisSnapshot.FileSystemProvider.GetNodeIDFromPath(absoluteChildPath, FileSystemNodeType.Container);
                         pathAttributes = thisSnapshot.FileSystemProvider.GetNodeByID(targetNodeID, FileSystemNodeProperties.Attributes).Attributes;
                     }
 
-                    if (!pathAttributes.HasFlag(FileSystemNodeAttributes.IsLocked) || reparsePoints.Contains(pathNode))
-                        relateOperationItems.Add(new FileOperationParameters { OperationType     = FileOperationType.RenameNotification,
+                    if (!pathAttributes.HasFlag(FileSystemNodeAttributes.VirtualDirectory) || reparsePoints.Contains(pathNode))
+                        relateOperationItems.Add(new FileOperationParameters { OperationType     = FileOperationType.CreateDirectory,
                                                                                SourceLocation    = new FileOperationLocation { Project        = thisSnapshot.Parameters.Project,
                                                                                                                                ServiceName      = thisSnapshot.Parameters.ServiceName,
                                                                                                                                FileSystemNodeID = targetNodeID } } );
                 }
 
                 foreach (var node in fileList)
-                    if (!node.Attributes.HasFlag(FileSystemNodeAttributes.AlreadyTransferred))
+                    if (!node.Attributes.HasFlag(FileSystemNodeAttributes.VirtualDirectoryFile))
                     {
                         var relativeChildPath    = thisSnapshot.FileSystemProvider.GetRelativePathFromAbsolutePath(SourceNode.Path, node.Path);
                         var absoluteChildPath = thisSnapshot.FileSystemProvider.GetAbsolutePathFromRelativePath(TargetNode.Path, relativeChildPath);
                         var childNodeID = thisSnapshot.FileSystemProvider.GetNodeIDFromPath(absoluteChildPath, FileSystemNodeType.File);
 
-                        initialOperationItems.Add(new FileOperationParameters { OperationType = SourceNodeDeletable ? FileOperationType.Import : FileOperationType.Move,
+                        initialOperationItems.Add(new FileOperationParameters { OperationType = SourceNodeDeletable ? FileOperationType.Copy : FileOperationType.Move,
                                                                                 SourceLocation    = new FileOperationLocation { Project        = thisSnapshot.Parameters.Project,
                                                                                                                                 ServiceName      = thisSnapshot.Parameters.ServiceName,
                                                                                                                                 FileSystemNodeID = node.ID },
@@ -246,8 +246,8 @@ internal sealed class RenameFileListBuilder :
                 {
                     var SourceNodeParentInfo = thisSnapshot.FileSystemProvider.GetNodeByID(SourceNodeparent, FileSystemNodeProperties.Attributes);
 
-                    if (SourceNodeParentInfo.Attributes.HasFlag(FileSystemNodeAttributes.IsLocked) && !FileSystemProviderExtensions.CompareNodesByID(thisSnapshot.FileSystemProvider, SourceNodeparent, thisSnapshot.FileSystemProvider.GetParentNodeID(thisSnapshot.Parameters.TargetFileNodeID), IDComparisonType.NodeLocation))
-                        secondOperationItems.Add(new FileOperationParameters { OperationType     = FileOperationType.RenameNotification, SourceLocation = new FileOperationLocation { Project          = thisSnapshot.Parameters.Project,
+                    if (SourceNodeParentInfo.Attributes.HasFlag(FileSystemNodeAttributes.VirtualDirectory) && !FileSystemProviderExtensions.CompareNodesByID(thisSnapshot.FileSystemProvider, SourceNodeparent, thisSnapshot.FileSystemProvider.GetParentNodeID(thisSnapshot.Parameters.TargetFileNodeID), IDComparisonType.Normalized))
+                        secondOperationItems.Add(new FileOperationParameters { OperationType     = FileOperationType.CreateDirectory, SourceLocation = new FileOperationLocation { Project          = thisSnapshot.Parameters.Project,
                                                                                                                                                                                        ServiceName        = thisSnapshot.Parameters.ServiceName,
                                                                                                                                                                                        FileSystemNodeID   = SourceNodeparent } } );
                 }
@@ -277,7 +277,7 @@ internal sealed class RenameFileListBuilder :
 
     static private string ResolveNode(IFileSystemProvider provider, string baseNodePath, string newBasePath, string nodeID)
     {
-        var filter = provider.GetNodeByID(nodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.NodeType);
+        var filter = provider.GetNodeByID(nodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.Type);
         string resultPath;
 
         if (baseNodePath.Equals(filter.Path, StringComparison.OrdinalIgnoreCase))
@@ -296,7 +296,7 @@ internal sealed class RenameFileListBuilder :
         if (items.Count <= 1 || !parameters.Annotations.ContainsKey(ResourceStrings.GetResourceText(461353552)))
             return items;
 
-        var optimizedModeItem = new FileOperationParameters { Mode = FileOperationMode.Optimized,
+        var optimizedModeItem = new FileOperationParameters { Mode = FileOperationMode.Multiple,
                                                                 OperationType = items[0].OperationType,
                                                                 SourceLocation = new FileOperationLocation { Project             = parameters.Project,
                                                                                                              ServiceName           = parameters.ServiceName,
@@ -331,6 +331,6 @@ internal sealed class RenameFileListBuilder :
 
     public event EventHandler<RenameFileListBuilderConfirmationEventArgs> ConfirmationRequired;
 
-    public Nullable<FileBulkOperationType> OperationType => FileBulkOperationType.FileRename;
+    public Nullable<FileBulkOperationType> OperationType => FileBulkOperationType.Rename;
     #endregion
 }

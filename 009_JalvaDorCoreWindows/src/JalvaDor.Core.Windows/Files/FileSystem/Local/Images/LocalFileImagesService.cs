@@ -62,12 +62,12 @@ sealed partial class LocalFileImagesService : ILocalFileImagesService, IDisposab
             {
                 switch (type)
                 {
-                    case LocalFileImageType.Small:
+                    case LocalFileImageType.SmallIcon:
                         if (fileTypeIcon == null)
                             fileTypeIcon = GetCachedImage(type, extension, true);
                         return fileTypeIcon;
 
-                    case LocalFileImageType.Large:
+                    case LocalFileImageType.LargeIcon:
                         if (fileTypeLargeIcon == null)
                             fileTypeLargeIcon = GetCachedImage(type, extension, true);
                         return fileTypeLargeIcon;
@@ -119,8 +119,8 @@ sealed partial class LocalFileImagesService : ILocalFileImagesService, IDisposab
     {
         var kind = type switch
         {
-            LocalFileImageType.Small => ShellIconKind.Small,
-            LocalFileImageType.Large => ShellIconKind.Large,
+            LocalFileImageType.SmallIcon => ShellIconKind.Small,
+            LocalFileImageType.LargeIcon => ShellIconKind.Large,
             _ => throw new NotSupportedException(),
         };
         IconHandle icon = null;
@@ -420,22 +420,22 @@ sealed partial class LocalFileImagesService : ILocalFileImagesService, IDisposab
             {
                 switch (type)
                 {
-                    case DirectoryImageType.Small_Closed:
+                    case DirectoryImageType.SmallIconClosed:
                         if (directoryIcon == null)
                             directoryIcon = CreateDirectoryImage(type, null);
                         return directoryIcon;
 
-                    case DirectoryImageType.Small_Open:
+                    case DirectoryImageType.SmallIconOpen:
                         if (openDirectoryIcon == null)
                             openDirectoryIcon = CreateDirectoryImage(type, null);
                         return openDirectoryIcon;
 
-                    case DirectoryImageType.Large_Closed:
+                    case DirectoryImageType.LargeIconClosed:
                         if (directoryLargeIcon == null)
                             directoryLargeIcon = CreateDirectoryImage(type, null);
                         return directoryLargeIcon;
 
-                    case DirectoryImageType.Large_Open:
+                    case DirectoryImageType.LargeIconOpen:
                         if (openDirectoryLargeIcon == null)
                             openDirectoryLargeIcon = CreateDirectoryImage(type, null);
                         return openDirectoryLargeIcon;
@@ -455,10 +455,10 @@ sealed partial class LocalFileImagesService : ILocalFileImagesService, IDisposab
     {
         var (kind, isOpen) = type switch
         {
-            DirectoryImageType.Small_Open => (ShellIconKind.Small, true),
-            DirectoryImageType.Small_Closed => (ShellIconKind.Small, false),
-            DirectoryImageType.Large_Open => (ShellIconKind.Large, true),
-            DirectoryImageType.Large_Closed => (ShellIconKind.Large, false),
+            DirectoryImageType.SmallIconOpen => (ShellIconKind.Small, true),
+            DirectoryImageType.SmallIconClosed => (ShellIconKind.Small, false),
+            DirectoryImageType.LargeIconOpen => (ShellIconKind.Large, true),
+            DirectoryImageType.LargeIconClosed => (ShellIconKind.Large, false),
             _ => throw new NotSupportedException(),
         };
         IconHandle icon = null;

@@ -76,7 +76,7 @@ partial class CloudConnectionStore
             try
             {
                 var connections = settings.Connections
-            .OrderBy(i => i.Number)
+            .OrderBy(i => i.Priority)
             .Select(connection => SerializeConnection(connection, settingsText))
             .ToArray();
 
