@@ -99,7 +99,7 @@ namespace JalvaDor.Tests
         {
             Directory.CreateDirectory(P("sub"));
             Write("a.txt", "hello");
-            Write(".hidden", "x");
+            File.SetAttributes(Write(".hidden", "x"), FileAttributes.Hidden); // hidden by its dot on Unix, by its attribute on Windows
             var provider = Provider;
 
             Assert.True(Local.IsProjectValid(provider.Project));
@@ -254,12 +254,7 @@ namespace JalvaDor.Tests
         }
     }
 
-    /// <summary>Runs alone (after the parallel tests): the settings folder and the DPAPI keys follow the process-wide XDG_CONFIG_HOME.</summary>
-    [CollectionDefinition("Settings folder", DisableParallelization = true)]
-    public sealed class SettingsFolderCollection { }
-
     /// <summary>Settings, resource locations and the other Windows-side services of JalvaDor.Core.Windows, on a temporary settings folder.</summary>
-    [Collection("Settings folder")]
     public sealed class LocalSettingsTests : IDisposable
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "jalvador-settings-" + Guid.NewGuid().ToString("N"));

@@ -3,6 +3,9 @@ using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Core;
 using Xunit;
 
+// The tests point the process-wide settings folder (XDG_CONFIG_HOME) at temporary folders: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JalvaDor.Tests
 {
     public class StartTests

@@ -44,6 +44,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 	private int processedFilesCount;
 	private bool retryRequested;
 	private bool skipAllErrors;
+	private volatile bool cancelRequested;
 	private FileOperationParameters currentOperation;
 	SpeedProbe speedProbe;
 	private Thread workerThread;
@@ -711,6 +712,10 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 
 	private void OnOperationStopped(object sender, FileOperationStopEventArgs e)
 	{
+		// An agent interrupted by the cancel reports it once more: that is no new question.
+		if (cancelRequested)
+			return;
+
 		var operations = new List<FileOperationParameters>();
 
 		BatchFileOperationStopEventArgs batchStop = e as BatchFileOperationStopEventArgs;
@@ -842,6 +847,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		if (!IsRunning)
 			return;
 
+		cancelRequested = true;
 		lock (this)
 			workerThread.Abort();
 	}
