@@ -12,10 +12,12 @@ using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Data.Properties;
 using JalvaDor.Contracts.Data.Protection;
 using JalvaDor.Contracts.Data.Storage.Synchronized;
+using JalvaDor.Contracts.Files.FileSystem.UI;
 using JalvaDor.Contracts.Operations;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Protection;
 using JalvaDor.Contracts.Shell;
+using JalvaDor.Contracts.Shell.ProductInformation;
 using JalvaDor.Contracts.Shell.MessageBox;
 using JalvaDor.Contracts.Workspace;
 using JalvaDor.Contracts.Workspace.Encryption;
@@ -66,6 +68,7 @@ namespace JalvaDor.Tests
             public string NewPassword;
             public WorkspacePasswordProvidingCancelledResolution OnCancel;
             public WorkspaceSyncConflictResolution? Conflict;
+            public MessageBoxResult Answer = MessageBoxResult.No;
             public readonly Guid SyncProviderID = Guid.NewGuid();
 
             public Session(string syncedFolder)
@@ -90,7 +93,7 @@ namespace JalvaDor.Tests
                 switch (method)
                 {
                     case "Invoke": ((Action)args[0])(); return null;
-                    case "Show": return MessageBoxResult.No;
+                    case "Show": return Answer;
                     case "ShowWorkspacePasswordProvidingUI":
                         var password = Passwords.Dequeue();
                         ((WorkspacePasswordProvidingUIParameters)args[0]).Password = password == null ? null : Secure(password);
@@ -302,6 +305,67 @@ namespace JalvaDor.Tests
             var again = Start().C.Resolve<IRecentConnectionsService>();
             Assert.Equal(2, again.MaxCount);
             Assert.Equal(new[] { "c", "a" }, again.GetConnections().Select(d => d.ConnectionID));
+        }
+
+        [Fact]
+        public void PasswordIsChangedThenRemoved()
+        {
+            var first = Start();
+            first.Workspace.Initialize();
+            first.AddConnection("Photos", "Host=s3.example");
+            foreach (var password in new[] { "old", "new" })
+            {
+                first.NewPassword = password;
+                first.C.Resolve<IWorkspaceEncryptionConfigurationService>().ShowConfigurationUI(new WorkspaceEncryptionConfigurationParameters());
+                first.Workspace.Save(new WorkspaceSaveParameters());
+            }
+
+            var second = Start();
+            second.Passwords.Enqueue("old");
+            second.Passwords.Enqueue("new");
+            second.Workspace.Initialize();
+            Assert.Equal(new[] { "Photos" }, Names(second.Workspace.Solution));
+            Assert.Equal(2, second.Log.Count(m => m == "ShowWorkspacePasswordProvidingUI"));
+
+            second.Answer = MessageBoxResult.Yes; // "remove the password?"
+            second.C.Resolve<IWorkspaceEncryptionConfigurationService>().ShowConfigurationUI(new WorkspaceEncryptionConfigurationParameters { TurnOffEncryption = true });
+            second.Workspace.Save(new WorkspaceSaveParameters());
+
+            var third = Start();
+            third.Workspace.Initialize();
+            Assert.Equal(new[] { "Photos" }, Names(third.Workspace.Solution));
+            Assert.False(third.Workspace.Solution.HasPassword);
+            Assert.DoesNotContain("ShowWorkspacePasswordProvidingUI", third.Log);
+        }
+
+        [Fact]
+        public void RecentFoldersAreKeptPerConnection()
+        {
+            var session = Start();
+            session.Workspace.Initialize();
+            string Disk(string name) { var p = session.AddConnection(name, ""); p.SetProperty("CloudProviderID", "Local"); return p.ID.ToString(); }
+            var a = Disk("Disk A");
+            var b = Disk("Disk B");
+            var recent = session.C.Resolve<IFileSystemRecentLocationsService>();
+            foreach (var n in new[] { "1", "2", "3", "4", "5", "6", "2" })
+                recent.RegisterLocation(a, null, Path.Combine(root, n));
+            recent.RegisterLocation(a, null, ""); // the computer itself is not kept
+            recent.RegisterLocation(b, null, root);
+
+            var again = Start().C.Resolve<IFileSystemRecentLocationsService>();
+            Assert.Equal(new[] { "2", "6", "5", "4", "3" }.Select(n => Path.Combine(root, n)), again.GetLocations(a, null));
+            Assert.Equal(new[] { root }, again.GetLocations(b, null));
+        }
+
+        [Fact]
+        public void ProductInformationReachesTheAboutBox()
+        {
+            var info = Start().C.Resolve<IProductInformationService>();
+            Assert.Equal("JalvaDor", info.Name);
+            Assert.Equal(typeof(ChassisService).Assembly.GetName().Version, info.Version);
+            Assert.Equal("3.0", info.InformationalVersion);
+            Assert.Contains(info.Company, info.Copyright);
+            Assert.True(Uri.IsWellFormedUriString(info.HomeUrl, UriKind.Absolute) && Uri.IsWellFormedUriString(info.SupportUrl, UriKind.Absolute)); // the About box links
         }
 
         /// <summary>A synced folder (as a cloud drive's folder would be).</summary>

@@ -82,7 +82,7 @@ namespace Services
 		{
 			get
 			{
-				return "support@vendor-support.example";
+				return "mailto:support@vendor-support.example";
 			}
 		}
 
