@@ -335,6 +335,9 @@ namespace JalvaDor.Tests
             Assert.Equal(3, storages.Select(s => s.ID).Distinct().Count());
             Assert.All(storages, s => Assert.True(s.GetAppDataPath() == null || Directory.Exists(Path.GetDirectoryName(s.GetAppDataPath()))));
             Assert.Equal(storages.Length, composition.ResolveAll<ISynchronizedStorageProvider>().Count(p => storages.Any(s => s.ID == p.ID)));
+            var places = composition.ResolveAll<ISynchronizedStorageProvider>().Where(p => p.Metadata[SynchronizedStorageProviderMetadataKeys.DisplayNameKey] != null).ToArray();
+            Assert.Equal(2, places.Length); // the image of each comes from the assembly's resources
+            Assert.All(places, p => Assert.IsType<System.Drawing.Bitmap>(p.Metadata[SynchronizedStorageProviderMetadataKeys.LargeImageKey]));
         }
     }
 }

@@ -57,9 +57,10 @@ internal static class StringResolver
         { -1741631490, @"Software\Dropbox" },
         { -1741631546, "Dropbox" },
         { -1741631564, "Dropbox" },
-        { -1741633468, "Label" },
-        { -1741633486, "Priority" },
-        { -1741633503, "HasWriteOnceTrait" },
+        // The sync places' metadata keys: SynchronizedStorageProviderMetadataKeys, as 008 reads them.
+        { -1741633468, "DisplayName" },
+        { -1741633486, "LargeImage" },
+        { -1741633503, "Priority" },
         // LocalFileSystemMonitor: WMI queries and properties, the watcher filter.
         { -1741635275, "__InstanceModificationEvent" },
         { -1741635309, "TargetInstance ISA 'Win32_LogicalDisk'" },
