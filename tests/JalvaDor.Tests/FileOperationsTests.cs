@@ -122,26 +122,17 @@ namespace JalvaDor.Tests
             Assert.Equal("new x", File.ReadAllText(Path.Combine(a, "tree", "x.txt")));
         }
 
-        [Fact]
-        public void OverwriteReplacesTheTargetFile()
+        // Overwrite replaces the target file; Cancel at the question stops the copy.
+        [Theory]
+        [InlineData(FileBulkOperationFileAlreadyExistsResolution.Overwrite, FileBulkOperationControllerStopReason.Completed, "new x")]
+        [InlineData(FileBulkOperationFileAlreadyExistsResolution.Cancel, FileBulkOperationControllerStopReason.Canceled, "old x")]
+        public void AnswerToTheExistingTargetFile(FileBulkOperationFileAlreadyExistsResolution answer, FileBulkOperationControllerStopReason reason, string x)
         {
             MakeTree();
-            var e = Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, Path.Combine(a, "tree"))),
-                FileBulkOperationFileAlreadyExistsResolution.Overwrite);
+            var e = Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, Path.Combine(a, "tree"))), answer);
 
-            Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
-            Assert.Equal("new x", File.ReadAllText(Path.Combine(b, "tree", "x.txt")));
-        }
-
-        [Fact]
-        public void CancelAtTheQuestionStopsTheCopy()
-        {
-            MakeTree();
-            var e = Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, Path.Combine(a, "tree"))),
-                FileBulkOperationFileAlreadyExistsResolution.Cancel);
-
-            Assert.Equal(FileBulkOperationControllerStopReason.Canceled, e.Reason);
-            Assert.Equal("old x", File.ReadAllText(Path.Combine(b, "tree", "x.txt")));
+            Assert.Equal(reason, e.Reason);
+            Assert.Equal(x, File.ReadAllText(Path.Combine(b, "tree", "x.txt")));
         }
 
         [Fact]

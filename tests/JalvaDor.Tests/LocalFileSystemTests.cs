@@ -58,7 +58,7 @@ namespace JalvaDor.Tests
         ILocalFileSystemService Local => composition.Resolve<ILocalFileSystemService>();
         IFileSystemProvider Provider => Local.GetProvider();
         string P(params string[] parts) => Path.Combine(new[] { root }.Concat(parts).ToArray());
-        string Write(string name, string text) { Directory.CreateDirectory(Path.GetDirectoryName(P(name))); File.WriteAllText(P(name), text); return P(name); }
+        string Write(string name, string text) { var path = P(name); Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllText(path, text); return path; }
 
         FileOperationLocation At(string id) => new FileOperationLocation { Project = Provider.Project, FileSystemNodeID = id };
 

@@ -354,7 +354,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 				// A move keeps the source folders that still hold a file it did not move (skipped or failed).
 				if (bulkParameters.OperationType == FileBulkOperationType.Move && operation.OperationType == FileOperationType.Delete && sourceNodeID != null &&
 					sourceProvider.GetNodeByID(sourceNodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.Container &&
-					sourceProvider.GetChildNodes(sourceNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren, NodeTypeFilter = FileSystemNodeType.File, Flags = FileSystemChildNodeRetrievalFlags.Hidden | FileSystemChildNodeRetrievalFlags.System }, FileSystemNodeProperties.ID).Any())
+					sourceProvider.GetChildNodeIDs(sourceNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren, NodeTypeFilter = FileSystemNodeType.File, Flags = FileSystemChildNodeRetrievalFlags.Hidden | FileSystemChildNodeRetrievalFlags.System }).Any())
 				{
 					ReportSkippedOperation(operation);
 					continue;

@@ -1,6 +1,5 @@
 // The body of DataProtectionProvider, lost to the obfuscator: the portable "all machines" scope, AES-256 under a key
 // built into the product (the same on every machine), with a random IV in front of the cipher text.
-using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -12,7 +11,6 @@ internal static class PortableDataProtection
 
     public static byte[] Process(byte[] data, bool encrypt)
     {
-        if (data == null) throw new ArgumentNullException(nameof(data));
         using (var aes = Aes.Create())
         {
             aes.Key = Key;
@@ -22,7 +20,6 @@ internal static class PortableDataProtection
                 using (var encryptor = aes.CreateEncryptor())
                     return aes.IV.Concat(encryptor.TransformFinalBlock(data, 0, data.Length)).ToArray();
             }
-            if (data.Length < 16) throw new CryptographicException("The protected data is too short.");
             aes.IV = data.Take(16).ToArray();
             using (var decryptor = aes.CreateDecryptor())
                 return decryptor.TransformFinalBlock(data, 16, data.Length - 16);

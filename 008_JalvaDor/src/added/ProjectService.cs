@@ -25,11 +25,7 @@ namespace Services
         static readonly XNamespace Ns = ResourceStrings.GetResourceText(461344818);
         const string EncryptedName = "Encrypted", FolderName = "Folder", CheckText = "JalvaDor.Workspace";
 
-        /// <summary>The ID of the solution whose password is being asked for (loads run on the caller's thread).</summary>
-        [ThreadStatic]
-        internal static Guid LoadingSolutionID;
-
-        [Import(AllowDefault = true)]
+        [Import]
         Lazy<IDataProtectionService> _dataProtectionService;
 
         static string N(int id) => ResourceStrings.GetResourceText(id);
@@ -68,8 +64,7 @@ namespace Services
             var encrypted = root.Element(Ns + EncryptedName);
             if (encrypted != null)
             {
-                LoadingSolutionID = solution.ID;
-                var password = passwordProvider?.Invoke();
+                var password = passwordProvider?.Invoke(solution.ID);
                 if (password == null)
                     throw Fault(ProjectEncryptionErrorCode.InvalidPassword, "No password was given.");
                 items = Decrypt(encrypted, password);
@@ -119,10 +114,9 @@ namespace Services
         /// <summary>Secrets are kept protected (for the user by the migrated connection list, portably on save): read them back.</summary>
         string Unprotect(string value)
         {
-            var service = _dataProtectionService?.Value;
-            if (service == null || value.Length < 5 || value[3] != ':')
+            if (value.Length < 5 || value[3] != ':')
                 return value;
-            try { return service.Unprotect(value); }
+            try { return _dataProtectionService.Value.Unprotect(value); }
             catch { return value; }
         }
 
@@ -175,10 +169,9 @@ namespace Services
         /// <summary>Secrets (connection strings, passwords, keys) are kept protected in the file, in the portable scope since the file is synced.</summary>
         string Protect(string name, string value)
         {
-            var service = _dataProtectionService?.Value;
             bool secret = name == N(461345355) || name.EndsWith(N(461345461), StringComparison.Ordinal) ||
                           name.EndsWith("Passphrase", StringComparison.Ordinal) || name.EndsWith("PrivateKey", StringComparison.Ordinal);
-            return secret && service != null && value.Length > 0 ? service.Protect(value, JalvaDor.Contracts.Data.Protection.DataProtectionScope.Application) : value;
+            return secret && value.Length > 0 ? _dataProtectionService.Value.Protect(value, JalvaDor.Contracts.Data.Protection.DataProtectionScope.Application) : value;
         }
 
         #region Encryption

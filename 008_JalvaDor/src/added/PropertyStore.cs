@@ -117,7 +117,7 @@ namespace Services
 
 namespace PropertyList
 {
-    internal enum PlistType { Auto, Binary, Xml }
+    internal enum PlistType { Binary, Xml }
 
     /// <summary>Reads and writes property lists: dict, array, string, integer, real, true/false, date, data.</summary>
     internal static class Plist

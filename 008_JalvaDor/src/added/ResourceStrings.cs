@@ -104,28 +104,15 @@ internal static class ResourceStrings
 
         // file operations
         { 461352439, "No file operation agent can perform this operation." },
-        { 461352982, "FileSize" },
         { 461353103, "prepAgent" },
         { 461353140, "No file list builder can prepare this operation." },
-        { 461353552, "Rename.Filter" },
+        { 461353552, "UseOperationGrouping" }, // the grouping switch, as PropertyKeys.UseOperationGrouping
         { 461353730, "Rename.ConfirmationThreshold" },
         { 461353770, "Do you want to rename all the selected " },
         { 461353887, "Rename.StrongNameResolution" },
         { 461353899, ".tmp" },
         { 461353913, "~rename-" },
         { 461353946, "?" },
-
-        // left-overs nothing calls (kept out of the build)
-        { 461348230, "The padding is invalid." },
-        { 461348815, "data" },
-        { 461348852, "signature" },
-        { 461350957, "Resources." },
-        { 461350962, "://" },
-        { 461350969, "pack:" },
-        { 461351129, "The resource '{0}' was not found." },
-        { 461361156, "Count" },
-        { 461361183, "Label" },
-        { 461361204, "Tag" },
     };
 
     public static string GetResourceText(int id) => Texts[id];

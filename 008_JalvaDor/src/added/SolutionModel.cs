@@ -87,10 +87,9 @@ internal sealed class SolutionLoadResult
     public LoadResultFlags Flags { get; set; }
 }
 
-/// <summary>The outcome of a background operation: a value, or the error that stopped it.</summary>
+/// <summary>The outcome of a background operation: its value when it succeeded.</summary>
 internal sealed class OperationResult
 {
     public bool Succeeded { get; set; }
     public SolutionLoadResult Value { get; set; }
-    public Exception Error { get; set; }
 }

@@ -92,13 +92,9 @@ namespace Services
                 if (!_settingsService.Value.TryGetValue(OriginatorSettingKey, out id) || id == Guid.Empty)
                 {
                     id = Guid.NewGuid();
-                    try
-                    {
-                        var editor = _settingsService.Value.EditSettings();
-                        editor.SetValue(OriginatorSettingKey, id);
-                        editor.Save();
-                    }
-                    catch { }
+                    var editor = _settingsService.Value.EditSettings();
+                    editor.SetValue(OriginatorSettingKey, id);
+                    editor.Save();
                 }
                 return _originatorID = id;
             }
@@ -134,9 +130,9 @@ namespace Services
                 if ((result.Flags & LoadResultFlags.CreateNew) != 0) result = new SolutionLoadResult();
                 return new OperationResult { Succeeded = true, Value = result };
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return new OperationResult { Error = e };
+                return new OperationResult();
             }
         });
 

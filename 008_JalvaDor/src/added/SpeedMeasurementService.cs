@@ -87,7 +87,6 @@ namespace Services
                 {
                     TotalBytesTransferred = current,
                     DeltaBytes = current - _lastQuantity,
-                    TotalQuantity = total,
                     CompletionPercentage = total > 0 ? (int?)Math.Min(100, current * 100 / total) : null,
                     AverageSpeedBps = speed,
                     TimeLeft = speed > 0 && total > current ? TimeSpan.FromSeconds((total - current) / speed.Value) : TimeSpan.Zero

@@ -19,7 +19,7 @@ sealed class ValidatingFileListBuilder : IUniformCopyOrMoveFileListBuilder
 
     public ValidatingFileListBuilder(IUniformCopyOrMoveFileListBuilder baseBuilder)
     {
-        this.baseBuilder = baseBuilder ?? throw new ArgumentNullException(nameof(baseBuilder));
+        this.baseBuilder = baseBuilder;
         baseBuilder.Stopped += (sender, e) => Stopped?.Invoke(this, e);
     }
 

@@ -21,7 +21,7 @@ namespace Services
 
             public int GetProviderOrder(ISynchronizedStorageProvider provider)
             {
-                try { return Convert.ToInt32(provider.Metadata[SynchronizedStorageProviderMetadataKeys.PriorityKey] ?? 0); }
+                try { return Convert.ToInt32(provider.Metadata[SynchronizedStorageProviderMetadataKeys.PriorityKey]); }
                 catch { return 0; }
             }
         }
@@ -61,10 +61,9 @@ namespace Services
             /// The first attempt tries the password already known (this session's, the remembered one, the current
             /// workspace's); then the user is asked. Null means the user cancelled.
             /// </summary>
-            public SecureString ProvidePassword()
+            public SecureString ProvidePassword(Guid solutionID)
             {
                 var manager = Loop.Manager;
-                var solutionID = ProjectService.LoadingSolutionID;
 
                 if (++Loop.Attempts == 1)
                 {

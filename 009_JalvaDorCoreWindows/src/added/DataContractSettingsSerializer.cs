@@ -6,19 +6,9 @@ using System.Xml;
 
 internal static class DataContractSettingsSerializer
 {
-    public static bool CanSerialize(Type type)
-    {
-        try
-        {
-            new DataContractSerializer(type);
-            return type.IsPrimitive || type == typeof(string) || type.IsEnum || type.IsSerializable ||
-                Attribute.IsDefined(type, typeof(DataContractAttribute)) || Attribute.IsDefined(type, typeof(CollectionDataContractAttribute));
-        }
-        catch (InvalidDataContractException)
-        {
-            return false;
-        }
-    }
+    public static bool CanSerialize(Type type) =>
+        type.IsPrimitive || type == typeof(string) || type.IsEnum || type.IsSerializable ||
+        Attribute.IsDefined(type, typeof(DataContractAttribute)) || Attribute.IsDefined(type, typeof(CollectionDataContractAttribute));
 
     public static string Serialize(object value)
     {

@@ -22,8 +22,6 @@ internal sealed class LocalFileSystemProvider : FileSystemProviderBase, ILocalFi
 
 	protected override IFileSystemNode GetRootNode() => s_Root;
 
-	public override string RootNodeID => "";
-
 	protected override string GetDirectorySeparator() => Path.DirectorySeparatorChar.ToString();
 
 	public override StringComparison PathComparisonType => Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;

@@ -18,15 +18,12 @@ namespace JalvaDor.Contracts.Cloud.Explorer
 {
     public class CloudExplorerSelectedNodeChangedEventArgs : EventArgs
     {
-        public string NodeID { get; set; }
-        public ICloudExplorerNode Node { get; set; }
     }
 
     public class CloudExplorerProvideNodeContextMenuEventArgs : EventArgs
     {
         public ICloudExplorerNode Node { get; set; }
         public MenuItemGroup[] ContextMenuItemGroups { get; set; }
-        public MenuItemGroup[] MenuItemGroups { get => ContextMenuItemGroups; set => ContextMenuItemGroups = value; }
     }
 }
 

@@ -18,6 +18,6 @@ namespace JalvaDor.Contracts.Projects
         void SetPassword(SecureString newPassword);
     }
 
-    /// <summary>Asked for the password when an encrypted solution is loaded; <c>null</c> means cancelled.</summary>
-    public delegate SecureString SolutionPasswordProvider();
+    /// <summary>Asked for the password of the encrypted solution being loaded; <c>null</c> means cancelled.</summary>
+    public delegate SecureString SolutionPasswordProvider(Guid solutionID);
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace JalvaDor.Contracts.Projects
 {
-    public enum ProjectEncryptionErrorCode { InvalidPassword, PasswordRequired, InvalidData }
+    public enum ProjectEncryptionErrorCode { InvalidPassword }
 
     /// <summary>An encrypted solution file could not be decrypted.</summary>
     public class ProjectEncryptionException : Exception

@@ -103,10 +103,6 @@ namespace JalvaDor.UI.Windows.Utilities.Native.Constants
     /// <summary>The system image lists (SHIL_*).</summary>
     public enum ImageListIconSize
     {
-        Large = 0,
-        Small = 1,
-        ExtraLarge = 2,
-        SysSmall = 3,
-        Jumbo = 4
+        ExtraLarge = 2
     }
 }

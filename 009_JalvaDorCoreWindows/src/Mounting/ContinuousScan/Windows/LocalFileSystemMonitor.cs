@@ -41,9 +41,12 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
 
   private void StartWatchers()
   {
+    if (Path.DirectorySeparatorChar == '/')
+    {
+      AddUnixFolderWatchers(); // no drives and no WMI here (Mono: its watcher throws, even from its finalizer), so no drive arrival or removal events
+      return;
+    }
     AddAllDriveWatchers();
-    if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-      return; // no WMI here (Mono: its watcher throws, even from its finalizer), so no drive arrival or removal events
     StartDeviceWatchers();
     StartVolumeWatcher();
   }
@@ -333,11 +336,6 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
 
   private void AddAllDriveWatchers()
   {
-    if (Path.DirectorySeparatorChar == '/')
-    {
-      AddUnixFolderWatchers();
-      return;
-    }
     foreach (var drive in DriveInfo.GetDrives())
       AddDriveWatchers(drive.Name);
   }

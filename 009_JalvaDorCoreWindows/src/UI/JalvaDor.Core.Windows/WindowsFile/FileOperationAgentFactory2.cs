@@ -23,20 +23,18 @@ internal sealed class FileOperationAgentFactory2 : IFileOperationAgentFactory
             return false;
         }
 
-        var fileOperationAgent = new FileOperationAgent();
+        agent = parameters.OperationType == FileOperationType.Delete ? new FileDeleteOperationAgent() : (IFileOperationAgent)new FileOperationAgent();
 
-        _componentCompositionService.SatisfyImportsOnce(fileOperationAgent);
+        _componentCompositionService.SatisfyImportsOnce(agent);
 
-        fileOperationAgent.Parameters = parameters;
-
-        agent = fileOperationAgent;
+        agent.Parameters = parameters;
 
         return true;
     }
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters == null || parameters.OperationType != FileOperationType.CreateDirectory)
+        if (parameters == null || parameters.OperationType != FileOperationType.CreateDirectory && parameters.OperationType != FileOperationType.Delete)
         {
             return false;
         }

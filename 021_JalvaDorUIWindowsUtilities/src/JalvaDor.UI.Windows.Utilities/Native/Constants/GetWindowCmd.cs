@@ -2,12 +2,6 @@ namespace JalvaDor.UI.Windows.Utilities.Native.Constants
 {
     public enum GetWindowCmd : uint
     {
-        GW_HWNDFIRST = 0,
-        GW_HWNDLAST = 1,
-        GW_HWNDNEXT = 2,
-        GW_HWNDPREV = 3,
-        GW_OWNER = 4,
-        GW_CHILD = 5,
-        GW_ENABLEDPOPUP = 6
+        GW_HWNDNEXT = 2
     }
 }

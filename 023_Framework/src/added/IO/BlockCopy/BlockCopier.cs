@@ -23,18 +23,14 @@ namespace JalvaDor.Framework.IO.BlockCopy
         /// <summary>Writes one block: (source stream index, data, block, cancellation).</summary>
         public Func<int, byte[], BlockInfo, CancellationToken, Task> WriteBlock { get; set; }
         public Func<Task> OnCompleted { get; set; }
-        public int MaxStreamCount { get; set; } = 4;
     }
 
     public sealed class BlockCopier
     {
+        const int MaxStreamCount = 4;
         readonly BlockCopierParameters p;
 
-        public BlockCopier(BlockCopierParameters parameters)
-        {
-            p = parameters ?? throw new ArgumentNullException(nameof(parameters));
-            if (p.BlockSize <= 0 || p.TotalSize < 0) throw new ArgumentOutOfRangeException(nameof(parameters));
-        }
+        public BlockCopier(BlockCopierParameters parameters) => p = parameters;
 
         public async Task Copy(CancellationToken cancellationToken)
         {
@@ -43,13 +39,12 @@ namespace JalvaDor.Framework.IO.BlockCopy
                 await p.WriteBlock(0, new byte[0], new BlockInfo(), cancellationToken).ConfigureAwait(false);
             else
             {
-                var streamCount = p.SourceStreamSupportsSeek ? (int)Math.Min(Math.Max(p.MaxStreamCount, 1), blockCount) : 1;
+                var streamCount = p.SourceStreamSupportsSeek ? (int)Math.Min(MaxStreamCount, blockCount) : 1;
                 var perStream = (blockCount + streamCount - 1) / streamCount;
                 await Task.WhenAll(Enumerable.Range(0, streamCount).Select(i =>
                     CopyBlocks(i, i * perStream, Math.Min(blockCount, (i + 1) * perStream), cancellationToken))).ConfigureAwait(false);
             }
-            if (p.OnCompleted != null)
-                await p.OnCompleted().ConfigureAwait(false);
+            await p.OnCompleted().ConfigureAwait(false);
         }
 
         async Task CopyBlocks(int streamIndex, long firstBlock, long endBlock, CancellationToken cancellationToken)

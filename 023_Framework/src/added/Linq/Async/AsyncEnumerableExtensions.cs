@@ -7,7 +7,7 @@ namespace JalvaDor.Framework.Linq.Async
     public static class AsyncEnumerableExtensions
     {
         /// <summary>Enumerates an asynchronous sequence synchronously, waiting for each item.</summary>
-        public static IEnumerable<T> ToEnumerable<T>(IAsyncEnumerable<T> source)
+        public static IEnumerable<T> ToEnumerable<T>(this IAsyncEnumerable<T> source)
         {
             using (var e = source.GetAsyncEnumerator())
                 while (System.Threading.Tasks.Task.Run(() => e.MoveNextAsync()).GetAwaiter().GetResult())

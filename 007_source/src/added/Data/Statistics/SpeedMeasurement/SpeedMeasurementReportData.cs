@@ -8,7 +8,6 @@ namespace JalvaDor.Contracts.Data.Statistics.SpeedMeasurement
     {
         public long TotalBytesTransferred { get; set; }
         public long DeltaBytes { get; set; }
-        public long TotalQuantity { get; set; }
         public int? CompletionPercentage { get; set; }
         public double? AverageSpeedBps { get; set; }
         public TimeSpan TimeLeft { get; set; }

@@ -6,30 +6,26 @@ using JalvaDor.Contracts.Files.FileSystem.Provider;
 namespace JalvaDor.Contracts.Files.FileSystem.Contexts
 {
     /// <summary>Compares file system node IDs the way their provider does.</summary>
-    public interface INodeIDComparer : IEqualityComparer<string>, IComparer<string>
+    public interface INodeIDComparer : IEqualityComparer<string>
     {
-        IDComparisonType ComparisonType { get; }
     }
 
     public class NodeIDComparer : INodeIDComparer
     {
         readonly IFileSystemProvider provider;
+        readonly IDComparisonType comparisonType;
 
         public NodeIDComparer(IFileSystemProvider provider, IDComparisonType comparisonType)
         {
             this.provider = provider ?? throw new ArgumentNullException(nameof(provider));
-            ComparisonType = comparisonType;
+            this.comparisonType = comparisonType;
         }
 
-        public IDComparisonType ComparisonType { get; }
-
-        string Key(string id) => id == null ? null : provider.GetNodeIDComparisonKey(id, ComparisonType);
+        string Key(string id) => id == null ? null : provider.GetNodeIDComparisonKey(id, comparisonType);
 
         public bool Equals(string x, string y) => string.Equals(Key(x), Key(y), StringComparison.Ordinal);
 
         public int GetHashCode(string id) => Key(id)?.GetHashCode() ?? 0;
-
-        public int Compare(string x, string y) => string.CompareOrdinal(Key(x), Key(y));
     }
 
     /// <summary>File system constants.</summary>

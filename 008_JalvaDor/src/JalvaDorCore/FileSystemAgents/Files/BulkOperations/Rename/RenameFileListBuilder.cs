@@ -97,7 +97,7 @@ internal sealed class RenameFileListBuilder :
                 var SourceNodeChildren         = thisSnapshot.FileSystemProvider.GetChildNodes(thisSnapshot.Parameters.SourceFileNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
                                                                                                                                        NodeTypeFilter   = FileSystemNodeType.None,
                                                                                                                                        Flags            = FileSystemChildNodeRetrievalFlags.None }, FileSystemNodeProperties.Path | FileSystemNodeProperties.Type | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes).ToArray();
-                var SourceNodeDirectories = SourceNodeChildren.Where(node           => node.NodeType == FileSystemNodeType.Container || node.NodeType == FileSystemNodeType.Container).ToList();
+                var SourceNodeDirectories = SourceNodeChildren.Where(node           => node.NodeType == FileSystemNodeType.Container).ToList();
                 var fileNodeOperationItems = new List<FileOperationParameters>();
 
                 SourceNodeDirectories.Insert(0, SourceNode);
@@ -117,7 +117,7 @@ internal sealed class RenameFileListBuilder :
                 mainOperationItems.AddRange(from node in fileNodeOperationItems orderby node.OperationType descending select node);
 
 
-                var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Container && node.NodeType != FileSystemNodeType.Container).ToArray();
+                var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Container).ToArray();
 
                 var reparsePoints = new HashSet<IFileSystemNode>(from node in SourceNodeDirectories where node.Attributes.HasFlag(FileSystemNodeAttributes.VirtualDirectoryFile) select node);
 
