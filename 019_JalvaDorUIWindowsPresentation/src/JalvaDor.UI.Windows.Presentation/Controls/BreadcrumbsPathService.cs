@@ -1,9 +1,7 @@
 using System.IO;
-using JalvaDor.UI.Windows.Presentation.Native;
 using JalvaDor.UI.Windows.Utilities.Native;
 using JalvaDor.UI.Windows.Utilities.Native.Constants;
 using JalvaDor.UI.Windows.Utilities.Native.Types;
-using JalvaDor.UI.Windows.Utilities.IO;
 
 namespace JalvaDor.UI.Windows.Presentation.Controls
 {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Native shell declarations for file dialogs and shell items.
 /// </summary>
-internal static class ShellNativeMethods
+internal static partial class ShellNativeMethods
 {
     [DllImport("shell32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
     internal static extern int SHCreateItemFromParsingName([MarshalAs(UnmanagedType.LPWStr)] string path, IntPtr bindContext, ref Guid interfaceId, [MarshalAs(UnmanagedType.Interface)] out IShellItemNative item);

@@ -17,7 +17,7 @@ internal sealed class RecentPathBreadcrumbsItem : BreadcrumbButtonStateBase
 	}
 
 	[SpecialName]
-	protected override bool __n9e21eb7bacfe240944e6130e()
+	protected override bool GetSplitButtonIsMouseOverDropDownArrow()
 	{
 		return base.breadcrumbsControl.IsRecentPathPopupOpen;
 	}

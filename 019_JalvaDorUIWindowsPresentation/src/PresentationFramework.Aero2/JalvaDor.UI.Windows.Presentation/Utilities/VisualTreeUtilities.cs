@@ -18,7 +18,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
         /// <typeparam name="T">Type of expected child to search for.</typeparam>
         /// <param name="parent">The <see cref="DependencyObject"/> whose visual tree will be searched.</param>
         /// <returns>The first visual child of the specified type, or <c>null</c> if no such child exists.</returns>
-        public static T GetVisualChild<T>(DependencyObject parent) where T : class
+        public static T GetVisualChild<T>(this DependencyObject parent) where T : class
         {
             if(parent == null || !parent.IsVisual()) return null;
 
