@@ -33,6 +33,11 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
 
         private const int MaximumRecentPaths = 20;
 
+        /// <summary>
+        /// The key of the style of the drop down list that shows the collapsed breadcrumb items (the theme provides it).
+        /// </summary>
+        public static readonly ComponentResourceKey DropdownListStyleKey = new ComponentResourceKey(typeof(BreadcrumbsControl), "DropdownListStyle");
+
         private static readonly IBreadcrumbsPathService defaultPathService = new BreadcrumbsPathService();
 
         private readonly ObservableCollection<BreadcrumbItem> breadcrumbItems = new ObservableCollection<BreadcrumbItem>();
@@ -262,6 +267,7 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
             if (expandPopup != null)
             {
                 expandList = new BreadcrumbDropdownList(this);
+                expandList.SetResourceReference(StyleProperty, DropdownListStyleKey);
                 expandPopup.Child = expandList;
                 expandPopup.StaysOpen = false;
                 expandPopup.Closed += (sender, e) => IsExpandPopupOpen = false;

@@ -16,7 +16,7 @@ namespace PopupMenus
         /// <param name="obj">Dependency object which will be
         /// asked about the animation state</param>
         /// <returns>Returns true when the animation was performed</returns>
-        public static bool GetAnimatationPerformed(DependencyObject obj) => (bool)obj.GetValue(AnimationPerformedProperty);
+        public static bool GetAnimationPerformed(DependencyObject obj) => (bool)obj.GetValue(AnimationPerformedProperty);
 
         /// <summary>
         /// Sets a value which represents a value indicating if the animation was performed.
@@ -24,7 +24,7 @@ namespace PopupMenus
         /// <param name="obj">Dependency object to which the animation state should
         /// be bound to</param>
         /// <param name="value"></param>
-        public static void SetAnimatationPerformed(DependencyObject obj, bool value)
+        public static void SetAnimationPerformed(DependencyObject obj, bool value)
         {
             obj.SetValue(AnimationPerformedProperty, value);
         }
