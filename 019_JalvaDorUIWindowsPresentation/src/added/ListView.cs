@@ -1,16 +1,49 @@
 using System.Windows;
+using System.Windows.Controls;
 
 namespace JalvaDor.UI.Windows.Presentation.Controls
 {
     /// <summary>
-    /// The WPF ListView whose items keep a multiple selection when one of the selected items is pressed
-    /// (so that the selection can be dragged), with extended selection.
+    /// The WPF ListView with extended selection whose items keep a multiple selection when one of the selected items
+    /// is pressed (so that the selection can be dragged). Without a View it lays the items out in a VirtualizingWrapPanel
+    /// (icons, with selection by dragging a rectangle); with a View (details) it uses the View's layout.
     /// </summary>
     public class ListView : System.Windows.Controls.ListView
     {
+        private static readonly ItemsPanelTemplate wrapPanelTemplate = CreateWrapPanelTemplate();
+
         public ListView()
         {
-            SelectionMode = System.Windows.Controls.SelectionMode.Extended;
+            SelectionMode = SelectionMode.Extended;
+            UpdateItemsPanel();
+        }
+
+        private static ItemsPanelTemplate CreateWrapPanelTemplate()
+        {
+            var template = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(VirtualizingWrapPanel)));
+            template.Seal();
+            return template;
+        }
+
+        private void UpdateItemsPanel()
+        {
+            if (View == null)
+            {
+                ItemsPanel = wrapPanelTemplate;
+            }
+            else
+            {
+                ClearValue(ItemsPanelProperty);
+            }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == ViewProperty)
+            {
+                UpdateItemsPanel();
+            }
         }
 
         protected override DependencyObject GetContainerForItemOverride()

@@ -12,7 +12,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
     /// <summary>
     ///     Provides utility methods to deal with a <see cref="DataGrid"/> .
     /// </summary>
-    public static class DataGridUtilities
+    public static partial class DataGridUtilities
     {
         /// <summary>
         /// Gets the cell or column header which contains the visual part.
