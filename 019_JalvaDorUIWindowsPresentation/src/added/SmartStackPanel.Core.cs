@@ -6,12 +6,18 @@ using System.Windows.Controls;
 namespace JalvaDor.UI.Windows.Presentation.Controls
 {
     /// <summary>
-    /// The layout of SmartStackPanel: each child has a maximum informativeness (0 = never shown) and a current one.
+    /// The layout of SmartStackPanel (horizontal unless set otherwise): each child has a maximum informativeness (0 = never shown) and a current one.
     /// When the children do not fit, the current informativeness of the last informative children drops to 0,
     /// which hides them, until the rest fits.
     /// </summary>
     public partial class SmartStackPanel
     {
+        static SmartStackPanel()
+        {
+            OrientationProperty.OverrideMetadata(typeof(SmartStackPanel),
+                new FrameworkPropertyMetadata(Orientation.Horizontal, FrameworkPropertyMetadataOptions.AffectsMeasure));
+        }
+
         public static readonly DependencyProperty MaximumInformativenessProperty = DependencyProperty.RegisterAttached(
             "MaximumInformativeness", typeof(int), typeof(SmartStackPanel),
             new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.AffectsParentMeasure));

@@ -121,29 +121,35 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
             {
                 return new Size(width, height);
             }
-            Size measured = new Size(double.IsNaN(width) ? 0 : width, double.IsNaN(height) ? 0 : height);
-            if (GetItemCount() > 0)
+            // a realized container (else the first item's) gives the size of all
+            UIElement sample = InternalChildren.Count > 0 ? InternalChildren[0] : GenerateFirstContainer(generator);
+            if (sample == null)
             {
-                GeneratorPosition start = generator.GeneratorPositionFromIndex(0);
-                using (generator.StartAt(start, GeneratorDirection.Forward, true))
-                {
-                    bool isNew;
-                    var child = (UIElement)generator.GenerateNext(out isNew);
-                    if (child != null)
-                    {
-                        if (isNew)
-                        {
-                            AddInternalChild(child);
-                            generator.PrepareItemContainer(child);
-                        }
-                        child.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                        measured = new Size(
-                            double.IsNaN(width) ? child.DesiredSize.Width : width,
-                            double.IsNaN(height) ? child.DesiredSize.Height : height);
-                    }
-                }
+                return new Size(double.IsNaN(width) ? 0 : width, double.IsNaN(height) ? 0 : height);
             }
-            return measured;
+            sample.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            return new Size(
+                double.IsNaN(width) ? sample.DesiredSize.Width : width,
+                double.IsNaN(height) ? sample.DesiredSize.Height : height);
+        }
+
+        private UIElement GenerateFirstContainer(IItemContainerGenerator generator)
+        {
+            if (GetItemCount() == 0)
+            {
+                return null;
+            }
+            using (generator.StartAt(generator.GeneratorPositionFromIndex(0), GeneratorDirection.Forward, true))
+            {
+                bool isNew;
+                var child = (UIElement)generator.GenerateNext(out isNew);
+                if (child != null && isNew)
+                {
+                    AddInternalChild(child);
+                    generator.PrepareItemContainer(child);
+                }
+                return child;
+            }
         }
 
         protected override Size MeasureOverride(Size availableSize)
