@@ -149,7 +149,11 @@ namespace JalvaDor.Core
     {
       try
       {
-        new TypeCatalog(type).Parts.ToArray();
+        foreach (var part in new TypeCatalog(type).Parts)
+        {
+          part.ExportDefinitions.ToArray();
+          part.ImportDefinitions.ToArray();
+        }
         return true;
       }
       catch (Exception)

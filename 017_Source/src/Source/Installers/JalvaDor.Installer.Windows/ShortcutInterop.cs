@@ -5,7 +5,7 @@ using System.Text;
 /// <summary>
 /// Native methods used by the Windows installer.
 /// </summary>
-internal static class ShortcutInterop
+internal static partial class ShortcutInterop
 {
     /// <summary>
     /// COM reference for IShellLinkW.
