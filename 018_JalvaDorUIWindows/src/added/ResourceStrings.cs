@@ -1,0 +1,119 @@
+// 018's string table, lost to the obfuscator: keyed as the calls are, each text inferred from its call site.
+// The shell's entries come first; the Cloud Explorer and file views (issue 11) add theirs in the marked block at the end.
+using System.Collections.Generic;
+
+internal static class ResourceStrings
+{
+    static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
+    {
+        // shell host and main window (ShellHost, ShellWindow): application property, theme, settings keys, XAML
+        { 1711088266, "CompositionService" },
+        { 1711095507, "pack://application:,,,/JalvaDor.UI.Windows.Theme;component/Themes/Shell.xaml" },
+        { 1711095354, "The main window is ready after {0} ms." },
+        { 1711094713, "/JalvaDor.UI.Windows;component/src/drameza-pc/jalvador-desktop/ui/jalvador.ui.windows/shellwindow.xaml" },
+        { 1711094721, "MainWindow.Size" },
+        { 1711094740, "MainWindow.Location" },
+        { 1711094783, "MainWindow.State" },
+        { 1711094661, "MainWindow.LeftColumnWidth" },
+
+        // main menu (MainMenuController, ShellHost, MainMenuItemsProvider, WorkspaceExplorerController)
+        { 1711093877, "_File" },
+        { 1711093761, "_Edit" },
+        { 1711093789, "_View" },
+        { 1711093801, "_Help" },
+        { 1711093862, "Return" },
+        { 1711088084, "Enter" },
+        { 1711083329, "E" },
+        { 1711083353, "Control, Alt" },
+        { 1711095473, "Start Page" },
+        { 1711088052, "F4" },
+        { 1711094454, "Online Help" },
+        { 1711094598, "F1" },
+        { 1711094609, "About JalvaDor" },
+        { 1711094650, "Check for Updates" },
+        { 1711094533, "https://www.jalvador.com/help" },
+        { 1711098229, "New Connection..." },
+        { 1711087859, "N" },
+        { 1711087875, "Control" },
+
+        // tool windows (ToolWindowsService): tab item styles in the theme
+        { 1711095261, "DocumentTabItemStyle" },
+        { 1711095089, "ToolWindowTabItemStyle" },
+
+        // operations (OperationService, OperationRunner, OperationStatusWindow)
+        { 1711094057, "Operation in Progress" },
+        { 1711094050, "Encrypting" },
+        { 1711094064, "Decrypting" },
+        { 1711084934, "Working" },
+        { 1711094223, "Please wait while the operation completes." },
+        { 1711094258, "The custom UI of an operation must be a UserControl." },
+        { 1711094189, "Several errors occurred:" },
+        { 1711095361, "{0}. {1}" },
+        { 1711082723, "Error" },
+        { 1711095390, "value" },
+        { 1711095403, "/JalvaDor.UI.Windows;component/src/dialogs/operationstatuswindow.xaml" },
+        { 1711083327, "/JalvaDor.UI.Windows;component/src/dialogs/connectiontestwindow.xaml" },
+
+        // focus (FocusManager2)
+        { 1711090289, "scope" },
+
+        // sync storage selection (SyncStorageSelectionWindow); metadata keys of SynchronizedStorageProviderMetadataKeys
+        { 1711098446, "Change Workspace Sync" },
+        { 1711098472, "https://www.jalvador.com/help/workspace-sync" },
+        { 1711096606, "LargeImage" },
+        { 1711093089, "DisplayName" },
+
+        // the workspace explorer (WorkspaceExplorerController): connections and folders
+        { 1711098744, "An item named \"{0}\" already exists in the target folder." },
+        { 1711097952, "Move" },
+        { 1711097858, "Remove" },
+        { 1711084846, "Delete" },
+        { 1711088113, "Rename" },
+        { 1711088001, "F2" },
+        { 1711097873, "Edit Connection..." },
+        { 1711097903, "Alt" },
+        { 1711097913, "New Folder" },
+        { 1711098049, "Add Connection..." },
+        { 1711098093, "Remove the connection \"{0}\" from the workspace?" },
+        { 1711098005, "Remove Connection" },
+        { 1711098045, "Remove the folder \"{0}\" and all the connections in it?" },
+        { 1711098209, "Remove Folder" },
+        { 1711098141, "the synced folder" },
+        { 1711098145, "The workspace is protected by a password. Enter the password to open it." },
+        { 1711098320, "The workspace in {0} is protected by a password. Enter the password to open it." },
+        { 1711098281, "The workspace in {0} is protected by a password. Enter its password to replace it with the current workspace." },
+        { 1711090367, "Workspace Password" },
+        { 1711099502, "Use the password of the current workspace" },
+        { 1711099415, "Use no password" },
+
+        // folder and workspace naming (RenameDialog2)
+        { 1711082598, "Rename Folder" },
+        { 1711082506, "Enter a new name for the folder \"{0}\":" },
+        { 1711082515, "New Folder" },
+        { 1711082535, "Enter a name for the new folder:" },
+        { 1711082702, "The name cannot be empty." },
+        { 1711082751, "Enter a name." },
+        { 1711082641, "An item with this name already exists." },
+
+        // hyperlinks (MiddleClickHyperlink)
+        { 1711095578, "IsMiddleButtonPressed" },
+
+        // about (AboutWindow)
+        { 1711093134, "Version " },
+
+        // opening files with their programs (FileOpenHelper)
+        { 1711099612, @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" },
+        { 1711099539, @"\UserChoice" },
+        { 1711099557, "Progid" },
+        { 1711099568, @"\shell\open\command" },
+        { 1711099738, "%1" },
+
+        // type names (TypeHelpers)
+        { 1711082406, "The type name has an unexpected character in its array brackets." },
+        { 1711082420, "The type name has an unclosed array bracket." },
+
+        // ---- Cloud Explorer, file views and file windows (issue 11): entries below this line ----
+    };
+
+    public static string GetString(int id) => Texts[id];
+}
