@@ -87,9 +87,9 @@ namespace Dialogs {
                 return this.FallbackTemplate;
             }
             switch (valueEditor.Mode) {
-                case PropertyValueEditorMode.Selection:
+                case PropertyValueEditorMode.DropDown:
                     return this.TextTemplate;
-                case PropertyValueEditorMode.Interactive:
+                case PropertyValueEditorMode.Modal:
                     return this.DialogTemplate;
                 default:
                     throw new System.Exception();
