@@ -53,11 +53,11 @@ internal sealed partial class AzureShareFileSystemProvider :
         configuration?.Project;
 
     public override string ServiceName =>
-        "com.zzz.azure";
+        StringLookup.GetString(988786369);
 
     CloudFileClient CreateFileClient()
     {
-        var connectionString = GetConfiguration().Project.GetProperty("Azure.Storage.ConnectionString");
+        var connectionString = GetConfiguration().Project.GetProperty(StringLookup.GetString(988786515));
 
         var storageAccount = CloudStorageAccount.Parse(connectionString);
         var client = storageAccount.CreateCloudFileClient();
@@ -90,7 +90,7 @@ internal sealed partial class AzureShareFileSystemProvider :
     protected override string PathSeparator =>
         StringLookup.GetString(988785764);
 
-    protected override Uri RootPath =>
+    protected override Uri BasePath =>
         EnsureFileClient().BaseUri;
 
     protected override IFileSystemNode RootNode =>
@@ -164,7 +164,7 @@ internal sealed partial class AzureShareFileSystemProvider :
 
     public override string ValidateFileSystemNodeName(FileSystemNodeNameValidationParameters parameters)
     {
-        if (IsRootNode(parameters.ParentID))
+        if (IsRootNodeID(parameters.ParentID))
         {
             if (parameters.NodeType == FileSystemNodeType.Container)
                 return StorageNameValidator.ValidateStorageName(StringLookup.GetString(988784150), parameters.NodeName, true);
@@ -222,7 +222,7 @@ internal sealed partial class AzureShareFileSystemProvider :
     public override string GetNodeIDComparisonKey(string nodeID, IDComparisonType comparison = IDComparisonType.Default)
     {
         //  OPTIMISATION: share ID shouldn't require any transformations.
-        if (string.IsNullOrEmpty(nodeID) || IsRootNode(nodeID) || IsShareID(nodeID))
+        if (string.IsNullOrEmpty(nodeID) || IsRootNodeID(nodeID) || IsShareID(nodeID))
             return nodeID;
 
         string id;
@@ -309,7 +309,7 @@ internal sealed partial class AzureShareFileSystemProvider :
             return null;
 
         //  converted share must start with filestore uri
-        if (!relative.StartsWith(RootPath.ToString(), StringComparison.InvariantCultureIgnoreCase))
+        if (!relative.StartsWith(BasePath.ToString(), StringComparison.InvariantCultureIgnoreCase))
             return null;
 
         return relative;
@@ -405,7 +405,7 @@ internal sealed partial class AzureShareFileSystemProvider :
 
     public override string GetParentNodeID(string nodeID)
     {
-        if (IsRootNode(nodeID))
+        if (IsRootNodeID(nodeID))
             return null;
 
         if (IsShareID(nodeID))
@@ -475,7 +475,7 @@ internal sealed partial class AzureShareFileSystemProvider :
             node.Path = path.Value;
         }
 
-        if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+        if (properties.HasFlag(FileSystemNodeProperties.Type))
         {
             node.NodeType = FileSystemNodeType.Container;
         }
@@ -531,15 +531,15 @@ internal sealed partial class AzureShareFileSystemProvider :
 
         if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
         {
-            node.FileTypeSmallImage = localImages.GetImageAssociatedWithFileExtension(LocalFileImageType.SmallImage, PathEx.GetExtensionNoChecks(stringPath.Value));
+            node.FileTypeSmallImage = localImages.GetImageAssociatedWithFileExtension(LocalFileImageType.SmallIcon, PathEx.GetExtensionNoChecks(stringPath.Value));
         }
 
         if (properties.HasFlag(FileSystemNodeProperties.FileTypeLargeImage))
         {
-            node.FileTypeLargeImage = localImages.GetImageAssociatedWithFileExtension(LocalFileImageType.LargeImage, PathEx.GetExtensionNoChecks(stringPath.Value));
+            node.FileTypeLargeImage = localImages.GetImageAssociatedWithFileExtension(LocalFileImageType.LargeIcon, PathEx.GetExtensionNoChecks(stringPath.Value));
         }
 
-        if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+        if (properties.HasFlag(FileSystemNodeProperties.Type))
         {
             node.NodeType = FileSystemNodeType.File;
         }
@@ -604,7 +604,7 @@ internal sealed partial class AzureShareFileSystemProvider :
             node.Path = path.Value;
         }
 
-        if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+        if (properties.HasFlag(FileSystemNodeProperties.Type))
         {
             node.NodeType = FileSystemNodeType.Container;
         }
@@ -628,7 +628,7 @@ internal sealed partial class AzureShareFileSystemProvider :
         {
             if (smallFolderImage is null)
             {
-                smallFolderImage = localImages.GetDirectoryImage(DirectoryImageType.Closed, null);
+                smallFolderImage = localImages.GetDirectoryImage(DirectoryImageType.SmallIconClosed, null);
             }
 
             node.FileTypeSmallImage = smallFolderImage;
@@ -638,7 +638,7 @@ internal sealed partial class AzureShareFileSystemProvider :
         {
             if (largeFolderImage is null)
             {
-                largeFolderImage = localImages.GetDirectoryImage(DirectoryImageType.Closed256px, null);
+                largeFolderImage = localImages.GetDirectoryImage(DirectoryImageType.LargeIconClosed, null);
             }
 
             node.FileTypeLargeImage = largeFolderImage;
@@ -663,7 +663,7 @@ internal sealed partial class AzureShareFileSystemProvider :
         var client = AquireClient();
         try
         {
-            if (IsRootNode(nodeID))
+            if (IsRootNodeID(nodeID))
             {
                 return (IAzureShareFileSystemNode)RootNode;
             }
@@ -696,7 +696,7 @@ internal sealed partial class AzureShareFileSystemProvider :
     {
         try
         {
-            if (IsRootNode(nodeID))
+            if (IsRootNodeID(nodeID))
                 return true;
 
             nodeID = NormalizeID(nodeID);
@@ -756,7 +756,7 @@ internal sealed partial class AzureShareFileSystemProvider :
         var client = AquireClient();
         try
         {
-            if (IsRootNode(nodeID))
+            if (IsRootNodeID(nodeID))
                 return client.BaseUri.ToString();
 
             string fileUri = ExtractFileID(nodeID);

@@ -235,7 +235,7 @@ sealed class AzureConnectionService : IAzureConnectionService, IConnectionServic
         var provider = (IFileSystemProvider)m_AzureFileSystemService.Value.GetBlobsProvider(project);
 
         provider.GetChildNodes(provider.RootNodeID, FileSystemChildNodeRetrievalOptions.Default,
-            FileSystemNodeProperties.DisplayName).FirstOrDefault();
+            FileSystemNodeProperties.Name).FirstOrDefault();
     }
 
     [Import]

@@ -123,7 +123,7 @@ static partial class FileSystemNodeExtensions
                     var existingChildIDs = new HashSet<string>(
                         itemProvider.GetChildNodeIDs(
                             currentProbeNode.Parent.ID,
-                            new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.Default }),
+                            new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly }),
                         idComparer);
 
                     foreach (var childProbeNode in currentProbeNode.Parent.Children)

@@ -18,7 +18,7 @@ sealed class TableEntityKey : ITableEntityID
         "RowKey"
     };
 
-    string[] ITableEntityID.KeyNames => DefaultKeyNames;
+    System.Collections.Generic.IEnumerable<string> ITableEntityID.KeyNames => DefaultKeyNames;
 
     internal string GetRowKey() => m_RowKey;
 
@@ -34,7 +34,7 @@ sealed class TableEntityKey : ITableEntityID
         {
             var property = new TableEntityProperty();
             property.SetName("PartitionKey");
-            property.SetValue(GetRowKey());
+            property.SetValue(GetPartitionKey());
             property.SetType(TableEntityPropertyType.String);
             return property;
         }
@@ -43,7 +43,7 @@ sealed class TableEntityKey : ITableEntityID
         {
             var property = new TableEntityProperty();
             property.SetName("RowKey");
-            property.SetValue(GetPartitionKey());
+            property.SetValue(GetRowKey());
             property.SetType(TableEntityPropertyType.String);
             return property;
         }
@@ -57,9 +57,9 @@ sealed class TableEntityKey : ITableEntityID
             throw new ArgumentException($"The value must must be of {typeof(string)} type.", nameof(value));
 
         if ("PartitionKey".Equals(name, StringComparison.Ordinal))
-            SetRowKey((string)value);
-        else if ("RowKey".Equals(name, StringComparison.Ordinal))
             SetPartitionKey((string)value);
+        else if ("RowKey".Equals(name, StringComparison.Ordinal))
+            SetRowKey((string)value);
         else
             throw new ArgumentException("The AzureTableEntityID does not contain an entity with the specified name.", nameof(name));
     }

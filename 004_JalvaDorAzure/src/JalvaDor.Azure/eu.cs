@@ -72,7 +72,7 @@ internal sealed class AzureFilePropertySavingProvider : IFilePropertySavingProvi
             }
             else if (changeType == StringLookup.GetString(988784898))
             {
-                if (fileSystemProvider.GetNodeByID(node.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.Folder)
+                if (fileSystemProvider.GetNodeByID(node.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.Container)
                     throw new Exception();
 
                 var container = fileSystemProvider.GetContainerReference(node.FileNodeID);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using JalvaDor.Contracts.Tables.Provider;
 using Microsoft.WindowsAzure.Storage.Table;
+using ITableEntity = JalvaDor.Contracts.Tables.Provider.ITableEntity;
 
 sealed class TableEntity :
   ITableEntity
@@ -30,7 +31,7 @@ sealed class TableEntity :
     this.SetTimestamp(dte.Timestamp.DateTime);
 
     this.properties = new PropertyCollection(
-      from p in dte.Properties select (ITableEntityProperty)new TableEntityProperty(p.Key, p),
+      from p in dte.Properties select (ITableEntityProperty)new TableEntityProperty(p),
       PropertyCreator,
       StringComparer.Ordinal
     );

@@ -59,8 +59,8 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
             return FileSystemNodeType.Container;
         }
         if (IsBlobID(parentID))
-            return FileSystemNodeType.Default;
-        return FileSystemNodeType.Directory | FileSystemNodeType.File;
+            return FileSystemNodeType.None;
+        return FileSystemNodeType.Container | FileSystemNodeType.File;
     }
 
     public override string GetChildFileTerm(string parentNodeID, TermCompositionFlags flags = 0)
@@ -166,9 +166,9 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
 
     #region IFileSystemProvider
 
-    protected override string RootPath
+    protected override string RootPath()
     {
-        get { return RootNodeID; }
+        return RootNodeID;
     }
 
     protected override Uri BasePath
@@ -219,7 +219,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
 
         var d = new Lazy<IEnumerable<CloudBlobContainer>>(() => client.ListContainers());
 
-        if (options.NodeTypeFilter == FileSystemNodeType.Default || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Container))
+        if (options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Container))
         {
             result = result.Concat(
                 from c in d.Value
@@ -230,7 +230,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
                     dataProperties));
         }
 
-        if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.Deep)
+        if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.AllChildren)
         {
             result = result.Concat(
                 from c in d.Value
@@ -331,15 +331,15 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
 
         IEnumerable<IAzureBlobFileSystemNode> result = null;
 
-        bool flat = options.RetrievalMode == FileSystemChildNodeRetrievalMode.Deep
-                    || options.RetrievalMode == FileSystemChildNodeRetrievalMode.Shallow;
+        bool flat = options.RetrievalMode == FileSystemChildNodeRetrievalMode.AllChildren
+                    || options.RetrievalMode == FileSystemChildNodeRetrievalMode.FlatListing;
 
         var blobItems = client.ListBlobs(
             Uri.UnescapeDataString(baseUriPrefixPath),
             flat
             );
 
-        if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.Deep)
+        if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.AllChildren)
         {
             // "Flatten Blob Items" retrieval.
             result = WrapBlobItems(client, parentDirPath, blobItems, options)
@@ -602,7 +602,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
             node.Path = path.Value;
         }
 
-        if ((properties & NodeProperties.NodeType) != 0)
+        if ((properties & NodeProperties.Type) != 0)
         {
             node.NodeType = FileSystemNodeType.Container;
         }
@@ -657,24 +657,24 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
         // Include attributes before NodeType determination below...
         if (((properties & NodeProperties.Attributes) != 0) && IsFolderPath(uri))
         {
-            node.Attributes |= FileSystemNodeAttributes.FolderPlaceholder;
+            node.Attributes |= FileSystemNodeAttributes.VirtualDirectoryFile;
         }
 
         if ((properties & NodeProperties.FileTypeSmallImage) != 0)
         {
             node.FileTypeSmallImage = imagesService.GetImageAssociatedWithFileExtension(
-                LocalFileImageType.Small,
+                LocalFileImageType.SmallIcon,
                 PathEx.GetExtensionNoChecks(path.Value));
         }
 
         if ((properties & NodeProperties.FileTypeLargeImage) != 0)
         {
             node.FileTypeLargeImage = imagesService.GetImageAssociatedWithFileExtension(
-                LocalFileImageType.Large,
+                LocalFileImageType.LargeIcon,
                 PathEx.GetExtensionNoChecks(path.Value));
         }
 
-        if ((properties & NodeProperties.NodeType) != 0)
+        if ((properties & NodeProperties.Type) != 0)
         {
             node.NodeType = FileSystemNodeType.File;
         }
@@ -764,9 +764,9 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
             node.Path = path.Value;
         }
 
-        if ((properties & NodeProperties.NodeType) != 0)
+        if ((properties & NodeProperties.Type) != 0)
         {
-            node.NodeType = FileSystemNodeType.Directory;
+            node.NodeType = FileSystemNodeType.Container;
         }
 
         if ((properties & NodeProperties.Name) != 0)
@@ -783,20 +783,20 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
         {
             if (!IsContainerID(nodeId))
             {
-                node.Attributes = FileSystemNodeAttributes.VirtualFolder;
+                node.Attributes = FileSystemNodeAttributes.VirtualDirectory;
             }
         }
 
         if ((properties & NodeProperties.FileTypeSmallImage) != 0)
         {
             if (this.smallDirectoryImage == null)
-                this.smallDirectoryImage = imagesService.GetDirectoryImage(DirectoryImageType.SmallClosed, null);
+                this.smallDirectoryImage = imagesService.GetDirectoryImage(DirectoryImageType.SmallIconClosed, null);
             node.FileTypeSmallImage = this.smallDirectoryImage;
         }
         if ((properties & NodeProperties.FileTypeLargeImage) != 0)
         {
             if (this.largeDirectoryImage == null)
-                this.largeDirectoryImage = (object)imagesService.GetDirectoryImage(DirectoryImageType.LargeClosed, null);
+                this.largeDirectoryImage = (object)imagesService.GetDirectoryImage(DirectoryImageType.LargeIconClosed, null);
             node.FileTypeLargeImage = this.largeDirectoryImage;
         }
 
@@ -905,7 +905,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
         var client = AquireClient();
         try
         {
-            if (type == FileSystemNodeType.Default)
+            if (type == FileSystemNodeType.None)
             {
                 throw new ArgumentException(Resources.Message_NodeTepIsNotSet);
             }
@@ -1000,7 +1000,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
 
             path = firstSegment + segmentedPath.Substring(index, segmentedPath.Length - index);
 
-            return GetNodeIDFromPath(path, IsBlobID(id) ? FileSystemNodeType.File : FileSystemNodeType.Directory);
+            return GetNodeIDFromPath(path, IsBlobID(id) ? FileSystemNodeType.File : FileSystemNodeType.Container);
         }
     }
 

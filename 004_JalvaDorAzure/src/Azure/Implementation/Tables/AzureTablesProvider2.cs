@@ -91,7 +91,7 @@ internal sealed class AzureTablesProvider2 : IAzureTablesProvider
 
 	CloudTableClient CreateClient()
 	{
-		var client = CloudStorageAccount.Parse( this.Project.GetProperty( Properties.Settings.Default.AzureStorageConnectionStringPropertyName ) ).CreateCloudTableClient();
+		var client = CloudStorageAccount.Parse( this.Project.GetProperty( StringLookup.GetString( 988786515 ) ) ).CreateCloudTableClient();
 
 		client.DefaultRequestOptions.RetryPolicy = new NoRetry();
 		client.DefaultRequestOptions.ServerTimeout = TimeSpan.FromSeconds( 30 );
@@ -129,7 +129,7 @@ internal sealed class AzureTablesProvider2 : IAzureTablesProvider
 		var client = GetClient();
 
 		CloudTable table = client.GetTableReference( ns );
-		TableQuery<DynamicTableEntity> query = new TableQuery<DynamicTableEntity>().Take( 1 + MaxQueryCount );
+		TableQuery<DynamicTableEntity> query = new TableQuery<DynamicTableEntity>().Where( filter ).Take( 1 + MaxQueryCount );
 		var entities = table.ExecuteQuery(
 			query,
 			null, null

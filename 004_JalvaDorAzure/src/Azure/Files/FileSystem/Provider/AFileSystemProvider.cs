@@ -50,6 +50,14 @@ abstract partial class AbstractFileSystemProvider : IFileSystemProvider, IFileSy
 	/* Computed Properties */
 
 	public virtual string RootNodeID { get { return GetRootNode().ID; } }
+	public string GetRootNodeID() { return RootNodeID; }
+
+	protected abstract IFileSystemNode RootNode { get; }
+	protected IFileSystemNode GetRootNode() { return RootNode; }
+
+	// The service's base address (blob or file endpoint) that node IDs begin with.
+	protected abstract Uri BasePath { get; }
+	protected virtual string PathSeparator { get { return RootPath(); } }
 	protected virtual bool IsRootNodeID( string id )
 	{
 		return String.Equals( id, RootNodeID, StringComparison.Ordinal );

@@ -62,7 +62,7 @@ internal abstract class FileSystemNodeProviderBase : AbstractFileSystemProvider
     /// <returns>An asynchronous sequence of child node names.</returns>
     public virtual IAsyncEnumerable<string> GetChildNodeNamesAsync(string? fileSystemNodeID, FileSystemChildNodeRetrievalOptions options, CancellationToken cancellationToken)
     {
-        return GetChildNodesAsync(fileSystemNodeID, options, FileSystemNodeProperties.FileSystemNodeName, cancellationToken)
+        return GetChildNodesAsync(fileSystemNodeID, options, FileSystemNodeProperties.Name, cancellationToken)
             .Select(node => node.Name!);
     }
 }

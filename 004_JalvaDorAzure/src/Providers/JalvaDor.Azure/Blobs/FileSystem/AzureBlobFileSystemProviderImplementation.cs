@@ -26,11 +26,11 @@ internal sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemPr
 
         bool provideDirectories;
         if (options.NodeTypeFilter != default)
-            provideDirectories = (options.NodeTypeFilter & FileSystemNodeType.Directory) != 0;
+            provideDirectories = (options.NodeTypeFilter & FileSystemNodeType.Container) != 0;
         else // Default file system node type filter behavior.
             provideDirectories = true;
 
-        bool includeHidden = (options.Flags & FileSystemChildNodeRetrievalFlags.IncludeHidden) != 0;
+        bool includeHidden = (options.Flags & FileSystemChildNodeRetrievalFlags.Hidden) != 0;
 
         foreach (IListBlobItem item in items)
         {
@@ -106,7 +106,7 @@ internal sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemPr
             if (options.NodeTypeFilter == default || (options.NodeTypeFilter & FileSystemNodeType.File) != 0)
             {
                 string blobPath = ToNodePathFromUri(blob.Uri.AbsoluteUri, true);
-                if ((options.Flags & FileSystemChildNodeRetrievalFlags.IncludeHidden) == 0 && IsFolderPath(blobPath))
+                if ((options.Flags & FileSystemChildNodeRetrievalFlags.Hidden) == 0 && IsFolderPath(blobPath))
                     yield break;
 
                 yield return BuildBlobNode(client, StringLookup.GetString(988785747) + blobPath, blob, nodeProperties, blobNodeProperties);
@@ -115,7 +115,7 @@ internal sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemPr
         else if (item is CloudBlobDirectory directory)
         {
             // Enumerate a directory itself.
-            if (options.NodeTypeFilter == default || (options.NodeTypeFilter & FileSystemNodeType.Directory) != 0)
+            if (options.NodeTypeFilter == default || (options.NodeTypeFilter & FileSystemNodeType.Container) != 0)
             {
                 yield return BuildDirectoryNode(
                     client,
@@ -124,7 +124,7 @@ internal sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemPr
                     blobNodeProperties);
             }
 
-            if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.Recursive)
+            if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.AllChildren)
                 yield break;
 
             var query = directory

@@ -97,7 +97,7 @@ sealed class FilePropertySavingProvider : IFilePropertySavingProvider
 				//
 				case AzureFilePropertyChangeKind.QU_QuotaGb:
 					{
-						if (provider.GetNodeByID(entry.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.Share)
+						if (provider.GetNodeByID(entry.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.Container)
 							throw new Exception();
 
 						if (!Int32.TryParse(((string)entry.NewValue).Trim(), out var val))

@@ -1,0 +1,126 @@
+// Missing from the first commit: the string table behind StringLookup.GetString(id) calls in JalvaDor.Azure,
+// keyed as the calls are; each text inferred from its call site (connection-string keywords, node-ID prefixes,
+// terms, messages, formats).
+using System.Collections.Generic;
+
+static class StringLookup
+{
+    static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
+    {
+        // project properties and connection strings
+        { 988786515, "ConnectionString" },
+        { 988785085, "CdnEndpoint" },
+        { 988785565, "CloudProviderID" },
+        { 988785547, "Azure" },
+        { 988784366, "Azure" },
+        { 988782866, "Microsoft Azure Storage" },
+        { 988785067, "UseDevelopmentStorage" },
+        { 988785103, "true" },
+        { 988785140, "BlobEndpoint" },
+        { 988785121, "http://127.0.0.1:10000/devstoreaccount1" },
+        { 988784691, "AccountName" },
+        { 988784673, "AccountKey" },
+        { 988784720, "DefaultEndpointsProtocol" },
+        { 988784753, "https" },
+        { 988785450, "http" },
+        { 988784741, "The connection string is not valid: '=' expected after a keyword." },
+        { 988784820, "The connection string is not valid: the keyword '{0}' is repeated." },
+        { 988784863, "The connection string is not valid: it is empty or ends with ';'." },
+        { 988784870, "=" },
+        { 988784878, "UseDevelopmentStorage=true" },
+        { 988785421, "DefaultEndpointsProtocol={0}" },
+        { 988785503, "AccountName={0}" },
+        { 988785481, "AccountKey={0}" },
+        { 988785508, "BlobEndpoint={0}" },
+        { 988786345, "://" },
+        { 988786399, "http://" },
+        { 988785616, "The CDN endpoint must start with http:// or https://." },
+        { 988785641, "The CDN endpoint must not contain a path." },
+        { 988785184, "The CDN endpoint must not contain a query." },
+        { 988785263, "The CDN endpoint is not a valid address." },
+        { 988785365, "The connection is not an Azure Storage connection." },
+
+        // services, paths and node IDs
+        { 988785809, "Blobs" },
+        { 988786369, "Files" },
+        { 988783195, "Queues" },
+        { 988790136, "Tables" },
+        { 988789914, "{0}|{1}" },
+        { 988785764, "/" },
+        { 988785896, "\\" },
+        { 988790558, "C:\\" },
+        { 988789968, "~" },
+        { 988789954, "$" },
+        { 988790003, "%" },
+        { 988789989, "*" },
+        { 988790551, "?" },
+        { 988785710, "dir:" },
+        { 988785747, "blob:" },
+        { 988784549, "share:" },
+        { 988784552, "file:" },
+        { 988784604, "shares:" },
+        { 988784586, "File Shares" },
+        { 988784610, "File Share" },
+        { 988784637, "File" },
+        { 988785845, "Directory" },
+        { 988785829, "Directories" },
+        { 988784150, "share" },
+        { 988784154, "Only file shares can be created at the top level." },
+        { 988786448, "The name must not contain '/' or '\\'." },
+        { 988785939, "application/octet-stream" },
+        { 988790769, "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789-._~" },
+        { 988790328, "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789$-_.+!*'()," },
+        { 988790368, "/:" },
+        { 988790423, "{0:X2}" },
+
+        // public links
+        { 988784988, "{0}" },
+        { 988785006, "" },
+        { 988785035, "{0}?{1}" },
+
+        // file operations
+        { 988786121, "Azure.ContainerPermissions.Query" },
+        { 988786157, "Azure.BlockSizeMB" },
+        { 988786132, "Azure.ContainerPermissions" },
+        { 988784515, "Azure.SharePermissions.Query" },
+        { 988784490, "Azure.SharePermissions" },
+        { 988785922, "The server-side copy did not succeed." },
+        { 988785984, "The block size must be positive." },
+        { 988784459, "The range size must be positive." },
+        { 988786031, "stream" },
+        { 988786068, "The length must not be negative." },
+
+        // properties saving
+        { 988786421, "changes" },
+        { 988786407, "ContentType" },
+        { 988784917, "CacheControl" },
+        { 988784898, "PublicAccess" },
+        { 988784934, "Cors" },
+        { 988784939, "Metadata" },
+        { 988784281, "Unknown property change." },
+
+        // tables
+        { 988782693, "The table name must not be empty." },
+        { 988782723, "The table name must be from 3 to 63 characters long." },
+        { 988782812, "The table name must not start with a digit." },
+        { 988783380, "The table name may contain only letters and digits." },
+        { 988783454, "The key must not be empty." },
+        { 988783484, "The key must not contain '/', '\\', '#', '?' or control characters." },
+        { 988783527, "The property name must not be empty." },
+        { 988783554, "The property name must start with a letter or '_'." },
+        { 988783124, "The property name may contain only letters, digits and '_'." },
+        { 988782860, "The property name must not be empty." },
+        { 988782888, "name" },
+        { 988783078, "(binary data)" },
+        { 988782623, "The property type is not supported." },
+
+        // queues
+        { 988783666, "p" },
+        { 988783655, "The queue name must not be empty." },
+        { 988783685, "The queue name must be from 3 to 63 characters long." },
+        { 988783769, "The queue name must not start or end with '-'." },
+        { 988783824, "The queue name may contain only lowercase letters, digits and '-'." },
+    };
+
+    public static string GetString(int id) => Texts[id];
+}
