@@ -20,7 +20,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 {
 	[Import]
 	private ISpeedMeasurementService speedMeasurementService;
-	[Import(AllowDefault = true)]
+	[Import]
 	private IBackgroundOperationsService backgroundOperationService;
 	[Import]
 	private IFileOperationsService fileOperationsService;
@@ -324,7 +324,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		var stopEventArgs = new FileBulkOperationStopEventArgs { Reason = FileBulkOperationStopReason.Completed };
 		bool isCopyOrMove = bulkParameters.OperationType == FileBulkOperationType.Copy || bulkParameters.OperationType == FileBulkOperationType.Move;
 
-		backgroundOperationService?.RegisterOperation(this);
+		backgroundOperationService.RegisterOperation(this);
 		try
 		{
 			IFileSystemProvider sourceProvider = fileSystemProviderService.GetProvider(bulkParameters.SourceProject, bulkParameters.SourceServiceName);
@@ -408,7 +408,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		}
 		finally
 		{
-			backgroundOperationService?.UnregisterOperation(this);
+			backgroundOperationService.UnregisterOperation(this);
 		}
 
 		stopEventArgs.CompletedOperations = processedOperations.ToArray();

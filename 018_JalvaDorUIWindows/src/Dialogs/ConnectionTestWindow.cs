@@ -92,7 +92,7 @@ internal sealed class ConnectionTestWindow : Window, IComponentConnector
 		}
 		SetResult(new CloudConnectionTestingResult
 		{
-			StopReason = CloudConnectionTestingStopReason.Canceled
+			StopReason = CloudConnectionTestingStopReason.Cancel
 		});
 	}
 
@@ -158,7 +158,7 @@ internal sealed class ConnectionTestWindow : Window, IComponentConnector
 				Monitor.Enter(obj, ref lockTaken);
 				SetResult(new CloudConnectionTestingResult
 				{
-					StopReason = CloudConnectionTestingStopReason.None
+					StopReason = CloudConnectionTestingStopReason.Success
 				});
 			}
 			finally
@@ -183,7 +183,7 @@ internal sealed class ConnectionTestWindow : Window, IComponentConnector
 				SetResult(new CloudConnectionTestingResult
 				{
 					Message = ex.Message,
-					StopReason = CloudConnectionTestingStopReason.ThrewError
+					StopReason = CloudConnectionTestingStopReason.Failure
 				});
 			}
 			finally

@@ -10,7 +10,7 @@ namespace Dialogs
 		public ConfirmationDialog()
 		{
 			this.InitializeComponent();
-			this.Icon.Source = MessageIconProvider.GetImage(MessageBoxUIImage.Warning);
+			this.Icon.Source = MessageBoxImages.GetImage(MessageBoxUIImage.Warning);
 			this.Loaded += this.HandleLoaded;
 			this.Unloaded += this.HandleUnloaded;
 		}

@@ -29,7 +29,6 @@ internal static class ResourceStrings
         { 1711088052, "F4" },
         { 1711094454, "Online Help" },
         { 1711094598, "F1" },
-        { 1711094609, "About JalvaDor" },
         { 1711094650, "Check for Updates" },
         { 1711094533, "https://www.jalvador.com/help" },
         { 1711098229, "New Connection..." },
@@ -102,7 +101,7 @@ internal static class ResourceStrings
         { 1711093134, "Version " },
 
         // opening files with their programs (FileOpenHelper)
-        { 1711099612, @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" },
+        { 1711099612, @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\" },
         { 1711099539, @"\UserChoice" },
         { 1711099557, "Progid" },
         { 1711099568, @"\shell\open\command" },

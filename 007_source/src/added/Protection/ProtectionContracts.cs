@@ -16,6 +16,7 @@ namespace JalvaDor.Contracts.Protection
     {
         bool ShowCreateOrEditPasswordUI(PasswordCreateParameters parameters);
         bool ShowProvidePasswordUI(PasswordProvideParameters parameters);
+        bool ComparePasswords(SecureString first, SecureString second);
     }
 
     public interface IPasswordStrengthMeasurementService

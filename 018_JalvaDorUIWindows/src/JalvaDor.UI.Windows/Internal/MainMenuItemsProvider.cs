@@ -22,7 +22,7 @@ namespace App.Shell
 		#region Private Default Payload
 
 		[Import]
-		private ISoftwareUpdateUIService _softwareUpdateUIService;
+		private ISoftwareUpdateUiService _softwareUpdateUIService;
 
 		[Import]
 		private IComponentCompositionService _componentCompositionService;
@@ -55,12 +55,6 @@ namespace App.Shell
 			};
 			onlineHelpCommand.Executed += OnOnlineHelpExecuted;
 
-			MenuItemCommand aboutCommand = new MenuItemCommand
-			{
-				Text = ResourceStrings.GetString(1711094609)
-			};
-			aboutCommand.Executed += OnAboutExecuted;
-
 			MenuItemCommand checkForUpdatesCommand = new MenuItemCommand
 			{
 				Text = ResourceStrings.GetString(1711094650)
@@ -70,7 +64,7 @@ namespace App.Shell
 			MenuItemGroup helpGrouping = new MenuItemGroup
 			{
 				Priority = 0,
-				ItemCommands = new MenuItemCommand[] { onlineHelpCommand, checkForUpdatesCommand, aboutCommand }
+				ItemCommands = new MenuItemCommand[] { onlineHelpCommand, checkForUpdatesCommand }
 			};
 
 			mainMenuService.AddMenuItemGroup(StandardMainMenuPartIDs.Help, helpGrouping);
@@ -79,12 +73,6 @@ namespace App.Shell
 		private void OnOnlineHelpExecuted(object sender, MenuItemCommandExecutedEventArgs e)
 		{
 			_shellServiceCell.Value.OpenUri(ResourceStrings.GetString(1711094533));
-		}
-
-		private void OnAboutExecuted(object sender, MenuItemCommandExecutedEventArgs e)
-		{
-			CompositionBrowser aboutDialog = new CompositionBrowser(_componentCompositionService);
-			aboutDialog.Open();
 		}
 
 		private void OnCheckForUpdatesExecuted(object sender, MenuItemCommandExecutedEventArgs e)

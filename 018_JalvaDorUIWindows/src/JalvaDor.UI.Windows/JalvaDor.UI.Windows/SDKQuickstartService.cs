@@ -61,6 +61,7 @@ namespace App.Shell
 			PopulateAllMainMenus();
 
 			application = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+			MergeResourceDictionaries(application);
 
 			// expose the composition service through the application properties
 			application.Properties[ResourceStrings.GetString(1711088266)] = compositionService;

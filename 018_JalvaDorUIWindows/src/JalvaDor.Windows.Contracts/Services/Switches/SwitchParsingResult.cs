@@ -15,7 +15,7 @@ internal sealed class SyncOptions
 		return _sessionIndex;
 	}
 
-	public void SetEnabled(Guid? value)
+	public void SetSyncId(Guid? value)
 	{
 		_sessionIndex = value;
 	}

@@ -16,9 +16,9 @@ using Properties = JalvaDor.UI.Windows.Properties;
 
 namespace App.Shell
 {
-    [Export(typeof(ISoftwareUpdateUIService))]
+    [Export(typeof(ISoftwareUpdateUiService))]
     [Export]
-    internal sealed class AutomaticUpdateService : ISoftwareUpdateUIService
+    internal sealed class AutomaticUpdateService : ISoftwareUpdateUiService
     {
         [Import]
         private IShellResourceLocationService resourceLocationService = null;
@@ -58,7 +58,7 @@ namespace App.Shell
         {
             if (updater.ClosingForInstall)
             {
-                messageBoxService.Show(Properties.Resources.UpdateClosingMessage, Properties.Resources.UpdateTitle, MessageBoxUIButton.Ok, MessageBoxUIImage.Information);
+                messageBoxService.Show(Properties.Resources.UpdateClosingMessage, Properties.Resources.UpdateTitle, MessageBoxUIButton.OK, MessageBoxUIImage.Information);
 
                 shellService.AcquireApplicationLifetime();
                 shutdownLifetimeAcquired = true;

@@ -508,12 +508,12 @@ namespace App.Shell
         return;
       }
 
-      RenameDialog dialog = new RenameDialog();
+      RenameDialog2 dialog = new RenameDialog2();
       compositionService.SatisfyImportsOnce(dialog);
-      RenameParameters parameters = new RenameParameters();
+      FolderDialogParameters parameters = new FolderDialogParameters {Type = FolderDialogMode.RenameFolder};
       parameters.SetOriginalName(node.Name);
       parameters.SetParentFolder(parentFolder);
-      dialog.SetParameters(parameters);
+      dialog.SetTarget(parameters);
       dialog.Owner = Application.Current.MainWindow;
       lock (syncRoot)
       {

@@ -11,7 +11,7 @@ namespace JalvaDor.UI.Windows.MessageBox
     using System.Windows.Input;
     using System.Windows.Interop;
     using System.Windows.Media.Imaging;
-    using JalvaDor.Windows.Contracts.Ui.MessageBox;
+    using JalvaDor.Windows.Contracts.UI.MessageBox;
 
     /// <summary>
     /// The actual message box window class which mimics the look and feel of the off-the-shelf MsgBox API.

@@ -1,8 +1,5 @@
 namespace App.Shell
 {
-    [System.ComponentModel.Composition.ExportAttribute(typeof(JalvaDor.Contracts.Shell.Menu.IMainMenuItemsProvider))]
-    [System.ComponentModel.Composition.ExportAttribute()]
-    [System.ComponentModel.Composition.ExportAttribute(typeof(JalvaDor.Contracts.Shell.IShellService))]
     internal sealed partial class ShellHost : JalvaDor.Contracts.Shell.IShellService, JalvaDor.Contracts.Shell.Menu.IMainMenuItemsProvider, System.IDisposable
     {
         private void OnFirstContentRendered(object sender, System.EventArgs e)
@@ -11,7 +8,7 @@ namespace App.Shell
             System.Diagnostics.Trace.TraceInformation(ResourceStrings.GetString(1711095354), ((long)(this.chassisService.ElapsedLifetime.TotalMilliseconds)));
             this.SetInitializedAndReady(true);
             this.SetWaitCursor();
-            System.EventHandler handler = this.initializedAndReadyHandler;
+            System.EventHandler handler = this.InitializedAndReady;
             if ((handler != null))
             {
                 handler(this, System.EventArgs.Empty);

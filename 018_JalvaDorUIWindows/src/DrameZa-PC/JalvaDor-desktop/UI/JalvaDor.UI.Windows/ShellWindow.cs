@@ -11,7 +11,7 @@ namespace App.Shell
         private System.Action contentRenderedAction;
         
         [System.ComponentModel.Composition.ImportAttribute()]
-        private JalvaDor.Contracts.Shell.BackgroundOperations.IBackgroundOperationUIService backgroundOperationUI;
+        private JalvaDor.Contracts.Shell.IBackgroundOperationsUIService backgroundOperationUI;
         
         private System.EventHandler<ObjectEventArgs> closeTabRequested;
         

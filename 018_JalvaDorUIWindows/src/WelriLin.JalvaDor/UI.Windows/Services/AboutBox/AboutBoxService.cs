@@ -1,10 +1,8 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 
-using JalvaDor.Contracts.AssemblyInformation;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Shell;
-using JalvaDor.Contracts.Shell.AboutBox;
 using JalvaDor.Contracts.Shell.Menu;
 
 using Properties = JalvaDor.UI.Windows.Properties;

@@ -4,6 +4,7 @@ using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Settings.UI;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Framework.Globalization;
+using Localization = JalvaDor.Framework.Globalization.Localization;
 using Dialogs;
 
 namespace App.Shell

@@ -7,6 +7,7 @@ using JalvaDor.Contracts.Data.Storage.Synchronized;
 using JalvaDor.Contracts.Shell;
 using JalvaDor.Contracts.Workspace.Sync.UI;
 using JalvaDor.Framework.Globalization;
+using Localization = JalvaDor.Framework.Globalization.Localization;
 using Dialogs;
 
 namespace App.Shell
