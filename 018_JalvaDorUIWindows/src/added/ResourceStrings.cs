@@ -52,6 +52,10 @@ internal static class ResourceStrings
         { 1711095390, "value" },
         { 1711095403, "/JalvaDor.UI.Windows;component/src/dialogs/operationstatuswindow.xaml" },
         { 1711083327, "/JalvaDor.UI.Windows;component/src/dialogs/connectiontestwindow.xaml" },
+        { 1711093797, "The operation has no name." },
+        { 1711093978, "The operation has neither a UI nor a status text." },
+        { 1711093892, "The operation has no work to do." },
+        { 1711094085, "The delays of an operation cannot be negative." },
 
         // focus (FocusManager2)
         { 1711090289, "scope" },

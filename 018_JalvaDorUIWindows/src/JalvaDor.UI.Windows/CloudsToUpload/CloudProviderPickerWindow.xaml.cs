@@ -34,7 +34,7 @@ namespace Dialogs
 
                 this._provider = value;
                 this.CloudList.ItemsSource = this._provider
-                    .GetCloudProviders()
+                    .GetProviders()
                     .Select(this.CreateCloudItem);
 
                 var firstItem = this.CloudList.Items[0];
@@ -57,7 +57,7 @@ namespace Dialogs
 
         private void Accept()
         {
-            this.Provider.SetCloudTypeId(((CloudItem)this.CloudList.SelectedItem).StorageTypeID);
+            this.Provider.SetSelectedCloudTypeID(((CloudItem)this.CloudList.SelectedItem).StorageTypeID);
             this.DialogResult = true;
         }
 

@@ -5,6 +5,9 @@ namespace JalvaDor.Contracts.Operations
 		General,
 		Load,
 		Save,
-		Delete
+		Delete,
+		Encryption,
+		Decryption,
+		Indeterminate
     }
 }

@@ -23,6 +23,7 @@ using JalvaDor.Contracts.Workspace.UI;
 using JalvaDor.UI.Windows.Cloud.CloudExplorer;
 using JalvaDor.Windows.Contracts.UI.MessageBox;
 using Dialogs;
+using CloudExplorerNodeDragEffect = JalvaDor.UI.Windows.Cloud.CloudExplorer.CloudExplorerNodeDragEffect;
 
 #pragma warning disable RCS1036, IDE0034
 
@@ -110,7 +111,7 @@ namespace App.Shell
 
     private bool IsProjectOrFolder(ICloudExplorerNode node)
     {
-      return node.Type == CloudExplorerNodeType.Project || node.Type == CloudExplorerNodeType.Folder;
+      return node.Type == CloudExplorerNodeType.Connection || node.Type == CloudExplorerNodeType.Folder;
     }
 
     private void OnNodeDragStart(object sender, CloudExplorerNodeDragStartEventArgs e) 
@@ -194,7 +195,7 @@ namespace App.Shell
         return false;
       }
 
-      if (other.Type == CloudExplorerNodeType.Project || other.Type == CloudExplorerNodeType.Folder)
+      if (other.Type == CloudExplorerNodeType.Connection || other.Type == CloudExplorerNodeType.Folder)
       {
         if (other.SolutionItem.ID.Equals(node.SolutionItem.ID))
         {
@@ -407,7 +408,7 @@ namespace App.Shell
 
     private void PopulateNodeContextMenu(ICloudExplorerNode node, CloudExplorerProvideNodeContextMenuEventArgs e)
     {
-      if (node.Type == CloudExplorerNodeType.Project)
+      if (node.Type == CloudExplorerNodeType.Connection)
       {
         if (projectPropertiesGroup == null)
         {
@@ -487,7 +488,7 @@ namespace App.Shell
       }
       else
       {
-        if (node.Type == CloudExplorerNodeType.Undefined && node.MenuItems != null)
+        if (node.Type == CloudExplorerNodeType.Other && node.MenuItems != null)
         {
           e.ContextMenuItemGroups = new[] {node.MenuItems};
         }

@@ -59,7 +59,7 @@ namespace Dialogs
 
         private void OpenJalvaDor(object sender, RoutedEventArgs e)
         {
-            SetResolution(WorkspacePasswordProvidingCancelledResolution.Unlock);
+            SetResolution(WorkspacePasswordProvidingCancelledResolution.Retry);
             DialogResult = true;
         }
 
