@@ -29,7 +29,6 @@ internal static class ResourceStrings
         { 1711088052, "F4" },
         { 1711094454, "Online Help" },
         { 1711094598, "F1" },
-        { 1711094609, "About JalvaDor" },
         { 1711094650, "Check for Updates" },
         { 1711094533, "https://www.jalvador.com/help" },
         { 1711098229, "New Connection..." },
@@ -53,6 +52,10 @@ internal static class ResourceStrings
         { 1711095390, "value" },
         { 1711095403, "/JalvaDor.UI.Windows;component/src/dialogs/operationstatuswindow.xaml" },
         { 1711083327, "/JalvaDor.UI.Windows;component/src/dialogs/connectiontestwindow.xaml" },
+        { 1711093797, "The operation has no name." },
+        { 1711093978, "The operation has neither a UI nor a status text." },
+        { 1711093892, "The operation has no work to do." },
+        { 1711094085, "The delays of an operation cannot be negative." },
 
         // focus (FocusManager2)
         { 1711090289, "scope" },
@@ -102,7 +105,7 @@ internal static class ResourceStrings
         { 1711093134, "Version " },
 
         // opening files with their programs (FileOpenHelper)
-        { 1711099612, @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" },
+        { 1711099612, @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\" },
         { 1711099539, @"\UserChoice" },
         { 1711099557, "Progid" },
         { 1711099568, @"\shell\open\command" },
