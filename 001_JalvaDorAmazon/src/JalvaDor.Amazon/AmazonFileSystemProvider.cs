@@ -60,7 +60,7 @@ internal sealed partial class AmazonFileSystemProvider :
 	{
 		ID = RootNodeID,
 		Name = RootNodeName,
-		Path = InFileSystemContext
+		Path = PathSeparator
 	};
 
 	private object ownerLock = new object();
@@ -93,24 +93,24 @@ internal sealed partial class AmazonFileSystemProvider :
 
 	public override string GetChildFileTerm(string id, TermCompositionFlags composition = TermCompositionFlags.None)
 	{
-		if (!((composition & TermCompositionFlags.PluralSingular) == TermCompositionFlags.PluralSingular))
-			return InFileSystemContext;
+		if (!((composition & TermCompositionFlags.Plural) == TermCompositionFlags.Plural))
+			return "file";
 
-		return InFileSystemContext;
+		return "files";
 	}
 
 	public override string GetChildContainerTerm(string nodeID, TermCompositionFlags composition = TermCompositionFlags.None)
 	{
-		bool plural = (composition & TermCompositionFlags.PluralSingular) == TermCompositionFlags.PluralSingular;
+		bool plural = (composition & TermCompositionFlags.Plural) == TermCompositionFlags.Plural;
 
 		//Root
 		if (RootNodeID.Equals(nodeID, StringComparison.Ordinal))
 		{
-			return plural ? RootNodeName : RootNodeName;
+			return plural ? "buckets" : "bucket";
 		}
 		else
 		{
-			return plural ? InFileSystemContext : InFileSystemContext;
+			return plural ? "folders" : "folder";
 		}
 	}
 
@@ -130,7 +130,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		}
 		else
 		{
-			if (parameters.NodeName.Contains(InFileSystemContext) || parameters.NodeName.Contains(InFileSystemContext))
+			if (parameters.NodeName.Contains(PathSeparator) || parameters.NodeName.Contains(PathSeparator))
 				return "Name can't contain file system separator.";
 
 			return null;
@@ -204,7 +204,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 	public override IEnumerable<IFileSystemNode> GetChildNodes(string id, FileSystemChildNodeRetrievalOptions options, FileSystemNodeProperties properties)
 	{
-		return ListChildNodes(id, options, properties, AmazonFileSystemNodeProperties.AmazonNone, false);
+		return ListChildNodes(id, options, properties, AmazonFileSystemNodeProperties.None, false);
 	}
 
 	public IEnumerable<IAmazonFileSystemNode> GetChildNodes(string id, FileSystemChildNodeRetrievalOptions options, FileSystemNodeProperties properties, AmazonFileSystemNodeProperties amazonProperties, bool explodeVersions)
@@ -255,7 +255,7 @@ internal sealed partial class AmazonFileSystemProvider :
 			result = result.Concat(from bucket in buckets select BuildBucketNode(client, "/" + bucket.BucketName, properties, amazonProperties));
 
 		//Deep.
-		if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.Deep)
+		if (options.RetrievalMode == FileSystemChildNodeRetrievalMode.AllChildren)
 			result = result.Concat(buckets.SelectMany(bucket => EnumerateChildNodes(client, "/" + bucket.BucketName, options, properties, amazonProperties, false)));
 
 		return result;
@@ -278,13 +278,13 @@ internal sealed partial class AmazonFileSystemProvider :
 		bucketName = trimmedPath.Substring(0, location);
 		bucketPath = trimmedPath.Substring(location + 1, trimmedPath.Length - location - 1);
 
-		if (path.EndsWith(InFileSystemContext))
-			bucketPath += InFileSystemContext;
+		if (path.EndsWith(PathSeparator))
+			bucketPath += PathSeparator;
 	}
 
 	private static bool IsDirectoryPath(string path)
 	{
-		if (path.EndsWith(InFileSystemContext, StringComparison.Ordinal))
+		if (path.EndsWith(PathSeparator, StringComparison.Ordinal))
 			return true;
 
 		if (path.EndsWith("-strings", StringComparison.Ordinal))
@@ -373,7 +373,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		isDeleted = false;
 		isDeleteMarker = false;
 
-		var directoryPath = FileSystemBase.EliminatePrefix(nodeID, InFileSystemContext);
+		var directoryPath = FileSystemBase.EliminatePrefix(nodeID, DirectoryNodeIDPrefix);
 
 		if (directoryPath == null)
 			return;
@@ -437,7 +437,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		if (lastSeparator == -1)
 			return string.Format("{0}{1}", "/", bucketName);
 
-		return string.Format("{0}{1}/{2}", InFileSystemContext, bucketName, key.Substring(0, lastSeparator));
+		return string.Format("{0}{1}/{2}", DirectoryNodeIDPrefix, bucketName, key.Substring(0, lastSeparator));
 	}
 
 	#endregion
@@ -455,7 +455,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		if (properties.HasFlag(FileSystemNodeProperties.Path))
 			node.Path = parsedPath;
-		if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+		if (properties.HasFlag(FileSystemNodeProperties.Type))
 			node.NodeType = FileSystemNodeType.Container;
 		if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
 			node.FileTypeSmallImage = fileSystemUiService.BucketSmallImage;
@@ -469,9 +469,9 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		//Omitted: NodeSize, ChildNodeContainerCount, ChildNodeFileCount
 
-		bool useLocation = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.LocationInfo);
-		bool useBucketPolicy = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.Policy);
-		bool useVersionStatus = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.VersioningInfo);
+		bool useLocation = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketLocation);
+		bool useBucketPolicy = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketPolicy);
+		bool useVersionStatus = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketVersioning);
 
 		if (useLocation)
 		{
@@ -517,7 +517,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		if (properties.HasFlag(FileSystemNodeProperties.Path))
 			node.Path = parsedPath;
-		if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+		if (properties.HasFlag(FileSystemNodeProperties.Type))
 			node.NodeType = FileSystemNodeType.Container;
 		if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
 			node.FileTypeSmallImage = fileSystemUiService.BucketSmallImage;
@@ -531,9 +531,9 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		//Omitted: NodeSize, ChildNodeContainerCount, ChildNodeFileCount
 
-		bool useLocation = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.LocationInfo);
-		bool useBucketPolicy = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.Policy);
-		bool useVersionStatus = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.VersioningInfo);
+		bool useLocation = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketLocation);
+		bool useBucketPolicy = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketPolicy);
+		bool useVersionStatus = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.BucketVersioning);
 
 		if (useLocation)
 		{
@@ -597,17 +597,17 @@ internal sealed partial class AmazonFileSystemProvider :
 			if (pathParts.IsDeleted() || pathParts.IsDeleteMarkerFlag())
 				node.FileTypeSmallImage = versioningUiService.GetDeletedFileImageByExtension(PathEx.GetExtensionNoChecks(pathParts.GetKey()), true);
 			else
-				node.FileTypeSmallImage = localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Small, PathEx.GetExtensionNoChecks(pathParts.GetKey()));
+				node.FileTypeSmallImage = localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.SmallIcon, PathEx.GetExtensionNoChecks(pathParts.GetKey()));
 		}
 		if (properties.HasFlag(FileSystemNodeProperties.FileTypeLargeImage))
 		{
 			if (pathParts.IsDeleted() || pathParts.IsDeleteMarkerFlag())
 				node.FileTypeLargeImage = versioningUiService.GetDeletedFileImageByExtension(PathEx.GetExtensionNoChecks(pathParts.GetKey()), false);
 			else
-				node.FileTypeLargeImage = localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Large, PathEx.GetExtensionNoChecks(pathParts.GetKey()));
+				node.FileTypeLargeImage = localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.LargeIcon, PathEx.GetExtensionNoChecks(pathParts.GetKey()));
 		}
 
-		if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+		if (properties.HasFlag(FileSystemNodeProperties.Type))
 			node.NodeType = FileSystemNodeType.File;
 
 		if (amazonProperties.HasFlag(AmazonFileSystemNodeProperties.StorageClass))
@@ -634,7 +634,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		var wantsContentType = properties.HasFlag(FileSystemNodeProperties.ContentType);
 		var wantsEtag = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.ETag);
 		var wantsChecksum = properties.HasFlag(FileSystemNodeProperties.Checksum);
-		var wantsServerSideEncryption = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.EncryptionInfo);
+		var wantsServerSideEncryption = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.ServerSideEncryptionMethod);
 		var wantsCacheControl = properties.HasFlag(FileSystemNodeProperties.CacheControl);
 
 		if (wantsModified)
@@ -721,16 +721,16 @@ internal sealed partial class AmazonFileSystemProvider :
 		{
 			node.FileTypeSmallImage = isDeletedVersion
 				? versioningUiService.GetDeletedFileImageByExtension(PathEx.GetExtensionNoChecks(key), true)
-				: localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Small, PathEx.GetExtensionNoChecks(key));
+				: localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.SmallIcon, PathEx.GetExtensionNoChecks(key));
 		}
 		if (properties.HasFlag(FileSystemNodeProperties.FileTypeLargeImage))
 		{
 			node.FileTypeLargeImage = isDeletedVersion
 				? versioningUiService.GetDeletedFileImageByExtension(PathEx.GetExtensionNoChecks(key), false)
-				: localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Large, PathEx.GetExtensionNoChecks(key));
+				: localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.LargeIcon, PathEx.GetExtensionNoChecks(key));
 		}
 
-		if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+		if (properties.HasFlag(FileSystemNodeProperties.Type))
 			node.NodeType = FileSystemNodeType.File;
 
 		if (amazonProperties.HasFlag(AmazonFileSystemNodeProperties.StorageClass))
@@ -757,7 +757,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		var wantsContentType = properties.HasFlag(FileSystemNodeProperties.ContentType);
 		var wantsEtag = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.ETag);
 		var wantsChecksum = properties.HasFlag(FileSystemNodeProperties.Checksum);
-		var wantsServerSideEncryption = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.EncryptionInfo);
+		var wantsServerSideEncryption = amazonProperties.HasFlag(AmazonFileSystemNodeProperties.ServerSideEncryptionMethod);
 		var wantsCacheControl = properties.HasFlag(FileSystemNodeProperties.CacheControl);
 
 		if (wantsModified)
@@ -828,7 +828,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		if (properties.HasFlag(FileSystemNodeProperties.Path))
 			node.Path = directoryPath.TrimEnd('/');
 
-		if (properties.HasFlag(FileSystemNodeProperties.NodeType))
+		if (properties.HasFlag(FileSystemNodeProperties.Type))
 			node.NodeType = FileSystemNodeType.Container;
 
 		if (properties.HasFlag(FileSystemNodeProperties.Name))
@@ -842,7 +842,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		}
 
 		if (properties.HasFlag(FileSystemNodeProperties.Attributes) && !HasBucketPath(path))
-			node.Attributes = FileSystemNodeAttributes.Directory;
+			node.Attributes = FileSystemNodeAttributes.VirtualDirectory;
 
 		if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
 		{
@@ -853,7 +853,7 @@ internal sealed partial class AmazonFileSystemProvider :
 			else
 			{
 				if (directoryImageSmall == null)
-					directoryImageSmall = localImagesService.GetDirectoryImage(DirectoryImageType.Small, null);
+					directoryImageSmall = localImagesService.GetDirectoryImage(DirectoryImageType.SmallIconClosed, null);
 
 				node.FileTypeSmallImage = directoryImageSmall;
 			}
@@ -868,7 +868,7 @@ internal sealed partial class AmazonFileSystemProvider :
 			else
 			{
 				if (directoryImageLarge == null)
-					directoryImageLarge = localImagesService.GetDirectoryImage(DirectoryImageType.Large, null);
+					directoryImageLarge = localImagesService.GetDirectoryImage(DirectoryImageType.LargeIconClosed, null);
 
 				node.FileTypeLargeImage = directoryImageLarge;
 			}
@@ -883,7 +883,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 	public override IFileSystemNode GetNodeByID(string nodeID, FileSystemNodeProperties properties)
 	{
-		return GetNodeByID(nodeID, properties, AmazonFileSystemNodeProperties.AmazonNone);
+		return GetNodeByID(nodeID, properties, AmazonFileSystemNodeProperties.None);
 	}
 
 	public IAmazonFileSystemNode GetNodeByID(string nodeID, FileSystemNodeProperties properties, AmazonFileSystemNodeProperties amazonProperties)
@@ -1000,8 +1000,8 @@ internal sealed partial class AmazonFileSystemProvider :
 				//Use a list query: any key under the directory prefix means the directory exists.
 				SplitBucketAndKey(directoryPath, out string bucketName, out string directoryKey);
 
-				if (directoryKey != null && !directoryKey.EndsWith(InFileSystemContext))
-					directoryKey += InFileSystemContext;
+				if (directoryKey != null && !directoryKey.EndsWith(PathSeparator))
+					directoryKey += PathSeparator;
 
 				var request = new ListObjectsRequest()
 				{
@@ -1041,7 +1041,7 @@ internal sealed partial class AmazonFileSystemProvider :
 			throw new ArgumentException("Either file or container must be specified.");
 
 		//Root.
-		if (path == InFileSystemContext)
+		if (path == PathSeparator)
 		{
 			if (type != FileSystemNodeType.Container)
 				throw new Exception();
@@ -1055,7 +1055,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		if (path.Trim(' ', '\\', '/').Count(x => x == '/') == 0)
 			return '/' + path;
 
-		return InFileSystemContext + path;
+		return DirectoryNodeIDPrefix + path;
 	}
 
 	private string ValidateBucketName(string bucketName)
@@ -1097,7 +1097,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		var info = GetObjectName(nodeID);
 
-		if (info.IsDeleteMarker == true && info.Type == AmazonFileSystemObjectType.VersionSpecificObject)
+		if (info.IsDeleteMarker == true && info.Type == AmazonFileSystemObjectType.File)
 			return false;
 
 		return true;
@@ -1145,16 +1145,16 @@ internal sealed partial class AmazonFileSystemProvider :
 			if (objectPath == null)
 			{
 				objectPath = GetDirectoryPath(path);
-				result.Type = AmazonFileSystemObjectType.BucketDirectory;
+				result.Type = AmazonFileSystemObjectType.Directory;
 			}
 			else
 			{
-				result.Type = AmazonFileSystemObjectType.BucketFolder;
+				result.Type = AmazonFileSystemObjectType.Bucket;
 			}
 		}
 		else
 		{
-			result.Type = AmazonFileSystemObjectType.VersionSpecificObject;
+			result.Type = AmazonFileSystemObjectType.File;
 		}
 
 		string bucketName, key;
@@ -1163,7 +1163,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		result.BucketName = bucketName;
 		result.Key = key;
 
-		if (result.Type == AmazonFileSystemObjectType.VersionSpecificObject)
+		if (result.Type == AmazonFileSystemObjectType.File)
 		{
 			//Analyze.
 			var nodeInfo = ParseNodePath(path);
@@ -1173,14 +1173,14 @@ internal sealed partial class AmazonFileSystemProvider :
 			result.IsDeleteMarker = nodeInfo.IsDeleteMarkerFlag();
 			result.IsLatestVersion = nodeInfo.IsLatestVersion();
 		}
-		else if (result.Type == AmazonFileSystemObjectType.BucketDirectory)
+		else if (result.Type == AmazonFileSystemObjectType.Directory)
 		{
 			ParseDirectoryFlags(path, out objectPath, out bool isDeleted, out bool isDeleteMarker);
 			result.IsDeleted = isDeleted;
 			result.IsDeleteMarker = isDeleteMarker;
 
-			if (!result.Key.EndsWith(InFileSystemContext))
-				result.Key += InFileSystemContext;
+			if (!result.Key.EndsWith(PathSeparator))
+				result.Key += PathSeparator;
 		}
 
 		return result;
@@ -1206,7 +1206,7 @@ internal sealed partial class AmazonFileSystemProvider :
 		{
 			Length = streamLengthHint.Value,
 			ReadSizeInBytes = 512 * 1024,
-			ReadToStreamCallback = async delegate (long start, int sizeInBytes, Stream dest)
+			ReadToStreamCallback = async delegate (Stream dest, long start, int sizeInBytes, CancellationToken readCt)
 			{
 				var name = GetObjectName(parameters.FileNodeID);
 
@@ -1222,7 +1222,7 @@ internal sealed partial class AmazonFileSystemProvider :
 
 				await RetriableAction.DoAsync(async delegate
 				{
-					using (var result = await s3Client.GetObjectAsync(request, ct).ConfigureAwait(false))
+					using (var result = await AquireClient().GetObjectAsync(request, ct).ConfigureAwait(false))
 					using (var st = result.ResponseStream)
 					{
 						int offset = 0;
@@ -1278,7 +1278,7 @@ internal sealed partial class AmazonFileSystemProvider :
 				Key = name.Key
 			};
 
-			return await s3Client.GetObjectMetadataAsync(metadataRequest, ct);
+			return await AquireClient().GetObjectMetadataAsync(metadataRequest, ct);
 		}, retryPolicy, ct).ConfigureAwait(false);
 
 		return response;
@@ -1335,23 +1335,23 @@ internal sealed partial class AmazonFileSystemProvider :
 
 		ParseDirectoryFlags(nodeID, out string directoryPath, out bool isDeleted, out bool isDeleteMarker);
 		if (directoryPath != null)
-			return InFileSystemContext + directoryPath;
+			return DirectoryNodeIDPrefix + directoryPath;
 
 		return null;
 	}
 
-	public override string GetNodeIDComparisonKey(string nodeID, IDComparisonType compareBy = IDComparisonType.Raw)
+	public override string GetNodeIDComparisonKey(string nodeID, IDComparisonType compareBy = IDComparisonType.Default)
 	{
 		if (string.IsNullOrEmpty(nodeID))
 			return nodeID;
 
-		if (compareBy == IDComparisonType.CompareVersionAgnostic)
+		if (compareBy == IDComparisonType.Normalized)
 		{
-			if (nodeID.StartsWith(InFileSystemContext, StringComparison.Ordinal))
+			if (nodeID.StartsWith(DirectoryNodeIDPrefix, StringComparison.Ordinal))
 			{
 				ParseDirectoryFlags(nodeID, out string directoryPath, out bool isDeleted, out bool isDeleteMarker);
 				if (directoryPath != null)
-					return InFileSystemContext + directoryPath;
+					return DirectoryNodeIDPrefix + directoryPath;
 			}
 			else if (nodeID.Contains("/DirMarker"))
 			{

@@ -42,6 +42,11 @@ internal sealed partial class RegionAwareS3Client : IAmazonS3
         s3Config.ServiceURL = string.Format("{0}://s3.{1}.wasabisys.com",
             _connectionData.UseSsl ? "https" : "http",
             regionSymbols);
+        if (!string.IsNullOrEmpty(_connectionData.ServiceUrl))
+        {
+            s3Config.ServiceURL = _connectionData.ServiceUrl;
+            s3Config.ForcePathStyle = true;
+        }
 
         s3Config.MaxErrorRetry = 0;
         s3Config.Timeout = TimeSpan.FromSeconds(30);

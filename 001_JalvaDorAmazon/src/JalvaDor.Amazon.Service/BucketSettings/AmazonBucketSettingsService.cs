@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Amazon.S3;
 using Amazon.S3.Model;
-using JalvaDor.Amazon.BucketSettings;
+using JalvaDor.Amazon;
 using JalvaDor.Amazon.Contracts.BucketSettings;
 using JalvaDor.Amazon.Contracts.FileSystem;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
@@ -105,6 +105,7 @@ internal sealed class AmazonBucketSettingsService : IAmazonBucketSettingsService
                 };
 
                 serializer.WriteObject(inputStream, amazonBucketSettingsData);
+                inputStream.Position = 0;
 
                 await amazonS3.PutObjectAsync(new PutObjectRequest
                 {

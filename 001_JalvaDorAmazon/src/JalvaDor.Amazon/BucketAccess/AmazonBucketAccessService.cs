@@ -32,7 +32,7 @@ internal sealed class AmazonBucketAccessService : IAmazonBucketAccessService
       return AmazonPublicBucketAccessLevel.Private;
     }
 
-    var bucketName = provider.GetNodeByID( node.ID, FileSystemNodeProperties.Data ).Name;
+    var bucketName = provider.GetNodeByID( node.ID, FileSystemNodeProperties.Name ).Name;
     var expectedPolicy = nr.cfl().Replace( AnnotationKeyLookup.bgn( -206515805 ), bucketName );
     if( bucketPolicy.Equals( expectedPolicy ) )
     {

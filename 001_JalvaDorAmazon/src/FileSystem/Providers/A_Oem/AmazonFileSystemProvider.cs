@@ -13,9 +13,9 @@ using System.Linq;
 
 internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazonFileSystemProvider, IFileSystemProvider, IFileSystemContextInfoProvider
 {
-  public IEnumerable<IAmazonFileSystemNode> EnumerateObjects(
+  public IEnumerable<IAmazonFileSystemNode> GetFileVersions(
     string directoryPath,
-    FileSystemNodeProperties properties)
+    FileSystemNodeProperties properties = FileSystemNodeProperties.None)
   {
     var s3Client = this.AquireClient();
     try
@@ -51,9 +51,9 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
         fileNode.ETag = version.ETag;
         fileNode.StorageClass = AmazonStorageClassConverter.FromSdkValue(AmazonS3Util.ConvertToS3StorageClass(version.StorageClass));
         if (properties.HasFlag(FileSystemNodeProperties.FileTypeSmallImage))
-          fileNode.FileTypeSmallImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Small, PathEx.GetExtensionNoChecks(nodeById.Path));
+          fileNode.FileTypeSmallImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.SmallIcon, PathEx.GetExtensionNoChecks(nodeById.Path));
         if (properties.HasFlag(FileSystemNodeProperties.FileTypeLargeImage))
-          fileNode.FileTypeLargeImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.Large, PathEx.GetExtensionNoChecks(nodeById.Path));
+          fileNode.FileTypeLargeImage = this.localImagesService.GetImageAssociatedWithFileExtension(LocalFileImageType.LargeIcon, PathEx.GetExtensionNoChecks(nodeById.Path));
         yield return fileNode;
       }
     }
@@ -85,9 +85,9 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     else
       listedNodes = this.ListObjectEntries(s3Client, pathRootedToBucket, options);
     listedNodes = listedNodes.Memoize();
-    if (options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory))
+    if (options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Container))
     {
-      foreach (ObjectVersionInfo folder in listedNodes.Where(DelegateCache.Instance.IsFolderEntry).Select(DelegateCache.Instance.ToFolderInfo))
+      foreach (ObjectVersionInfo folder in listedNodes.Where(n => !n.HasS3Object()).Select(n => n.GetVersion()))
       {
         string folderId;
         if (folder.IsDeleted())
@@ -100,9 +100,9 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     string bucketName;
     string key;
     this.SplitBucketAndKey(pathRootedToBucket, out bucketName, out key);
-    if (options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.File))
+    if (options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.File))
     {
-      foreach (S3Object s3Object in listedNodes.Where(DelegateCache.Instance.IsObjectEntry).Select(DelegateCache.Instance.ToObject))
+      foreach (S3Object s3Object in listedNodes.Where(n => n.HasS3Object()).Select(n => n.GetS3Object()))
       {
         string objectId;
         S3ObjectVersion version = s3Object as S3ObjectVersion;
@@ -137,8 +137,6 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     string directoryPath,
     FileSystemChildNodeRetrievalOptions options)
   {
-    ListingFilter listingFilter = new ListingFilter();
-    listingFilter.options = options;
     string bucketName;
     string directoryQueryString;
     this.SplitBucketAndKey(directoryPath, out bucketName, out directoryQueryString);
@@ -149,15 +147,15 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     listObjectsRequest1.Prefix = directoryQueryString;
     ListObjectsRequest listObjectsRequest2 = listObjectsRequest1;
     bool includeDirectories = false;
-    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.Flat)
-      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory);
-    bool flag = options.RetrievalMode == FileSystemChildNodeRetrievalMode.Immediate;
+    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.FlatListing)
+      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Container);
+    bool flag = options.RetrievalMode == FileSystemChildNodeRetrievalMode.DirectChildrenOnly;
     if (flag)
       listObjectsRequest2.Delimiter = "/";
     while (true)
     {
       ListObjectsResponse objectsResponse = s3Client.ListObjects(listObjectsRequest2);
-      List<S3Object> s3Objects = new List<S3Object>(objectsResponse.S3Objects.Where<S3Object>(listingFilter.Accepts));
+      List<S3Object> s3Objects = new List<S3Object>(objectsResponse.S3Objects.Where<S3Object>(o => options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.File)));
       if (includeDirectories)
       {
         if (flag)
@@ -181,7 +179,7 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
       }
       foreach (S3Object s3Object in s3Objects)
       {
-        if (!options.Flags.HasFlag(FileSystemChildNodeRetrievalFlags.IncludeDirectoryMarkers) && AmazonFileSystemProvider.IsDirectoryPath(s3Object.Key))
+        if (!options.Flags.HasFlag(FileSystemChildNodeRetrievalFlags.VirtualDirectoryFiles) && AmazonFileSystemProvider.IsDirectoryPath(s3Object.Key))
           continue;
         yield return new ListedNode(s3Object);
       }
@@ -196,21 +194,23 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     string directoryPath,
     FileSystemChildNodeRetrievalOptions options)
   {
-    ListingState listingState = new ListingState();
-    listingState.bucket = directoryPath;
-    listingState.key = null;
-    this.SplitBucketAndKey(listingState.bucket, out listingState.versionId, out listingState.key);
-    if (listingState.key != null && !listingState.key.EndsWith("/"))
-      listingState.key += "/";
+    string listingBucket;
+    string listingKey;
+    this.SplitBucketAndKey(directoryPath, out listingBucket, out listingKey);
+    if (listingKey != null && !listingKey.EndsWith("/"))
+      listingKey += "/";
     bool includeDirectories = false;
-    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.Flat)
-      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.Unknown || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Directory);
-    listingState.isFolder = options.RetrievalMode == FileSystemChildNodeRetrievalMode.Immediate;
+    if (options.RetrievalMode != FileSystemChildNodeRetrievalMode.FlatListing)
+      includeDirectories = options.NodeTypeFilter == FileSystemNodeType.None || options.NodeTypeFilter.HasFlag(FileSystemNodeType.Container);
+    bool isFolder = options.RetrievalMode == FileSystemChildNodeRetrievalMode.DirectChildrenOnly;
+    // In a listing of direct children, only the entries one level below the listed folder are taken.
+    Func<string, bool> acceptsFolder = folderPath => !isFolder || folderPath.Substring(listingBucket.Length + 1 + (listingKey ?? string.Empty).Length).IndexOf('/') == -1;
+    Func<S3ObjectVersion, bool> acceptsVersion = objectVersion => !isFolder || objectVersion.Key.Substring((listingKey ?? string.Empty).Length).IndexOf('/') == -1;
     ListVersionsRequest listVersionsRequest = new ListVersionsRequest();
-    listVersionsRequest.BucketName = listingState.versionId;
-    listVersionsRequest.Prefix = listingState.key;
+    listVersionsRequest.BucketName = listingBucket;
+    listVersionsRequest.Prefix = listingKey;
     IEnumerable<S3ObjectVersion> enumerable = AmazonFileSystemProvider.ListVersionPages(s3Client, listVersionsRequest).Memoize();
-    IEnumerable<string> folderPaths = this.ProjectObjectKeys(enumerable, listingState.bucket, listingState.versionId).Where(new Func<string, bool>(listingState.Accepts));
+    IEnumerable<string> folderPaths = this.ProjectObjectKeys(enumerable, directoryPath, listingBucket).Where(acceptsFolder);
     if (includeDirectories)
     {
       foreach (string current in folderPaths)
@@ -221,7 +221,7 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
         bool hasLiveChild = false;
         bool hasChildren = false;
         bool flag1 = false;
-        string key2 = current.Substring(listingState.versionId.Length + 2);
+        string key2 = current.Substring(listingBucket.Length + 1);
         if (!key2.EndsWith("/"))
           key2 += "/";
         foreach (S3ObjectVersion current1 in enumerable)
@@ -276,7 +276,7 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     string str1 = (string) null;
     bool returned = false;
     bool deleted = false;
-    foreach (S3ObjectVersion objectVersion in enumerable.Where<S3ObjectVersion>(new Func<S3ObjectVersion, bool>(listingState.Accepts)))
+    foreach (S3ObjectVersion objectVersion in enumerable.Where<S3ObjectVersion>(acceptsVersion))
     {
       if (objectVersion.Key.EndsWith("/"))
         continue;
@@ -358,7 +358,7 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
     }
   }
 
-  public IEnumerable<string> EnumerateVersions(string directoryPath)
+  public IEnumerable<string> GetAllChildrenVersionIDs(string directoryPath)
   {
     var s3Client = this.AquireClient();
     try
