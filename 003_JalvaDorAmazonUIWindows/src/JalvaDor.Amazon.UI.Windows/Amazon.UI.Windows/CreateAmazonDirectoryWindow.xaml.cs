@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using JalvaDor.Amazon.Contracts.FileSystem;
 using JalvaDor.Amazon.Contracts.Region;
-using JalvaDor.Contracts.Exceptions;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
 using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
@@ -84,7 +83,7 @@ namespace DirectoryCreation
                     new FileSystemNodeNameValidationParameters
                     {
                         NodeName = this.NameTextBox.Text,
-                        NodeType = JalvaDor.Contracts.Files.FileSystem.Provider.FileSystemNodeType.Directory,
+                        NodeType = JalvaDor.Contracts.Files.FileSystem.Provider.FileSystemNodeType.Container,
                         ParentID = this.GetCreationParameters().ParentFileNodeID
                     });
                 if (examinationResult != null)
@@ -101,7 +100,7 @@ namespace DirectoryCreation
                 var provider = this.fileSystemService.Value.GetProvider(this.GetCreationParameters().Project);
                 string parentPath = provider.GetNodeByID(this.GetCreationParameters().ParentFileNodeID, FileSystemNodeProperties.Path).Path;
                 string path = provider.GetAbsolutePathFromRelativePath(parentPath, this.NameTextBox.Text);
-                string directoryFileNodeID = provider.GetNodeIDFromPath(path, JalvaDor.Contracts.Files.FileSystem.Provider.FileSystemNodeType.Directory);
+                string directoryFileNodeID = provider.GetNodeIDFromPath(path, JalvaDor.Contracts.Files.FileSystem.Provider.FileSystemNodeType.Container);
                 this.GetCreationParameters().DirectoryFileNodeID = directoryFileNodeID;
 
                 this.GetCreationParameters().Annotations[LookupKeys.Resource_5054] = this.RegionComboBox.SelectedValue.ToString();

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using JalvaDor.Amazon.Contracts.FileSystem;
+using JalvaDor.Amazon.Contracts.FileSystem.BucketVersioning;
 using JalvaDor.Amazon.Contracts.PublicLink;
 using JalvaDor.Amazon.Contracts.PublicLink.UI;
 using JalvaDor.Amazon.Contracts.Versioning;
@@ -155,14 +156,14 @@ internal sealed class FileSystemContextMenuProvider :
             mGetDownloadLinkCommand.IsEnabled
                 =
                 fileSystemNodeIDs.Length == 1
-                && objectName.Type == AmazonFileSystemObjectType.FileObject
+                && objectName.Type == AmazonFileSystemObjectType.File
                 && !objectName.IsDeleteMarker;
 
         mViewVersionsCommand.IsVisible
             = mViewVersionsCommand.IsEnabled
                 =
                 fileSystemNodeIDs.Length == 1
-                && objectName.Type == AmazonFileSystemObjectType.FileObject
+                && objectName.Type == AmazonFileSystemObjectType.File
                 && !objectName.IsDeleted
                 && !objectName.IsDeleteMarker
                 &&
@@ -172,7 +173,7 @@ internal sealed class FileSystemContextMenuProvider :
                             fileSystemNodeIDs[0]),
                         true)
                     .Status !=
-                AmazonBucketVersioningStatus.Unversioned;
+                AmazonBucketVersioningStatus.Off;
 
         mRestoreDeletedObjectsCommand.IsVisible
             = mRestoreDeletedObjectsCommand.IsEnabled

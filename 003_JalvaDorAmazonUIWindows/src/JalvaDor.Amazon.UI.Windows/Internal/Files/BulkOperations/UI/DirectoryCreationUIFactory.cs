@@ -3,7 +3,6 @@ using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.UI;
-using JalvaDor.UI.Windows.Presentation.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
 using JalvaDor.Contracts.Files.FileSystem;
 using JalvaDor.Amazon.Contracts.Connection;

@@ -1,3 +1,4 @@
+using JalvaDor.Contracts.Cloud.Provider.UI.EditOrCreateConnection;
 using JalvaDor.Contracts.Projects;
 
 
