@@ -18,6 +18,7 @@ namespace JalvaDor.Contracts
         public bool GetFlag(string key) => TryGetValue(key, out var v) && v is bool b && b;
 
         public T GetValueOrDefault<T>(string key, T defaultValue = default(T)) => TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+        public object GetValue(string key) => TryGetValue(key, out var v) ? v : null;
 
         public void MergeWith(Annotations other)
         {

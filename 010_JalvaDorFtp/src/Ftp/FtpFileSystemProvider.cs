@@ -377,7 +377,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 
 	public IEnumerable<string> GetChildNodeIDs(string nodeID, FileSystemChildNodeRetrievalOptions options)
 	{
-		return QueryChildNodes(nodeID, options, FileSystemNodeProperties.Path).Select(item => item.NodeID);
+		return QueryChildNodes(nodeID, options, FileSystemNodeProperties.Path).Select(item => item.ID);
 	}
 
 	public IEnumerable<IFileSystemNode> GetChildNodes(
@@ -388,7 +388,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 		return this.QueryChildNodes(nodeID, options, properties);
 	}
 
-	public string GetNodeIDComparisonKey(string nodeID, IDComparisonType type = IDComparisonType.Directory)
+	public string GetNodeIDComparisonKey(string nodeID, IDComparisonType type = IDComparisonType.Default)
 	{
 		var nodePath = FileNodeInfo.Parse(nodeID);
 
@@ -467,7 +467,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 			return FileNodeInfo.FormatKey(DirectorySeparatorChar.ToString());
 		}
 
-		if (type == FileSystemNodeType.Directory && nodePath[nodePath.Length - 1] != DirectorySeparatorChar)
+		if (type == FileSystemNodeType.Container && nodePath[nodePath.Length - 1] != DirectorySeparatorChar)
 		{
 			nodePath += DirectorySeparatorChar;
 		}
@@ -484,8 +484,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 	{
 		return AsyncBridge.RunAsynchronously<Stream>(() =>
 		{
-			var nodePath = FileNodeInfo.Parse(options.NodeID);
-			var stream = new FtpReadStream(this, nodePath.GetPath());
+			var stream = new FtpReadStream(this, options);
 			return stream;
 		});
 	}
@@ -654,7 +653,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 			return FileSystemNodeType.None;
 		}
 
-		return FileSystemNodeType.File | FileSystemNodeType.Directory;
+		return FileSystemNodeType.File | FileSystemNodeType.Container;
 	}
 
 	bool IsFileNodeID(string nodeID)
@@ -931,7 +930,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 		}
 
 		string parentNodeID = GetParentNodeID(nodeID);
-		var node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.NodeType);
+		var node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.Type);
 		int insertPosition = node.Name.Length;
 
 		if (node.NodeType == FileSystemNodeType.File)
@@ -957,7 +956,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 
 		string newName = node.Name.Insert(insertPosition, suffix);
 
-		string pathOfParentDirectory = GetNodeByID(parentNodeID, FileSystemNodeProperties.AbsolutePath).Path;
+		string pathOfParentDirectory = GetNodeByID(parentNodeID, FileSystemNodeProperties.Path).Path;
 		string newAbsolutePath = GetAbsolutePathFromRelativePath(pathOfParentDirectory, newName);
 		return GetNodeIDFromPath(newAbsolutePath, node.NodeType);
 	}

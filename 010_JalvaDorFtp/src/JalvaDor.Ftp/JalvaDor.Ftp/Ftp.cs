@@ -42,7 +42,7 @@ internal sealed class FtpFileSystemService : IFtpFileSystemService
             Project = project,
         };
 
-        provider.UpdateConfiguration(configuration);
+        provider.SetConfiguration(configuration);
         return provider;
     }
 }

@@ -24,7 +24,7 @@ internal sealed class FtpConnectionService : IFtpConnectionService
     public void Test(IProject project)
     {
         var provider = FtpFileSystemService.Value.GetProvider(project);
-        provider.GetChildNodes(provider.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Id).FirstOrDefault();
+        provider.GetChildNodes(provider.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.ID).FirstOrDefault();
     }
 
     [Import]

@@ -48,7 +48,7 @@ internal sealed class CreateDirectoryOperationAgent : IFileOperationAgent
         catch (Exception ex)
         {
             _isRunning = false;
-            Work(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Error, Exception = ex });
+            Work(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
     }
 
@@ -81,7 +81,7 @@ internal sealed class CreateDirectoryOperationAgent : IFileOperationAgent
         {
             Work(new FileOperationStopEventArgs
             {
-                Reason = FileOperationStopReason.Error,
+                Reason = FileOperationStopReason.Failure,
                 Exception = ex
             });
         }

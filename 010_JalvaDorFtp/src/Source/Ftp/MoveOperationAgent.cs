@@ -48,7 +48,7 @@ internal sealed class MoveOperationAgent : IFileOperationAgent
         catch (Exception ex)
         {
             _isRunning = false;
-            Work(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Error, Exception = ex });
+            Work(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
     }
 
@@ -85,7 +85,7 @@ internal sealed class MoveOperationAgent : IFileOperationAgent
 
             Work(new FileOperationStopEventArgs
             {
-                Reason = FileOperationStopReason.Error,
+                Reason = FileOperationStopReason.Failure,
                 Exception = ex
             });
         }

@@ -61,6 +61,7 @@ internal sealed partial class FtpReadStream : Stream
 
 	public override long Position {
 		get { return position; }
+		set { Seek (value, SeekOrigin.Begin); }
 	}
 
 	public override void SetLength (long value)

@@ -11,7 +11,7 @@ static class NodeMapping
 
 		var file = new FtpNode { Path = path };
 
-		file.NodeType = item.IsDirectory ? FileSystemNodeType.Directory : FileSystemNodeType.File;
+		file.NodeType = item.IsDirectory ? FileSystemNodeType.Container : FileSystemNodeType.File;
 		file.Name = item.Name;
 		file.Size = item.Length;
 		file.LastModificationTimeUtc = item.LastWriteTime;
@@ -41,6 +41,6 @@ static class NodeMapping
 		} else
 			throw new ArgumentException (ResourceStrings.GetString (-1251514298));
 
-		file.Attributes = file.GetHidden () ? FileSystemNodeAttributes.Normal : FileSystemNodeAttributes.NotWritable;
+		file.Attributes = file.GetHidden () ? FileSystemNodeAttributes.None : FileSystemNodeAttributes.Readonly;
 	}
 }

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using JalvaDor.Contracts.Collections.Generic;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Ftp.Contracts.Connection;

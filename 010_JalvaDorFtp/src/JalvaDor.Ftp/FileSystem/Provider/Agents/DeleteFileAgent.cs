@@ -42,7 +42,7 @@ internal sealed class DeleteOperationAgent : IFileOperationAgent
 			running = false;
 
 			ThreadProc (new FileOperationStopEventArgs {
-				Reason = FileOperationStopReason.Error,
+				Reason = FileOperationStopReason.Failure,
 				Exception = ex
 			});
 		}
@@ -64,11 +64,11 @@ internal sealed class DeleteOperationAgent : IFileOperationAgent
 			});
 		} catch (ThreadAbortException) {
 			ThreadProc (new FileOperationStopEventArgs {
-				Reason = FileOperationStopReason.Cancelled
+				Reason = FileOperationStopReason.Cancel
 			});
 		} catch (Exception ex) {
 			ThreadProc (new FileOperationStopEventArgs {
-				Reason = FileOperationStopReason.Error,
+				Reason = FileOperationStopReason.Failure,
 				Exception = ex
 			});
 		} finally {

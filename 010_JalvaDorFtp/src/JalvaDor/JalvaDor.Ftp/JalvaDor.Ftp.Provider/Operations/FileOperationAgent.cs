@@ -60,8 +60,8 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
         if (parameters == null)
             return false;
 
-        // We support only uploads.
-        if (parameters.OperationType != FileOperationType.Upload)
+        // We support only deletions.
+        if (parameters.OperationType != FileOperationType.Delete)
             return false;
 
         // Projects should be valid for the FTP service.
@@ -131,7 +131,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
 
             OnStopped(new FileOperationStopEventArgs
             {
-                Reason = FileOperationStopReason.Exception,
+                Reason = FileOperationStopReason.Failure,
                 Exception = ex
             });
         }
@@ -160,7 +160,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
             sourceProvider = m_FileSystemProviderService.GetProvider(parameters.SourceLocation.Project, parameters.SourceLocation.ServiceName);
             targetProvider = m_FtpFileSystemService.GetProvider(parameters.TargetLocation.Project);
 
-            var readingSupport = AsyncBridge.RunSynchronously(ct => sourceProvider.GetFileReadingAgent(ct));
+            var readingSupport = AsyncBridge.RunSynchronously(ct => sourceProvider.GetFileReadingSupportInfoAsync(parameters.SourceLocation.FileSystemNodeID, ct));
 
             int readingBlockSize = readingSupport.ReadBlockSizeHint.HasValue
                 ? Math.Max(readingSupport.ReadBlockSizeHint.Value, 4096)
@@ -180,9 +180,9 @@ internal sealed class FileOperationAgent : IFileOperationAgent
                 OnProgressChanged(new FileOperationProgressChangeEventArgs
                 {
                     BytesTransferred = data.DeltaBytes,
-                    CompletionPercentage = data.CompletionPercentage,
-                    AverageBytesPerSecond = data.AverageSpeedBps,
-                    TimeLeft = data.TimeLeft
+                    CompletionPercentage = data.CompletionPercentage ?? 0,
+                    Speed = data.AverageSpeedBps,
+                    TimeRemaining = data.TimeLeft
                 });
             });
 
@@ -194,7 +194,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
                 StreamLengthHint = readingSupport.FileSize,
             };
 
-            var sourceStream = AsyncBridge.RunSynchronously(ct => sourceProvider.ReadFile(readingParameters, ct));
+            var sourceStream = AsyncBridge.RunSynchronously(ct => sourceProvider.OpenFileForReadingAsync(readingParameters, ct));
 
             using (var targetStream = new StreamWithCallback(new BufferedStream(sourceStream, readingBlockSize), true))
             {
@@ -215,7 +215,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
 
             OnStopped(new FileOperationStopEventArgs
             {
-                Reason = FileOperationStopReason.Finished
+                Reason = FileOperationStopReason.Success
             });
         }
         catch (ThreadAbortException)
@@ -228,7 +228,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
 
             OnStopped(new FileOperationStopEventArgs()
             {
-                Reason = FileOperationStopReason.Cancelled
+                Reason = FileOperationStopReason.Cancel
             });
         }
         catch (Exception ex)
@@ -244,7 +244,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
 
             OnStopped(new FileOperationStopEventArgs()
             {
-                Reason = FileOperationStopReason.Exception,
+                Reason = FileOperationStopReason.Failure,
                 Exception = ex,
                 Tag = tag,
             });

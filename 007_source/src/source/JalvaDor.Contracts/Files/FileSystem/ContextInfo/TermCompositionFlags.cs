@@ -6,6 +6,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.ContextInfo
     public enum TermCompositionFlags
     {
         None = 0,
-		Plural = 0x1
+		Plural = 0x1,
+		Indefinite = 0x2
     }
 }

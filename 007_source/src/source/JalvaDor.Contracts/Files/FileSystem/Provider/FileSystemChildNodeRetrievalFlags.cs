@@ -8,6 +8,8 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
         None = 0,
         Hidden = 1,
         System = 1 << 1,
-        VirtualDirectoryFiles = 1 << 2
+        VirtualDirectoryFiles = 1 << 2,
+        SortByID = 1 << 3,
+        IncludeDirPlaceholdingFiles = 1 << 4
     }
 }

@@ -80,10 +80,10 @@ internal sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                 if (FileNodeInfo.Parse(nid).GetDirectory())
                     foreach (IFileSystemNode cn in provider.GetChildNodes(nid, new FileSystemChildNodeRetrievalOptions
                     {
-                        RetrievalMode = FileSystemChildNodeRetrievalMode.Recursive,
-                        NodeTypeFilter = FileSystemNodeType.Directory | FileSystemNodeType.File,
+                        RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
+                        NodeTypeFilter = FileSystemNodeType.Container | FileSystemNodeType.File,
                         Flags =  FileSystemChildNodeRetrievalFlags.SortByID | FileSystemChildNodeRetrievalFlags.IncludeDirPlaceholdingFiles
-                    }, FileSystemNodeProperties.Id | FileSystemNodeProperties.IsDirectory))
+                    }, FileSystemNodeProperties.ID | FileSystemNodeProperties.Type))
                     {
                         list.Push(new FileOperationParameters
                         {

@@ -68,7 +68,7 @@ internal sealed class RenameFileListBuilder : IRenameFileListBuilder
             List<FileOperationParameters> list = new List<FileOperationParameters>(1);
             list.Add(new FileOperationParameters
             {
-                OperationType = FileOperationType.Rename,
+                OperationType = FileOperationType.Move,
                 SourceLocation = new FileOperationLocation
                 {
                     Project = parms.Project,

@@ -36,7 +36,7 @@ sealed class FileOperationAgentFactory2 : JalvaDor.Contracts.Files.Operations.IF
 
 	public bool AreParametersSupported(FileOperationParameters parameters)
 	{
-		if (parameters == null || parameters.OperationType != FileOperationType.Upload)
+		if (parameters == null || parameters.OperationType != FileOperationType.Copy)
 			return false;
 
 		// is the target Ftp server?

@@ -30,7 +30,7 @@ sealed class RetryingFileOperationAgent : JalvaDor.Contracts.Files.Operations.IF
 	private void OnStopped(object sender, FileOperationStopEventArgs e)
 	{
 		// check whether the exception should be invoked or operation should be restarted in case of such exception
-		if (e.Reason == FileOperationStopReason.Exception && e.Exception != null)
+		if (e.Reason == FileOperationStopReason.Failure && e.Exception != null)
 		{
 			Annotations annotations = e.Tag as Annotations;
 			if(annotations != null)
