@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using JalvaDor.Contracts.Cloud.Explorer;
+using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
@@ -14,7 +16,11 @@ using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Files.FileSystem.UI;
+using JalvaDor.Contracts.Files.ManagementUI;
 using JalvaDor.Contracts.Projects;
+using JalvaDor.Contracts.Shell.Menu;
+using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Core;
 using JalvaDor.Ftp.Contracts;
 using JalvaDor.Ftp.Contracts.Connection;
@@ -367,6 +373,51 @@ namespace JalvaDor.Tests
             other.SetTimeout(9000); // other connection data: not the session signed in above, which the pool hands out again
             Assert.ThrowsAny<Exception>(() => Test(other));
             Assert.Equal(2, ui.Prompts.Count);
+        }
+
+        // The connection's node in the Cloud Explorer; its default command opens the file management UI with the FTP
+        // server on the left; a new name renames the node, new connection data asks for the UI to be built again.
+        [Fact]
+        public void CloudExplorerNodeOpensTheFileManagementUI()
+        {
+            var log = new List<string>();
+            IToolWindow window = null;
+            var panels = new Dictionary<string, IFileSystemProvider>();
+            Func<string, IFileManagementPanelUI> panel = side => WorkspaceTests.Fake.Of<IFileManagementPanelUI>((m, a) =>
+                m == "get_FileSystemUI" ? WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }) : null);
+            var ui = WorkspaceTests.Fake.Of<IFileManagementUI>((m, a) => m == "get_LeftPanel" ? panel("left") : m == "get_RightPanel" ? panel("right") : m == "get_UI" ? "the UI" : null);
+            c.RegisterComponent(WorkspaceTests.Fake.Of<IFtpCloudConnectionUIService>((m, a) => m == "get_CloudExplorerConnectionImage" ? "image" : null));
+            c.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => ui));
+            c.RegisterComponent(WorkspaceTests.Fake.Of<ICloudExplorerService>((m, a) => { log.Add(m); return null; }));
+            c.RegisterComponent(WorkspaceTests.Fake.Of<IToolWindowsService>((m, a) => { log.Add(m); if (m == "AddToolWindow") window = (IToolWindow)a[0]; return null; }));
+            var project = Connection();
+            project.Name = "My FTP";
+            Write(Server("seen.txt"), "s");
+
+            var provider = c.Resolve<ICloudUIProviderService>().GetCloudUIProvider(project);
+            provider.AddUI(null);
+            var nodes = provider.CloudExplorerNodeProvider;
+            var node = nodes.GetNodeByID(nodes.ProviderNodeID);
+            Assert.Equal("My FTP", node.Name);
+            Assert.Equal("image", node.Image);
+            Assert.Empty(nodes.GetChildNodeIDs(nodes.ProviderNodeID));
+            Assert.Contains("AddNodeProvider", log);
+
+            node.MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
+            Assert.Equal("the UI", window.UI);
+            Assert.Equal("My FTP", window.Header);
+            Assert.Contains("MakeToolWindowVisible", log);
+            var ftp = panels["left"];
+            Assert.Contains(ftp.GetChildNodes(ftp.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name), n => n.Name == "seen.txt");
+            Assert.Equal(c.Resolve<ILocalFileSystemService>().GetProvider(), panels["right"]);
+
+            project.Name = "Renamed";
+            provider.ApplyItemChanges(project, out bool reload);
+            Assert.False(reload);
+            Assert.Equal("Renamed", node.Name);
+            project.SetPort(s.FtpPort + 1);
+            provider.ApplyItemChanges(project, out reload);
+            Assert.True(reload);
         }
 
         // Settings the code refuses before it signs in: SFTP on the FTP port, a proxy kind the client lacks.

@@ -4,7 +4,7 @@ using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Ftp.Contracts.Connection;
 
-[ExportMetadata("ProjectType", "9589989D-D15E-4048-A1BF-B70849D8B89E")]
+[ExportMetadata("ProjectType", "JalvaDor.Ftp.Project")]
 [Export(typeof(ICloudUIProviderFactory))]
 internal sealed class FtpCloudUIProviderFactory : CloudUIProviderFactoryBase
 {

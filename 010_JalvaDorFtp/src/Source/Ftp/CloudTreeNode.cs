@@ -77,7 +77,7 @@ internal sealed class CloudTreeNode : ITreeCloudExplorerNode, ICloudExplorerNode
 
     public CloudExplorerNodeType Type
     {
-        get { return _isDirectory ? CloudExplorerNodeType.Directory : CloudExplorerNodeType.File; }
+        get { return _isDirectory ? CloudExplorerNodeType.Folder : CloudExplorerNodeType.Other; }
     }
 
     public ICloudExplorerNodeProvider Provider

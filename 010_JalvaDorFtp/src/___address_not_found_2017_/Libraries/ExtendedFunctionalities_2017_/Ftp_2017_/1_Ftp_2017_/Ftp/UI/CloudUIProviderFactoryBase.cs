@@ -15,13 +15,13 @@ abstract partial class CloudUIProviderFactoryBase : ICloudUIProviderFactory, IDi
     {
         provider = null;
 
-        if (!ShouldProvideUIForProject(item))
+        if (!IsProjectSupported(item))
             return false;
 
         if (m_Instances.TryGetValue(item.ID, out provider))
             return true;
 
-        provider = ConstructUIProvider(item);
+        provider = CreateFileSystemProvider(item);
         CompositionService.SatisfyImportsOnce(provider);
 
         m_Instances[item.ID] = provider;
