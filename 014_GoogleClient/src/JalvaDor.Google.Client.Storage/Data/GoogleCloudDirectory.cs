@@ -417,7 +417,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		public ICancellableAsyncResult BeginExists(ObjectRequestOptions options, OperationContext operationContext, AsyncCallback callback, object state)
 		{
 			ObjectRequestOptions actualOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-			return AsyncResultFactory.BeginExecute<bool>(RequestFactory.CreateExistsRequest(this, this.Uri, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
+			return AsyncResultFactory.BeginExecuteAsync<bool>(RequestFactory.CreateExistsRequest(this, this.Uri, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
 		}
 
 		/// <summary>
@@ -525,7 +525,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		public ICancellableAsyncResult BeginDelete(AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, AsyncCallback callback, object state)
 		{
 			ObjectRequestOptions actualOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-			return AsyncResultFactory.BeginExecute<EmptyResult>(RequestFactory.CreateDownloadRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
+			return AsyncResultFactory.BeginExecuteAsync<EmptyResult>(RequestFactory.CreateDownloadRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
 		}
 
 		/// <summary>
@@ -548,7 +548,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		/// <returns>A task that represents the asynchronous operation.</returns>
 		public Task DeleteAsync(AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default(CancellationToken))
 		{
-			return AsyncTaskAdapters.FromAsync<AccessCondition, ObjectRequestOptions, OperationContext>(
+			return AsyncTaskAdapters.FromAsyncCancellable<AccessCondition, ObjectRequestOptions, OperationContext>(
 				this.BeginDelete,
 				this.EndDelete,
 				accessCondition,

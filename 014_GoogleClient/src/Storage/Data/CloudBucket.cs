@@ -151,17 +151,12 @@ namespace JalvaDor.Google.Client.Storage.Data
             var builder = new ObjectListRequestBuilder(prefix, maxResults, delim, objectListingDetails);
             builder.Marker = currentToken != null ? currentToken.NextMarker : null;
             var executor = new RequestBuilder<ResultSegment<ICloudItem>>(this.Uri);
-            executor.ObjectOptions = modOptions;
+            executor.SetRequestOptions(modOptions);
             executor.RetrieveResponseStream = true;
-            executor.BuildRequestDelegate = (uri, builder1, timeout, cnt) => BucketHttpWebRequestFactory.List(uri, builder);
-            executor.SignRequestDelegate = this.Client.Authenticator.SignRequest;
-            executor.Client = Client.SourceClient;
-            executor.PreProcessResponse = (expan, resp, ex, ctx) =>
-            {
-                var bucketResult = new XmlBucketListResultParser(resp.GetResponseStream(), expan, (ee) => ToICloudItem(ee));
-                return bucketResult.Result.ToGenericSegment();
-            };
-            executor.PostProcessResponse = (expan, resp, ex, ctx) =>
+            executor.BuildRequest = (uri, builder1, timeout, cnt) => BucketHttpWebRequestFactory.List(uri, builder);
+            executor.SignRequest = this.Client.GetAuthenticationHandler().SignRequest;
+            executor.Authorizer = Client.GetAuthorizer();
+            executor.ParseResponse = (expan, resp, ex, ctx) =>
             {
                 var bucketResult = new XmlBucketListResultParser(resp.GetResponseStream(), expan, (ee) => ToICloudItem(ee));
                 return bucketResult.Result.ToGenericSegment();
@@ -243,7 +238,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
         public Task DeleteAsync(AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.CreateTaskWithExternalCancellation<AccessCondition, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<AccessCondition, ObjectRequestOptions, OperationContext>(
                 this.BeginDelete,
                 this.EndDelete,
                 accessCondition,
@@ -311,11 +306,11 @@ namespace JalvaDor.Google.Client.Storage.Data
         private RequestBuilder<EmptyResult> DeleteImpl(AccessCondition accessCondition, ObjectRequestOptions modOptions)
         {
             var executor = new RequestBuilder<EmptyResult>(this.Uri);
-            executor.ObjectOptions = modOptions;
-            executor.BuildRequestDelegate = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.Delete(uri, accessCondition);
-            executor.SignRequestDelegate = this.Client.Authenticator.SignRequest;
-            executor.PreProcessResponse = (expan, resp, ex, ctx) => new EmptyResult();
-            executor.Client = Client.SourceClient;
+            executor.SetRequestOptions(modOptions);
+            executor.BuildRequest = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.Delete(uri, accessCondition);
+            executor.SignRequest = this.Client.GetAuthenticationHandler().SignRequest;
+            executor.ParseResponse = (expan, resp, ex, ctx) => new EmptyResult();
+            executor.Authorizer = Client.GetAuthorizer();
             return executor;
         }
         /// <summary>
@@ -343,11 +338,11 @@ namespace JalvaDor.Google.Client.Storage.Data
         private RequestBuilder<EmptyResult> CreateImpl(BucketLocation? location, StorageClass? storageClass, ObjectRequestOptions modOptions)
         {
             var executor = new RequestBuilder<EmptyResult>(this.Uri);
-            executor.ObjectOptions = modOptions;
-            executor.BuildRequestDelegate = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.Add(uri);
-            executor.SignRequestDelegate = this.Client.Authenticator.SignRequest;
-            executor.PreProcessResponse = (expan, resp, ex, ctx) => new EmptyResult();
-            executor.Client = Client.SourceClient;
+            executor.SetRequestOptions(modOptions);
+            executor.BuildRequest = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.Add(uri);
+            executor.SignRequest = this.Client.GetAuthenticationHandler().SignRequest;
+            executor.ParseResponse = (expan, resp, ex, ctx) => new EmptyResult();
+            executor.Authorizer = Client.GetAuthorizer();
             if (((location != null)) || ((storageClass != null)))
             {
                 string location1 = "US";
@@ -404,7 +399,7 @@ namespace JalvaDor.Google.Client.Storage.Data
                     writer.WriteEndElement();
                 }
                 mStream.Position = 0;
-                executor.RequestData = mStream;
+                executor.SourceStream = mStream;
             }
             executor.PostProcessResponse = (expan, resp, ex, ctx) => new EmptyResult();
             return executor;
@@ -457,7 +452,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
         public Task CreateAsync(BucketLocation? location, StorageClass? storageClass, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.CreateTaskWithExternalCancellation<BucketLocation?, StorageClass?, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<BucketLocation?, StorageClass?, ObjectRequestOptions, OperationContext>(
                 this.BeginCreate,
                 this.EndCreate,
                 location,
@@ -473,7 +468,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <param name="operationContext">An object that represents the context for the current operation. Please use <c>null</c> to indicate a default context.</param>
         /// <returns><c>true</c> if the bucket did not already exist and was created; otherwise <c>false</c>.</returns>
         /// <exception cref="StorageException">If a storage service error occurred during the operation.</exception>
-        public bool CreateIfNotExists(BucketLocation? location = (BucketLocation?)default, StorageClass? storageClass = (StorageClass?)default, ObjectRequestOptions requestOptions = null, OperationContext operationContext = null)
+        public bool CreateIfNotExists(BucketLocation? location = default, StorageClass? storageClass = default, ObjectRequestOptions requestOptions = null, OperationContext operationContext = null)
         {
             try
             {
@@ -498,7 +493,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <param name="operationContext">An object that represents the context for the current operation. Please use <c>null</c> to indicate a default context.</param>
         /// <param name="cancellationToken">A <see cref="CancellationToken"/> to use to cancel the operation.</param>
         /// <returns>A <see cref="Task{TResult}"/> object of type <c>bool</c> that represents the asynchronous operation.</returns>
-        public async Task<bool> CreateIfNotExistsAsync(BucketLocation? location = (BucketLocation?)default, StorageClass? storageClass = (StorageClass?)default, ObjectRequestOptions requestOptions = null, OperationContext operationContext = null, CancellationToken cancellationToken = default)
+        public async Task<bool> CreateIfNotExistsAsync(BucketLocation? location = default, StorageClass? storageClass = default, ObjectRequestOptions requestOptions = null, OperationContext operationContext = null, CancellationToken cancellationToken = default)
         {
             try
             {
@@ -534,17 +529,12 @@ namespace JalvaDor.Google.Client.Storage.Data
         private RequestBuilder<string> GetStorageClassImpl(AccessCondition accessCondition, ObjectRequestOptions modOptions)
         {
             RequestBuilder<string> executor = new RequestBuilder<string>(this.Uri);
-            executor.ObjectOptions = modOptions;
+            executor.SetRequestOptions(modOptions);
             executor.RetrieveResponseStream = true;
-            executor.BuildRequestDelegate = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.GetStorageClass(uri, accessCondition);
-            executor.SignRequestDelegate = this.Client.Authenticator.SignRequest;
-            executor.Client = Client.SourceClient;
-            executor.PreProcessResponse = (expan, resp, ex, ctx) =>
-            {
-                var sct = new XmlStorageClassResultParser(resp.GetResponseStream());
-                return sct.ResultClass;
-            };
-            executor.PostProcessResponse = (expan, resp, ex, ctx) =>
+            executor.BuildRequest = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.GetStorageClass(uri, accessCondition);
+            executor.SignRequest = this.Client.GetAuthenticationHandler().SignRequest;
+            executor.Authorizer = Client.GetAuthorizer();
+            executor.ParseResponse = (expan, resp, ex, ctx) =>
             {
                 var sct = new XmlStorageClassResultParser(resp.GetResponseStream());
                 return sct.ResultClass;
@@ -620,17 +610,12 @@ namespace JalvaDor.Google.Client.Storage.Data
         private RequestBuilder<string> GetLocationImpl(AccessCondition accessCondition, ObjectRequestOptions modOptions)
         {
             RequestBuilder<string> executor = new RequestBuilder<string>(this.Uri);
-            executor.ObjectOptions = modOptions;
+            executor.SetRequestOptions(modOptions);
             executor.RetrieveResponseStream = true;
-            executor.BuildRequestDelegate = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.GetLocation(uri, accessCondition);
-            executor.SignRequestDelegate = this.Client.Authenticator.SignRequest;
-            executor.Client = Client.SourceClient;
-            executor.PreProcessResponse = (expan, resp, ex, ctx) =>
-            {
-                var sctp = new XmlBucketLocationResultParser(resp.GetResponseStream());
-                return sctp.ResultClass;
-            };
-            executor.PostProcessResponse = (expan, resp, ex, ctx) =>
+            executor.BuildRequest = (uri, builder, timeout, cnt) => BucketHttpWebRequestFactory.GetLocation(uri, accessCondition);
+            executor.SignRequest = this.Client.GetAuthenticationHandler().SignRequest;
+            executor.Authorizer = Client.GetAuthorizer();
+            executor.ParseResponse = (expan, resp, ex, ctx) =>
             {
                 var sctp = new XmlBucketLocationResultParser(resp.GetResponseStream());
                 return sctp.ResultClass;
@@ -771,7 +756,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <returns>A <see cref="Task"/> object that represents the current operation.</returns>
         public Task SetAclAsync(Acl acl, AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.CreateTaskWithExternalCancellation<Acl, AccessCondition, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<Acl, AccessCondition, ObjectRequestOptions, OperationContext>(
                 this.BeginSetAcl,
                 this.EndSetAcl,
                 acl,
@@ -874,7 +859,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <returns>A <see cref="Task"/> object that represents the current operation.</returns>
         public Task SetDefaultAclAsync(Acl acl, AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.CreateTaskWithExternalCancellation<Acl, AccessCondition, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<Acl, AccessCondition, ObjectRequestOptions, OperationContext>(
                 this.BeginSetDefaultAcl,
                 this.EndSetDefaultAcl,
                 acl,
@@ -977,7 +962,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         /// <returns>A <see cref="Task"/> object that represents the current operation.</returns>
         public Task SetCorsAsync(string cors, AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.CreateTaskWithExternalCancellation<string, AccessCondition, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<string, AccessCondition, ObjectRequestOptions, OperationContext>(
                 this.BeginSetCors,
                 this.EndSetCors,
                 cors,

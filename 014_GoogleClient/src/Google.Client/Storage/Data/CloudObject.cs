@@ -9,9 +9,6 @@ namespace JalvaDor.Google.Client.Storage.Data
     using AccessControl;
     using Auth;
     using RetryPolicies;
-    using Logging;
-    using Operations;
-    using Requests;
     using Util;
 
     /// <summary>
@@ -233,7 +230,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             ArgumentGuard.AssertNotNull("target", target);
 
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 RequestFactory.CreateDownloadRequest(this, this._properties, target, offset, length, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,
@@ -294,7 +291,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             OperationContext operationContext = default,
             CancellationToken cancellationToken = default)
         {
-            return AsyncTaskAdapters.FromAsyncCancellableWithProgress<Stream, long?, long?, AccessCondition, ObjectRequestOptions, OperationContext>(
+            return AsyncTaskAdapters.FromAsyncCancellable<Stream, long?, long?, AccessCondition, ObjectRequestOptions, OperationContext>(
                 this.BeginDownloadRangeToStream,
                 this.EndDownloadRangeToStream,
                 target,
@@ -452,7 +449,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             object state)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 this.CreateUploadRequest(source, contentMd5, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,
@@ -739,7 +736,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             object state)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 RequestFactory.CreateDownloadRequest(this, this._properties, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,
@@ -804,7 +801,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             object state)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 RequestFactory.CreateGetAclRequest(
                     this.Client,
                     this.Uri,
@@ -882,7 +879,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             object state)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 RequestFactory.CreateSetAclRequest(
                     this.Client,
                     this.Uri,
@@ -931,7 +928,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         public string GetSharedAccessSignature(SharedAccessObjectPolicy policy)
         {
             var uriString = this.Uri.AbsolutePath;
-            return SharedAccessSigner.GetSignature(
+            return SharedAccessSigner.GetSharedAccessSignature(
                 ResourceStrings.Get(456127832),
                 policy,
                 uriString,
@@ -975,7 +972,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             object state)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            return AsyncResultFactory.BeginExecuteAsyncV2(
+            return AsyncResultFactory.BeginExecuteAsync(
                 RequestFactory.CreateDeleteRequest(this, this._properties, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,

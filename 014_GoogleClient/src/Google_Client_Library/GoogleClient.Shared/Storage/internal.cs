@@ -10,32 +10,32 @@ static partial class RequestFactory
 {
 	internal static void ApplyResponseProperties(ObjectRecord record, HttpWebResponse response)
 	{
-		ObjectProperties properties = aw.ahx(response);
-		record.ke(properties);
-		record.ke(aw.ahy(response));
+		ObjectProperties properties = ObjectResponseParsers.GetProperties(response);
+		record.SetProperties(properties);
+		record.SetMetadata(ObjectResponseParsers.GetMetadata(response));
 	}
 
 	internal static RequestBuilder<bool> CreateExistsRequest(ICloudItem item, ObjectRecord record, ObjectRequestOptions options)
 	{
-		return CreateExistsRequest(item, record.ahw(), options);
+		return CreateExistsRequest(item, record.GetUri(), options);
 	}
 
 	internal static RequestBuilder<bool> CreateExistsRequest(ICloudItem item, Uri uri, ObjectRequestOptions options)
 	{
 		RequestBuilder<bool> request = new RequestBuilder<bool>(uri);
-		request.sk(options);
+		request.SetRequestOptions(options);
 
-		request.er = DelegateCache.CachedRequestBuilder ?? (DelegateCache.CachedRequestBuilder = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(DelegateCache.Instance.mw));
-		request.et = new Action<HttpWebRequest, OperationContext>(item.Client.acq().SignRequest);
-		request.sf = item.Client.ain();
-		request.eu = DelegateCache.CachedExistsParser ?? (DelegateCache.CachedExistsParser = new Func<RequestBuilder<bool>, HttpWebResponse, Exception, OperationContext, bool>(DelegateCache.Instance.mw));
+		request.BuildRequest = DelegateCache.CachedRequestBuilder ?? (DelegateCache.CachedRequestBuilder = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(DelegateCache.Instance.mw));
+		request.SignRequest = new Action<HttpWebRequest, OperationContext>(item.Client.GetAuthenticationHandler().SignRequest);
+		request.Authorizer = item.Client.GetAuthorizer();
+		request.ParseResponse = DelegateCache.CachedExistsParser ?? (DelegateCache.CachedExistsParser = new Func<RequestBuilder<bool>, HttpWebResponse, Exception, OperationContext, bool>(DelegateCache.Instance.mw));
 
 		return request;
 	}
 
 	internal static RequestBuilder<EmptyResult> CreateDownloadRequest(ICloudItem item, ObjectRecord record, AccessCondition condition, ObjectRequestOptions options)
 	{
-		return CreateDownloadRequest(item, record.ahw(), condition, options);
+		return CreateDownloadRequest(item, record.GetUri(), condition, options);
 	}
 
 	internal static RequestBuilder<EmptyResult> CreateDownloadRequest(ICloudItem item, Uri uri, AccessCondition condition, ObjectRequestOptions options)
@@ -43,24 +43,24 @@ static partial class RequestFactory
 		ConditionContext context = new ConditionContext();
 		context.Condition = condition;
 		RequestBuilder<EmptyResult> request = new RequestBuilder<EmptyResult>(uri);
-		request.sk(options);
+		request.SetRequestOptions(options);
 
-		request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oc);
-		request.et = new Action<HttpWebRequest, OperationContext>(item.Client.acq().SignRequest);
-		request.sf = item.Client.ain();
-		request.eu = DelegateCache.CachedObjectParser ?? (DelegateCache.CachedObjectParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.mw));
+		request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oc);
+		request.SignRequest = new Action<HttpWebRequest, OperationContext>(item.Client.GetAuthenticationHandler().SignRequest);
+		request.Authorizer = item.Client.GetAuthorizer();
+		request.ParseResponse = DelegateCache.CachedObjectParser ?? (DelegateCache.CachedObjectParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.mw));
 
 		return request;
 	}
 
 	internal static void ApplyResponseMetadata(ObjectRecord record, HttpWebResponse response)
 	{
-		ObjectProperties properties = aw.ahx(response);
-		record.ke().SetETag(properties.ETag ?? record.ke().ETag);
-		record.ke().SetLastModified(properties.LastModified ?? record.ke().LastModified);
+		ObjectProperties properties = ObjectResponseParsers.GetProperties(response);
+		record.GetProperties().SetETag(properties.ETag ?? record.GetProperties().ETag);
+		record.GetProperties().SetLastModified(properties.LastModified ?? record.GetProperties().LastModified);
 		if (properties.Size > 0L)
 		{
-			record.ke().SetSize(properties.Size);
+			record.GetProperties().SetSize(properties.Size);
 		}
 	}
 
@@ -71,13 +71,13 @@ static partial class RequestFactory
 		context.SourceCondition = sourceCondition;
 		context.DestinationCondition = destinationCondition;
 		context.Destination = record;
-		RequestBuilder<EmptyResult> request = new RequestBuilder<EmptyResult>(context.Destination.ahw());
-		request.sk(options);
-		request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oh);
-		request.es = new Action<HttpWebRequest, OperationContext>(context.oh);
-		request.et = new Action<HttpWebRequest, OperationContext>(item.Client.acq().SignRequest);
-		request.sf = item.Client.ain();
-		request.eu = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.oh);
+		RequestBuilder<EmptyResult> request = new RequestBuilder<EmptyResult>(context.Destination.GetUri());
+		request.SetRequestOptions(options);
+		request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oh);
+		request.SetHeaders = new Action<HttpWebRequest, OperationContext>(context.oh);
+		request.SignRequest = new Action<HttpWebRequest, OperationContext>(item.Client.GetAuthenticationHandler().SignRequest);
+		request.Authorizer = item.Client.GetAuthorizer();
+		request.ParseResponse = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.oh);
 
 		return request;
 	}
@@ -88,13 +88,13 @@ static partial class RequestFactory
 		context.IsWriteRequest = isWriteRequest;
 		context.Condition = condition;
 		context.AclResult = new RequestBuilder<Acl>(uri);
-		context.AclResult.sk(options);
-		context.AclResult.eo = true;
-		context.AclResult.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.BuildAclRequest);
-		context.AclResult.et = new Action<HttpWebRequest, OperationContext>(client.acq().SignRequest);
-		context.AclResult.sf = client.ain();
-		context.AclResult.eu = DelegateCache.CachedAclParser ?? (DelegateCache.CachedAclParser = new Func<RequestBuilder<Acl>, HttpWebResponse, Exception, OperationContext, Acl>(DelegateCache.Instance.mw));
-		context.AclResult.ev = new Func<RequestBuilder<Acl>, HttpWebResponse, Exception, OperationContext, Acl>(context.ParseAclResponse);
+		context.AclResult.SetRequestOptions(options);
+		context.AclResult.RetrieveResponseStream = true;
+		context.AclResult.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.BuildAclRequest);
+		context.AclResult.SignRequest = new Action<HttpWebRequest, OperationContext>(client.GetAuthenticationHandler().SignRequest);
+		context.AclResult.Authorizer = client.GetAuthorizer();
+		context.AclResult.ParseResponse = DelegateCache.CachedAclParser ?? (DelegateCache.CachedAclParser = new Func<RequestBuilder<Acl>, HttpWebResponse, Exception, OperationContext, Acl>(DelegateCache.Instance.mw));
+		context.AclResult.PostProcessResponse = new Func<RequestBuilder<Acl>, HttpWebResponse, Exception, OperationContext, Acl>(context.ParseAclResponse);
 
 		return context.AclResult;
 	}
@@ -104,13 +104,13 @@ static partial class RequestFactory
 		ReadTextContext context = new ReadTextContext();
 		context.Condition = condition;
 		context.Request = new RequestBuilder<string>(uri);
-		context.Request.sk(options);
-		context.Request.eo = true;
-		context.Request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.BuildTextRequest);
-		context.Request.et = new Action<HttpWebRequest, OperationContext>(client.acq().SignRequest);
-		context.Request.sf = client.ain();
-		context.Request.eu = DelegateCache.CachedTextParser ?? (DelegateCache.CachedTextParser = new Func<RequestBuilder<string>, HttpWebResponse, Exception, OperationContext, string>(DelegateCache.Instance.mw));
-		context.Request.ev = new Func<RequestBuilder<string>, HttpWebResponse, Exception, OperationContext, string>(context.ParseText);
+		context.Request.SetRequestOptions(options);
+		context.Request.RetrieveResponseStream = true;
+		context.Request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.BuildTextRequest);
+		context.Request.SignRequest = new Action<HttpWebRequest, OperationContext>(client.GetAuthenticationHandler().SignRequest);
+		context.Request.Authorizer = client.GetAuthorizer();
+		context.Request.ParseResponse = DelegateCache.CachedTextParser ?? (DelegateCache.CachedTextParser = new Func<RequestBuilder<string>, HttpWebResponse, Exception, OperationContext, string>(DelegateCache.Instance.mw));
+		context.Request.PostProcessResponse = new Func<RequestBuilder<string>, HttpWebResponse, Exception, OperationContext, string>(context.ParseText);
 
 		return context.Request;
 	}
@@ -121,17 +121,17 @@ static partial class RequestFactory
 		context.IncludeAcl = includeAcl;
 		context.Condition = condition;
 		context.Request = new RequestBuilder<EmptyResult>(uri);
-		context.Request.sk(options);
-		context.Request.eo = true;
-		context.Request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.ng);
-		context.Request.et = new Action<HttpWebRequest, OperationContext>(client.acq().SignRequest);
-		context.Request.sf = client.ain();
-		context.Request.eu = DelegateCache.CachedPropertiesParser ?? (DelegateCache.CachedPropertiesParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.mx));
+		context.Request.SetRequestOptions(options);
+		context.Request.RetrieveResponseStream = true;
+		context.Request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.ng);
+		context.Request.SignRequest = new Action<HttpWebRequest, OperationContext>(client.GetAuthenticationHandler().SignRequest);
+		context.Request.Authorizer = client.GetAuthorizer();
+		context.Request.ParseResponse = DelegateCache.CachedPropertiesParser ?? (DelegateCache.CachedPropertiesParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.mx));
 		MemoryStream stream = new MemoryStream();
-		ai.hz(stream, acl);
+		AclSerializer.WriteAcl(stream, acl);
 		stream.Position = 0L;
-		context.Request.eq = stream;
-		context.Request.ev = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.ng);
+		context.Request.SourceStream = stream;
+		context.Request.PostProcessResponse = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.ng);
 
 		return context.Request;
 	}
@@ -141,20 +141,20 @@ static partial class RequestFactory
 		WriteTextContext context = new WriteTextContext();
 		context.Condition = condition;
 		context.Request = new RequestBuilder<EmptyResult>(uri);
-		context.Request.sk(options);
-		context.Request.eo = true;
-		context.Request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.nm);
-		context.Request.et = new Action<HttpWebRequest, OperationContext>(client.acq().SignRequest);
-		context.Request.sf = client.ain();
-		context.Request.eu = DelegateCache.CachedEmptyParser ?? (DelegateCache.CachedEmptyParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.my));
+		context.Request.SetRequestOptions(options);
+		context.Request.RetrieveResponseStream = true;
+		context.Request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.nm);
+		context.Request.SignRequest = new Action<HttpWebRequest, OperationContext>(client.GetAuthenticationHandler().SignRequest);
+		context.Request.Authorizer = client.GetAuthorizer();
+		context.Request.ParseResponse = DelegateCache.CachedEmptyParser ?? (DelegateCache.CachedEmptyParser = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(DelegateCache.Instance.my));
 		MemoryStream stream = new MemoryStream();
 		using (StreamWriter writer = new StreamWriter(stream, Encoding.ASCII, 512, true))
 		{
 			writer.Write(text);
 		}
 		stream.Position = 0L;
-		context.Request.eq = stream;
-		context.Request.ev = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.nm);
+		context.Request.SourceStream = stream;
+		context.Request.PostProcessResponse = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.nm);
 		return context.Request;
 	}
 
@@ -163,13 +163,13 @@ static partial class RequestFactory
 		DownloadContext context = new DownloadContext();
 		context.Source = record;
 		context.Condition = condition;
-		RequestBuilder<EmptyResult> request = new RequestBuilder<EmptyResult>(context.Source.ahw());
-		request.sk(options);
-		request.er = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oa);
-		request.es = new Action<HttpWebRequest, OperationContext>(context.oa);
-		request.et = new Action<HttpWebRequest, OperationContext>(item.Client.acq().SignRequest);
-		request.sf = item.Client.ain();
-		request.eu = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.oa);
+		RequestBuilder<EmptyResult> request = new RequestBuilder<EmptyResult>(context.Source.GetUri());
+		request.SetRequestOptions(options);
+		request.BuildRequest = new Func<Uri, RequestContext, int?, OperationContext, HttpWebRequest>(context.oa);
+		request.SetHeaders = new Action<HttpWebRequest, OperationContext>(context.oa);
+		request.SignRequest = new Action<HttpWebRequest, OperationContext>(item.Client.GetAuthenticationHandler().SignRequest);
+		request.Authorizer = item.Client.GetAuthorizer();
+		request.ParseResponse = new Func<RequestBuilder<EmptyResult>, HttpWebResponse, Exception, OperationContext, EmptyResult>(context.oa);
 		return request;
 	}
 
@@ -194,12 +194,12 @@ static partial class RequestFactory
 
 		internal HttpWebRequest BuildAclRequest(Uri uri, RequestContext requestContext, int? timeout, OperationContext operationContext)
 		{
-			return ck.rn(uri, IsWriteRequest, timeout, Condition, operationContext);
+			return HttpWebRequestFactory.GetAcl(uri, IsWriteRequest, timeout, Condition, operationContext);
 		}
 
 		internal Acl ParseAclResponse(RequestBuilder<Acl> builder, HttpWebResponse response, Exception exception, OperationContext operationContext)
 		{
-			return ai.hz(AclResult.em);
+			return AclSerializer.ReadAcl(AclResult.ResponseStream);
 		}
 	}
 
@@ -217,12 +217,12 @@ static partial class RequestFactory
 
 		internal HttpWebRequest BuildTextRequest(Uri uri, RequestContext requestContext, int? timeout, OperationContext operationContext)
 		{
-			return ck.rs(uri, timeout, Condition, operationContext);
+			return HttpWebRequestFactory.GetCors(uri, timeout, Condition, operationContext);
 		}
 
 		internal string ParseText(RequestBuilder<string> builder, HttpWebResponse response, Exception exception, OperationContext operationContext)
 		{
-			return new StreamReader(Request.em).ReadToEnd();
+			return new StreamReader(Request.ResponseStream).ReadToEnd();
 		}
 	}
 

@@ -1,4 +1,4 @@
-sealed class StringValueHolder : cj
+sealed class StringValueHolder : ListingEntry
 {
 	private string value; public string GetValue() { return value; }
 	internal void SetValue(string newValue) { value = newValue; }

@@ -7,7 +7,7 @@ using JalvaDor.Google.Client.Storage.Core.Auth;
 using JalvaDor.Google.Client.Storage.Auth;
 using System.Security.Cryptography;
 
-sealed class SharedKeyAuthenticator : ad
+sealed class SharedKeyAuthenticator : IAuthenticationHandler
 {
 	ICanonicalizer canonicalizer;
 	StorageCredentials credentials;
@@ -22,7 +22,7 @@ sealed class SharedKeyAuthenticator : ad
 	{
 		request.Date = DateTime.UtcNow;
 
-		if (credentials.vm())
+		if (credentials.IsSharedKey())
 		{
 			string canonicalString = canonicalizer.CanonicalizeHttpRequest(request);
 			string signature = Convert.ToBase64String(new HMACSHA1(Encoding.UTF8.GetBytes(credentials.SecretKey)).ComputeHash(Encoding.UTF8.GetBytes(canonicalString)));

@@ -49,7 +49,7 @@ namespace JalvaDor.Google.Client.Storage.Core.Auth
             canonicalizedString.AppendCanonicalizedElement(request.Headers[HttpRequestHeader.ContentMd5]);
             canonicalizedString.AppendCanonicalizedElement(request.ContentType);
 
-            string dateHeader = request.Headers.GetValues(Constants.HeaderConstants.Date).FirstOrDefault();
+            string dateHeader = (request.Headers.GetValues(Constants.HeaderConstants.Date) ?? new string[0]).FirstOrDefault();
             if (!string.IsNullOrEmpty(dateHeader))
             {
                 dateHeader = string.Empty;
