@@ -479,7 +479,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             {
                 if (ex.RequestInformation.HttpStatusCode == (int)HttpStatusCode.Conflict &&
                     ex.RequestInformation.ExtendedErrorInformation != null &&
-                    ex.RequestInformation.ExtendedErrorInformation.ErrorCode == "AlreadyOwnedByYou")
+                    ex.RequestInformation.ExtendedErrorInformation.ErrorCode == "BucketAlreadyOwnedByYou")
                 {
                     return false;
                 }
@@ -504,7 +504,7 @@ namespace JalvaDor.Google.Client.Storage.Data
             {
                 if (ex.RequestInformation.HttpStatusCode == (int)HttpStatusCode.Conflict &&
                     ex.RequestInformation.ExtendedErrorInformation != null &&
-                    ex.RequestInformation.ExtendedErrorInformation.ErrorCode == "AlreadyOwnedByYou")
+                    ex.RequestInformation.ExtendedErrorInformation.ErrorCode == "BucketAlreadyOwnedByYou")
                 {
                     return false;
                 }

@@ -1,6 +1,7 @@
 namespace JalvaDor.Google.Contracts.FileSystem 
 {
 	using JalvaDor.Google.Client.Storage.Data;
+	using JalvaDor.Google.Contracts.FileSystem.StorageClass;
 	using System;
 	
 	/// <summary>
@@ -14,14 +15,14 @@ namespace JalvaDor.Google.Contracts.FileSystem
 		/// </summary>
 		/// <param name="value">The Google SDK storage class value to convert.</param>
 		/// <returns>The TorneNo storage class value.</returns>
-		public static GoogleStorageClass FromSdkValue(StorageClass value)
+		public static GoogleStorageClass FromSdkValue(global::JalvaDor.Google.Client.Storage.Data.StorageClass value)
 		{
 			switch (value)
 			{
-				case StorageClass.Standard:
+				case global::JalvaDor.Google.Client.Storage.Data.StorageClass.Standard:
 					return GoogleStorageClass.Standard;
 					
-				case StorageClass.DurableReducedAvailability:
+				case global::JalvaDor.Google.Client.Storage.Data.StorageClass.DurableReducedAvailability:
 					return GoogleStorageClass.DurableReducedAvailability;
 					
 				default:
@@ -35,15 +36,15 @@ namespace JalvaDor.Google.Contracts.FileSystem
 		/// </summary>
 		/// <param name="value">The TorneNo storage class value to convert.</param>
 		/// <returns>The Google SDK storage class value.</returns>
-		public static StorageClass ToSdkValue(GoogleStorageClass value)
+		public static global::JalvaDor.Google.Client.Storage.Data.StorageClass ToSdkValue(GoogleStorageClass value)
 		{
 			switch (value)
 			{
 				case GoogleStorageClass.Standard:
-					return StorageClass.Standard;
+					return global::JalvaDor.Google.Client.Storage.Data.StorageClass.Standard;
 					
 				case GoogleStorageClass.DurableReducedAvailability:
-					return StorageClass.DurableReducedAvailability;
+					return global::JalvaDor.Google.Client.Storage.Data.StorageClass.DurableReducedAvailability;
 					
 				default:
 					throw new InvalidOperationException("The TorneNo storage class value '" + value + 
