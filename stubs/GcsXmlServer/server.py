@@ -4,7 +4,8 @@
 # list buckets, list objects (prefix, delimiter, marker, max-keys), PUT/GET/HEAD/DELETE of objects, server-side copy,
 # ACL and default object ACL, CORS, location, storage class, create/delete bucket, resumable upload, signed URLs.
 # Every request must carry a valid "Authorization: GOOG1 access:signature" (HMAC-SHA1 over the V2 string to sign)
-# made with the key given on the command line; objects readable by AllUsers and signed URLs may be read anonymously.
+# made with the key given on the command line; objects readable by AllUsers and signed URLs may be read anonymously,
+# and a resumable upload's session URL needs no signature.
 # "POST /_test/fail?count=N&status=S" (test control, no signature) makes the next N requests fail with status S.
 # Usage: server.py --access-key K --secret-key S [--port 0]; prints the port it listens on, then serves until killed.
 import argparse, base64, hashlib, hmac, sys, threading, time, uuid
@@ -118,7 +119,7 @@ class Handler(BaseHTTPRequestHandler):
         auth = self.authenticated(raw_path, query)
         if auth is False:
             return self.error(403, "SignatureDoesNotMatch", "The request signature we calculated does not match.")
-        if auth is None:
+        if auth is None and "upload_id" not in params:   # the session URL itself authorizes the upload
             anonymous_read = self.command in ("GET", "HEAD") and key and (
                 self.signed_url_ok(raw_path, params) or self.public(bucket, key))
             if not anonymous_read:
