@@ -7,7 +7,7 @@
 # made with the key given on the command line; objects readable by AllUsers and signed URLs may be read anonymously,
 # and a resumable upload's session URL needs no signature.
 # "POST /_test/fail?count=N&status=S" (test control, no signature) makes the next N requests fail with status S.
-# Usage: server.py --access-key K --secret-key S [--port 0]; prints the port it listens on, then serves until killed.
+# Usage: server.py --access-key K --secret-key S [--port 0] [--page-size N]; prints the port it listens on, then serves until killed.
 import argparse, base64, hashlib, hmac, sys, threading, time, uuid
 from email.utils import formatdate
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -180,7 +180,7 @@ class Handler(BaseHTTPRequestHandler):
 
     def list_objects(self, name, b, params):
         prefix, delimiter = params.get("prefix", ""), params.get("delimiter", "")
-        marker, max_keys = params.get("marker", ""), int(params.get("max-keys", 1000))
+        marker, max_keys = params.get("marker", ""), int(params.get("max-keys", self.server.page_size))
         entries = []   # (name, is_prefix)
         seen = set()
         for key in sorted(b["objects"]):
@@ -310,10 +310,11 @@ def main():
     parser.add_argument("--port", type=int, default=0)
     parser.add_argument("--access-key", required=True)
     parser.add_argument("--secret-key", required=True)
+    parser.add_argument("--page-size", type=int, default=1000, help="objects per listing page when max-keys is not given")
     args = parser.parse_args()
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     server.daemon_threads = True
-    server.access_key, server.secret_key = args.access_key, args.secret_key
+    server.access_key, server.secret_key, server.page_size = args.access_key, args.secret_key, args.page_size
     print(server.server_address[1], flush=True)
     server.serve_forever()
 

@@ -5,7 +5,7 @@ using System.Net;
 
 namespace JalvaDor.Tests
 {
-    /// <summary>The stand-in GCS XML API server (stubs/GcsXmlServer/server.py) on 127.0.0.1 on a free port, for one test class.</summary>
+    /// <summary>The stand-in GCS XML API server (stubs/GcsXmlServer/server.py) on 127.0.0.1 on a free port, for one test class; listings come in pages of 2.</summary>
     public sealed class GcsServer : IDisposable
     {
         public const string AccessKey = "GOOGTESTACCESSKEY";
@@ -17,7 +17,7 @@ namespace JalvaDor.Tests
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "stubs", "GcsXmlServer", "server.py")))
                 dir = dir.Parent;
-            process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(dir.FullName, "stubs", "GcsXmlServer", "server.py")}\" --port 0 --access-key {AccessKey} --secret-key {SecretKey}")
+            process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(dir.FullName, "stubs", "GcsXmlServer", "server.py")}\" --port 0 --access-key {AccessKey} --secret-key {SecretKey} --page-size 2")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,

@@ -59,6 +59,10 @@ namespace JalvaDor.Google.Client.Storage.Data
             RequestBuilder<bool> builder = RequestFactory.CreateExistsRequest(this, this._properties, modifiedOptions);
             builder.ParseResponse = (cmd, response, exception, context) =>
             {
+                if (response.StatusCode == HttpStatusCode.NotFound)
+                {
+                    throw new StorageException(cmd.Result, "The specified object does not exist.", null);
+                }
                 RequestFactory.ApplyResponseProperties(this._properties, response);
                 return true;
             };

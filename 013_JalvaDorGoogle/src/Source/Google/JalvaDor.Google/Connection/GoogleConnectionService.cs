@@ -37,7 +37,7 @@ internal sealed class GoogleConnectionService : IGoogleConnectionService
         if (properties.TryGetValue("project_id", out value))
             data.ProjectID = value;
 
-        GoogleAuthenticationType authType = GoogleAuthenticationType.Direct;
+        GoogleAuthenticationType authType = GoogleAuthenticationType.AccessKeys;
         GoogleAuthenticationType authTypeParsed;
         if (properties.TryGetValue("authentication", out value) && Enum.TryParse<GoogleAuthenticationType>(value, true, out authTypeParsed))
             authType = authTypeParsed;
@@ -53,6 +53,8 @@ internal sealed class GoogleConnectionService : IGoogleConnectionService
             data.ClientSecret = value;
         if (properties.TryGetValue("use_ssl", out value))
             data.UseSsl = value != null && value.Equals("true", StringComparison.InvariantCultureIgnoreCase);
+        if (properties.TryGetValue("endpoint", out value))
+            data.Endpoint = value;
 
         return data;
     }
@@ -117,6 +119,8 @@ internal sealed class GoogleConnectionService : IGoogleConnectionService
         AppendString(builder, string.Format("client_secret={0}", data.ClientSecret));
 
         AppendString(builder, string.Format("use_ssl={0}", data.UseSsl ? "true" : "false"));
+        if (!string.IsNullOrEmpty(data.Endpoint))
+            AppendString(builder, string.Format("endpoint={0}", data.Endpoint));
 
         return builder.ToString();
     }

@@ -19,6 +19,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 		Attributes = 1 << 11,
 		LargeImage = 1 << 12,
 		FileTypeLargeImage = 1 << 13,
-		CacheControl = 1 << 14
+		CacheControl = 1 << 14,
+		Default = Name | Path | Type | Size | LastModificationTimeUtc | ID
 	}
 }

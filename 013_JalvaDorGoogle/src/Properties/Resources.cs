@@ -1,0 +1,10 @@
+// The messages of JalvaDor.Google (its Resources.resx was lost with the first commit): each text inferred from the
+// place that shows it.
+namespace JalvaDor.Google.Properties
+{
+    internal static class Resources
+    {
+        internal static string ConnectionStringFormatIsInvalid => "The connection string format is invalid.";
+        internal static string ConnectionStringFormatIsInvalidKeyRepeatedFormat => "The connection string format is invalid: the key '{0}' is repeated.";
+    }
+}

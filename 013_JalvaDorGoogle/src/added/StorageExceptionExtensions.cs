@@ -1,0 +1,36 @@
+// Added: StorageException with the service's own error text (missing from the first commit): the callers throw
+// what these return, so that the user reads the service's message rather than the bare HTTP status.
+using System;
+using JalvaDor.Google.Client.Storage;
+
+internal static class StorageExceptionExtensions
+{
+    /// <summary>The service's error code and message, or null when the service sent none.</summary>
+    public static string GetExtendedErrorInformationIfStatusCode(this StorageException exception, int statusCode)
+    {
+        RequestResult result = exception.RequestInformation;
+        if (result == null || result.HttpStatusCode != statusCode || result.ExtendedErrorInformation == null)
+            return null;
+        return result.ExtendedErrorInformation.ErrorCode + ": " + result.ExtendedErrorInformation.ErrorMessage;
+    }
+
+    public static Exception WrapExtendedErrorInformation(this StorageException exception)
+    {
+        RequestResult result = exception.RequestInformation;
+        if (result == null || result.ExtendedErrorInformation == null)
+            return exception;
+        return new StorageException(result, result.ExtendedErrorInformation.ErrorCode + ": " + result.ExtendedErrorInformation.ErrorMessage, exception);
+    }
+
+    public static Exception WrapExtendedErrorInformationIfStatusCode(this StorageException exception, int statusCode)
+    {
+        string message = exception.GetExtendedErrorInformationIfStatusCode(statusCode);
+        return message == null ? exception : new StorageException(exception.RequestInformation, message, exception);
+    }
+
+    public static bool ContainsDetailedErrorCode(this StorageException exception, string errorCode)
+    {
+        RequestResult result = exception.RequestInformation;
+        return result != null && result.ExtendedErrorInformation != null && result.ExtendedErrorInformation.ErrorCode == errorCode;
+    }
+}

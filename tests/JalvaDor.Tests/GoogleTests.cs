@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Contracts.Files.BulkOperations;
+using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Projects;
+using JalvaDor.Core;
+using JalvaDor.Google.Client.Storage;
+using JalvaDor.Google.Client.Storage.Data;
+using JalvaDor.Google.Contracts.Connection;
+using JalvaDor.Google.Contracts.FileSystem;
+using JalvaDor.Google.Contracts.FileSystem.StorageClass;
+using JalvaDor.Google.Contracts.Region;
+using Xunit;
+
+namespace JalvaDor.Tests
+{
+    /// <summary>A Google Cloud Storage connection (JalvaDor.Google) on the stand-in XML API server, through the composed services.</summary>
+    public sealed class GoogleTests : IClassFixture<GcsServer>, IDisposable
+    {
+        readonly GcsServer server;
+        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly IComponentCompositionService composition;
+        readonly string root = Path.Combine(Path.GetTempPath(), "jd-google-" + Guid.NewGuid().ToString("N"));
+
+        public GoogleTests(GcsServer server)
+        {
+            this.server = server;
+            chassis.LoadPackages();
+            composition = chassis.ComponentCompositionService;
+            Directory.CreateDirectory(root);
+        }
+
+        public void Dispose()
+        {
+            chassis.Dispose();
+            Directory.Delete(root, true);
+        }
+
+        IGoogleConnectionService Connections => composition.Resolve<IGoogleConnectionService>();
+
+        IProject Connection(string secret = GcsServer.SecretKey)
+        {
+            var project = composition.Resolve<IProjectService>().CreateProject(composition.Resolve<IProjectService>().CreateSolution().RootFolder);
+            project.SetProperty("JalvaDor.ProjectType", "JalvaDor.Google.Project");
+            project.SetProperty("ConnectionString", Connections.MakeConnectionString(new GoogleConnectionData
+            {
+                ProjectID = "jd-test",
+                Authentication = GoogleAuthenticationType.AccessKeys,
+                AccessKey = GcsServer.AccessKey,
+                SecretKey = secret,
+                Endpoint = server.Endpoint.AbsoluteUri,
+            }));
+            return project;
+        }
+
+        IGoogleFileSystemProvider Provider(IProject project) => composition.Resolve<IGoogleFileSystemService>().GetProvider(project);
+
+        // A bucket with a.txt, b.txt, c.txt, d/ (an empty folder marker), d/x.txt, e/f/y.txt.
+        string NewBucket(IGoogleFileSystemProvider provider)
+        {
+            var bucket = provider.AquireClient().GetBucketReference("b" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            bucket.Create(BucketLocation.EU, StorageClass.DurableReducedAvailability);
+            foreach (var key in new[] { "a.txt", "b.txt", "c.txt", "d/", "d/x.txt", "e/f/y.txt" })
+            {
+                var obj = bucket.Client.GetObjectFromUri(new Uri(bucket.Uri + "/" + key));
+                obj.UploadFromStream(new MemoryStream(Encoding.UTF8.GetBytes("text of " + key)));
+            }
+            return bucket.Name;
+        }
+
+        // The connection string keeps every setting (the endpoint too) and Test lists the buckets; a wrong key fails
+        // with the service's own error; the portable form keeps the keys and the endpoint, not the OAuth client.
+        [Fact]
+        public void ConnectionRoundTripsAndTests()
+        {
+            var project = Connection();
+            var data = Connections.GetConnectionData(project);
+            Assert.Equal(("jd-test", GoogleAuthenticationType.AccessKeys, GcsServer.AccessKey, GcsServer.SecretKey, server.Endpoint.AbsoluteUri, false),
+                (data.ProjectID, data.Authentication, data.AccessKey, data.SecretKey, data.Endpoint, data.UseSsl));
+            Assert.True(Connections.IsProjectValid(project));
+            Connections.Test(project);
+
+            var refused = Assert.Throws<StorageException>(() => Connections.Test(Connection("wrong")));
+            Assert.StartsWith("SignatureDoesNotMatch", refused.Message);
+
+            var portable = Connections.GetActualConnectionStringFromUniversal(project.GetProperty("ConnectionString"), true);
+            Assert.Contains("endpoint=" + server.Endpoint.AbsoluteUri, portable);
+            Assert.DoesNotContain("client_id", portable);
+            Assert.DoesNotContain("authentication", portable);
+        }
+
+        // Buckets at the root; in a bucket its files and folders over several listing pages (the server pages by 2),
+        // the folder marker "d/" shown as the folder d only; all descendants include the folders a key implies.
+        [Fact]
+        public void BrowseBucketsFoldersAndFiles()
+        {
+            var provider = Provider(Connection());
+            string bucket = NewBucket(provider);
+            string bucketID = provider.GetChildNodeIDs(provider.RootNodeID, FileSystemChildNodeRetrievalOptions.Default).Single(id => id.EndsWith(bucket));
+            Assert.True(provider.IsBucketID(bucketID));
+
+            var children = provider.GetChildNodes(bucketID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Default).ToList();
+            Assert.Equal(new[] { "a.txt", "b.txt", "c.txt", "d", "e" }, children.Select(n => n.Name).OrderBy(n => n));
+            Assert.All(children.Where(n => n.Name.Length == 1), n => Assert.Equal(FileSystemNodeType.Container, n.NodeType));
+            var a = children.Single(n => n.Name == "a.txt");
+            Assert.Equal(("/" + bucket + "/a.txt", 13L), (a.Path, a.Size.Value));
+            Assert.Equal(bucketID, provider.GetParentNodeID(a.ID));
+
+            var e = children.Single(n => n.Name == "e");
+            var all = provider.GetChildNodes(e.ID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren }, FileSystemNodeProperties.Default);
+            Assert.Equal(new[] { "/" + bucket + "/e/f", "/" + bucket + "/e/f/y.txt" }, all.Select(n => n.Path));
+
+            var node = provider.GetNodeByID(bucketID, FileSystemNodeProperties.Default, GoogleFileSystemNodeProperties.BucketLocation | GoogleFileSystemNodeProperties.BucketStorageClass);
+            Assert.Equal((GoogleBucketLocation.EU, GoogleStorageClass.DurableReducedAvailability), (node.BucketLocation.Location, node.BucketStorageClass.StorageClass));
+            Assert.False(provider.DoesNodeExist(provider.GetNodeIDFromPath("/" + bucket + "/nothing.txt", FileSystemNodeType.File)));
+        }
+
+        // A folder of the bucket copied to the local disk by JalvaDor.Core's file operations.
+        [Fact]
+        public void DownloadFolderToLocalDisk()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            var local = composition.Resolve<ILocalFileSystemService>().GetProvider();
+            var bulk = composition.Resolve<IFileBulkOperationsService>();
+            var builder = bulk.GetUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters
+            {
+                OperationType = UniformBulkOperationType.Copy,
+                SourceProject = project,
+                TargetProject = local.Project,
+                SourceFilesNodeIDsHint = new[] { provider.GetNodeIDFromPath("/" + bucket + "/e", FileSystemNodeType.Container) },
+                SourceBaseContainerNodeID = provider.GetNodeIDFromPath("/" + bucket, FileSystemNodeType.Container),
+                TargetBaseContainerNodeID = root,
+                ValidateSourceItemsBaseContainer = true
+            });
+            var controller = bulk.GetBulkOperationController(builder);
+            var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
+            var errors = new List<Exception>();
+            controller.PhaseChanging += (s, e) =>
+            {
+                if (e.NewPhase == FileBulkOperationControllerPhases.Operation)
+                    controller.GetOperationAgent().ErrorOccured += (s2, e2) => { errors.Add(e2.Exception); e2.Resolution = FileBulkOperationErrorResolution.Cancel; };
+            };
+            controller.Stopped += (s, e) => stopped.TrySetResult(e);
+            controller.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)), "the copy did not stop");
+            Assert.Empty(errors);
+            Assert.True(stopped.Task.Result.Reason == FileBulkOperationControllerStopReason.Completed, stopped.Task.Result.ErrorException?.ToString());
+            Assert.Equal("text of e/f/y.txt", File.ReadAllText(Path.Combine(root, "e", "f", "y.txt")));
+        }
+    }
+}
