@@ -122,25 +122,10 @@ namespace JalvaDor.Tests
             Assert.False(provider.DoesNodeExist(provider.GetNodeIDFromPath("/" + bucket + "/nothing.txt", FileSystemNodeType.File)));
         }
 
-        // A folder of the bucket copied to the local disk by JalvaDor.Core's file operations.
-        [Fact]
-        public void DownloadFolderToLocalDisk()
+        // Runs a bulk operation to its end; fails on any error.
+        void Run(IFileBulkOperationPreparationAgent builder)
         {
-            var project = Connection();
-            var provider = Provider(project);
-            string bucket = NewBucket(provider);
-            var local = composition.Resolve<ILocalFileSystemService>().GetProvider();
             var bulk = composition.Resolve<IFileBulkOperationsService>();
-            var builder = bulk.GetUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters
-            {
-                OperationType = UniformBulkOperationType.Copy,
-                SourceProject = project,
-                TargetProject = local.Project,
-                SourceFilesNodeIDsHint = new[] { provider.GetNodeIDFromPath("/" + bucket + "/e", FileSystemNodeType.Container) },
-                SourceBaseContainerNodeID = provider.GetNodeIDFromPath("/" + bucket, FileSystemNodeType.Container),
-                TargetBaseContainerNodeID = root,
-                ValidateSourceItemsBaseContainer = true
-            });
             var controller = bulk.GetBulkOperationController(builder);
             var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
             var errors = new List<Exception>();
@@ -151,10 +136,53 @@ namespace JalvaDor.Tests
             };
             controller.Stopped += (s, e) => stopped.TrySetResult(e);
             controller.Start();
-            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)), "the copy did not stop");
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)), "the operation did not stop");
             Assert.Empty(errors);
             Assert.True(stopped.Task.Result.Reason == FileBulkOperationControllerStopReason.Completed, stopped.Task.Result.ErrorException?.ToString());
+        }
+
+        UniformBulkCopyOrMoveParameters CopyOrMove(UniformBulkOperationType type, IProject from, string fromBase, IProject to, string toBase, params string[] sources) => new UniformBulkCopyOrMoveParameters
+        {
+            OperationType = type,
+            SourceProject = from,
+            TargetProject = to,
+            SourceFilesNodeIDsHint = sources,
+            SourceBaseContainerNodeID = fromBase,
+            TargetBaseContainerNodeID = toBase,
+            ValidateSourceItemsBaseContainer = true
+        };
+
+        IFileBulkOperationsService Bulk => composition.Resolve<IFileBulkOperationsService>();
+
+        IProject LocalDisk => composition.Resolve<ILocalFileSystemService>().GetProvider().Project;
+
+        // A folder of the bucket copied to the local disk by JalvaDor.Core's file operations.
+        [Fact]
+        public void DownloadFolderToLocalDisk()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, project, "D:" + bucket, LocalDisk, root, "D:" + bucket + "/e")));
             Assert.Equal("text of e/f/y.txt", File.ReadAllText(Path.Combine(root, "e", "f", "y.txt")));
+        }
+
+        // A local file uploaded (resumable upload, content type from its name), then copied inside the bucket on the server.
+        [Fact]
+        public void UploadFromLocalDiskThenCopyInsideTheBucket()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            File.WriteAllText(Path.Combine(root, "up.html"), "<p>uploaded</p>");
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, LocalDisk, root, project, "D:" + bucket + "/d", Path.Combine(root, "up.html"))));
+            var uploaded = provider.GetNodeByID("F:" + bucket + "/d/up.html", FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType);
+            Assert.Equal((15L, "text/html"), (uploaded.Size.Value, uploaded.ContentType));
+
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Copy, project, "D:" + bucket + "/d", project, "D:" + bucket + "/e", "F:" + bucket + "/d/up.html")));
+            var target = new MemoryStream();
+            provider.GetObjectReference("F:" + bucket + "/e/up.html").DownloadToStream(target);
+            Assert.Equal("<p>uploaded</p>", Encoding.UTF8.GetString(target.ToArray()));
         }
     }
 }

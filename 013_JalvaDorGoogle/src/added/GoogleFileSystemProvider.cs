@@ -330,6 +330,7 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
                 StreamSupportsSeek = true,
                 FileSize = reference.Properties.Size,
                 LastModificationTimeUtc = reference.Properties.LastModified?.UtcDateTime,
+                ContentType = reference.Properties.ContentType,
             };
         }, cancellationToken);
     }

@@ -1,6 +1,8 @@
 // Added: StorageException with the service's own error text (missing from the first commit): the callers throw
 // what these return, so that the user reads the service's message rather than the bare HTTP status.
 using System;
+using System.Linq;
+using System.Net;
 using JalvaDor.Google.Client.Storage;
 
 internal static class StorageExceptionExtensions
@@ -12,6 +14,12 @@ internal static class StorageExceptionExtensions
         if (result == null || result.HttpStatusCode != statusCode || result.ExtendedErrorInformation == null)
             return null;
         return result.ExtendedErrorInformation.ErrorCode + ": " + result.ExtendedErrorInformation.ErrorMessage;
+    }
+
+    /// <summary>The service's error text when the status is one of <paramref name="statusCodes"/>, else the exception's message.</summary>
+    public static string GetExtendedErrorInformationIfStatusCode(this StorageException exception, params HttpStatusCode[] statusCodes)
+    {
+        return statusCodes.Select(code => exception.GetExtendedErrorInformationIfStatusCode((int)code)).FirstOrDefault(message => message != null) ?? exception.Message;
     }
 
     public static Exception WrapExtendedErrorInformation(this StorageException exception)

@@ -45,7 +45,7 @@ internal sealed partial class FileOperationAgent : IFileOperationAgent
     catch (Exception ex)
     {
       _running = false;
-      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Fail, Exception = ex });
+      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
     }
   }
 
@@ -65,7 +65,7 @@ internal sealed partial class FileOperationAgent : IFileOperationAgent
     catch (Exception ex)
     {
       _running = false;
-      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Fail, Exception = ex });
+      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
     }
   }
 
@@ -206,7 +206,7 @@ internal sealed partial class FileOperationAgent : IFileOperationAgent
     catch (StorageException exception)
     {
       var fosea = new FileOperationStopEventArgs();
-      fosea.Reason = FileOperationStopReason.Fail;
+      fosea.Reason = FileOperationStopReason.Failure;
       fosea.Exception = new Exception(exception.GetExtendedErrorInformationIfStatusCode(HttpStatusCode.NotFound, HttpStatusCode.Forbidden), exception);
       OnStopped(fosea);
 
@@ -216,7 +216,7 @@ internal sealed partial class FileOperationAgent : IFileOperationAgent
       if (speedMeasurementAgent != null && speedMeasurementAgent.IsAutoproberRunning)
         speedMeasurementAgent.CancelAutoprober();
 
-      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Fail, Exception = ex });
+      OnStopped(new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = ex });
     }
     finally
     {

@@ -91,7 +91,7 @@ internal sealed class FileOperationAgent2 : IFileOperationAgent
         catch (Exception ex)
         {
             isRunning = false;
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Error, Exception = ex });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
     }
 
@@ -139,7 +139,7 @@ internal sealed class FileOperationAgent2 : IFileOperationAgent
                     }
 
                     OnProgressChanged(new FileOperationProgressChangeEventArgs() { BytesTransferred = (Int64)srcNode.Size, CompletionPercentage = 100 });
-                    OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Completion });
+                    OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Success });
                 }
                 catch (StorageException ex)
                 {
@@ -181,20 +181,20 @@ internal sealed class FileOperationAgent2 : IFileOperationAgent
         {
             if (!needApply)
             {
-                OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Abort });
+                OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Cancel });
             }
         }
         catch (StorageException ex)
         {
             OnStopped(new FileOperationStopEventArgs()
             {
-                Reason = FileOperationStopReason.Error,
+                Reason = FileOperationStopReason.Failure,
                 Exception = new Exception(ex.GetExtendedErrorInformationIfStatusCode(HttpStatusCode.NotFound, HttpStatusCode.Forbidden), ex)
             });
         }
         catch (Exception ex)
         {
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Error, Exception = ex });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Failure, Exception = ex });
         }
         finally
         {
