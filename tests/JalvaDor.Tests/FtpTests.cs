@@ -14,6 +14,7 @@ using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
 using JalvaDor.Contracts.Files.BulkOperations.Delete;
 using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.FileSystem.UI;
@@ -312,6 +313,31 @@ namespace JalvaDor.Tests
             ((IFtpFileSystemProvider)provider).Delete(id("/ren/gone.txt", FileSystemNodeType.File));
         }
 
+        // What the user may do with a node follows the owner's permissions the server lists (read: open, write: rename);
+        // names with a path in them are refused, a dotted file name is not.
+        [Fact]
+        public void RightsFollowTheListedPermissionsAndNamesAreChecked()
+        {
+            Write(Server("rights/ro.txt"), "r");
+            Write(Server("rights/wo.txt"), "w");
+            s.Chown();
+            FtpServers.Shell($"chmod 444 '{Server("rights/ro.txt")}'; chmod 200 '{Server("rights/wo.txt")}'");
+            var project = Connection();
+            var provider = Provider(project);
+            var context = c.Resolve<IFileSystemContextInfoProviderService>().GetProvider(project, null);
+            var nodes = provider.GetChildNodes(provider.GetNodeIDFromPath("/rights", FileSystemNodeType.Container), FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name).ToDictionary(n => n.Name, n => n.ID);
+
+            Assert.True(context.CanReadFrom(nodes["ro.txt"]));
+            Assert.False(context.CanRename(nodes["ro.txt"]));
+            Assert.False(context.CanReadFrom(nodes["wo.txt"]));
+            Assert.True(context.CanRename(nodes["wo.txt"]));
+            Assert.True(context.CanCreateChildDirectory(provider.RootNodeID));
+
+            Assert.Null(context.ValidateFileSystemNodeName(new FileSystemNodeNameValidationParameters { NodeName = "report.final.txt" }));
+            Assert.NotNull(context.ValidateFileSystemNodeName(new FileSystemNodeNameValidationParameters { NodeName = "a/b" }));
+            Assert.NotNull(context.ValidateFileSystemNodeName(new FileSystemNodeNameValidationParameters { NodeName = " . " }));
+        }
+
         // The pool hands the same session out again once it is given back; one that has dropped is connected again.
         [Fact]
         public void PoolReusesASessionAndReplacesADroppedOne()
@@ -362,6 +388,9 @@ namespace JalvaDor.Tests
             Assert.Empty(ui.Prompts);
             using (var stream = provider.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = file.ID }).Result)
                 Assert.Equal("sftp", new StreamReader(stream).ReadToEnd());
+            Write(Path.Combine(local, "up.txt"), "up");
+            Run(CopyOrMove(UniformBulkOperationType.Copy, Local, local, withPassword, dir, Path.Combine(local, "up.txt")));
+            Assert.Equal("up", File.ReadAllText(Server("s/up.txt")));
 
             ui.Answers.Enqueue(s.Password);
             Test(Connection(sftp: true, password: ""));

@@ -782,7 +782,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 		parameters.NodeName = parameters.NodeName.Trim();
 
 		if (parameters.NodeName.Contains("//") || parameters.NodeName.Contains(@"\") ||
-			parameters.NodeName.Contains("/") || parameters.NodeName.Contains(".") ||
+			parameters.NodeName.Contains("/") || parameters.NodeName.Contains("..") ||
 			parameters.NodeName.Contains("{") || parameters.NodeName.Contains("[") ||
 			parameters.NodeName.Contains("+"))
 		{

@@ -70,7 +70,7 @@ internal sealed partial class DeletionFileListPlanner
             FileSystemNodeProperties nodeProperties = FileSystemNodeProperties.Attributes | FileSystemNodeProperties.Path | FileSystemNodeProperties.Type;
             FileSystemChildNodeRetrievalOptions retrievalOptions = new FileSystemChildNodeRetrievalOptions()
             {
-                RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
+                RetrievalMode = FileSystemChildNodeRetrievalMode.Recursive,
                 Flags = FileSystemChildNodeRetrievalFlags.IgnoreHiddenFiles,
             };
 
@@ -78,7 +78,7 @@ internal sealed partial class DeletionFileListPlanner
             token.ThrowIfCancellationRequested();
 
             // prune 
-            foreach (IFileSystemNode parent in new HashSet<IFileSystemNode>(innerNodes.Where(x => x.NodeType == FileSystemNodeType.Container)))
+            foreach (IFileSystemNode parent in new HashSet<IFileSystemNode>(innerNodes.Where(x => x.NodeType == FileSystemNodeType.Folder)))
             {
                 string parentPath = parent.Path.TrimEnd(provider.DirectorySeparatorChar) + provider.DirectorySeparatorChar;
 
@@ -123,7 +123,7 @@ internal sealed partial class DeletionFileListPlanner
         {
             FileOperationParameters fop = new FileOperationParameters()
             {
-                Mode = FileOperationMode.MultipleParallel,
+                Mode = FileOperationMode.Parallel,
                 OperationType = FileOperationType.Delete,
                 SourceLocation = new FileOperationLocation()
                 {
@@ -144,7 +144,7 @@ internal sealed partial class DeletionFileListPlanner
         {
             FileOperationParameters fop = new FileOperationParameters()
             {
-                Mode = FileOperationMode.MultipleParallel,
+                Mode = FileOperationMode.Parallel,
                 OperationType = FileOperationType.Delete,
                 SourceLocation = new FileOperationLocation()
                 {
@@ -194,7 +194,7 @@ internal sealed partial class DeletionFileListPlanner
                 {
                     FileOperationParameters fop = new FileOperationParameters()
                     {
-                        Mode = FileOperationMode.MultipleParallel,
+                        Mode = FileOperationMode.Parallel,
                         OperationType = FileOperationType.CreateDirectory,
                         SourceLocation = new FileOperationLocation()
                         {

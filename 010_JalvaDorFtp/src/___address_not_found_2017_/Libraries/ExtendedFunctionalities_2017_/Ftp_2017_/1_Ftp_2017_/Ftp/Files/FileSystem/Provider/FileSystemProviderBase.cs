@@ -186,7 +186,7 @@ abstract partial class FileSystemProviderBase : IFileSystemProvider, IFileSystem
             throw new ArgumentNullException("nodeID");
 
         string parentNodeID = GetParentNodeID(nodeID);
-        IFileSystemNode node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.Type);
+        IFileSystemNode node = GetNodeByID(nodeID, FileSystemNodeProperties.Name | FileSystemNodeProperties.NodeType);
 
         string duplicatedItemName = null;
 
@@ -253,7 +253,7 @@ abstract partial class FileSystemProviderBase : IFileSystemProvider, IFileSystem
     public virtual String GetFileSystemNodeTerm(string nodeID, TermCompositionFlags flags = TermCompositionFlags.None)
     {
         string parentItemID = GetParentNodeID(nodeID);
-        if (GetNodeByID(nodeID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.File)
+        if (GetNodeByID(nodeID, FileSystemNodeProperties.NodeType).NodeType == FileSystemNodeType.File)
             return GetChildFileTerm(parentItemID, flags);
         else
             return GetChildContainerTerm(parentItemID, flags);
