@@ -13,6 +13,7 @@ internal sealed partial class SelectorInternals
 	{
 		if (selectedItemsGetter == null)
 		{
+			EnsureSupported();
 			selectedItemsGetter = CreateDelegate<SelectedItemsGetter>(selector, selectorPropertyGetter);
 		}
 		return selectedItemsGetter;
