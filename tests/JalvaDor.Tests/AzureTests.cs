@@ -4,11 +4,28 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using JalvaDor.Azure.Contracts;
 using JalvaDor.Azure.Contracts.Connection;
+using JalvaDor.Azure.Contracts.FilesCommon;
+using JalvaDor.Azure.Contracts.FilesCommon.Cors;
+using JalvaDor.Azure.Contracts.FilesCommon.PublicLink;
+using JalvaDor.Azure.Contracts.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Contracts.Files.BulkOperations;
+using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
+using JalvaDor.Contracts.Files.BulkOperations.Delete;
+using JalvaDor.Contracts.Files.BulkOperations.Rename;
+using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.Cors;
+using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
+using JalvaDor.Contracts.Files.PublicLink;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Queues.ContextInfo;
 using JalvaDor.Contracts.Queues.Provider;
@@ -232,6 +249,198 @@ namespace JalvaDor.Tests
             Assert.Null(Property("_count2"));
             Assert.NotNull(Property("2count"));
             Assert.NotNull(Property("a-b"));
+        }
+    }
+
+    /// <summary>Blobs (JalvaDor.Azure) against Azurite, through the composed services, the file operations of JalvaDor.Core and the provider's own agents.</summary>
+    public sealed class AzureBlobTests : IClassFixture<AzuriteServer>, IDisposable
+    {
+        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly IComponentCompositionService composition;
+        readonly IProject project;
+        readonly IFileSystemProvider blobs, local;
+        readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jd-azure-" + Guid.NewGuid().ToString("N"))).FullName;
+        readonly string container = "c" + Guid.NewGuid().ToString("N").Substring(0, 12);
+
+        public AzureBlobTests(AzuriteServer server)
+        {
+            chassis.LoadPackages();
+            composition = chassis.ComponentCompositionService;
+            composition.RegisterComponent<IAzureFileSystemUIService>(new NoImages()); // the window part's images
+            var projects = composition.Resolve<IProjectService>();
+            project = projects.CreateProject(projects.CreateSolution().RootFolder).With("CloudProviderID", "Azure").With("ConnectionString", server.ConnectionString);
+            blobs = composition.Resolve<IFileSystemProviderService>().GetProvider(project, "Blobs");
+            local = composition.Resolve<ILocalFileSystemService>().GetProvider();
+        }
+
+        public void Dispose()
+        {
+            chassis.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        IFileBulkOperationsService Bulk => composition.Resolve<IFileBulkOperationsService>();
+        string ID(string path, FileSystemNodeType type = FileSystemNodeType.Container) => blobs.GetNodeIDFromPath(path, type);
+        string[] Names(string id) => blobs.GetChildNodes(id, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name).Select(n => n.Name).OrderBy(n => n).ToArray();
+        string Text(string path) => new StreamReader(blobs.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = ID(path, FileSystemNodeType.File) }).Result).ReadToEnd();
+
+        void Run(IFileBulkOperationPreparationAgent builder)
+        {
+            var controller = Bulk.GetBulkOperationController(builder);
+            var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
+            var errors = new List<Exception>();
+            controller.PhaseChanging += (s, e) =>
+            {
+                if (e.NewPhase == FileBulkOperationControllerPhases.Operation)
+                    controller.GetOperationAgent().ErrorOccured += (s2, e2) => { errors.Add(e2.Exception); e2.Resolution = FileBulkOperationErrorResolution.Cancel; };
+            };
+            controller.Stopped += (s, e) => stopped.TrySetResult(e);
+            controller.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(60)), "the operation did not stop");
+            Assert.Empty(errors);
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, stopped.Task.Result.Reason);
+        }
+
+        void Create(string parentPath, string path) =>
+            Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ServiceName = "Blobs", ParentFileNodeID = ID(parentPath), DirectoryFileNodeID = ID(path) }));
+
+        void Copy(IProject from, string fromService, string source, string sourceBase, IProject to, string toService, string target) =>
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters
+            {
+                OperationType = UniformBulkOperationType.Copy,
+                SourceProject = from, SourceServiceName = fromService, SourceFilesNodeIDsHint = new[] { source }, SourceBaseContainerNodeID = sourceBase,
+                TargetProject = to, TargetServiceName = toService, TargetBaseContainerNodeID = target
+            }));
+
+        // a/x.txt, a/sub/y.txt uploaded from the disk into the container
+        void Upload()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "a", "sub"));
+            File.WriteAllText(Path.Combine(folder, "a", "x.txt"), "x text");
+            File.WriteAllText(Path.Combine(folder, "a", "sub", "y.txt"), "y text");
+            Create("/", "/" + container);
+            Copy(local.Project, null, Path.Combine(folder, "a"), folder, project, "Blobs", ID("/" + container));
+        }
+
+        [Fact]
+        public void CreateBrowseUploadAndDownload()
+        {
+            project.SetNewContainerAccessType(BlobContainerPublicAccessType.Blob);
+            Upload();
+            Create("/" + container, "/" + container + "/made");
+
+            Assert.Contains(container, Names(blobs.RootNodeID));
+            Assert.Equal(new[] { "a", "made" }, Names(ID("/" + container)));
+            Assert.Equal(new[] { "sub", "x.txt" }, Names(ID("/" + container + "/a")));
+            Assert.Equal("y text", Text("/" + container + "/a/sub/y.txt"));
+            var azure = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project);
+            Assert.Equal(BlobContainerPublicAccessType.Blob, azure.GetContainerReference(ID("/" + container)).GetPermissions().PublicAccess);
+            Assert.Equal("text/plain", azure.GetBlobReference(ID("/" + container + "/a/x.txt", FileSystemNodeType.File)).FetchAttributesAndGet().ContentType);
+
+            var back = Directory.CreateDirectory(Path.Combine(folder, "back")).FullName;
+            Copy(project, "Blobs", ID("/" + container + "/a"), ID("/" + container), local.Project, null, back);
+            Assert.Equal("y text", File.ReadAllText(Path.Combine(back, "a", "sub", "y.txt")));
+            Assert.Equal("x text", File.ReadAllText(Path.Combine(back, "a", "x.txt")));
+        }
+
+        [Fact]
+        public void CopyDeleteAndRenameInTheStorage()
+        {
+            Upload();
+            Copy(project, "Blobs", ID("/" + container + "/a/sub"), ID("/" + container + "/a"), project, "Blobs", ID("/" + container));
+            Assert.Equal("y text", Text("/" + container + "/sub/y.txt"));
+
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, ServiceName = "Blobs", FilesNodeIDs = new[] { ID("/" + container + "/a") } }));
+            Assert.Equal(new[] { "sub" }, Names(ID("/" + container)));
+
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, ServiceName = "Blobs", SourceFileNodeID = ID("/" + container + "/sub/y.txt", FileSystemNodeType.File), TargetFileNodeID = ID("/" + container + "/sub/z.txt", FileSystemNodeType.File) }));
+            Assert.Equal(new[] { "z.txt" }, Names(ID("/" + container + "/sub")));
+
+            // a renamed container keeps its access level
+            var azure = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project);
+            azure.GetContainerReference(ID("/" + container)).SetPermissions(new BlobContainerPermissions { PublicAccess = BlobContainerPublicAccessType.Container });
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, ServiceName = "Blobs", SourceFileNodeID = ID("/" + container), TargetFileNodeID = ID("/" + container + "r") }));
+            Assert.DoesNotContain(container, Names(blobs.RootNodeID));
+            Assert.Equal("y text", Text("/" + container + "r/sub/z.txt"));
+            Assert.Equal(BlobContainerPublicAccessType.Container, azure.GetContainerReference(ID("/" + container + "r")).GetPermissions().PublicAccess);
+        }
+
+        [Fact]
+        public void PropertiesMetadataAccessLevelAndCors()
+        {
+            Upload();
+            string blob = ID("/" + container + "/a/x.txt", FileSystemNodeType.File), box = ID("/" + container);
+            Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, "Blobs", out var p) && Save(p,
+                Change(blob, "ContentType", "text/markdown"), Change(blob, "CacheControl", "no-cache"),
+                Change(blob, "Metadata", new Dictionary<string, string> { { "owner", "me" } }),
+                Change(box, "PublicAccess", BlobContainerPublicAccessType.Container),
+                Change(box, "Cors", new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "http://example.org", Methods = CorsMethods.Get } } }))));
+
+            var node = blobs.GetNodeByID(blob, FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
+            Assert.Equal(("text/markdown", "no-cache"), (node.ContentType, node.CacheControl));
+            var azure = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project);
+            Assert.Equal("me", azure.GetBlobReference(blob).FetchAttributesAndGet(b => b.Metadata["owner"]));
+            Assert.Equal(BlobContainerPublicAccessType.Container, azure.GetContainerReference(box).GetPermissions().PublicAccess);
+            var cors = composition.Resolve<IAzureCorsService>().GetCorsAsync(project, "Blobs").Result;
+            Assert.Equal("http://example.org", cors.Entries.Single().Value);
+            Assert.Equal(CorsMethods.Get, cors.Entries.Single().Methods);
+        }
+
+        sealed class NoImages : IAzureFileSystemUIService
+        {
+            public object ContainerSmallImage => null;
+            public object ContainerLargeImage => null;
+        }
+
+        static FilePropertyChangeInfo Change(string id, string type, object value) => new FilePropertyChangeInfo { FileNodeID = id, ChangeType = type, NewValue = value };
+
+        static bool Save(IFilePropertySavingProvider provider, params FilePropertyChangeInfo[] changes)
+        {
+            provider.SaveChangesAsync(changes, null).Wait();
+            return true;
+        }
+
+        [Fact]
+        public void PublicAndSignedLinksReadTheBlob()
+        {
+            Upload();
+            var links = composition.Resolve<IFilePublicLinkService>();
+            Assert.True(links.CanGetPublicLink(project, "Blobs"));
+            string blob = ID("/" + container + "/a/x.txt", FileSystemNodeType.File);
+            using (var http = new HttpClient())
+            {
+                string signed = links.GetPublicLinkAsync(project, "Blobs", blob).Result;
+                Assert.Contains("sig=", signed);
+                Assert.Equal("x text", http.GetStringAsync(signed).Result);
+
+                composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project).GetContainerReference(ID("/" + container))
+                    .SetPermissions(new BlobContainerPermissions { PublicAccess = BlobContainerPublicAccessType.Blob });
+                // the link dialog's automatic choice: an anonymous link for a blob of a public container, on the CDN if one is set
+                var dialog = composition.Resolve<IAzurePublicLinkService>();
+                var auto = new AzurePublicLinkRetrievalConfiguration { Project = project, ServiceName = "Blobs", FileSystemNodeID = blob, Mode = AzurePublicLinkRetrievalMode.Auto };
+                string anonymous = dialog.GetPublicLinkAsync(auto).Result;
+                Assert.DoesNotContain("sig=", anonymous);
+                Assert.Equal("x text", http.GetStringAsync(anonymous).Result);
+                project.SetCdnEndpoint("http://cdn.example.org");
+                auto.ConsiderCdn = true;
+                string cdn = dialog.GetPublicLinkAsync(auto).Result; // Azurite's addresses carry the account in the path
+                Assert.True(cdn.StartsWith("http://cdn.example.org/") && cdn.EndsWith("/" + container + "/a/x.txt"), cdn);
+            }
+        }
+    }
+
+    static class BlobTestExtensions
+    {
+        public static BlobProperties FetchAttributesAndGet(this CloudBlob blob)
+        {
+            blob.FetchAttributes();
+            return blob.Properties;
+        }
+
+        public static T FetchAttributesAndGet<T>(this CloudBlob blob, Func<CloudBlob, T> get)
+        {
+            blob.FetchAttributes();
+            return get(blob);
         }
     }
 

@@ -60,7 +60,7 @@ sealed class FileBulkOperationsRenamer {
     // preserve share permissions when a share is renamed
     if (providerShares.IsShareID(parameters.SourceFileNodeID)) {
       // get single item rename operation if any
-      var rn = r.OperationItems.FirstOrDefault(n => n.SourceFileNodeID == parameters.TargetFileNodeID);
+      var rn = r.OperationItems.FirstOrDefault(n => n.SourceLocation.FileSystemNodeID == parameters.TargetFileNodeID);
 
       if (rn != null) {
         var sharePermissions = await providerShares.GetShareReference(parameters.SourceFileNodeID).GetPermissionsAsync(ct).ConfigureAwait(false);

@@ -45,7 +45,7 @@ sealed class FileOperationAgentFactory3 : IFileOperationAgentFactory
 
             agent = AsyncFileOperationAgent.Create(
                 (progress, cancellationToken) =>
-                worker.Run(parameters, progress, cancellationToken));
+                worker.CopyFileAsync(parameters, progress, cancellationToken));
         }
 
         m_CompositionService.SatisfyImportsOnce(agent);
@@ -55,7 +55,7 @@ sealed class FileOperationAgentFactory3 : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters == null || parameters.OperationType != FileOperationType.Clone)
+        if (parameters == null || parameters.OperationType != FileOperationType.Copy)
             return false;
 
         // Check whether destination project is supported.

@@ -86,7 +86,7 @@ sealed partial class FileOperationAgentFactory2 : IFileOperationAgentFactory
             // Report progress.
             progress?.Report(new FileOperationProgress
             {
-                CompletionPercentage = (i + 1) * 100 / operations.Count,
+                CompletionPercentage = (i + 1) * 100 / operations.Count(),
             });
 
             cancellationToken.ThrowIfCancellationRequested();

@@ -79,10 +79,10 @@ static class StringLookup
         { 988785035, "{0}?{1}" },
 
         // file operations
-        { 988786121, "Azure.ContainerPermissions.Query" },
-        { 988786157, "Azure.BlockSizeMB" },
+        { 988786121, "SkipConfirmation" },
+        { 988786157, "Rename.ConfirmationThreshold" },
         { 988786132, "Azure.ContainerPermissions" },
-        { 988784515, "Azure.SharePermissions.Query" },
+        { 988784515, "Rename.StrongNameResolution" },
         { 988784490, "Azure.SharePermissions" },
         { 988785922, "The server-side copy did not succeed." },
         { 988785984, "The block size must be positive." },

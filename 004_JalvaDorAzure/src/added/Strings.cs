@@ -10,4 +10,5 @@ static class Strings
     public const string Provider_NamespaceTermPlural = "Tables";
     public const string Provider_EntityTermSingular = "Entity";
     public const string Provider_EntityTermPlural = "Entities";
+    public const string FileSystemProvider_PublicLinkFallbackMessage = "{0}";
 }

@@ -36,16 +36,16 @@ namespace FilePublicLinks
             switch (permissions.PublicAccess)
             {
                 case BlobContainerPublicAccessType.Off:
-                    return AzurePublicLinkRetrievalMode.SignedAnonymousUri;
+                    return AzurePublicLinkRetrievalMode.SharedAccessSignature;
 
                 case BlobContainerPublicAccessType.Blob:
                     if (p.IsBlobID(configuration.FileSystemNodeID))
-                        return AzurePublicLinkRetrievalMode.AnonymousUri;
+                        return AzurePublicLinkRetrievalMode.PublicContainer;
                     else
-                        return AzurePublicLinkRetrievalMode.SignedAnonymousUri;
+                        return AzurePublicLinkRetrievalMode.SharedAccessSignature;
 
                 default:
-                    return AzurePublicLinkRetrievalMode.AnonymousUri;
+                    return AzurePublicLinkRetrievalMode.PublicContainer;
             }
         }
 
@@ -162,15 +162,15 @@ namespace FilePublicLinks
 
             var mode = configuration.Mode;
 
-            if (mode == AzurePublicLinkRetrievalMode.Automatic)
+            if (mode == AzurePublicLinkRetrievalMode.Auto)
                 mode = await GetPublicLinkRetrievalModeAsync(configuration, p, cancellationToken).ConfigureAwait(false);
 
             switch (mode)
             {
-                case AzurePublicLinkRetrievalMode.AnonymousUri:
+                case AzurePublicLinkRetrievalMode.PublicContainer:
                     return GetPublicLinkAnonymous(configuration, p);
 
-                case AzurePublicLinkRetrievalMode.SignedAnonymousUri:
+                case AzurePublicLinkRetrievalMode.SharedAccessSignature:
                     return GetPublicLinkSigned(configuration, p);
 
                 default:
@@ -196,7 +196,7 @@ namespace FilePublicLinks
             {
                 Project = project,
                 FileSystemNodeID = nodeID,
-                Mode = AzurePublicLinkRetrievalMode.SignedAnonymousUri
+                Mode = AzurePublicLinkRetrievalMode.SharedAccessSignature
             };
 
             return RetrieveLinkAsync(configuration, cancellationToken);

@@ -65,9 +65,9 @@ sealed class FileCopier
             BlockSize = ComputeReadBlockSize(sourceStreamInfo),
             CreateHashProvider = () => new MultipleHashAlgorithmWrapper(HashAlgorithmType.Md5, HashAlgorithmType.Sha1),
             ComputeBlockHash = true,
-            OpenSourceStream = async (ct) => await sourceFileSystemProvider.GetReadingStream(fileReadingParameters, ct).ConfigureAwait(false),
+            OpenSourceStream = async (ct) => await sourceFileSystemProvider.OpenFileForReadingAsync(fileReadingParameters, ct).ConfigureAwait(false),
             SourceStreamSupportsSeek = sourceStreamInfo.StreamSupportsSeek,
-            WriteBlock = async (blockInfo, buffer, blockHash, ct) =>
+            WriteHashedBlock = async (buffer, blockHash, blockInfo, ct) =>
                  {
                      if (buffer.Length != 0)
                      {
@@ -81,7 +81,7 @@ sealed class FileCopier
                          speedMeasurementAgent.UpdateAutoprober();
                      }
                  },
-            OnCompleted = async (hashValue) =>
+            OnHashedCompleted = async (hashValue) =>
                 {
                     var b64Hash = Convert.ToBase64String(hashValue);
                     var contentType = sourceStreamInfo.ContentType ?? m_FileContentTypeDetectionService.DetectContentType(

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -12,6 +13,7 @@ namespace JalvaDor.Framework.IO.BlockCopy
     {
         public long Position { get; set; }
         public int Length { get; set; }
+        public int Index { get; set; }
     }
 
     public sealed class BlockCopierParameters
@@ -23,6 +25,14 @@ namespace JalvaDor.Framework.IO.BlockCopy
         /// <summary>Writes one block: (source stream index, data, block, cancellation).</summary>
         public Func<int, byte[], BlockInfo, CancellationToken, Task> WriteBlock { get; set; }
         public Func<Task> OnCompleted { get; set; }
+
+        // The Azure uploads' form: with CreateHashProvider set, the source is read by one stream in order, each block
+        // goes with its own hash (when ComputeBlockHash) and the completion gets the hash of the whole source.
+        public Func<HashAlgorithm> CreateHashProvider { get; set; }
+        public bool ComputeBlockHash { get; set; }
+        /// <summary>Writes one block: (data, block hash, block, cancellation).</summary>
+        public Func<byte[], byte[], BlockInfo, CancellationToken, Task> WriteHashedBlock { get; set; }
+        public Func<byte[], Task> OnHashedCompleted { get; set; }
     }
 
     public sealed class BlockCopier
@@ -34,6 +44,11 @@ namespace JalvaDor.Framework.IO.BlockCopy
 
         public async Task Copy(CancellationToken cancellationToken)
         {
+            if (p.CreateHashProvider != null)
+            {
+                await CopyHashed(cancellationToken).ConfigureAwait(false);
+                return;
+            }
             var blockCount = (p.TotalSize + p.BlockSize - 1) / p.BlockSize;
             if (blockCount == 0)
                 await p.WriteBlock(0, new byte[0], new BlockInfo(), cancellationToken).ConfigureAwait(false);
@@ -60,8 +75,33 @@ namespace JalvaDor.Framework.IO.BlockCopy
                     for (int read = 0, n; read < buffer.Length; read += n)
                         if ((n = await source.ReadAsync(buffer, read, buffer.Length - read, cancellationToken).ConfigureAwait(false)) == 0)
                             throw new EndOfStreamException();
-                    await p.WriteBlock(streamIndex, buffer, new BlockInfo { Position = position, Length = buffer.Length }, cancellationToken).ConfigureAwait(false);
+                    await p.WriteBlock(streamIndex, buffer, new BlockInfo { Position = position, Length = buffer.Length, Index = (int)block }, cancellationToken).ConfigureAwait(false);
                 }
+            }
+        }
+
+        async Task CopyHashed(CancellationToken cancellationToken)
+        {
+            using (var whole = p.CreateHashProvider())
+            using (var source = await p.OpenSourceStream(cancellationToken).ConfigureAwait(false))
+            {
+                var blockCount = Math.Max(1, (p.TotalSize + p.BlockSize - 1) / p.BlockSize);
+                for (var block = 0; block < blockCount; block++)
+                {
+                    var position = block * (long)p.BlockSize;
+                    var buffer = new byte[(int)Math.Max(0, Math.Min(p.BlockSize, p.TotalSize - position))];
+                    for (int read = 0, n; read < buffer.Length; read += n)
+                        if ((n = await source.ReadAsync(buffer, read, buffer.Length - read, cancellationToken).ConfigureAwait(false)) == 0)
+                            throw new EndOfStreamException();
+                    whole.TransformBlock(buffer, 0, buffer.Length, null, 0);
+                    byte[] blockHash = null;
+                    if (p.ComputeBlockHash)
+                        using (var h = p.CreateHashProvider())
+                            blockHash = h.ComputeHash(buffer);
+                    await p.WriteHashedBlock(buffer, blockHash, new BlockInfo { Position = position, Length = buffer.Length, Index = block }, cancellationToken).ConfigureAwait(false);
+                }
+                whole.TransformFinalBlock(new byte[0], 0, 0);
+                await p.OnHashedCompleted(whole.Hash).ConfigureAwait(false);
             }
         }
     }

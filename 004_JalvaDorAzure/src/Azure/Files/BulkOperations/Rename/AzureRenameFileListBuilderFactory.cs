@@ -19,19 +19,19 @@ sealed class RenameFileListBuilderFactory : IRenameFileListBuilderFactory
 
 		AsyncRenameFileListBuilder asyncbuilder = null;
 
-		if ( parameters.ServiceName == "Azure" ) {
+		if ( parameters.ServiceName == StringLookup.GetString(988786369) ) {
 			var renamer = new FileBulkOperationsRenamer();
 
 			_ComponentCompositionService.SatisfyImportsOnce( renamer );
 
-			asyncbuilder = new AsyncRenameFileListBuilder( renamer.BuildFileListAsync );
+			asyncbuilder = new AsyncRenameFileListBuilder( ct => renamer.RenameAsync( parameters, asyncbuilder.InvokeConfirmationRequired, ct ) );
 			builder = asyncbuilder;
 		} else {
 			var renameService = new RenameFileListBuilderService();
 
 			_ComponentCompositionService.SatisfyImportsOnce( renameService );
 
-			asyncbuilder = new AsyncRenameFileListBuilder( renameService.BuildFileListAsync );
+			asyncbuilder = new AsyncRenameFileListBuilder( ct => renameService.PrepareRenameAsync( parameters, asyncbuilder.InvokeConfirmationRequired, ct ) );
 			builder = asyncbuilder; }
 
 		_ComponentCompositionService.SatisfyImportsOnce( builder );

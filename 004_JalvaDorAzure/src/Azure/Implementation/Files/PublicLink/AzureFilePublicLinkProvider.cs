@@ -131,16 +131,16 @@ namespace FilePublicLinks
 
 			// Get Mode
 			AzurePublicLinkRetrievalMode actualMode = parameters.Mode;
-			if ( actualMode == AzurePublicLinkRetrievalMode.Automatic )
-				actualMode = AzurePublicLinkRetrievalMode.Permissions;
+			if ( actualMode == AzurePublicLinkRetrievalMode.Auto )
+				actualMode = AzurePublicLinkRetrievalMode.SharedAccessSignature;
 
 			// Get Link
 			switch ( actualMode )
 			{
-				case AzurePublicLinkRetrievalMode.TemporaryAccessCode:
+				case AzurePublicLinkRetrievalMode.PublicContainer:
 					return Task.FromResult( GetPublicLinkUsingTemporaryAccessCode( parameters, fileSystemProvider ) );
 
-				case AzurePublicLinkRetrievalMode.Permissions:
+				case AzurePublicLinkRetrievalMode.SharedAccessSignature:
 					return Task.FromResult( GetPublicLinkUsingPermissions( parameters, fileSystemProvider ) );
 
 				default:
@@ -171,7 +171,7 @@ namespace FilePublicLinks
 			{
 				Project = project,
 				FileSystemNodeID = nodeID,
-				Mode = AzurePublicLinkRetrievalMode.Permissions
+				Mode = AzurePublicLinkRetrievalMode.SharedAccessSignature
 			};
 
 			return this.RetrieveLinkAsync( parameters, cancellationToken );

@@ -17,7 +17,7 @@ namespace FilePublicLinks
 
 		public bool IsLinkNode( IProject project, string fileShareProviderNodeTypeName, string fileSystemNodeID )
 		{
-			IFileSystemProviderBase fsp = _fileSystemProviderService.GetProvider( project, fileShareProviderNodeTypeName );
+			IFileSystemProvider fsp = _fileSystemProviderService.GetProvider( project, fileShareProviderNodeTypeName );
 			IFileSystemNode nodeFileShare = fsp.GetNodeByID( fileSystemNodeID, FileSystemNodeProperties.Name );
 
 			return ( nodeFileShare.Name.EndsWith( AzureFileServiceConstants.UrlSuffix, System.StringComparison.OrdinalIgnoreCase ) );

@@ -22,14 +22,14 @@ sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             var executor = new FileCopier();
             World.SatisfyImportsOnce(executor);
 
-            agent = AsyncFileOperationAgent.Create((IProgress<FileOperationProgress> progressOutput, CancellationToken ct) => executor.ExecuteAsync(parameters, progressOutput, ct));
+            agent = AsyncFileOperationAgent.Create((IProgress<FileOperationProgress> progressOutput, CancellationToken ct) => executor.CopyFileAsync(parameters, progressOutput, ct));
         }
         else
         {
             var executor = new BlobFileCopier2();
             World.SatisfyImportsOnce(executor);
 
-            agent = AsyncFileOperationAgent.Create((IProgress<FileOperationProgress> progressOutput, CancellationToken ct) => executor.ExecuteAsync(parameters, progressOutput, ct));
+            agent = AsyncFileOperationAgent.Create((IProgress<FileOperationProgress> progressOutput, CancellationToken ct) => executor.CopyFileAsync(parameters, progressOutput, ct));
         }
 
         World.SatisfyImportsOnce(agent);
@@ -46,7 +46,7 @@ sealed class FileOperationAgentFactory : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters == null || parameters.OperationType != FileOperationType.Generic)
+        if (parameters == null || parameters.OperationType != FileOperationType.Copy)
             return false;
 
         return ConnectionService.IsProjectValid(parameters.TargetLocation.Project);

@@ -61,7 +61,7 @@ sealed class AzureCorsService : IAzureCorsService
         foreach(var rule in fileOperationProperties.CorsRules)
         {
             var methods = ConvertMethods(rule.AllowedMethods);
-            entries.AddRange(rule.AllowedOrigins.Select(c => new CorsEntry() { Origin = c, AllowedMethods = methods }));
+            entries.AddRange(rule.AllowedOrigins.Select(c => new CorsEntry() { Value = c, Methods = methods }));
         }
 
         var configuration = new CorsConfiguration()

@@ -38,7 +38,7 @@ internal sealed class RenameFileListBuilderService
         var provider = m_AzureFileSystemService.Value.GetBlobsProvider(parameters.Project);
         if (provider.IsContainerID(parameters.SourceFileNodeID))
         {
-            var firstItem = result.OperationItems.FirstOrDefault(item => item.SourceFileNodeID == parameters.SourceFileNodeID);
+            var firstItem = result.OperationItems.FirstOrDefault(item => item.SourceLocation.FileSystemNodeID == parameters.TargetFileNodeID);
             if (firstItem != null)
             {
                 var permissions = await provider.GetContainerReference(parameters.SourceFileNodeID).GetPermissionsAsync(cancellationToken).ConfigureAwait(false);

@@ -34,7 +34,7 @@ sealed class AzureFileOperationAgentFactory : IFileOperationAgentFactory
 		{
 			var directoryOperation = new AzureFileOperation();
 			compositionService.SatisfyImportsOnce(directoryOperation);
-			agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => directoryOperation.vi(parameters, progress, cancellationToken));
+			agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => directoryOperation.CopyOrMoveAsync(parameters, progress, cancellationToken));
 		}
 
 		compositionService.SatisfyImportsOnce(agent);
@@ -48,7 +48,7 @@ sealed class AzureFileOperationAgentFactory : IFileOperationAgentFactory
 		if (parameters is null)
 			return false;
 
-		if (parameters.OperationType != FileOperationType.FileSystemNodeCreate)
+		if (parameters.OperationType != FileOperationType.CreateDirectory)
 			return false;
 
 		return connectionService.IsProjectValid(parameters.SourceLocation.Project);

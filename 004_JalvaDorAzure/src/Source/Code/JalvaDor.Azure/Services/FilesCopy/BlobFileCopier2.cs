@@ -93,8 +93,8 @@ sealed partial class BlobFileCopier2
             ComputeBlockHash = true,
             OpenSourceStream = context.OpenSourceStreamAsync,
             SourceStreamSupportsSeek = context.supportInfo.StreamSupportsSeek,
-            WriteBlock = context.WriteBlockAsync,
-            OnCompleted = context.FinalizeBlobAsync
+            WriteHashedBlock = context.WriteBlockAsync,
+            OnHashedCompleted = context.FinalizeBlobAsync
         };
 
         try
