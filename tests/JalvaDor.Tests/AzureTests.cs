@@ -37,12 +37,13 @@ using Xunit;
 
 namespace JalvaDor.Tests
 {
-    /// <summary>Azurite (npm) on free ports of 127.0.0.1 with a temporary folder, for the tests of one class; stopped after them.</summary>
+    /// <summary>Azurite (npm) on free ports of 127.0.0.1 with a temporary folder, and the file-share stand-in
+    /// (stubs/AzureFileService, Node) beside it, for the tests of one class; stopped after them.</summary>
     public sealed class AzuriteServer : IDisposable
     {
         const string Account = "devstoreaccount1";
         const string Key = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
-        readonly Process process;
+        readonly Process process, files;
         readonly string folder = Path.Combine(Path.GetTempPath(), "jd-azurite-" + Guid.NewGuid().ToString("N"));
         public readonly string ConnectionString;
 
@@ -53,10 +54,21 @@ namespace JalvaDor.Tests
             process = Process.Start(new ProcessStartInfo("azurite",
                 $"--silent --skipApiVersionCheck --loose --location \"{folder}\" --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            foreach (var port in new[] { blob, queue, table })
+            int file = FreePort();
+            files = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(Stubs(), "AzureFileService", "server.js")}\" {file}") { UseShellExecute = false });
+            foreach (var port in new[] { blob, queue, table, file })
                 WaitForPort(port);
             ConnectionString = $"DefaultEndpointsProtocol=http;AccountName={Account};AccountKey={Key};" +
-                $"BlobEndpoint=http://127.0.0.1:{blob}/{Account};QueueEndpoint=http://127.0.0.1:{queue}/{Account};TableEndpoint=http://127.0.0.1:{table}/{Account}";
+                $"BlobEndpoint=http://127.0.0.1:{blob}/{Account};QueueEndpoint=http://127.0.0.1:{queue}/{Account};TableEndpoint=http://127.0.0.1:{table}/{Account};FileEndpoint=http://127.0.0.1:{file}/{Account}";
+        }
+
+        // stubs/ of the repository, above the tests' output folder
+        static string Stubs()
+        {
+            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "stubs", "AzureFileService")))
+                    return Path.Combine(d.FullName, "stubs");
+            throw new DirectoryNotFoundException("stubs/AzureFileService");
         }
 
         public static int FreePort()
@@ -80,7 +92,8 @@ namespace JalvaDor.Tests
 
         public void Dispose()
         {
-            try { if (!process.HasExited) { process.Kill(); process.WaitForExit(10000); } } catch (InvalidOperationException) { }
+            foreach (var p in new[] { process, files })
+                try { if (!p.HasExited) { p.Kill(); p.WaitForExit(10000); } } catch (InvalidOperationException) { }
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }
     }
@@ -384,6 +397,40 @@ namespace JalvaDor.Tests
             var cors = composition.Resolve<IAzureCorsService>().GetCorsAsync(project, "Blobs").Result;
             Assert.Equal("http://example.org", cors.Entries.Single().Value);
             Assert.Equal(CorsMethods.Get, cors.Entries.Single().Methods);
+        }
+
+        // File shares, on the stand-in file service: create a share and a directory, upload, browse, download, rename, delete.
+        [Fact]
+        public void FileShares()
+        {
+            var shares = composition.Resolve<IFileSystemProviderService>().GetProvider(project, "Files");
+            string S(string path, FileSystemNodeType type = FileSystemNodeType.Container) => shares.GetNodeIDFromPath(path, type);
+            string[] List(string id) => shares.GetChildNodes(id, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name).Select(n => n.Name).OrderBy(n => n).ToArray();
+            string share = "/" + container;
+
+            Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ServiceName = "Files", ParentFileNodeID = shares.RootNodeID, DirectoryFileNodeID = S(share) }));
+            Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ServiceName = "Files", ParentFileNodeID = S(share), DirectoryFileNodeID = S(share + "/made") }));
+            Directory.CreateDirectory(Path.Combine(folder, "a", "sub"));
+            File.WriteAllText(Path.Combine(folder, "a", "x.txt"), "x text");
+            File.WriteAllText(Path.Combine(folder, "a", "sub", "y.txt"), new string('y', 3000000));
+            Copy(local.Project, null, Path.Combine(folder, "a"), folder, project, "Files", S(share));
+
+            Assert.Contains(container, List(shares.RootNodeID));
+            Assert.Equal(new[] { "a", "made" }, List(S(share)));
+            Assert.Equal(new[] { "sub", "x.txt" }, List(S(share + "/a")));
+            Assert.Equal(3000000, shares.GetNodeByID(S(share + "/a/sub/y.txt", FileSystemNodeType.File), FileSystemNodeProperties.Size).Size);
+
+            var back = Directory.CreateDirectory(Path.Combine(folder, "back")).FullName;
+            Copy(project, "Files", S(share + "/a"), S(share), local.Project, null, back);
+            Assert.Equal(new string('y', 3000000), File.ReadAllText(Path.Combine(back, "a", "sub", "y.txt")));
+
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, ServiceName = "Files", SourceFileNodeID = S(share + "/a/x.txt", FileSystemNodeType.File), TargetFileNodeID = S(share + "/a/z.txt", FileSystemNodeType.File) }));
+            Assert.Equal(new[] { "sub", "z.txt" }, List(S(share + "/a")));
+
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, ServiceName = "Files", FilesNodeIDs = new[] { S(share + "/a") } }));
+            Assert.Equal(new[] { "made" }, List(S(share)));
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, ServiceName = "Files", FilesNodeIDs = new[] { S(share) } }));
+            Assert.DoesNotContain(container, List(shares.RootNodeID));
         }
 
         sealed class NoImages : IAzureFileSystemUIService
