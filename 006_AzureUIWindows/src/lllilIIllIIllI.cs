@@ -215,9 +215,9 @@ namespace App.Connections
 					Worker = (() => this.connectionService.TestAccountPermissions(connectionData.GetAccount())),
 					StoppedCallback = delegate(OperationStopEventArgs<bool?> args)
 					{
-						if (args.StopReason == OperationStopReason.Completed)
+						if (args.IsSucceeded)
 						{
-							succeeded = args.ReturnData == true;
+							succeeded = args.Result == true;
 						}
 					}
 				});
@@ -298,13 +298,13 @@ namespace App.Connections
 			});
 			switch (cloudConnectionTestingResult.StopReason)
 			{
-			case CloudConnectionTestingStopReason.Succeded:
+			case CloudConnectionTestingStopReason.Success:
 				this.messageBoxService.Show(this, "Test completed successfully!", "Connection Testing Results", MessageBoxUIButton.OK, MessageBoxUIImage.Information);
 				return;
-			case CloudConnectionTestingStopReason.Failed:
+			case CloudConnectionTestingStopReason.Failure:
 				this.messageBoxService.Show(this, "Test failed. " + cloudConnectionTestingResult.Message, "Connection Testing Results", MessageBoxUIButton.OK, MessageBoxUIImage.Error);
 				return;
-			case CloudConnectionTestingStopReason.Cancelled:
+			case CloudConnectionTestingStopReason.Cancel:
 				return;
 			default:
 				throw new Exception();

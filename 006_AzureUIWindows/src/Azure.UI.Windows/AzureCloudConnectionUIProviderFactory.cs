@@ -34,7 +34,7 @@ internal sealed class CloudConnectionUIProviderFactory : IEditOrCreateCloudConne
             return false;
 
         // Create...
-        provider = new EditOrCreateCloudConnectionUIProvider(ConnectionEditMode.Create);
+        provider = new EditOrCreateCloudConnectionUIProvider(ConnectionEditMode.New);
         m_componentCompositionService.SatisfyImportsOnce(provider);
 
         // Finished...
@@ -55,7 +55,7 @@ internal sealed class CloudConnectionUIProviderFactory : IEditOrCreateCloudConne
             return false;
 
         // Create...
-        provider = new EditOrCreateCloudConnectionUIProvider(ConnectionEditMode.Edit);
+        provider = new EditOrCreateCloudConnectionUIProvider(ConnectionEditMode.Update);
         m_componentCompositionService.SatisfyImportsOnce(provider);
 
         // Finished...

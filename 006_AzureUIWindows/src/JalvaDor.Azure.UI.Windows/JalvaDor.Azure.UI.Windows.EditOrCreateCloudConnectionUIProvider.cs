@@ -5,7 +5,6 @@ using JalvaDor.Azure.Contracts;
 using JalvaDor.Contracts.Cloud.Provider.UI.EditOrCreateConnection;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Projects;
-using JalvaDor.Contracts.Projects.PropertyContainer;
 
 internal sealed class EditOrCreateCloudConnectionUIProvider : IEditOrCreateCloudConnectionUIProvider
 {
@@ -44,7 +43,7 @@ internal sealed class EditOrCreateCloudConnectionUIProvider : IEditOrCreateCloud
 
 		context.SetConnection(cloudSetupMode);
 
-		if (cloudSetupMode == ConnectionEditMode.Create)
+		if (cloudSetupMode == ConnectionEditMode.New)
 		{
 			var project = projectService.CreateProject(parameters.Parent);
 
