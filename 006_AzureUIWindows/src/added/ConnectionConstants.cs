@@ -11,6 +11,10 @@ internal enum ConnectionEditMode
 internal static class AzureDefaults
 {
     public const string ProviderName = "5B130074-52DF-477D-B72E-9135B359E9E2";
+
+    // The ServiceName of the file shares' provider (the blobs' is "Blobs"): the public link menu factory keeps one
+    // menu provider for each.
+    public const string SecureServiceName = "Files";
 }
 
 internal static class ProjectPropertyNames
