@@ -220,8 +220,11 @@ namespace App.Shell
 			switch (info.DockLocation)
 			{
 				case ToolWindowDockLocation.Left:
+				case ToolWindowDockLocation.LeftTop:
+				case ToolWindowDockLocation.DockedLeftBottom:
 					return mainWindow.LeftTabs;
 				case ToolWindowDockLocation.Right:
+				case ToolWindowDockLocation.RightTop:
 					return mainWindow.RightTabs;
 				case ToolWindowDockLocation.Document:
 					return mainWindow.DocumentTabs;

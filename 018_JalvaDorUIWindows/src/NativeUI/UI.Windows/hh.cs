@@ -296,7 +296,7 @@ namespace App.Shell
 
             var partItem = this.menuParts[partId];
             var entries = this.partGroups[partId];
-            var existingEntry = entries.Find(entry => entry.Group.Name.Equals(group.Name, StringComparison.Ordinal));
+            var existingEntry = entries.Find(entry => group.Name != null && group.Name.Equals(entry.Group.Name, StringComparison.Ordinal));
 
             int insertIndex;
             if (existingEntry == null)
