@@ -36,7 +36,7 @@ namespace Dialogs
 				this.isDirty = false;
 			}
 			this.target = value;
-			if (this.target.Type == FolderDialogMode.Solution)
+			if (this.target.Type == FolderDialogMode.RenameFolder)
 			{
 				this.NameBox.Text = this.target.GetName();
 				this.NameBox.SelectAll();
@@ -45,7 +45,7 @@ namespace Dialogs
 				this.UpdateValidation();
 				return;
 			}
-			if (this.target.Type == FolderDialogMode.Workspace)
+			if (this.target.Type == FolderDialogMode.NewFolder)
 			{
 				this.NameBox.Text = string.Empty;
 				this.Title = ResourceStrings.GetString(1711082515);
@@ -87,7 +87,7 @@ namespace Dialogs
 		private void UpdateValidation()
 		{
 			string text = this.NameBox.Text;
-			bool isCurrentName = this.target.Type == FolderDialogMode.Solution && this.target.GetName() == text;
+			bool isCurrentName = this.target.Type == FolderDialogMode.RenameFolder && this.target.GetName() == text;
 			bool isEmpty = string.IsNullOrEmpty(text);
 			bool isTaken = this.IsNameTaken(text);
 			if (isEmpty)

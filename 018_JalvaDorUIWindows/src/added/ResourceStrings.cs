@@ -113,6 +113,15 @@ internal static class ResourceStrings
         { 1711082420, "The type name has an unclosed array bracket." },
 
         // ---- Cloud Explorer, file views and file windows (issue 11): entries below this line ----
+        // file list sorting (FileNodeComparer): the parent-directory entry stays first
+        { 1711088533, ".." },
+        // file node annotations (AnnotationOpacityConverter)
+        { 1711088297, "Opacity" },
+        // CORS methods (CorsMethodsConverter): no method, every method
+        { 1711083874, "None" },
+        { 1711083889, "All" },
+        // properties (StringPropertyValueConverter): the text of a value that differs across the selection
+        { 1711090165, "(multiple values)" },
     };
 
     public static string GetString(int id) => Texts[id];

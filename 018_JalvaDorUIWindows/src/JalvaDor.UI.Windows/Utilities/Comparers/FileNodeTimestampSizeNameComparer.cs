@@ -46,9 +46,9 @@ internal sealed class FileNodeComparer : IComparer
 		else if (n2.Name.Equals(ResourceStrings.GetString(1711088533), StringComparison.OrdinalIgnoreCase))
 			return 1;
 
-		if (n2.NodeType == FSNT.Folder && n1.NodeType == FSNT.File)
+		if (n2.NodeType == FSNT.Container && n1.NodeType == FSNT.File)
 			return 1;
-		else if (n1.NodeType == FSNT.Folder && n2.NodeType == FSNT.File)
+		else if (n1.NodeType == FSNT.Container && n2.NodeType == FSNT.File)
 			return -1;
 
 		switch (sortInfo.Column)
@@ -76,7 +76,7 @@ internal sealed class FileNodeComparer : IComparer
 
 			case SortField.Size:
 			{
-				if (n1.NodeType == FSNT.Folder)
+				if (n1.NodeType == FSNT.Container)
 					return StringComparer.OrdinalIgnoreCase.Compare(n1.Name, n2.Name);
 
 				long n1eval = n1.Size == null ? -1 : n1.Size.Value;

@@ -1,4 +1,5 @@
 using System;
+using JalvaDor.Contracts.Cloud.Explorer;
 
 namespace JalvaDor.UI.Windows.Cloud.CloudExplorer {
    /// <summary>

@@ -110,7 +110,7 @@ namespace App.Shell
 
     private bool IsProjectOrFolder(ICloudExplorerNode node)
     {
-      return node.Type == CloudExplorerNodeType.Project || node.Type == CloudExplorerNodeType.Folder;
+      return node.Type == CloudExplorerNodeType.Connection || node.Type == CloudExplorerNodeType.Folder;
     }
 
     private void OnNodeDragStart(object sender, CloudExplorerNodeDragStartEventArgs e) 
@@ -194,7 +194,7 @@ namespace App.Shell
         return false;
       }
 
-      if (other.Type == CloudExplorerNodeType.Project || other.Type == CloudExplorerNodeType.Folder)
+      if (other.Type == CloudExplorerNodeType.Connection || other.Type == CloudExplorerNodeType.Folder)
       {
         if (other.SolutionItem.ID.Equals(node.SolutionItem.ID))
         {
@@ -407,7 +407,7 @@ namespace App.Shell
 
     private void PopulateNodeContextMenu(ICloudExplorerNode node, CloudExplorerProvideNodeContextMenuEventArgs e)
     {
-      if (node.Type == CloudExplorerNodeType.Project)
+      if (node.Type == CloudExplorerNodeType.Connection)
       {
         if (projectPropertiesGroup == null)
         {
@@ -487,7 +487,7 @@ namespace App.Shell
       }
       else
       {
-        if (node.Type == CloudExplorerNodeType.Undefined && node.MenuItems != null)
+        if (node.Type == CloudExplorerNodeType.Other && node.MenuItems != null)
         {
           e.ContextMenuItemGroups = new[] {node.MenuItems};
         }
@@ -508,12 +508,12 @@ namespace App.Shell
         return;
       }
 
-      RenameDialog dialog = new RenameDialog();
+      RenameDialog2 dialog = new RenameDialog2();
       compositionService.SatisfyImportsOnce(dialog);
-      RenameParameters parameters = new RenameParameters();
+      FolderDialogParameters parameters = new FolderDialogParameters {Type = FolderDialogMode.RenameFolder};
       parameters.SetOriginalName(node.Name);
       parameters.SetParentFolder(parentFolder);
-      dialog.SetParameters(parameters);
+      dialog.SetTarget(parameters);
       dialog.Owner = Application.Current.MainWindow;
       lock (syncRoot)
       {
@@ -728,7 +728,7 @@ namespace App.Shell
       state.syncItemId = null;
       operationService.Value.ShowOperationUI(new OperationParameters<object>
       {
-        Type = OperationType.Indeterminate,
+        Type = OperationType.General,
         Worker = state.Save
       });
 
@@ -756,7 +756,7 @@ namespace App.Shell
       state.saveParameters.SyncConflictResolution = conflict.Resolution;
       operationService.Value.ShowOperationUI(new OperationParameters<bool>
       {
-        Type = OperationType.Indeterminate,
+        Type = OperationType.General,
         Worker = state.SaveResolved,
         StoppedCallback = state.OnResolvedSaveStopped
       });
