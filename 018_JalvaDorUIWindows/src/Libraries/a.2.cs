@@ -38,7 +38,7 @@ namespace Dialogs
 			this.target = value;
 			if (this.target.Type == FolderDialogMode.RenameFolder)
 			{
-				this.NameBox.Text = this.target.GetName();
+				this.NameBox.Text = this.target.GetOriginalName();
 				this.NameBox.SelectAll();
 				this.Title = ResourceStrings.GetString(1711082598);
 				this.Prompt.Text = string.Format(ResourceStrings.GetString(1711082506), this.NameBox.Text);
@@ -68,7 +68,7 @@ namespace Dialogs
 					this.messageBoxService.Show(this, ResourceStrings.GetString(1711082702), ResourceStrings.GetString(1711082723), MessageBoxUIButton.OK, MessageBoxUIImage.Hand);
 					return;
 				}
-				this.target.SetName(this.NameBox.Text);
+				this.target.SetNewName(this.NameBox.Text);
 			}
 			catch (Exception ex)
 			{
@@ -87,7 +87,7 @@ namespace Dialogs
 		private void UpdateValidation()
 		{
 			string text = this.NameBox.Text;
-			bool isCurrentName = this.target.Type == FolderDialogMode.RenameFolder && this.target.GetName() == text;
+			bool isCurrentName = this.target.Type == FolderDialogMode.RenameFolder && this.target.GetOriginalName() == text;
 			bool isEmpty = string.IsNullOrEmpty(text);
 			bool isTaken = this.IsNameTaken(text);
 			if (isEmpty)
@@ -121,11 +121,11 @@ namespace Dialogs
 			{
 				return false;
 			}
-			if (string.Compare(name, this.target.GetName(), StringComparison.InvariantCultureIgnoreCase) == 0)
+			if (string.Compare(name, this.target.GetOriginalName(), StringComparison.InvariantCultureIgnoreCase) == 0)
 			{
 				return false;
 			}
-			return this.target.GetProject().Items.OfType<ISolutionItem>().Any(item => item.Name == name);
+			return this.target.GetParentFolder().Items.OfType<ISolutionItem>().Any(item => item.Name == name);
 		}
 
 		private void HandleLoaded(object sender, RoutedEventArgs e)
