@@ -60,7 +60,7 @@ namespace App.Shell
             var operationParameters =
                 new OperationParameters<object>()
                     {
-                        Type = OperationType.UIBlocking,
+                        Type = OperationType.General,
                         CustomUI = progressDialog,
                         AsyncWorker =
                             async () =>
@@ -95,7 +95,7 @@ namespace App.Shell
                                 );
                             flsas.Start(invokePrepareAction);
 
-                            this.operationService.PerformOperation(operationParameters);
+                            this.operationService.ShowOperationUI(operationParameters);
                         })
                 );
         }
