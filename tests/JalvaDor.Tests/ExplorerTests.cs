@@ -1,7 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
 using System.Threading;
+using JalvaDor.Contracts.Cloud.Provider;
+using JalvaDor.Contracts.Cloud.Support;
+using JalvaDor.Azure.Contracts.UI;
 using JalvaDor.Contracts.Shell;
+using JalvaDor.Ftp.Contracts.UI;
+using JalvaDor.Core;
 using Xunit;
 
 namespace JalvaDor.Tests
@@ -41,6 +49,31 @@ namespace JalvaDor.Tests
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+    
+        sealed class Pictures : IAzureCloudSupportUIService, IFtpCloudSupportUIService
+        {
+            public object CloudImage => null;
+        }
+
+        // File/New connection lists the storages the plug-ins support, by name; connections dropped on the tree find their importers.
+        [Fact]
+        public void NewConnectionOffersThePluginsStoragesByName()
+        {
+            using (var chassis = new ChassisService { CommandLineArguments = new[] { "/install" } })
+            {
+                chassis.LoadPackages();
+                var composition = chassis.ComponentCompositionService;
+                // The storages' pictures come from their UI parts, which need WPF.
+                var container = composition.Resolve<CompositionContainer>();
+                container.ComposeExportedValue<IAzureCloudSupportUIService>(new Pictures());
+                container.ComposeExportedValue<IFtpCloudSupportUIService>(new Pictures());
+
+                string[] names = composition.Resolve<ICloudSupportService>().Providers.Select(p => p.CloudName).ToArray();
+                Assert.True(names.Length >= 2, string.Join(", ", names));
+                Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCultureIgnoreCase), names);
+                Assert.NotEmpty(composition.Resolve<ICloudConnectionImportService>().Providers);
             }
         }
     }

@@ -728,7 +728,7 @@ namespace App.Shell
       state.syncItemId = null;
       operationService.Value.ShowOperationUI(new OperationParameters<object>
       {
-        Type = OperationType.General,
+        Type = OperationType.Indeterminate,
         Worker = state.Save
       });
 
@@ -756,7 +756,7 @@ namespace App.Shell
       state.saveParameters.SyncConflictResolution = conflict.Resolution;
       operationService.Value.ShowOperationUI(new OperationParameters<bool>
       {
-        Type = OperationType.General,
+        Type = OperationType.Indeterminate,
         Worker = state.SaveResolved,
         StoppedCallback = state.OnResolvedSaveStopped
       });
