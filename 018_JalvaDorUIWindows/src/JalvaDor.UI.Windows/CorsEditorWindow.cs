@@ -701,7 +701,7 @@ namespace Dialogs
 		private void OnGridInitializingNewItem(object sender, System.Windows.Controls.InitializingNewItemEventArgs e)
 		{
 			var item = (JalvaDor.Contracts.Files.Cors.CorsEntry) e.NewItem;
-			item.Methods = JalvaDor.Contracts.Files.Cors.CorsMethods.Default;
+			item.Methods = JalvaDor.Contracts.Files.Cors.CorsMethods.Get;
 
 			var index = originEntries.IndexOf(item);
 

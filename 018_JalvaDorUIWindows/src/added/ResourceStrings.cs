@@ -125,6 +125,32 @@ internal static class ResourceStrings
         { 1711083889, "All" },
         // properties (StringPropertyValueConverter): the text of a value that differs across the selection
         { 1711090165, "(multiple values)" },
+        // local disk properties (FileSystemPropertiesProvider): property IDs and names, the name of a mixed selection
+        { 1711088315, "Name" },
+        { 1711089111, "(multiple items)" },
+        { 1711089150, "Path" },
+        { 1711088369, "Size" },
+        { 1711088308, "LastModificationTime" },
+        { 1711089035, "Last modified" },
+        // CORS editor (CorsEditorWindow): menu, title, messages, origin parts, the grid's new-row placeholder
+        { 1711084253, "Delete" },
+        { 1711084267, "CORS Settings - {0}" },
+        { 1711084275, "Select at least one method for each origin." },
+        { 1711084360, "No Methods Selected" },
+        { 1711084370, "Enter an origin for each entry." },
+        { 1711084300, "Empty Origin" },
+        { 1711084311, "The origin \"*\" (any origin) must have methods of its own: no other origin may share its set of methods." },
+        { 1711084516, "Invalid CORS Configuration" },
+        { 1711084418, "The storage accepts at most {0} CORS rules; origins with the same methods make one rule." },
+        { 1711083597, "Too Many CORS Rules" },
+        { 1711083607, "The origin cannot be empty." },
+        { 1711082396, "*" },
+        { 1711083534, "http://" },
+        { 1711083548, "https://" },
+        { 1711083565, "/" },
+        { 1711083557, "The origin must be a scheme and a host (with an optional port), such as https://www.example.com." },
+        { 1711083736, "This origin is already in the list." },
+        { 1711083651, "{NewItemPlaceholder}" },
     };
 
     public static string GetString(int id) => Texts[id];

@@ -15,6 +15,9 @@ namespace JalvaDor.UI.Windows.Utilities.Input
     public class InputListenerMouseEventArgs : MouseEventArgs
     {
         public InputListenerMouseEventArgs(MouseButtons button, int x, int y) : base(button, 1, x, y, 0) { }
+
+        /// <summary>Keeps the click from its window.</summary>
+        public bool EatMouse { get; set; }
     }
 
     /// <summary>A key pressed anywhere in the application; EatKey keeps it from its window.</summary>
@@ -132,7 +135,10 @@ namespace JalvaDor.UI.Windows.Utilities.Input
                 if (button != MouseButtons.None)
                 {
                     var data = (NativeHooks.MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(NativeHooks.MOUSEHOOKSTRUCT));
-                    handler(null, new InputListenerMouseEventArgs(button, data.x, data.y));
+                    var args = new InputListenerMouseEventArgs(button, data.x, data.y);
+                    handler(null, args);
+                    if (args.EatMouse)
+                        return new IntPtr(1);
                 }
             }
             return NativeHooks.CallNextHookEx(IntPtr.Zero, code, wParam, lParam);

@@ -34,7 +34,7 @@ internal sealed class FileSystemPropertiesProvider : FileSystemPropertiesService
             var provider = localFileSystemService.GetProvider();
             var ecip = localFileSystemService.GetContextInfoProvider();
 
-            var enodes = path.Select(x => provider.CreateNode(x)).ToArray();
+            var enodes = path.Select(x => provider.GetNodeByID(x, FileSystemNodeProperties.Name | FileSystemNodeProperties.Path | FileSystemNodeProperties.Size | FileSystemNodeProperties.LastModificationTimeUtc, LocalFileSystemNodeProperties.None)).ToArray();
 
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -86,7 +86,7 @@ internal sealed class FileSystemPropertiesProvider : FileSystemPropertiesService
             };
 
             cancellationToken.ThrowIfCancellationRequested();
-            var erootNode = enodes.FirstOrDefault(x => x.IsRootNode);
+            var erootNode = enodes.FirstOrDefault(x => provider.GetParentNodeID(x.ID) == provider.RootNodeID);
             PropertyItem[] eProperties;
 
             if (erootNode != null)
