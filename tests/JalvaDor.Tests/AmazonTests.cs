@@ -9,11 +9,23 @@ using System.Net.Sockets;
 using System.Threading;
 using Amazon.S3;
 using Amazon.S3.Model;
+using JalvaDor.Amazon.Contracts.BucketAccess;
+using JalvaDor.Amazon.Contracts.BucketSettings;
 using JalvaDor.Amazon.Contracts.Connection;
+using JalvaDor.Amazon.Contracts.Cors;
 using JalvaDor.Amazon.Contracts.FileSystem;
+using JalvaDor.Amazon.Contracts.FileSystem.BucketVersioning;
+using JalvaDor.Amazon.Contracts.PublicLink;
+using JalvaDor.Amazon.Contracts.Versioning;
 using JalvaDor.Amazon.Contracts.UI;
 using JalvaDor.Amazon.Contracts.Versioning.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Contracts.Files.BulkOperations;
+using JalvaDor.Contracts.Files.Cors;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
+using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Core;
@@ -116,6 +128,27 @@ namespace JalvaDor.Tests
                 return reader.ReadToEnd();
         }
 
+        IFileBulkOperationsService Bulk => composition.Resolve<IFileBulkOperationsService>();
+
+        // Runs preparation and operation to the end; a question or an error stops it.
+        FileBulkOperationControllerStopEventArgs Run(IFileBulkOperationPreparationAgent builder)
+        {
+            var controller = Bulk.GetBulkOperationController(builder);
+            var stopped = new System.Threading.Tasks.TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
+            controller.PhaseChanging += (s, e) =>
+            {
+                if (e.NewPhase != FileBulkOperationControllerPhases.Operation)
+                    return;
+                var agent = controller.GetOperationAgent();
+                agent.FileAlreadyExists += (s2, e2) => e2.Resolution = FileBulkOperationFileAlreadyExistsResolution.Cancel;
+                agent.ErrorOccured += (s2, e2) => e2.Resolution = FileBulkOperationErrorResolution.Cancel;
+            };
+            controller.Stopped += (s, e) => stopped.TrySetResult(e);
+            controller.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(60)), "the operation did not stop");
+            return stopped.Task.Result;
+        }
+
         static readonly FileSystemNodeProperties NameAndType = FileSystemNodeProperties.ID | FileSystemNodeProperties.Name | FileSystemNodeProperties.Type | FileSystemNodeProperties.Path;
 
         string[] Children(string id, FileSystemChildNodeRetrievalMode mode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly) =>
@@ -157,6 +190,245 @@ namespace JalvaDor.Tests
             Assert.Equal(docs, Provider.GetParentNodeID(file.ID));
             Assert.True(Provider.DoesNodeExist(docs));
             Assert.False(Provider.DoesNodeExist(Provider.GetNodeIDFromPath(bucket + "/none", FileSystemNodeType.Container)));
+        }
+
+        // Downloaded in 512 KiB ranged blocks: the blocks join up to the object, also across block borders.
+        [Fact]
+        public void ReadFileInBlocks()
+        {
+            S3.PutBucket(bucket);
+            var data = Enumerable.Range(0, 1200 * 1024).Select(i => (byte)(i * 7 % 251)).ToArray();
+            S3.PutObject(new PutObjectRequest { BucketName = bucket, Key = "big.bin", InputStream = new MemoryStream(data) });
+
+            var id = Provider.GetNodeIDFromPath(bucket + "/big.bin", FileSystemNodeType.File);
+            Assert.Equal(data.Length, Provider.GetFileReadingSupportInfoAsync(id).Result.FileSize);
+            using (var stream = Provider.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = id }).Result)
+            using (var copy = new MemoryStream())
+            {
+                stream.CopyTo(copy, 100000);
+                Assert.Equal(data, copy.ToArray());
+            }
+        }
+
+        // Copied to the local disk through JalvaDor.Core's bulk copy (its generic copy agent reads through the provider).
+        [Fact]
+        public void CopyFolderToTheLocalDisk()
+        {
+            S3.PutBucket(bucket);
+            Put("docs/a.txt", "a");
+            Put("docs/deep/b.txt", "b");
+            var target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jd-s3-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var local = composition.Resolve<ILocalFileSystemService>().GetProvider();
+                var e = Run(Bulk.GetDefaultUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters
+                {
+                    OperationType = UniformBulkOperationType.Copy,
+                    SourceProject = project,
+                    TargetProject = local.Project,
+                    SourceFilesNodeIDsHint = new[] { Provider.GetNodeIDFromPath(bucket + "/docs", FileSystemNodeType.Container) },
+                    SourceBaseContainerNodeID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container),
+                    TargetBaseContainerNodeID = target
+                }));
+
+                Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+                Assert.Equal("a", File.ReadAllText(Path.Combine(target, "docs", "a.txt")));
+                Assert.Equal("b", File.ReadAllText(Path.Combine(target, "docs", "deep", "b.txt")));
+            }
+            finally
+            {
+                Directory.Delete(target, true);
+            }
+        }
+
+        // A listing longer than one page (1000 keys) comes in full, with and without the delimiter.
+        [Fact]
+        public void LongListingComesInPages()
+        {
+            S3.PutBucket(bucket);
+            System.Threading.Tasks.Parallel.For(0, 1005, new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = 8 }, i => Put("many/" + i.ToString("D4") + ".txt", ""));
+            var many = Provider.GetNodeIDFromPath(bucket + "/many", FileSystemNodeType.Container);
+
+            foreach (var mode in new[] { FileSystemChildNodeRetrievalMode.DirectChildrenOnly, FileSystemChildNodeRetrievalMode.AllChildren })
+            {
+                var listing = System.Threading.Tasks.Task.Run(() => Children(many, mode));
+                Assert.True(listing.Wait(TimeSpan.FromSeconds(60)), mode + " listing did not end");
+                Assert.Equal(1005, listing.Result.Length);
+            }
+        }
+
+        // A versioned bucket: an object's versions; a deleted object restored.
+        [Fact]
+        public void VersionsAndDeletedObjectsRestored()
+        {
+            S3.PutBucket(bucket);
+            S3.PutBucketVersioning(new PutBucketVersioningRequest { BucketName = bucket, VersioningConfig = new S3BucketVersioningConfig { Status = VersionStatus.Enabled } });
+            Put("a.txt", "1");
+            Put("a.txt", "2");
+            Put("gone.txt", "g");
+            S3.DeleteObject(bucket, "gone.txt");
+
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            Assert.Equal(AmazonBucketVersioningStatus.Enabled, composition.Resolve<IAmazonFileVersioningService>().GetBucketVersioning(project, bucketID).Status);
+            var versions = Provider.GetFileVersions(Provider.GetNodeIDFromPath(bucket + "/a.txt", FileSystemNodeType.File)).ToArray();
+            Assert.Equal(2, versions.Length);
+            Assert.Equal(1, versions.Select(v => Provider.GetObjectName(v.ID)).Count(n => n.IsLatestVersion));
+
+            // (The listing with deleted objects reads the versions in S3's order, each key's latest first; moto lists
+            // the delete markers after all versions, so that listing is not checked here.)
+            Assert.Equal(new[] { "a.txt" }, Children(bucketID));
+            var gone = Provider.GetNodeIDFromPath(bucket + "/gone.txt", FileSystemNodeType.File);
+            composition.Resolve<IAmazonFileVersioningService>().RestoreDeletedFiles(new AmazonRestoreDeletedFilesConfiguration { Project = project, FileSystemNodeIDs = new[] { gone } });
+            Assert.Equal(new[] { "a.txt", "gone.txt" }, Children(bucketID));
+            Assert.Equal("g", Read("gone.txt"));
+        }
+
+        // Bucket properties: location, versioning, the public-read policy set and taken off, the default storage class and encryption kept in the bucket.
+        [Fact]
+        public void BucketPropertiesReadAndSaved()
+        {
+            S3.PutBucket(bucket);
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            var node = Provider.GetNodeByID(bucketID, FileSystemNodeProperties.ID | FileSystemNodeProperties.Name, AmazonFileSystemNodeProperties.BucketLocation | AmazonFileSystemNodeProperties.BucketVersioning);
+            Assert.Equal("us-east-1", node.BucketLocation.Locality);
+            Assert.Equal(AmazonBucketVersioningStatus.Off, node.BucketVersioning.Status);
+
+            var access = composition.Resolve<IAmazonBucketAccessService>();
+            access.SetBucketAccessLevelAsync(project, bucketID, AmazonPublicBucketAccessLevel.Public).Wait();
+            Assert.Equal(AmazonPublicBucketAccessLevel.Public, access.GetBucketAccessLevelAsync(project, node, false).Result);
+            access.SetBucketAccessLevelAsync(project, bucketID, AmazonPublicBucketAccessLevel.Private).Wait();
+            Assert.Equal(AmazonPublicBucketAccessLevel.Private, access.GetBucketAccessLevelAsync(project, node, false).Result);
+
+            var settings = composition.Resolve<IAmazonBucketSettingsService>();
+            Assert.Equal(AmazonStorageClass.Standard, settings.GetBucketSettingsAsync(project, bucketID, false).Result.DefaultStorageClass);
+            settings.SetBucketSettingsAsync(project, bucketID, new AmazonBucketSettings { DefaultStorageClass = AmazonStorageClass.ReducedRedundancy, DefaultServerSideEncryptionMethod = AmazonServerSideEncryptionMethod.Aes256 }).Wait();
+            var saved = settings.GetBucketSettingsAsync(project, bucketID, false).Result;
+            Assert.Equal((AmazonStorageClass.ReducedRedundancy, AmazonServerSideEncryptionMethod.Aes256), (saved.DefaultStorageClass, saved.DefaultServerSideEncryptionMethod));
+        }
+
+        // Object properties: content type, ETag, storage class and server-side encryption as the server keeps them.
+        [Fact]
+        public void ObjectPropertiesRead()
+        {
+            S3.PutBucket(bucket);
+            S3.PutObject(new PutObjectRequest { BucketName = bucket, Key = "p.html", ContentBody = "<p/>", ContentType = "text/html", StorageClass = S3StorageClass.ReducedRedundancy, ServerSideEncryptionMethod = ServerSideEncryptionMethod.AES256 });
+            var node = Provider.GetNodeByID(Provider.GetNodeIDFromPath(bucket + "/p.html", FileSystemNodeType.File), FileSystemNodeProperties.ContentType | FileSystemNodeProperties.Size,
+                AmazonFileSystemNodeProperties.ETag | AmazonFileSystemNodeProperties.StorageClass | AmazonFileSystemNodeProperties.ServerSideEncryptionMethod);
+            Assert.Equal(("text/html", 4L), (node.ContentType, node.Size));
+            Assert.Equal(AmazonStorageClass.ReducedRedundancy, node.StorageClass);
+            Assert.Equal(AmazonServerSideEncryptionMethod.Aes256, node.ServerSideEncryptionMethod);
+            Assert.False(string.IsNullOrEmpty(node.ETag));
+        }
+
+        UniformBulkCopyOrMoveParameters BetweenBuckets(UniformBulkOperationType type, string other, params string[] keys) => new UniformBulkCopyOrMoveParameters
+        {
+            OperationType = type,
+            SourceProject = project,
+            TargetProject = project,
+            SourceFilesNodeIDsHint = keys.Select(k => Provider.GetNodeIDFromPath(bucket + "/" + k, FileSystemNodeType.File)).ToArray(),
+            SourceBaseContainerNodeID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container),
+            TargetBaseContainerNodeID = Provider.GetNodeIDFromPath(other, FileSystemNodeType.Container)
+        };
+
+        // Copy and move between two buckets through JalvaDor.Core's bulk operations and the provider's copy agent (CopyObject on the server).
+        [Fact]
+        public void CopyAndMoveBetweenBuckets()
+        {
+            var other = bucket + "-2";
+            S3.PutBucket(bucket);
+            S3.PutBucket(other);
+            Put("c.txt", "c");
+            Put("m.txt", "m");
+
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetUniformCopyOrMoveFileListBuilder(BetweenBuckets(UniformBulkOperationType.Copy, other, "c.txt"))).Reason);
+            Assert.Equal(("c", "c"), (Read("c.txt"), Read("c.txt", other)));
+
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetUniformCopyOrMoveFileListBuilder(BetweenBuckets(UniformBulkOperationType.Move, other, "m.txt"))).Reason);
+            Assert.Equal("m", Read("m.txt", other));
+            Assert.False(Provider.DoesNodeExist(Provider.GetNodeIDFromPath(bucket + "/m.txt", FileSystemNodeType.File)));
+        }
+
+        // Deleting an object, and a bucket with its objects, through JalvaDor.Core's file operations and the provider's delete agent.
+        [Fact]
+        public void DeleteObjectAndBucketWithContents()
+        {
+            S3.PutBucket(bucket);
+            Put("x.txt", "x");
+            Put("docs/y.txt", "y");
+            var operations = composition.Resolve<IFileOperationsService>();
+            void Delete(string id)
+            {
+                var agent = operations.GetFileOperationAgent(new FileOperationParameters
+                {
+                    OperationType = FileOperationType.Delete,
+                    Mode = FileOperationMode.Single,
+                    SourceLocation = new FileOperationLocation { Project = project, FileSystemNodeID = id }
+                });
+                var stopped = new System.Threading.Tasks.TaskCompletionSource<FileOperationStopEventArgs>();
+                agent.Stopped += (s, e) => stopped.TrySetResult(e);
+                agent.Start();
+                Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal(FileOperationStopReason.Success, stopped.Task.Result.Reason);
+            }
+
+            Delete(Provider.GetNodeIDFromPath(bucket + "/x.txt", FileSystemNodeType.File));
+            Assert.Equal(new[] { "+docs" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
+            Delete(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container));
+            Assert.DoesNotContain("+" + bucket, Children(Provider.RootNodeID));
+        }
+
+        // Properties saved through the host's saving provider for the connection: content type, storage class and
+        // encryption (each copied in place on the server), versioning, the bucket's access level and its CORS rules.
+        [Fact]
+        public void PropertiesAndCorsSaved()
+        {
+            S3.PutBucket(bucket);
+            Put("p.txt", "p");
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            var file = Provider.GetNodeIDFromPath(bucket + "/p.txt", FileSystemNodeType.File);
+            var cors = new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "https://a.example", Methods = CorsMethods.Get | CorsMethods.Put }, new CorsEntry { Value = "https://b.example", Methods = CorsMethods.Get | CorsMethods.Put } } };
+            var changes = new[]
+            {
+                new FilePropertyChangeInfo { FileNodeID = file, ChangeType = FilePropertyChangeTypes.ContentType, NewValue = "text/csv" },
+                new FilePropertyChangeInfo { FileNodeID = file, ChangeType = FilePropertyChangeTypes.StorageClass, NewValue = AmazonStorageClass.ReducedRedundancy },
+                new FilePropertyChangeInfo { FileNodeID = file, ChangeType = FilePropertyChangeTypes.ServerSideEncryption, NewValue = AmazonServerSideEncryptionMethod.Aes256 },
+                new FilePropertyChangeInfo { FileNodeID = bucketID, ChangeType = FilePropertyChangeTypes.BucketVersioning, NewValue = new AmazonBucketVersioningInfo { Status = AmazonBucketVersioningStatus.Enabled } },
+                new FilePropertyChangeInfo { FileNodeID = bucketID, ChangeType = FilePropertyChangeTypes.BucketAccessLevel, NewValue = AmazonPublicBucketAccessLevel.Public },
+                new FilePropertyChangeInfo { FileNodeID = bucketID, ChangeType = FilePropertyChangeTypes.BucketCORS, NewValue = cors },
+            };
+            var progress = new List<int>();
+            Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, null, out var saver) && saver.SaveChangesAsync(changes, p => progress.Add(p.ProcessedFiles)).Wait(30000)));
+            Assert.Equal(Enumerable.Range(1, changes.Length), progress);
+
+            var node = Provider.GetNodeByID(file, FileSystemNodeProperties.ContentType, AmazonFileSystemNodeProperties.StorageClass | AmazonFileSystemNodeProperties.ServerSideEncryptionMethod);
+            Assert.Equal(("text/csv", AmazonStorageClass.ReducedRedundancy, AmazonServerSideEncryptionMethod.Aes256), (node.ContentType, node.StorageClass, node.ServerSideEncryptionMethod));
+            Assert.Equal("p", Read("p.txt"));
+            var bucketNode = Provider.GetNodeByID(bucketID, FileSystemNodeProperties.ID, AmazonFileSystemNodeProperties.BucketVersioning);
+            Assert.Equal(AmazonBucketVersioningStatus.Enabled, bucketNode.BucketVersioning.Status);
+            Assert.Equal(AmazonPublicBucketAccessLevel.Public, composition.Resolve<IAmazonBucketAccessService>().GetBucketAccessLevelAsync(project, bucketNode, false).Result);
+            var read = composition.Resolve<IAmazonCorsService>().GetCorsAsync(bucket, Provider).Result;
+            Assert.Equal(new[] { "https://a.example", "https://b.example" }, read.Entries.Select(e => e.Value).OrderBy(v => v));
+            Assert.All(read.Entries, e => Assert.Equal(CorsMethods.Get | CorsMethods.Put, e.Methods));
+        }
+
+        // Links: a pre-signed one while the bucket is private (it downloads the object), the plain one once it is public.
+        [Fact]
+        public void PublicAndPreSignedLinks()
+        {
+            S3.PutBucket(bucket);
+            Put("docs/l n.txt", "link");
+            var links = composition.Resolve<IAmazonPublicLinkService>();
+            var config = new AmazonPublicLinkRetrievalConfiguration { Project = project, FileSystemNodeID = Provider.GetNodeIDFromPath(bucket + "/docs/l n.txt", FileSystemNodeType.File) };
+
+            var signed = links.GetPublicLinkAsync(config).Result;
+            Assert.Contains("Signature", signed);
+            using (var web = new WebClient())
+                Assert.Equal("link", web.DownloadString(signed));
+
+            composition.Resolve<IAmazonBucketAccessService>().SetBucketAccessLevelAsync(project, Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container), AmazonPublicBucketAccessLevel.Public).Wait();
+            Assert.Equal(moto.Url + "/" + bucket + "/docs/l%20n.txt", links.GetPublicLinkAsync(config).Result);
+            config.Mode = AmazonPublicLinkRetrievalMode.FromInternalCacheOnly;
+            Assert.Equal(moto.Url + "/" + bucket + "/docs/l%20n.txt", links.GetPublicLinkAsync(config).Result);
         }
     }
 }

@@ -50,7 +50,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
         catch (Exception e)
         {
             isRunning = false;
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Exception, Exception = e });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Failure, Exception = e });
         }
     }
 
@@ -70,8 +70,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
                     AmazonS3Util.DeleteS3BucketWithObjects(client, objectName.BucketName);
                     break;
 
-                case AmazonFileSystemObjectType.Object:
-                case AmazonFileSystemObjectType.ObjectVersion:
+                case AmazonFileSystemObjectType.File:
                     if (flexibleDeletion == true)
                     {
                         s3Helper.Value.DeleteAllVersions(client, objectName.BucketName, objectName.Key);
@@ -129,7 +128,7 @@ internal sealed class FileOperationAgent : IFileOperationAgent
         {
             var operationParameters = (FileOperationParameters)parameter;
 
-            if (operationParameters.Mode == FileOperationMode.ImmediateOperation)
+            if (operationParameters.Mode == FileOperationMode.Single)
             {
                 DeleteSingle(operationParameters);
             }
@@ -139,15 +138,15 @@ internal sealed class FileOperationAgent : IFileOperationAgent
             }
 
             OnProgressChanged(new FileOperationProgressChangeEventArgs() { CompletionPercentage = 100 });
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Complete });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Success });
         }
         catch (ThreadAbortException)
         {
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Canceled });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Cancel });
         }
         catch (Exception e)
         {
-            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Exception, Exception = e });
+            OnStopped(new FileOperationStopEventArgs() { Reason = FileOperationStopReason.Failure, Exception = e });
         }
         finally
         {

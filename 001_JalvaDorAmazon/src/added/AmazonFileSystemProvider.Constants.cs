@@ -14,4 +14,10 @@ partial class AmazonFileSystemProvider
 	private const string DirectoryNodeIDPrefix = "s3-folder:";
 
 	private const string PathSeparator = "/";
+
+	/// <summary>Annotation flag of a delete operation: remove all versions of the object.</summary>
+	internal const string KeyAttributes_FlexibleDeletion = "Amazon.FlexibleDeletion";
+
+	/// <summary>Annotation flag of a delete operation: remove only the version the node ID names.</summary>
+	internal const string KeyAttributes_OperationDeleteVersion = "Amazon.DeleteVersion";
 }

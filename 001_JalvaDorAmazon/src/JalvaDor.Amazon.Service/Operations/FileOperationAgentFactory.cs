@@ -21,7 +21,11 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             return false;
         }
 
-        agent = new AmazonFileOperationAgent();
+        // Deletion has its own agent (FileOperationAgent), which no other factory hands out.
+        if (parameters.OperationType == FileOperationType.Delete)
+            agent = new FileOperationAgent();
+        else
+            agent = new AmazonFileOperationAgent();
 
         _componentCompositionService.SatisfyImportsOnce(agent);
 
@@ -32,9 +36,14 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters is null || parameters.OperationType != FileOperationType.Copy)
+        if (parameters is null || parameters.OperationType != FileOperationType.Copy && parameters.OperationType != FileOperationType.Delete)
         {
             return false;
+        }
+
+        if (parameters.OperationType == FileOperationType.Delete)
+        {
+            return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project);
         }
 
         return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project) && _amazonConnectionService.IsProjectValid(parameters.TargetLocation.Project);

@@ -76,11 +76,11 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			IAmazonFileSystemProvider sourceProvider = fileService.GetProvider(parameters.SourceLocation.Project);
 			targetObject = targetProvider.GetObjectName(parameters.TargetLocation.FileSystemNodeID);
 			string parentBucketID = targetProvider.GetParentBucketID(parameters.TargetLocation.FileSystemNodeID);
-			AmazonBucketSettings bucketSettings = AsyncBridge.RunSynchronously(cancellationToken => bucketSettingsService.GetBucketSettingsAsync(parentBucketID, cancellationToken));
+			AmazonBucketSettings bucketSettings = AsyncBridge.RunSynchronously(cancellationToken => bucketSettingsService.GetBucketSettingsAsync(parameters.TargetLocation.Project, parentBucketID, true, cancellationToken));
 			AmazonStorageClass defaultStorageClass = bucketSettings.DefaultStorageClass;
 			AmazonServerSideEncryptionMethod defaultServerSideEncryptionMethod = bucketSettings.DefaultServerSideEncryptionMethod;
 			bool crossProject = (object)parameters.SourceLocation.Project != (object)parameters.TargetLocation.Project;
-			if (parameters.Annotations.GetFlag("!~\u0001\u0007__9--~~~0#\r765)\t7656!\f765(0)5043'$7(0!/'$$$}\u0002$a0.5$*#74ï¿½:&720$!ï¿½7654{3}ï¿½$!#+/4$-$7"))
+			if (parameters.Annotations.GetFlag(AmazonFileOperationAnnotations.CopyAllVersions))
 			{
 				AmazonFileSystemObjectName objectName = sourceProvider.GetObjectName(parameters.SourceLocation.FileSystemNodeID);
 				IAmazonS3 s3Client = sourceProvider.AquireClient();
@@ -117,7 +117,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 				AmazonFileSystemObjectName sourceObject = sourceProvider.GetObjectName(parameters.SourceLocation.FileSystemNodeID);
 				long? objectSize = null;
 				object sizeValue;
-				if (parameters.Annotations.TryGetValue("!~\u0001\u0007__9--~~~0#\r765)\t7656!\f765(0)5043'$7(0!/'$$$}\u0002$N7:\u0007&720$!ï¿½765-{3}$!#+/4$-$7", out sizeValue))
+				if (parameters.Annotations.TryGetValue(AmazonFileOperationAnnotations.FileSize, out sizeValue))
 				{
 					objectSize = (long)sizeValue;
 				}
@@ -141,7 +141,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			}
 			OnStopped(new FileOperationStopEventArgs
 			{
-				Reason = FileOperationStopReason.Cancellation
+				Reason = FileOperationStopReason.Cancel
 			});
 		}
 		catch (Exception ex)
@@ -152,7 +152,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			}
 			OnStopped(new FileOperationStopEventArgs
 			{
-				Reason = FileOperationStopReason.Error,
+				Reason = FileOperationStopReason.Failure,
 				Exception = ex
 			});
 		}
@@ -190,7 +190,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			};
 			if (tryResolveIssues)
 			{
-				request.Headers["lllll ldclcllll dldcdlccl lldcldldl llldlccld llldldlcd dlcldllldcl lcllldldl\0"] = string.Format("ddcclc dllcc lddcd  dccdccc  clddcldd   ddldcd    ddlcdcc     ddccdcl      ddccdlddd       ldcdc  0 dddlllcc cccldddlcc cddlllcl cllccdllcl_l", targetProvider.AccountCanonicalId);
+				request.Headers["x-amz-grant-full-control"] = string.Format("id={0}", targetProvider.AccountCanonicalId);
 				for (int attempt = 10; attempt > 0; attempt--)
 				{
 					try
@@ -312,7 +312,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			isRunning = false;
 			OnStopped(new FileOperationStopEventArgs
 			{
-				Reason = FileOperationStopReason.Error,
+				Reason = FileOperationStopReason.Failure,
 				Exception = e
 			});
 		}

@@ -18,6 +18,11 @@ namespace JalvaDor.Amazon.Contracts.PublicLink
         /// <summary>
         /// Retrieves link with a pre-signed query string.
         /// </summary>
-        PreSignedUrl = 2
+        PreSignedUrl = 2,
+
+        /// <summary>
+        /// Only a link already made for the object (none when there is none): asks nothing of the server.
+        /// </summary>
+        FromInternalCacheOnly = 3
     }
 }

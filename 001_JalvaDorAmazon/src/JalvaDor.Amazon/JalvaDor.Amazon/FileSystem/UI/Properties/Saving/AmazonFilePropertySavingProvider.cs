@@ -126,7 +126,7 @@ namespace JalvaDor.Amazon.FileSystem.UI.Properties.Saving
                         break;
                     }
 
-                    case FilePropertyChangeTypes.GuiPublicAccess:
+                    case FilePropertyChangeTypes.BucketAccessLevel:
                     {
                         await bucketAccessService.SetBucketAccessLevelAsync(Project(), changeInfo.FileNodeID, (AmazonPublicBucketAccessLevel)changeInfo.NewValue, cancellationToken).ConfigureAwait(false);
 
