@@ -21,9 +21,12 @@ using JalvaDor.Amazon.Contracts.UI;
 using JalvaDor.Amazon.Contracts.Versioning.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
+using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
+using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
@@ -429,6 +432,78 @@ namespace JalvaDor.Tests
             Assert.Equal(moto.Url + "/" + bucket + "/docs/l%20n.txt", links.GetPublicLinkAsync(config).Result);
             config.Mode = AmazonPublicLinkRetrievalMode.FromInternalCacheOnly;
             Assert.Equal(moto.Url + "/" + bucket + "/docs/l%20n.txt", links.GetPublicLinkAsync(config).Result);
+        }
+
+        // New bucket (under the root, in the region the dialog gives) and new folder, through the host's plan and the provider's agent; then a rename.
+        [Fact]
+        public void CreateBucketAndFolderThenRename()
+        {
+            var root = Provider.RootNodeID;
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            var create = new DirectoryCreationParameters { Project = project, ParentFileNodeID = root, DirectoryFileNodeID = bucketID };
+            create.Annotations["Region"] = "us-east-1";
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetDirectoryCreationFileListBuilder(create)).Reason);
+            Assert.Contains("+" + bucket, Children(root));
+
+            var folder = Provider.GetNodeIDFromPath(bucket + "/new", FileSystemNodeType.Container);
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ParentFileNodeID = bucketID, DirectoryFileNodeID = folder })).Reason);
+            Assert.Equal(new[] { "+new" }, Children(bucketID));
+
+            Put("new/r.txt", "r");
+            var e = Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters
+            {
+                Project = project,
+                SourceFileNodeID = Provider.GetNodeIDFromPath(bucket + "/new/r.txt", FileSystemNodeType.File),
+                TargetFileNodeID = Provider.GetNodeIDFromPath(bucket + "/new/s.txt", FileSystemNodeType.File)
+            }));
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+            Assert.Equal(new[] { "s.txt" }, Children(folder));
+            Assert.Equal("r", Read("new/s.txt"));
+        }
+
+        // Bucket names follow S3's rules; other names may not hold the separator.
+        [Theory]
+        [InlineData("good-name.1", null)]
+        [InlineData("Upper", "uppercase")]
+        [InlineData("ab", "3 to 63")]
+        [InlineData("under_score", "only contain")]
+        [InlineData("-dash", "begin and end")]
+        [InlineData("192.168.5.4", "IP address")]
+        [InlineData("xn--abc", "can't start with")]
+        public void BucketNameRules(string name, string error)
+        {
+            var message = composition.Resolve<IAmazonFileSystemService>().GetContextInfoProvider(project).ValidateFileSystemNodeName(new FileSystemNodeNameValidationParameters { ParentID = Provider.RootNodeID, NodeName = name, NodeType = FileSystemNodeType.Container });
+            if (error == null)
+                Assert.Null(message);
+            else
+                Assert.Contains(error, message);
+        }
+
+        // A file that is gone is not read again and again: the client's 404 ends the read at once.
+        [Fact]
+        public void ReadingAMissingFileFailsAtOnce()
+        {
+            S3.PutBucket(bucket);
+            var read = Provider.GetFileReadingSupportInfoAsync(Provider.GetNodeIDFromPath(bucket + "/none.txt", FileSystemNodeType.File));
+            Assert.True(((System.Threading.Tasks.Task)read).ContinueWith(t => { }).Wait(TimeSpan.FromSeconds(20)), "the read was tried again and again");
+            Assert.Equal(HttpStatusCode.NotFound, Assert.IsAssignableFrom<AmazonS3Exception>(read.Exception.GetBaseException()).StatusCode);
+        }
+
+        // IDs: a version's ID compares to its versionless one (normalized), and parents are found from nested folders.
+        [Fact]
+        public void VersionIDsCompareToTheirObject()
+        {
+            S3.PutBucket(bucket);
+            S3.PutBucketVersioning(new PutBucketVersioningRequest { BucketName = bucket, VersioningConfig = new S3BucketVersioningConfig { Status = VersionStatus.Enabled } });
+            Put("a/b/c.txt", "1");
+            var id = Provider.GetNodeIDFromPath(bucket + "/a/b/c.txt", FileSystemNodeType.File);
+            var latest = Provider.GetFileVersions(id).Single();
+
+            Assert.NotEqual(id, latest.ID);
+            Assert.Equal(id, Provider.GetNodeIDComparisonKey(latest.ID, IDComparisonType.Normalized));
+            Assert.Equal(id, Provider.GetVersionlessNodeID(latest.ID));
+            Assert.Equal(Provider.GetNodeIDFromPath(bucket + "/a/b", FileSystemNodeType.Container), Provider.GetParentNodeID(latest.ID));
+            Assert.Equal("1", new StreamReader(Provider.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = latest.ID }).Result).ReadToEnd());
         }
     }
 }

@@ -86,7 +86,7 @@ ITreeCloudExplorerNode,ICloudExplorerNode {
 	Type {
 		get {
 			return this.isFile?
-				CloudExplorerNodeType.File: CloudExplorerNodeType.Folder;
+				CloudExplorerNodeType.Other: CloudExplorerNodeType.Folder;
 		}
 	}
 

@@ -21,9 +21,11 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             return false;
         }
 
-        // Deletion has its own agent (FileOperationAgent), which no other factory hands out.
+        // Deletion and directory creation have their own agents, which no other factory hands out.
         if (parameters.OperationType == FileOperationType.Delete)
             agent = new FileOperationAgent();
+        else if (parameters.OperationType == FileOperationType.CreateDirectory)
+            agent = new AmazonDirectoryCreationAgent();
         else
             agent = new AmazonFileOperationAgent();
 
@@ -36,12 +38,12 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters is null || parameters.OperationType != FileOperationType.Copy && parameters.OperationType != FileOperationType.Delete)
+        if (parameters is null || parameters.OperationType != FileOperationType.Copy && parameters.OperationType != FileOperationType.Delete && parameters.OperationType != FileOperationType.CreateDirectory)
         {
             return false;
         }
 
-        if (parameters.OperationType == FileOperationType.Delete)
+        if (parameters.OperationType == FileOperationType.Delete || parameters.OperationType == FileOperationType.CreateDirectory)
         {
             return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project);
         }

@@ -38,13 +38,14 @@ internal sealed class HttpStatusRetryPolicy: IRetryPolicy
   {
     retryInterval = TimeSpan.Zero;
 
-    var response = ( lastException as WebException )?.Response as HttpWebResponse;
-    if( response != null )
+    // The S3 client reports the status in its own exception, not in a WebException's response.
+    var status = ( ( lastException as WebException )?.Response as HttpWebResponse )?.StatusCode ?? ( lastException as Amazon.Runtime.AmazonServiceException )?.StatusCode;
+    if( status != null )
     {
       // Don't retry client errors
       // http://en.wikipedia.org/wiki/List_of_HTTP_status_codes
       // http://stackoverflow.com/questions/6182445/is-the-list-of-transient-exceptions-for-sqlazure-databases-available
-      var statusCode = ( int ) response.StatusCode;
+      var statusCode = ( int ) status.Value;
       if( statusCode >= 300 && statusCode < 500 && statusCode != 408 || statusCode == 501 || statusCode == 505 )
       {
         return false;
