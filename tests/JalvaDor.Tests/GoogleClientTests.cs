@@ -114,9 +114,9 @@ namespace JalvaDor.Tests
             Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)Assert.Throws<WebException>(() => anonymous.DownloadString(obj.Uri)).Response).StatusCode);
 
             var sas = obj.GetSharedAccessSignature(new SharedAccessObjectPolicy { Permissions = SharedAccessObjectPermissions.Read, SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddMinutes(5) });
-            Assert.Equal("secret", anonymous.DownloadString(obj.Uri + "?" + sas));
+            Assert.Equal("secret", anonymous.DownloadString(obj.Uri + sas));
             var expired = obj.GetSharedAccessSignature(new SharedAccessObjectPolicy { Permissions = SharedAccessObjectPermissions.Read, SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddMinutes(-1) });
-            Assert.Throws<WebException>(() => anonymous.DownloadString(obj.Uri + "?" + expired));
+            Assert.Throws<WebException>(() => anonymous.DownloadString(obj.Uri + expired));
 
             var acl = obj.GetAcl();
             var everyone = new AclEntry { Permission = AclPermission.Read };

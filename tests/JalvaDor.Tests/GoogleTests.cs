@@ -6,14 +6,21 @@ using System.Text;
 using System.Threading.Tasks;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
+using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
+using JalvaDor.Contracts.Files.BulkOperations.Delete;
+using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
+using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Core;
 using JalvaDor.Google.Client.Storage;
 using JalvaDor.Google.Client.Storage.Data;
+using JalvaDor.Google.Contracts.AccessControl;
 using JalvaDor.Google.Contracts.Connection;
+using JalvaDor.Google.Contracts.Cors;
+using JalvaDor.Google.Contracts.PublicLink;
 using JalvaDor.Google.Contracts.FileSystem;
 using JalvaDor.Google.Contracts.FileSystem.StorageClass;
 using JalvaDor.Google.Contracts.Region;
@@ -183,6 +190,56 @@ namespace JalvaDor.Tests
             var target = new MemoryStream();
             provider.GetObjectReference("F:" + bucket + "/e/up.html").DownloadToStream(target);
             Assert.Equal("<p>uploaded</p>", Encoding.UTF8.GetString(target.ToArray()));
+        }
+
+        // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source).
+        [Fact]
+        public void CreateAndRename()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+
+            Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ParentFileNodeID = "D:" + bucket, DirectoryFileNodeID = "D:" + bucket + "/made" }));
+            Assert.True(provider.DoesNodeExist("D:" + bucket + "/made"));
+            Assert.True(provider.GetDirectoryReference("D:" + bucket + "/made").Exists());
+            string newBucket = "n" + bucket.Substring(1);
+            Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ParentFileNodeID = "", DirectoryFileNodeID = "D:" + newBucket }));
+            Assert.Contains("D:" + newBucket, provider.GetChildNodeIDs("", null));
+
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "F:" + bucket + "/d/x.txt", TargetFileNodeID = "F:" + bucket + "/d/z.txt" }));
+            Assert.Equal(new[] { "d/", "d/z.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects("d/", true).OfType<CloudObject>().Select(o => o.Key));
+        }
+
+        // An object made public through the ACL service gets a plain public link; a private one a signed link that
+        // opens without credentials; the bucket's CORS rules are saved and read back.
+        [Fact]
+        public void AclPublicAndSignedLinksAndCors()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            var acls = composition.Resolve<IGoogleAclService>();
+            var links = composition.Resolve<IGooglePublicLinkService>();
+            string b = "F:" + bucket + "/b.txt", c = "F:" + bucket + "/c.txt";
+
+            var acl = acls.GetAclAsync(project, b, false).Result;
+            Assert.False(acls.IsPubliclyReadable(acl));
+            acls.SetAclAsync(project, b, acls.Normalize(acls.MakePubliclyReadable(acl, true)), false).Wait();
+            Assert.True(acls.IsPubliclyReadable(acls.GetAclAsync(project, b, false).Result));
+            var anonymous = new System.Net.WebClient();
+            string publicLink = links.GetPublicLinkAsync(new GooglePublicLinkRetrievalConfiguration { Project = project, FileSystemNodeID = b, Mode = GooglePublicLinkRetrievalMode.Auto }).Result;
+            Assert.Equal(server.Endpoint.AbsoluteUri + bucket + "/b.txt", publicLink);
+            Assert.Equal("text of b.txt", anonymous.DownloadString(publicLink));
+
+            string signedLink = links.GetPublicLinkAsync(new GooglePublicLinkRetrievalConfiguration { Project = project, FileSystemNodeID = c, Mode = GooglePublicLinkRetrievalMode.Auto }).Result;
+            Assert.Contains("Signature=", signedLink);
+            Assert.Equal("text of c.txt", anonymous.DownloadString(signedLink));
+
+            var cors = composition.Resolve<IGoogleCorsService>();
+            cors.SetCorsAsync(provider, "D:" + bucket, new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "https://a.example", Methods = CorsMethods.Get | CorsMethods.Put } } }).Wait();
+            var read = cors.GetCorsAsync(provider, "D:" + bucket).Result.Entries.Single();
+            Assert.Equal(("https://a.example", CorsMethods.Get | CorsMethods.Put), (read.Value, read.Methods));
         }
     }
 }

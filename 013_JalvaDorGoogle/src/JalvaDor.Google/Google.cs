@@ -163,7 +163,7 @@ internal sealed class GoogleCorsService : IGoogleCorsService
         return from origin in corsEntry.Descendants(nameof(XmlElement))
                    select new CorsEntry
                    {
-                       Origin  = origin.Value,
+                       Value   = origin.Value,
                        Methods = methods
                    };
     }

@@ -187,7 +187,7 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
         {
             var bucket = GetBucketReference(id);
             if ((requiredGoogleProperties & GoogleFileSystemNodeProperties.BucketStorageClass) != 0)
-                node.BucketStorageClass = new GoogleStorageClassInfo { StorageClass = GoogleStorageClassConverter.FromSdkValue(bucket.GetStorageClass()) };
+                node.SetBucketStorageClass(new GoogleStorageClassInfo { StorageClass = GoogleStorageClassConverter.FromSdkValue(bucket.GetStorageClass()) });
             if ((requiredGoogleProperties & GoogleFileSystemNodeProperties.BucketLocation) != 0)
                 node.BucketLocation = new GoogleBucketLocationInfo { Location = GoogleBucketLocationConverter.FromSdkValue(bucket.GetLocation()) };
         }
@@ -388,28 +388,4 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
     }
 
     #endregion
-}
-
-/// <summary>A bucket, folder or object of a Google connection.</summary>
-internal sealed class GoogleFileSystemNode : IGoogleFileSystemNode
-{
-    public string ID { get; set; }
-    public string Name { get; set; }
-    public string Path { get; set; }
-    public long? Size { get; set; }
-    public DateTime? CreationTimeUtc { get; set; }
-    public DateTime? LastModificationTimeUtc { get; set; }
-    public FileSystemNodeType NodeType { get; set; }
-    public FileSystemNodeAttributes Attributes { get; set; }
-    public object SmallImage => null;
-    public object LargeImage => null;
-    public object FileTypeSmallImage => null;
-    public object FileTypeLargeImage => null;
-    public string Checksum { get; set; }
-    public string ContentType { get; set; }
-    public string CacheControl { get; set; }
-    public Annotations Annotations { get; set; } = new Annotations();
-    public string ETag { get; set; }
-    public IGoogleStorageClassInfo BucketStorageClass { get; set; }
-    public IGoogleBucketLocationInfo BucketLocation { get; set; }
 }

@@ -36,9 +36,9 @@ internal static class StorageExceptionExtensions
         return message == null ? exception : new StorageException(exception.RequestInformation, message, exception);
     }
 
-    public static bool ContainsDetailedErrorCode(this StorageException exception, string errorCode)
+    public static bool ContainsDetailedErrorCode(this StorageException exception, params string[] errorCodes)
     {
         RequestResult result = exception.RequestInformation;
-        return result != null && result.ExtendedErrorInformation != null && result.ExtendedErrorInformation.ErrorCode == errorCode;
+        return result != null && result.ExtendedErrorInformation != null && errorCodes.Contains(result.ExtendedErrorInformation.ErrorCode);
     }
 }

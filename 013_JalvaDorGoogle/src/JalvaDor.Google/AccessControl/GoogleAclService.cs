@@ -48,14 +48,14 @@ internal sealed class GoogleAclService : IGoogleAclService
 
             if (!result.Entries.Any(x => x.Scope.Type == GoogleAclScopeType.AllUsers))
             {
-                var entry = new GoogleAclEntry() { Permission = GoogleAclPermission.Forbidden };
+                var entry = new GoogleAclEntry() { Permission = GoogleAclPermission.None };
                 entry.Scope.Type = GoogleAclScopeType.AllUsers;
                 entries.Add(entry);
             }
 
             if (!result.Entries.Any(x => x.Scope.Type == GoogleAclScopeType.AllAuthenticatedUsers))
             {
-                var entry = new GoogleAclEntry() { Permission = GoogleAclPermission.Forbidden };
+                var entry = new GoogleAclEntry() { Permission = GoogleAclPermission.None };
                 entry.Scope.Type = GoogleAclScopeType.AllAuthenticatedUsers;
                 entries.Add(entry);
             }
@@ -146,12 +146,12 @@ internal sealed class GoogleAclService : IGoogleAclService
         }
         else if (value)
         {
-            if (entry.Permission == GoogleAclPermission.Forbidden)
+            if (entry.Permission == GoogleAclPermission.None)
                 entry.Permission = GoogleAclPermission.Read;
         }
         else
         {
-            entry.Permission = GoogleAclPermission.Forbidden;
+            entry.Permission = GoogleAclPermission.None;
         }
 
         return acl;
@@ -159,14 +159,14 @@ internal sealed class GoogleAclService : IGoogleAclService
 
     public GoogleAcl Normalize(GoogleAcl acl)
     {
-        var result = new GoogleAcl() { OwnerID = acl.OwnerID };
+        var result = new GoogleAcl() { OwnerId = acl.OwnerId };
 
         if (acl.Entries != null)
         {
             var list = new List<GoogleAclEntry>();
             foreach (var i in acl.Entries)
             {
-                if (i.Permission != GoogleAclPermission.Forbidden ||
+                if (i.Permission != GoogleAclPermission.None ||
                     i.Scope.Type == GoogleAclScopeType.AllUsers ||
                     i.Scope.Type == GoogleAclScopeType.AllAuthenticatedUsers)
                 {

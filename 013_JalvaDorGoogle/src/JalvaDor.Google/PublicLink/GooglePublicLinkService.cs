@@ -33,7 +33,7 @@ sealed class GooglePublicLinkService :
 	async Task<GooglePublicLinkRetrievalMode> GetAutomaticModeAsync(GooglePublicLinkRetrievalConfiguration configuration, IGoogleFileSystemProvider fileSystemProvider, CancellationToken cancellationToken)
 	{
 		if (!IsCompletePublicLinkSupportAvailable(configuration.Project))
-			return GooglePublicLinkRetrievalMode.Public;
+			return GooglePublicLinkRetrievalMode.PublicBucket;
 
 		var id = configuration.FileSystemNodeID;
 
@@ -54,8 +54,8 @@ sealed class GooglePublicLinkService :
 		}
 
 		return m_GoogleAclService.Value.IsPubliclyReadable(acl) ?
-			GooglePublicLinkRetrievalMode.Public :
-			GooglePublicLinkRetrievalMode.Private;
+			GooglePublicLinkRetrievalMode.PublicBucket :
+			GooglePublicLinkRetrievalMode.SignedUrl;
 	}
 
 	string GetPublicDirectoryLink(JalvaDor.Google.Client.Storage.Data.CloudDirectory directory)
@@ -132,14 +132,14 @@ sealed class GooglePublicLinkService :
 		var provider = m_GoogleFileSystemService.GetProvider(configuration.Project);
 		var mode = configuration.Mode;
 
-		if (mode == GooglePublicLinkRetrievalMode.Automatic)
+		if (mode == GooglePublicLinkRetrievalMode.Auto)
 			mode = await GetAutomaticModeAsync(configuration, provider, cancellationToken).ConfigureAwait(false);
 
 		switch (mode)
 		{
-			case GooglePublicLinkRetrievalMode.Public:
+			case GooglePublicLinkRetrievalMode.PublicBucket:
 				return GetPublicLink(configuration, provider);
-			case GooglePublicLinkRetrievalMode.Private:
+			case GooglePublicLinkRetrievalMode.SignedUrl:
 				return GetPrivateLink(configuration, provider);
 		}
 
@@ -154,11 +154,11 @@ sealed class GooglePublicLinkService :
 
 		if (IsCompletePublicLinkSupportAvailable(configuration.Project))
 		{
-			modes.Add(GooglePublicLinkRetrievalMode.Public);
-			modes.Add(GooglePublicLinkRetrievalMode.Private);
+			modes.Add(GooglePublicLinkRetrievalMode.PublicBucket);
+			modes.Add(GooglePublicLinkRetrievalMode.SignedUrl);
 		}
 		else if (provider.IsObjectID(configuration.FileSystemNodeID))
-			modes.Add(GooglePublicLinkRetrievalMode.Public);
+			modes.Add(GooglePublicLinkRetrievalMode.PublicBucket);
 
 		return modes.ToArray();
 	}
@@ -184,7 +184,7 @@ sealed class GooglePublicLinkService :
 		{
 			Project = project,
 			FileSystemNodeID = options,
-			Mode = GooglePublicLinkRetrievalMode.Private
+			Mode = GooglePublicLinkRetrievalMode.SignedUrl
 		};
 
 		return GetPublicLinkAsync(configuration, cancellationToken);

@@ -30,7 +30,7 @@ internal sealed class OperationAgentFactory : IFileOperationAgentFactory
     var provider = new FileOperationExecutor();
     _compositionService.SatisfyImportsOnce(provider);
 
-    agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => provider.CopyFile(parameters, progress, cancellationToken));
+    agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => provider.ExecuteAsync(parameters, progress, cancellationToken));
     _compositionService.SatisfyImportsOnce(agent);
     agent.Parameters = parameters;
 
@@ -39,7 +39,7 @@ internal sealed class OperationAgentFactory : IFileOperationAgentFactory
 
   public bool AreParametersSupported(FileOperationParameters parameters)
   {
-    if (parameters == null || parameters.OperationType != FileOperationType.Copy)
+    if (parameters == null || parameters.OperationType != FileOperationType.Delete)
       return false;
 
     return _connectionService.IsProjectValid(parameters.SourceLocation.Project);

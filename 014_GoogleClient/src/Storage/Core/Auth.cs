@@ -149,7 +149,7 @@ namespace JalvaDor.Google.Client.Storage
             {
                 signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringToSign)));
             }
-            return "GoogleAccessId=" + Uri.EscapeDataString(credentials.AccessKey) +
+            return "?GoogleAccessId=" + Uri.EscapeDataString(credentials.AccessKey) +
                 "&Expires=" + expires +
                 "&Signature=" + Uri.EscapeDataString(signature);
         }

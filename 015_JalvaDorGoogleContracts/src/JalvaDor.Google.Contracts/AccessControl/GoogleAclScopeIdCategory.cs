@@ -4,6 +4,10 @@ namespace JalvaDor.Google.Contracts.AccessControl
   {
     Id,
     Email,
-    Domain
+    Domain,
+
+    ProjectTeam,
+
+    DomainOrUserByValue
   }
 }

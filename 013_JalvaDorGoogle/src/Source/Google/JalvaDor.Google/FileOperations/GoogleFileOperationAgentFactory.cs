@@ -23,7 +23,7 @@ internal sealed class GoogleFileOperationAgentFactory : IFileOperationAgentFacto
 
         var copyAgent = new BucketProvisioner();
         this._componentCompositionService.SatisfyImportsOnce(copyAgent);
-        agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => copyAgent.PerformFileOperationAsync(parameters, progress, cancellationToken));
+        agent = AsyncFileOperationAgent.Create((progress, cancellationToken) => copyAgent.ProvisionAsync(parameters, progress, cancellationToken));
         this._componentCompositionService.SatisfyImportsOnce(agent);
         agent.Parameters = parameters;
 
@@ -32,7 +32,7 @@ internal sealed class GoogleFileOperationAgentFactory : IFileOperationAgentFacto
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters == null || parameters.OperationType != FileOperationType.Copy)
+        if (parameters == null || parameters.OperationType != FileOperationType.CreateDirectory)
         {
             return false;
         }
