@@ -36,6 +36,7 @@ namespace DirectoryCreation
                 AccessKeyTextBox.Text = data.AccessKey;
                 SecretAccessKeyBox.Password = data.SecretAccessKey;
                 UseSslCheckBox.IsChecked = data.UseSsl;
+                ServiceUrlTextBox.Text = data.ServiceUrl;
             }
 
             ValidateControls();
@@ -61,7 +62,8 @@ namespace DirectoryCreation
             {
                 AccessKey = AccessKeyTextBox.Text.Trim(),
                 SecretAccessKey = SecretAccessKeyBox.Password,
-                UseSsl = UseSslCheckBox.IsChecked == true
+                UseSsl = UseSslCheckBox.IsChecked == true,
+                ServiceUrl = ServiceUrlTextBox.Text.Trim().Length == 0 ? null : ServiceUrlTextBox.Text.Trim()
             };
 
             var project = _parameters.Project();

@@ -100,7 +100,7 @@ internal sealed class CorsPropertyEditor :
         }
     }
 
-    public void ShowModalUI() {
+    public void ShowModalUi() {
         using (
             var
                 cts =
@@ -108,7 +108,7 @@ internal sealed class CorsPropertyEditor :
             var configuration =
                 new OperationParameters<CorsConfiguration> {
                     Type =
-                        OperationType.Job,
+                        OperationType.Load,
                     AsyncWorker =
                         () => {
                             return

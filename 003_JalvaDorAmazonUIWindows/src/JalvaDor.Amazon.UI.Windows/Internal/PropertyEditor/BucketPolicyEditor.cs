@@ -2,9 +2,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.PropertyEditor;
-using JalvaDor.UI.Windows.Presentation.ServiceConfiguration;
 using JalvaDor.Contracts.Shell;
-using JalvaDor.UI.Windows.Presentation.Files.FileSystem;
 using DirectoryCreation;
 
 
@@ -38,7 +36,7 @@ internal sealed class BucketPolicyEditor : IPropertyValueEditor
     /// <summary>
     /// Shows the bucket policy editor dialog.
     /// </summary>
-    public void ShowModalUI()
+    public void ShowModalUi()
     {
         var view = new BucketPolicyEditorView();
         _compositionService.SatisfyImportsOnce(view);

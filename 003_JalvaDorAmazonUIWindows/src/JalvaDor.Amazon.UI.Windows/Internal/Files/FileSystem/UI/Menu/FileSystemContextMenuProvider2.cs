@@ -14,7 +14,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Threading;
 using System.Windows;
-using JalvaDor.Contracts.Files.FileSystem.Query;
 using JalvaDor.Contracts.Shell.Clipboard;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.Operations;
@@ -127,7 +126,7 @@ internal sealed class FileSystemContextMenuProvider2 : IFileSystemContextMenuSer
     /// <returns>The visible owner window, or <c>null</c>.</returns>
     private Window GetOwnerWindow()
     {
-        var window = Window.GetWindow(FileSystemUI().Surface);
+        var window = Window.GetWindow((DependencyObject)FileSystemUI().Surface);
         if (window != null && !window.IsVisible)
             window = null;
         return window;
@@ -208,15 +207,15 @@ internal sealed class FileSystemContextMenuProvider2 : IFileSystemContextMenuSer
 
         var p = new FileBulkOperationParameters()
         {
-            OperationType = FileBulkOperationType.DirectoryCreation,
+            OperationType = FileBulkOperationType.CreateDirectory,
             SourceProject = project,
             SourceServiceName = serviceName,
             TargetProject = project,
             TargetServiceName = serviceName,
             OperationItems = new FileOperationParameters[1] {
                 new FileOperationParameters {
-                    Mode = FileOperationMode.Detached,
-                    OperationType = FileOperationType.None,
+                    Mode = FileOperationMode.Single,
+                    OperationType = FileOperationType.CreateDirectory,
                     SourceLocation = new FileOperationLocation { Project = project, ServiceName = serviceName, FileSystemNodeID = fileNodeID },
                     TargetLocation = new FileOperationLocation { Project = project, ServiceName = serviceName, FileSystemNodeID = fileNodeID }
                 }
@@ -228,10 +227,10 @@ internal sealed class FileSystemContextMenuProvider2 : IFileSystemContextMenuSer
         var foldercreationoperationAgent = _fileBulkOperationsService.GetBulkOperationAgent(p);
         foldercreationoperationAgent.Stopped += (s, a) =>
         {
-            if (!a.IsPartiallyCompleted)
+            if (a.Reason == FileBulkOperationStopReason.Completed)
             {
                 Thread.Sleep(DateTimeConstants.MonitoringAgentTimeSpanThreshold);
-                _lazyFileSystemMonitoringService.Value.RefreshFileSystemEntryNode(a.OperationParameters.SourceProject, FileSystemUI().FileSystemProvider.ServiceName);
+                _lazyFileSystemMonitoringService.Value.RaiseFileSystemNodeChangeEvent(new FileSystemNodeChangedEventArgs { Project = p.SourceProject, FileNodeID = fileNodeID, ChangeType = FileSystemNodeChangeType.ContainerContentsChanged });
             }
         };
         var owner = GetOwnerWindow();
