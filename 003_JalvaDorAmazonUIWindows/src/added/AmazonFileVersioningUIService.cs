@@ -10,15 +10,13 @@ using JalvaDor.Amazon.Contracts.Versioning.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.FileSystem.Monitoring;
 using JalvaDor.Contracts.Operations;
-using JalvaDor.Contracts.Shell;
+using System.Windows;
 
 [Export(typeof(IAmazonFileVersioningUIService))]
 internal sealed class AmazonFileVersioningUIService : IAmazonFileVersioningUIService
 {
     [Import]
     private IComponentCompositionService _compositionService = null;
-    [Import]
-    private System.Lazy<IShellService> _shellService = null;
     [Import]
     private System.Lazy<IOperationService> _operationService = null;
     [Import]
@@ -33,7 +31,8 @@ internal sealed class AmazonFileVersioningUIService : IAmazonFileVersioningUISer
         var view = new FileVersionsView();
         _compositionService.SatisfyImportsOnce(view);
         view.SetConfiguration(configuration);
-        _shellService.Value.ShowModalDialog(new ShowDialogParameters { Dialog = view });
+        view.Owner = Application.Current.MainWindow;
+        view.ShowDialog();
     }
 
     public void ShowRestoreDeletedFilesUI(AmazonRestoreDeletedFilesUIConfiguration configuration)

@@ -76,24 +76,24 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
     async Task<AmazonStorageClass?> GetCommonBucketStorageClassAsync(string[] bucketIDs, CancellationToken cancellationToken)
     {
         var tasks = bucketIDs
-            .Select(x => BucketSettingsService.Value.GetSettingsAsync(Project, x, cancellationToken))
+            .Select(x => BucketSettingsService.Value.GetBucketSettingsAsync(Project, x, true, cancellationToken))
             .ToList();
 
         await Task.WhenAll(tasks).ConfigureAwait(false);
 
-        var storageClasses = tasks.Select(x => x.Result.StorageClass);
+        var storageClasses = tasks.Select(x => x.Result.DefaultStorageClass);
         return storageClasses.GroupBy(x => x).Count() > 1 ? (AmazonStorageClass?)null : storageClasses.First();
     }
 
     async Task<AmazonServerSideEncryptionMethod?> GetCommonBucketServerSideEncryptionMethodAsync(string[] bucketIDs, CancellationToken cancellationToken)
     {
         var tasks = bucketIDs
-            .Select(x => BucketSettingsService.Value.GetSettingsAsync(Project, x, cancellationToken))
+            .Select(x => BucketSettingsService.Value.GetBucketSettingsAsync(Project, x, true, cancellationToken))
             .ToList();
 
         await Task.WhenAll(tasks).ConfigureAwait(false);
 
-        var encryptionMethods = tasks.Select(x => x.Result.ServerSideEncryptionMethod);
+        var encryptionMethods = tasks.Select(x => x.Result.DefaultServerSideEncryptionMethod);
         return encryptionMethods.GroupBy(x => x).Count() > 1 ? (AmazonServerSideEncryptionMethod?)null : encryptionMethods.First();
     }
 
@@ -219,7 +219,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
 
             var publicLink = selection.Length > 1 ? null : await PublicLinkService.Value.GetPublicLinkAsync(new AmazonPublicLinkRetrievalConfiguration()
             {
-                Mode = AmazonPublicLinkRetrievalMode.FromInternalCacheOnly,
+                Mode = AmazonPublicLinkRetrievalMode.Auto,
                 Project = Project,
                 FileSystemNodeID = selection[0]
             }, cancellationToken).ConfigureAwait(false);
@@ -236,7 +236,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
                 IsEditable = true,
                 Tag = selection,
                 ValueConverter = PropertyEditorService.Value.CreateEnumPropertyValueConverter((AmazonStorageClass x) => x.GetDescription()),
-                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonStorageClass[] { AmazonStorageClass.Standard, AmazonStorageClass.StandardIA })
+                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonStorageClass[] { AmazonStorageClass.Standard, AmazonStorageClass.ReducedRedundancy })
             };
             storageClassProperty.Value = selectedFileNodes.GroupBy(x => x.StorageClass).Count() > 1 ? (AmazonStorageClass?)null : selectedFileNodes[0].StorageClass;
             storageClassProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
@@ -256,7 +256,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
                 IsEditable = true,
                 Tag = selection,
                 ValueConverter = PropertyEditorService.Value.CreateEnumPropertyValueConverter((AmazonServerSideEncryptionMethod x) => x.GetDescription()),
-                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonServerSideEncryptionMethod[] { AmazonServerSideEncryptionMethod.None, AmazonServerSideEncryptionMethod.AES256, AmazonServerSideEncryptionMethod.KMS })
+                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonServerSideEncryptionMethod[] { AmazonServerSideEncryptionMethod.None, AmazonServerSideEncryptionMethod.Aes256, AmazonServerSideEncryptionMethod.AwsKms })
             };
             serverSideEncryptionProperty.Value = selectedFileNodes.GroupBy(x => x.ServerSideEncryptionMethod).Count() > 1 ? (AmazonServerSideEncryptionMethod?)null : selectedFileNodes[0].ServerSideEncryptionMethod;
             serverSideEncryptionProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
@@ -299,7 +299,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
             bucketAccessLevelProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
             {
                 Project = Project,
-                ChangeInfos = selection.Select(id => new FilePropertyChangeInfo { FileNodeID = id, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.BucketAccessLevel })
+                ChangeInfos = selection.Select(id => new FilePropertyChangeInfo { FileNodeID = id, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.GuiPublicAccess })
                 .ToArray()
             });
 
@@ -323,11 +323,19 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
                 Name = "Bucket policy",
                 Category = PropertyCategories.Access,
                 IsEditable = true,
-                Tag = new ProjectNodeSelection { Nodes = selectedFileNodes, Project = Project },
+                Tag = new ProjectNodeSelection(),
                 Value = selectedFileNodes.GroupBy(x => x.BucketPolicy).Count() > 1 ? (string)null : selectedFileNodes[0].BucketPolicy,
                 ValueConverter = new StringValueConverter(),
                 ValueEditor = new BucketPolicyEditor()
             };
+            ((ProjectNodeSelection)bucketPolicy.Tag).Nodes(selectedFileNodes);
+            ((ProjectNodeSelection)bucketPolicy.Tag).Project(Project);
+            bucketPolicy.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
+            {
+                Project = Project,
+                ChangeInfos = selection.Select(id => new FilePropertyChangeInfo { FileNodeID = id, NewValue = string.IsNullOrEmpty((string)e.NewValue) ? null : e.NewValue, ChangeType = FilePropertyChangeTypes.PublicAccess })
+                .ToArray()
+            });
             CompositionService.SatisfyImportsOnce(bucketPolicy.ValueEditor);
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -340,7 +348,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
                 IsEditable = true,
                 Tag = selection,
                 ValueConverter = PropertyEditorService.Value.CreateEnumPropertyValueConverter((AmazonStorageClass x) => x.GetDescription()),
-                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonStorageClass[] { AmazonStorageClass.Standard, AmazonStorageClass.StandardIA })
+                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonStorageClass[] { AmazonStorageClass.Standard, AmazonStorageClass.ReducedRedundancy })
             };
             bucketStorageClassProperty.Value = await GetCommonBucketStorageClassAsync(selection, cancellationToken).ConfigureAwait(false);
             bucketStorageClassProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
@@ -360,7 +368,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
                 IsEditable = true,
                 Tag = selection,
                 ValueConverter = PropertyEditorService.Value.CreateEnumPropertyValueConverter((AmazonServerSideEncryptionMethod x) => x.GetDescription()),
-                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonServerSideEncryptionMethod[] { AmazonServerSideEncryptionMethod.None, AmazonServerSideEncryptionMethod.AES256, AmazonServerSideEncryptionMethod.KMS })
+                ValueEditor = PropertyEditorService.Value.CreateEnumDropDownPropertyEditor(() => new AmazonServerSideEncryptionMethod[] { AmazonServerSideEncryptionMethod.None, AmazonServerSideEncryptionMethod.Aes256, AmazonServerSideEncryptionMethod.AwsKms })
             };
             bucketServerSideEncryptionMethodProperty.Value = await GetCommonBucketServerSideEncryptionMethodAsync(selection, cancellationToken).ConfigureAwait(false);
             bucketServerSideEncryptionMethodProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
@@ -409,7 +417,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
             PropertyItem bucketCorsProperty = null;
             if (selection.Length == 1)
             {
-                var corsEditor = new CorsPropertyEditor(_ => BucketSettingsService.Value.GetBucketCorsAsync(Project, selectedFileNodes[0].ID));
+                var corsEditor = new CorsPropertyEditor(ct => CorsService.Value.GetCorsAsync(provider.GetObjectName(selectedFileNodes[0].ID).BucketName, provider, ct));
                 corsEditor.SetProject(provider.Project);
                 corsEditor.SetCaption(provider.ServiceName);
                 corsEditor.SetHelpText(selection[0]);

@@ -119,6 +119,35 @@ internal sealed class CorsPropertyEditor :
                         () => { cts.Cancel(); },
                     StoppedCallback =
                         eventArgs => {
+                            if (eventArgs.IsCancelled) {
+                                return;
+                            }
+
+                            if (!eventArgs.IsSucceeded) {
+                                mMessageBoxService.Value.Show(
+                                    eventArgs.ErrorException.Message,
+                                    _caption,
+                                    MessageBoxButton.OK,
+                                    MessageBoxImage.Error);
+                                return;
+                            }
+
+                            var cors = eventArgs.Result ?? new CorsConfiguration();
+                            if (!mCORSEditorService.Value.ShowEditorUI(cors, _caption)) {
+                                return;
+                            }
+
+                            mPropertySavingUIService.Value.ShowSavingChangesUI(
+                                new FilePropertySavingChangesParameters {
+                                    Project = mProject,
+                                    ChangeInfos = new[] {
+                                        new FilePropertyChangeInfo {
+                                            FileNodeID = _helpText,
+                                            NewValue = cors,
+                                            ChangeType = FilePropertyChangeTypes.BucketCORS
+                                        }
+                                    }
+                                });
                         }
                 };
 

@@ -32,9 +32,9 @@ internal sealed class FileSystemPropertiesProviderFactory : IFileSystemPropertie
             return false;
         }
 
-        var result = new AmazonFileSystemPropertiesServiceProvider();
+        var result = new AmazonFilePropertiesServiceProvider();
         _compositionService.SatisfyImportsOnce(result);
-        result.SetProject(project);
+        result.Project = project;
 
         propertiesServiceProvider = result;
         return true;
