@@ -13,7 +13,7 @@ namespace JalvaDor.Contracts.Language.LookupKeys
         /// <summary>The caption of the bucket creation dialog's messages.</summary>
         public const string Resource_5050 = "Create Bucket";
         /// <summary>The annotation that carries the chosen region to the bucket creation.</summary>
-        public const string Resource_5054 = "AmazonBucketRegion";
+        public const string Resource_5054 = "Region";
     }
 }
 

@@ -219,7 +219,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
 
             var publicLink = selection.Length > 1 ? null : await PublicLinkService.Value.GetPublicLinkAsync(new AmazonPublicLinkRetrievalConfiguration()
             {
-                Mode = AmazonPublicLinkRetrievalMode.Auto,
+                Mode = AmazonPublicLinkRetrievalMode.FromInternalCacheOnly,
                 Project = Project,
                 FileSystemNodeID = selection[0]
             }, cancellationToken).ConfigureAwait(false);
@@ -299,7 +299,7 @@ sealed class AmazonFilePropertiesServiceProvider : FileSystemPropertiesServicePr
             bucketAccessLevelProperty.ValueChanged += (_, e) => FilePropertySavingUIService.Value.ShowSavingChangesUI(new FilePropertySavingChangesParameters
             {
                 Project = Project,
-                ChangeInfos = selection.Select(id => new FilePropertyChangeInfo { FileNodeID = id, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.GuiPublicAccess })
+                ChangeInfos = selection.Select(id => new FilePropertyChangeInfo { FileNodeID = id, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.BucketAccessLevel })
                 .ToArray()
             });
 
