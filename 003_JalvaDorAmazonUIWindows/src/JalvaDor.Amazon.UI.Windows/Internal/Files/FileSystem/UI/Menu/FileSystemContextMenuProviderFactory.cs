@@ -52,7 +52,6 @@ internal sealed class FileSystemContextMenuProviderFactory : IFileSystemContextM
             // Create the provider.
             var result = new FileSystemContextMenuProvider2();
             _compositionService.SatisfyImportsOnce(result);
-            result.FileSystemUI(fileSystemUI);
             contextMenuServiceProvider = result;
 
             // Store the provider in a thread-safe fashion.
@@ -62,6 +61,9 @@ internal sealed class FileSystemContextMenuProviderFactory : IFileSystemContextM
                 _provider = contextMenuServiceProvider;
             }
         }
+
+        // Bind the provider to the asking UI.
+        ((FileSystemContextMenuProvider2)contextMenuServiceProvider).FileSystemUI(fileSystemUI);
 
         // Done.
         return true;

@@ -50,7 +50,6 @@ internal sealed class ProjectContextMenuProviderFactory : IFileSystemContextMenu
         {
             var menuProvider = new FileSystemContextMenuProvider();
             _compositionService.SatisfyImportsOnce(menuProvider);
-            menuProvider.SetProject(fileSystemUI.FileSystemProvider.Project);
             contextMenuServiceProvider = menuProvider;
 
             // Cache it under the lock.
@@ -59,6 +58,9 @@ internal sealed class ProjectContextMenuProviderFactory : IFileSystemContextMenu
                 _provider = contextMenuServiceProvider;
             }
         }
+
+        // Bind the provider to the asking UI's project.
+        ((FileSystemContextMenuProvider)contextMenuServiceProvider).SetProject(project);
 
         // Done.
         return true;
