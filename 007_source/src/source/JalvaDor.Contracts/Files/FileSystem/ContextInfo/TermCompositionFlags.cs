@@ -7,6 +7,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.ContextInfo
     {
         None = 0,
 		Plural = 0x1,
-		IncludeGenericTerms = 0x2
+		IncludeGenericTerms = 0x2,
+		Indefinite = 0x4
     }
 }
