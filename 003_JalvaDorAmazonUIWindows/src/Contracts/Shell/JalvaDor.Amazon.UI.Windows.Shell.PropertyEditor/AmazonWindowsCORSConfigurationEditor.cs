@@ -100,7 +100,7 @@ internal sealed class CorsPropertyEditor :
         }
     }
 
-    public void ShowModalUI() {
+    public void ShowModalUi() {
         using (
             var
                 cts =
@@ -108,7 +108,7 @@ internal sealed class CorsPropertyEditor :
             var configuration =
                 new OperationParameters<CorsConfiguration> {
                     Type =
-                        OperationType.Job,
+                        OperationType.Load,
                     AsyncWorker =
                         () => {
                             return
@@ -119,6 +119,35 @@ internal sealed class CorsPropertyEditor :
                         () => { cts.Cancel(); },
                     StoppedCallback =
                         eventArgs => {
+                            if (eventArgs.IsCancelled) {
+                                return;
+                            }
+
+                            if (!eventArgs.IsSucceeded) {
+                                mMessageBoxService.Value.Show(
+                                    eventArgs.ErrorException.Message,
+                                    _caption,
+                                    MessageBoxButton.OK,
+                                    MessageBoxImage.Error);
+                                return;
+                            }
+
+                            var cors = eventArgs.Result ?? new CorsConfiguration();
+                            if (!mCORSEditorService.Value.ShowEditorUI(cors, _caption)) {
+                                return;
+                            }
+
+                            mPropertySavingUIService.Value.ShowSavingChangesUI(
+                                new FilePropertySavingChangesParameters {
+                                    Project = mProject,
+                                    ChangeInfos = new[] {
+                                        new FilePropertyChangeInfo {
+                                            FileNodeID = _helpText,
+                                            NewValue = cors,
+                                            ChangeType = FilePropertyChangeTypes.BucketCORS
+                                        }
+                                    }
+                                });
                         }
                 };
 
