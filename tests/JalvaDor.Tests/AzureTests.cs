@@ -21,6 +21,7 @@ using JalvaDor.Contracts.Files.BulkOperations.Delete;
 using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
 using JalvaDor.Contracts.Files.Cors;
+using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties;
@@ -111,6 +112,7 @@ namespace JalvaDor.Tests
             this.server = server;
             chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
+            composition.RegisterComponent<IAzureFileSystemUIService>(new NoImages());
             project = Connection(server.ConnectionString);
         }
 
@@ -150,8 +152,11 @@ namespace JalvaDor.Tests
             Assert.Equal("devstoreaccount1", dev.AccountName);
             Assert.Equal("UseDevelopmentStorage=true", Connections.MakeConnectionString(dev));
 
-            // the Azurite connection has tables, so it is no blob-only account
+            // the Azurite connection has tables, so it is no blob-only account; its test lists the containers
             Assert.False(Connections.IsBlobStorageConnection(server.ConnectionString).Result);
+            Connections.Test(project);
+            string dead = System.Text.RegularExpressions.Regex.Replace(server.ConnectionString, @"BlobEndpoint=http://127\.0\.0\.1:\d+", "BlobEndpoint=http://127.0.0.1:" + AzuriteServer.FreePort());
+            Assert.ThrowsAny<Microsoft.WindowsAzure.Storage.StorageException>(() => Connections.Test(Connection(dead)));
         }
 
         [Theory]
@@ -249,6 +254,24 @@ namespace JalvaDor.Tests
         public void QueueNamesAreValidated(string name, string error) =>
             Assert.Equal(error, composition.Resolve<IQueuesContextInfoProviderService>().GetProvider(project)
                 .ValidateQueueName(new QueuesNameValidationParameters { ValueToValidate = name }));
+
+        [Theory]
+        [InlineData("/", "box-1", null)]
+        [InlineData("/", "Box", "The container name may contain only lowercase letters.")]
+        [InlineData("/", "my--box", "A container name may not contain consecutive dashes.")]
+        [InlineData("/", "-box", "The container name may not start with a dash.")]
+        [InlineData("/box", "a/b", "Syntax of the node name is invalid.")]
+        public void ContainerAndBlobNamesAreValidated(string parent, string name, string error)
+        {
+            var blobs = composition.Resolve<IFileSystemProviderService>().GetProvider(project, "Blobs");
+            var info = composition.Resolve<IFileSystemContextInfoProviderService>().GetProvider(project, "Blobs");
+            Assert.Equal(error, info.ValidateFileSystemNodeName(new FileSystemNodeNameValidationParameters
+            {
+                ParentID = blobs.GetNodeIDFromPath(parent, FileSystemNodeType.Container),
+                NodeName = name,
+                NodeType = FileSystemNodeType.Container
+            }));
+        }
 
         [Fact]
         public void EntityKeyAndPropertyNamesAreValidated()
@@ -433,12 +456,6 @@ namespace JalvaDor.Tests
             Assert.DoesNotContain(container, List(shares.RootNodeID));
         }
 
-        sealed class NoImages : IAzureFileSystemUIService
-        {
-            public object ContainerSmallImage => null;
-            public object ContainerLargeImage => null;
-        }
-
         static FilePropertyChangeInfo Change(string id, string type, object value) => new FilePropertyChangeInfo { FileNodeID = id, ChangeType = type, NewValue = value };
 
         static bool Save(IFilePropertySavingProvider provider, params FilePropertyChangeInfo[] changes)
@@ -474,6 +491,13 @@ namespace JalvaDor.Tests
                 Assert.True(cdn.StartsWith("http://cdn.example.org/") && cdn.EndsWith("/" + container + "/a/x.txt"), cdn);
             }
         }
+    }
+
+    /// <summary>The container images the window part (006) gives the providers; none here.</summary>
+    sealed class NoImages : IAzureFileSystemUIService
+    {
+        public object ContainerSmallImage => null;
+        public object ContainerLargeImage => null;
     }
 
     static class BlobTestExtensions

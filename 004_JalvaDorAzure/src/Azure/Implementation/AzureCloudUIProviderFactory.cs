@@ -15,7 +15,7 @@ internal sealed class AzureCloudUIProviderFactory : CloudUIProviderFactoryBase
 
 	//
 
-	protected override bool IsProviderSupported( ISolutionItem project )
+	protected override bool IsItemSupported( ISolutionItem project )
 	{
 		IProject prj = project as IProject;
 		if ( prj == null )
@@ -28,8 +28,8 @@ internal sealed class AzureCloudUIProviderFactory : CloudUIProviderFactoryBase
 
 	protected override ICloudUIProvider CreateProvider( ISolutionItem project )
 	{
-		ProjectUIProvider uiProvider = new ProjectUIProvider();
-		uiProvider.SetProject( project );
+		AzureStorageCloudProvider uiProvider = new AzureStorageCloudProvider();
+		uiProvider.SetSolutionItem( project );
 
 		return uiProvider;
 	}
