@@ -401,6 +401,19 @@ namespace JalvaDor.Tests
             Assert.Equal(BlobContainerPublicAccessType.Container, azure.GetContainerReference(ID("/" + container + "r")).GetPermissions().PublicAccess);
         }
 
+        // A virtual disk (.vhd) goes up as a page blob, its length rounded up to whole 512-byte pages.
+        [Fact]
+        public void VirtualDiskIsUploadedAsPageBlob()
+        {
+            File.WriteAllBytes(Path.Combine(folder, "disk.vhd"), Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray());
+            Create("/", "/" + container);
+            Copy(local.Project, null, Path.Combine(folder, "disk.vhd"), folder, project, "Blobs", ID("/" + container));
+
+            var blob = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project).GetBlobReference(ID("/" + container + "/disk.vhd", FileSystemNodeType.File));
+            var properties = blob.FetchAttributesAndGet();
+            Assert.Equal((BlobType.PageBlob, 1024L), (properties.BlobType, properties.Length));
+        }
+
         [Fact]
         public void PropertiesMetadataAccessLevelAndCors()
         {
