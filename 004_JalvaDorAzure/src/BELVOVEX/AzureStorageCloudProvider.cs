@@ -4,18 +4,18 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaDor.Azure.Contracts;
-using JalvaDor.Azure.Contracts.FilesCommon;
+using JalvaDor.Azure.Contracts.FileSystem;
 using JalvaDor.Azure.Contracts.UI;
 using JalvaDor.Contracts;
 using JalvaDor.Contracts.Cloud.Explorer;
 using JalvaDor.Contracts.Cloud.Provider.UI;
-using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.FileSystem.Local;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Settings;
 using JalvaDor.Contracts.Shell;
 using JalvaDor.Contracts.Shell.KeyGesture;
 using JalvaDor.Contracts.Shell.ToolWindows;
-using JalvaDor.Contracts.Files.ManagementUI;
+using JalvaDor.Contracts.Files.FileManagementUI;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Tables.UI;
 using JalvaDor.Contracts.Queues.UI;
@@ -25,7 +25,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 {
     public AzureStorageCloudProvider()
     {
-        toolWindows = new List<ConnectionStringBuilder>();
+        toolWindows = new List<ServiceToolWindowItem>();
         nodesById = new Dictionary<string, ITreeCloudExplorerNode>(8, StringComparer.Ordinal);
     }
     public ISolutionItem Item
@@ -51,7 +51,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
     private void CreateExplorerUIElements()
     {
         nodesById.Clear();
-        CloudExplorerNode providerNode = new CloudExplorerNode(GetProject(), false);
+        ProviderTreeNode providerNode = new ProviderTreeNode(GetProject(), false);
         providerNode.Init(GetToolWindowID(StringTable.Get(1536783720)));
         providerNode.SetText(GetProject().Name);
         
@@ -95,7 +95,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         blobsReloadCommand.Executed += BlobsReloadCommandExecuted;
         blobsUnloadCommand.Executed += BlobsUnloadCommandExecuted;
 
-        CloudExplorerNode blobsNode = new CloudExplorerNode(GetProject(), true);
+        ProviderTreeNode blobsNode = new ProviderTreeNode(GetProject(), true);
         blobsNode.Init(GetToolWindowID(StringTable.Get(1536783852)));
         blobsNode.SetText(StringTable.Get(1536783852));
         blobsNode.Init(this);
@@ -106,7 +106,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                                                                                                  blobsUnloadCommand} });
         blobStorageNode = blobsNode;
         AddTreeCloudExplorerToProvider(rootNode, blobStorageNode);
-        ConnectionStringBuilder blobsToolWindowInfo = new ConnectionStringBuilder();
+        ServiceToolWindowItem blobsToolWindowInfo = new ServiceToolWindowItem();
         blobsToolWindowInfo.Init(blobStorageNode);
         blobsToolWindowInfo.Init(AzureStorageServiceType.Blob);
         toolWindows.Add(blobsToolWindowInfo);
@@ -145,7 +145,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         tablesReloadCommand.Executed += TablesReloadCommandExecuted;
         tablesUnloadCommand.Executed += TablesUnloadCommandExecuted;
 
-        CloudExplorerNode tablesNode = new CloudExplorerNode(GetProject(), true);
+        ProviderTreeNode tablesNode = new ProviderTreeNode(GetProject(), true);
         tablesNode.Init(GetToolWindowID(StringTable.Get(1536783811)));
         tablesNode.SetText(StringTable.Get(1536783811));
         tablesNode.Init(this);
@@ -156,7 +156,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                                                                                                    tablesUnloadCommand} });
         tableStorageNode = tablesNode;
         AddTreeCloudExplorerToProvider(rootNode, tableStorageNode);
-        ConnectionStringBuilder tablesToolWindowInfo = new ConnectionStringBuilder();
+        ServiceToolWindowItem tablesToolWindowInfo = new ServiceToolWindowItem();
         tablesToolWindowInfo.Init(tableStorageNode);
         tablesToolWindowInfo.Init(AzureStorageServiceType.Table);
         toolWindows.Add(tablesToolWindowInfo);
@@ -196,7 +196,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         queuesReloadCommand.Executed += QueuesReloadCommandExecuted;
         queuesUnloadCommand.Executed += QueuesUnloadCommandExecuted;
 
-        CloudExplorerNode queuesNode = new CloudExplorerNode(GetProject(), true);
+        ProviderTreeNode queuesNode = new ProviderTreeNode(GetProject(), true);
         queuesNode.Init(GetToolWindowID(StringTable.Get(1536783824)));
         queuesNode.SetText(StringTable.Get(1536783824));
         queuesNode.Init(this);
@@ -207,7 +207,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                                                                                                    queuesUnloadCommand} });
         queueStorageNode = queuesNode;
         AddTreeCloudExplorerToProvider(rootNode, queueStorageNode);
-        ConnectionStringBuilder queuesToolWindowInfo = new ConnectionStringBuilder();
+        ServiceToolWindowItem queuesToolWindowInfo = new ServiceToolWindowItem();
         queuesToolWindowInfo.Init(queueStorageNode);
         queuesToolWindowInfo.Init(AzureStorageServiceType.Queue);
         toolWindows.Add(queuesToolWindowInfo);
@@ -278,9 +278,9 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         }
     }
 
-    private ConnectionStringBuilder GetToolWindowInfo(AzureStorageServiceType serviceType)
+    private ServiceToolWindowItem GetToolWindowInfo(AzureStorageServiceType serviceType)
     {
-        CloudExplorerNode parent;
+        ProviderTreeNode parent;
         switch (serviceType)
         {
             case AzureStorageServiceType.Blob:
@@ -301,12 +301,12 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
             default:
                 throw new IndexOutOfRangeException(StringTable.Get(1536783781));
         }
-        ConnectionStringBuilder toolWindowInfo = toolWindows.Where(o => o.GetServiceType() == serviceType).FirstOrDefault(o => (o.StorageName == null));
+        ServiceToolWindowItem toolWindowInfo = toolWindows.Where(o => o.GetServiceType() == serviceType).FirstOrDefault(o => (o.StorageName == null));
         if (toolWindowInfo != null)
         {
             return toolWindowInfo;
         }
-        ConnectionStringBuilder newToolWindowInfo = new ConnectionStringBuilder();
+        ServiceToolWindowItem newToolWindowInfo = new ServiceToolWindowItem();
         newToolWindowInfo.Init(parent);
         newToolWindowInfo.Init(serviceType);
         toolWindowInfo = newToolWindowInfo;
@@ -319,7 +319,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         {
             return;
         }
-        ConnectionStringBuilder toolWindowInfo;
+        ServiceToolWindowItem toolWindowInfo;
         object[] parameters = e.Parameters;
         if (parameters == null || parameters.Length != 2 || !(parameters[0] is string) || !(parameters[1] is string))
         {
@@ -362,7 +362,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private void ShellSolutionActivated(object sender, ToolWindowActivatedEventArgs e)
     {
-        ConnectionStringBuilder toolWindowInfo = 
+        ServiceToolWindowItem toolWindowInfo = 
                 (from tw in toolWindows
                where tw.GetToolWindow()?.ID == e.ToolWindow.ID
                select tw).FirstOrDefault();
@@ -399,7 +399,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private void ShellSolutionClosing(object sender, ToolWindowCloseRequestedEventArgs e)
     {
-        ConnectionStringBuilder toolWindowInfo = (from tw in toolWindows
+        ServiceToolWindowItem toolWindowInfo = (from tw in toolWindows
                                                 where tw.GetToolWindow()?.ID == e.ToolWindow.ID
                                                 select tw).FirstOrDefault();
         if (toolWindowInfo == null)
@@ -409,7 +409,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         UnloadAzureStorageToolWindow(toolWindowInfo);
     }
 
-    private void CreateAzureStorageToolWindow(ConnectionStringBuilder toolWindowInfo)
+    private void CreateAzureStorageToolWindow(ServiceToolWindowItem toolWindowInfo)
     {
         if (toolWindowInfo.GetToolWindowUI() != null)
         {
@@ -456,7 +456,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         }
     }
 
-    private void CreateAzureStorageToolWindow(ConnectionStringBuilder toolWindowInfo, string tableStorageName)
+    private void CreateAzureStorageToolWindow(ServiceToolWindowItem toolWindowInfo, string tableStorageName)
     {
         switch (toolWindowInfo.GetServiceType())
         {
@@ -509,7 +509,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private void ToolWindowTitleSuffixChanged(object sender, string e)
     {
-        ConnectionStringBuilder toolWindowInfo = (from ti in toolWindows where sender == ti.GetToolWindowUI() select ti).FirstOrDefault();
+        ServiceToolWindowItem toolWindowInfo = (from ti in toolWindows where sender == ti.GetToolWindowUI() select ti).FirstOrDefault();
         if (toolWindowInfo != null && toolWindowInfo.IsOpened())
         {
             toolWindowInfo.GetToolWindow().SetText(toolWindowInfo.GetToolWindowText(GetProject().Name, e));
@@ -519,7 +519,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private void LoadToolWindow(AzureStorageServiceType serviceType)
     {
-        ConnectionStringBuilder toolWindowInfo = (from tw
+        ServiceToolWindowItem toolWindowInfo = (from tw
                                                 in toolWindows
                                                 where tw.GetServiceType() == serviceType && tw.StorageName == null
                                                 orderby tw.IsOpened() descending
@@ -532,14 +532,14 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private void ReloadToolWindow(AzureStorageServiceType serviceType, bool isNew)
     {
-        ConnectionStringBuilder toolWindowInfo = GetToolWindowInfo(serviceType);
+        ServiceToolWindowItem toolWindowInfo = GetToolWindowInfo(serviceType);
         if (toolWindowInfo != null)
         {
             ReloadToolWindow(toolWindowInfo, null, isNew);
         }
     }
 
-    private void ReloadToolWindow(ConnectionStringBuilder toolWindowInfo, ToolWindowPositioningInfo? tooltWindowPositioningInfo, bool isNew)
+    private void ReloadToolWindow(ServiceToolWindowItem toolWindowInfo, ToolWindowPositioningInfo? tooltWindowPositioningInfo, bool isNew)
     {
         CreateAzureStorageToolWindow(toolWindowInfo);
         if (!toolWindowInfo.IsOpened())
@@ -571,7 +571,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         }
     }
 
-    private void UnloadAzureStorageToolWindow(ConnectionStringBuilder toolWindowInfo)
+    private void UnloadAzureStorageToolWindow(ServiceToolWindowItem toolWindowInfo)
     {
         if (toolWindowInfo.IsOpened())
         {
@@ -583,7 +583,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     public void RemoveUI()
     {
-        foreach (ConnectionStringBuilder toolWindowInfo in toolWindows)
+        foreach (ServiceToolWindowItem toolWindowInfo in toolWindows)
         {
             UnloadAzureStorageToolWindow(toolWindowInfo);
         }
@@ -613,7 +613,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         bool newStorageAccountType = GetProject().GetIsBlobStorage() ?? false;
         if (newStorageAccountType != cachedIsBlobStorage)
         {
-            foreach (ConnectionStringBuilder toolWindowInfo in toolWindows)
+            foreach (ServiceToolWindowItem toolWindowInfo in toolWindows)
             {
                 if (newStorageAccountType && toolWindowInfo.GetServiceType() != AzureStorageServiceType.Blob)
                 {
@@ -638,7 +638,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         if (isToolWindowDepricated)
         {
             ToolWindowPositioningInfo? toolWindowPositioningInfo = null;
-            foreach (ConnectionStringBuilder toolWindowInfo in toolWindows)
+            foreach (ServiceToolWindowItem toolWindowInfo in toolWindows)
             {
                 bool isToolWindowAlive = toolWindowInfo.IsOpened();
                 if (isToolWindowAlive)
@@ -661,7 +661,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
             explorerNodeRegistry.RefreshNode(rootNode.ID);
             if (!isToolWindowDepricated)
             {
-                foreach (ConnectionStringBuilder tooltWindowInfo in toolWindows)
+                foreach (ServiceToolWindowItem tooltWindowInfo in toolWindows)
                 {
                     if (tooltWindowInfo.IsOpened())
                     {
@@ -802,7 +802,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     public void Dispose()
     {
-        foreach (ConnectionStringBuilder toolWindowInfo in toolWindows)
+        foreach (ServiceToolWindowItem toolWindowInfo in toolWindows)
         {
             IDisposable disposable = toolWindowInfo.GetToolWindowUI() as IDisposable;
             if (disposable != null)
