@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using JalvaDor.Azure.Contracts;
 using JalvaDor.Azure.Contracts.Connection;
-using JalvaDor.Azure.Contracts.Tables.Schema.Entity;
 using JalvaDor.Contracts;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Projects;
@@ -130,7 +129,7 @@ internal sealed class TablePropertiesServiceProvider : ITablePropertiesServicePr
 
 		// Check all for equal values
 		var distinctValues = entityCaches
-			.Select(entityCache => new { Value = entityCache.GetPropertyValue(CloudEntitySchemaProperties.TimestampPropertyName) })
+			.Select(entityCache => new { Value = entityCache[CloudEntitySchemaProperties.TimestampPropertyName] })
 			.ToArray();
 
 		cancellationToken.ThrowIfCancellationRequested();
