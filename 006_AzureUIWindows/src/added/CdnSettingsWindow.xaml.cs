@@ -1,5 +1,6 @@
 // Missing from the first commit: the CDN settings window the connection dialog opens ("CDN Settings..."),
-// in its plainest working form: the CDN endpoint and the public access level of new containers.
+// in its plainest working form: the CDN endpoint and the public access level of new containers
+// (listed by AccessTypeEnumerationExtension, named by BlobAccessLevelConverter).
 using System.Windows;
 using Microsoft.WindowsAzure.Storage.Blob;
 
@@ -12,21 +13,20 @@ namespace App.Connections
         public CdnSettingsWindow()
         {
             InitializeComponent();
-            accessLevelBox.ItemsSource = new[] { BlobContainerPublicAccessType.Off, BlobContainerPublicAccessType.Container, BlobContainerPublicAccessType.Blob };
         }
 
         public void SetSettings(ContainerAccessSettings value)
         {
             settings = value;
             cdnEndpointBox.Text = value.GetContainerName();
-            accessLevelBox.SelectedItem = value.GetPublicAccess();
+            accessLevelBox.SelectedValue = value.GetPublicAccess();
             cdnEndpointBox.IsEnabled = !value.GetIsEnabled(); // the dialog sets it from "Use development storage", which has no CDN
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
             settings.SetContainerName(cdnEndpointBox.Text);
-            settings.SetPublicAccess((BlobContainerPublicAccessType)accessLevelBox.SelectedItem);
+            settings.SetPublicAccess((BlobContainerPublicAccessType)accessLevelBox.SelectedValue);
             DialogResult = true;
         }
     }
