@@ -364,22 +364,5 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
                 }
             }
         }
-
-        /// <summary>Makes the row holding <paramref name="element"/> (an editor inside a cell) the selected row of its grid.</summary>
-        public static void FocusSelectedItem(object element)
-        {
-            var dependencyObject = element as DependencyObject;
-            DataGridRow row = null;
-            while (dependencyObject != null && !(dependencyObject is DataGrid))
-            {
-                row = row ?? dependencyObject as DataGridRow;
-                dependencyObject = GetParent(dependencyObject);
-            }
-            var dataGrid = dependencyObject as DataGrid;
-            if (dataGrid != null && row != null && !ReferenceEquals(dataGrid.SelectedItem, row.Item))
-            {
-                dataGrid.SelectedItem = row.Item;
-            }
-        }
     }
 }
