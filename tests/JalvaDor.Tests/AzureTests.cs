@@ -51,6 +51,8 @@ namespace JalvaDor.Tests
         public AzuriteServer()
         {
             Directory.CreateDirectory(folder);
+            // Node closes an idle connection after 5 s; Mono would send the next request down that closed connection
+            System.Net.ServicePointManager.MaxServicePointIdleTime = 2000;
             int blob = FreePort(), queue = FreePort(), table = FreePort();
             process = Process.Start(new ProcessStartInfo("azurite",
                 $"--silent --skipApiVersionCheck --loose --location \"{folder}\" --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
