@@ -12,7 +12,6 @@ namespace wyDay.Controls
     /// <summary>Arguments of <see cref="AutomaticUpdater.BeforeInstalling"/>.</summary>
     public class BeforeArgs : EventArgs
     {
-        public bool Cancel { get; set; }
     }
 
     /// <summary>The updater control that sits in the main window.</summary>
@@ -33,12 +32,10 @@ namespace wyDay.Controls
 
         public event EventHandler ClosingAborted;
 
-        public event EventHandler UpToDate;
-
-        /// <summary>Checks for an update now; there is none: raises <see cref="UpToDate"/> and returns false.</summary>
+        /// <summary>Checks for an update now; there is none: it says so in a message box and returns false.</summary>
         public bool ForceCheckForUpdate(bool recheck)
         {
-            UpToDate?.Invoke(this, EventArgs.Empty);
+            System.Windows.MessageBox.Show("You have the latest version.", "Check for Updates", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
             return false;
         }
     }
