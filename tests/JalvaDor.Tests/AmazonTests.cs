@@ -505,5 +505,39 @@ namespace JalvaDor.Tests
             Assert.Equal(Provider.GetNodeIDFromPath(bucket + "/a/b", FileSystemNodeType.Container), Provider.GetParentNodeID(latest.ID));
             Assert.Equal("1", new StreamReader(Provider.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = latest.ID }).Result).ReadToEnd());
         }
+
+        // Upload from the local disk through JalvaDor.Core's bulk copy: folders made, files put with the bucket's default storage class.
+        [Fact]
+        public void UploadFolderFromTheLocalDisk()
+        {
+            S3.PutBucket(bucket);
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            composition.Resolve<IAmazonBucketSettingsService>().SetBucketSettingsAsync(project, bucketID, new AmazonBucketSettings { DefaultStorageClass = AmazonStorageClass.ReducedRedundancy }).Wait();
+            var source = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jd-s3-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(source, "up", "deep"));
+                File.WriteAllText(Path.Combine(source, "up", "u.txt"), "u");
+                File.WriteAllText(Path.Combine(source, "up", "deep", "d.txt"), "d");
+                var local = composition.Resolve<ILocalFileSystemService>().GetProvider();
+                var e = Run(Bulk.GetDefaultUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters
+                {
+                    OperationType = UniformBulkOperationType.Copy,
+                    SourceProject = local.Project,
+                    TargetProject = project,
+                    SourceFilesNodeIDsHint = new[] { Path.Combine(source, "up") },
+                    SourceBaseContainerNodeID = source,
+                    TargetBaseContainerNodeID = bucketID
+                }));
+
+                Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+                Assert.Equal(("u", "d"), (Read("up/u.txt"), Read("up/deep/d.txt")));
+                Assert.Equal(S3StorageClass.ReducedRedundancy, S3.GetObjectMetadata(bucket, "up/u.txt").StorageClass);
+            }
+            finally
+            {
+                Directory.Delete(source, true);
+            }
+        }
     }
 }

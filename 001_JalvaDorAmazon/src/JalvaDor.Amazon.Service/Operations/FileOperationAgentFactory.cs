@@ -26,6 +26,8 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             agent = new FileOperationAgent();
         else if (parameters.OperationType == FileOperationType.CreateDirectory)
             agent = new AmazonDirectoryCreationAgent();
+        else if (!_amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project))
+            agent = new AmazonUploadAgent();
         else
             agent = new AmazonFileOperationAgent();
 
@@ -48,7 +50,8 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project);
         }
 
-        return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project) && _amazonConnectionService.IsProjectValid(parameters.TargetLocation.Project);
+        // A copy into S3: between S3 objects, or an upload from another storage.
+        return _amazonConnectionService.IsProjectValid(parameters.TargetLocation.Project);
     }
 
     public int Priority => 0;
