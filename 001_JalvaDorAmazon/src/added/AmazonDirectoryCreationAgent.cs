@@ -3,52 +3,20 @@
 // annotations ("Region"); elsewhere a folder, as S3 keeps one: an empty object whose key ends with '/'.
 using System;
 using System.ComponentModel.Composition;
+using System.Threading;
 using System.Threading.Tasks;
 using Amazon.S3.Model;
 using JalvaDor.Amazon.Contracts.FileSystem;
 using JalvaDor.Contracts.Files.Operations;
 
-internal sealed class AmazonDirectoryCreationAgent : IFileOperationAgent
+internal sealed class AmazonDirectoryCreationAgent : AmazonTaskAgent
 {
 	internal const string RegionAnnotation = "Region";
 
 	[Import]
 	private IAmazonFileSystemService fileSystemService = null;
 
-	private volatile bool isRunning;
-
-	public FileOperationParameters Parameters { get; set; }
-
-	public bool IsRunning => isRunning;
-
-	public event EventHandler<FileOperationStopEventArgs> Stopped;
-
-	public event EventHandler<FileOperationProgressChangeEventArgs> ProgressChanged;
-
-	public void Start()
-	{
-		if (Parameters == null || IsRunning)
-			throw new InvalidOperationException();
-
-		isRunning = true;
-		Task.Run(() =>
-		{
-			var args = new FileOperationStopEventArgs { Reason = FileOperationStopReason.Success };
-			try
-			{
-				Create(Parameters);
-				ProgressChanged?.Invoke(this, new FileOperationProgressChangeEventArgs { CompletionPercentage = 100 });
-			}
-			catch (Exception e)
-			{
-				args = new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = e };
-			}
-			isRunning = false;
-			Stopped?.Invoke(this, args);
-		});
-	}
-
-	private void Create(FileOperationParameters parameters)
+	protected override Task RunAsync(FileOperationParameters parameters, CancellationToken cancellationToken)
 	{
 		var provider = fileSystemService.GetProvider(parameters.SourceLocation.Project);
 		var name = provider.GetObjectName(parameters.SourceLocation.FileSystemNodeID);
@@ -64,9 +32,6 @@ internal sealed class AmazonDirectoryCreationAgent : IFileOperationAgent
 		{
 			provider.RevokeClient(client);
 		}
-	}
-
-	public void Cancel()
-	{
+		return Task.CompletedTask;
 	}
 }

@@ -12,7 +12,7 @@ using JalvaDor.Amazon.Contracts.FileSystem;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.Operations;
 
-internal sealed class AmazonUploadAgent : IFileOperationAgent
+internal sealed class AmazonUploadAgent : AmazonTaskAgent
 {
 	[Import]
 	private IAmazonFileSystemService fileSystemService = null;
@@ -23,44 +23,7 @@ internal sealed class AmazonUploadAgent : IFileOperationAgent
 	[Import]
 	private IAmazonBucketSettingsService bucketSettingsService = null;
 
-	private readonly CancellationTokenSource cancellation = new CancellationTokenSource();
-	private volatile bool isRunning;
-
-	public FileOperationParameters Parameters { get; set; }
-
-	public bool IsRunning => isRunning;
-
-	public event EventHandler<FileOperationStopEventArgs> Stopped;
-
-	public event EventHandler<FileOperationProgressChangeEventArgs> ProgressChanged;
-
-	public void Start()
-	{
-		if (Parameters == null || IsRunning)
-			throw new InvalidOperationException();
-
-		isRunning = true;
-		Task.Run(async () =>
-		{
-			var args = new FileOperationStopEventArgs { Reason = FileOperationStopReason.Success };
-			try
-			{
-				await UploadAsync(Parameters, cancellation.Token).ConfigureAwait(false);
-			}
-			catch (OperationCanceledException) when (cancellation.IsCancellationRequested)
-			{
-				args = new FileOperationStopEventArgs { Reason = FileOperationStopReason.Cancel };
-			}
-			catch (Exception e)
-			{
-				args = new FileOperationStopEventArgs { Reason = FileOperationStopReason.Failure, Exception = e };
-			}
-			isRunning = false;
-			Stopped?.Invoke(this, args);
-		});
-	}
-
-	private async Task UploadAsync(FileOperationParameters parameters, CancellationToken cancellationToken)
+	protected override async Task RunAsync(FileOperationParameters parameters, CancellationToken cancellationToken)
 	{
 		var source = fileSystemProviderService.GetProvider(parameters.SourceLocation.Project, parameters.SourceLocation.ServiceName);
 		var target = fileSystemService.GetProvider(parameters.TargetLocation.Project);
@@ -78,7 +41,7 @@ internal sealed class AmazonUploadAgent : IFileOperationAgent
 				StorageClass = AmazonStorageClassConverter.ToSdkValue(settings.DefaultStorageClass),
 				ServerSideEncryptionMethod = AmazonServerSideEncryptionMethodConverter.ToSdkValue(settings.DefaultServerSideEncryptionMethod)
 			};
-			request.StreamTransferProgress += (s, e) => ProgressChanged?.Invoke(this, new FileOperationProgressChangeEventArgs { BytesTransferred = e.TransferredBytes, CompletionPercentage = e.PercentDone });
+			request.StreamTransferProgress += (s, e) => OnProgressChanged(new FileOperationProgressChangeEventArgs { BytesTransferred = e.TransferredBytes, CompletionPercentage = e.PercentDone });
 
 			var client = target.AquireClient();
 			try
@@ -91,6 +54,4 @@ internal sealed class AmazonUploadAgent : IFileOperationAgent
 			}
 		}
 	}
-
-	public void Cancel() => cancellation.Cancel();
 }
