@@ -23,7 +23,6 @@ using JalvaDor.Contracts.Workspace.UI;
 using JalvaDor.UI.Windows.Cloud.CloudExplorer;
 using JalvaDor.Windows.Contracts.UI.MessageBox;
 using Dialogs;
-using CloudExplorerNodeDragEffect = JalvaDor.UI.Windows.Cloud.CloudExplorer.CloudExplorerNodeDragEffect;
 
 #pragma warning disable RCS1036, IDE0034
 
