@@ -48,6 +48,7 @@ internal sealed class EditOrCreateCloudConnectionUIProvider : IEditOrCreateCloud
 			var project = projectService.CreateProject(parameters.Parent);
 
 			((IProjectPropertyGroupContainer)project).SetProperty(ProjectPropertyNames.CloudProviderName, AzureDefaults.ProviderName);
+			project.SetProperty(ProjectPropertyNames.ProjectType, AzureDefaults.ProjectType);
 
 			context.SetProject(project);
 		}
