@@ -44,6 +44,7 @@ namespace JalvaDor.Tests
 
         public MotoServer()
         {
+            ServicePointManager.MaxServicePointIdleTime = 1000; // see AzuriteServer
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;

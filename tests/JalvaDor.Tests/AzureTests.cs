@@ -51,8 +51,9 @@ namespace JalvaDor.Tests
         public AzuriteServer()
         {
             Directory.CreateDirectory(folder);
-            // Node closes an idle connection after 5 s; Mono would send the next request down that closed connection
-            System.Net.ServicePointManager.MaxServicePointIdleTime = 2000;
+            // A test server's port may come again for the next server: pooled connections to the old one must be gone by then
+            // (Mono would send the next request down them). Every test server sets this before it serves.
+            System.Net.ServicePointManager.MaxServicePointIdleTime = 1000;
             int blob = FreePort(), queue = FreePort(), table = FreePort();
             process = Process.Start(new ProcessStartInfo("azurite",
                 $"--silent --skipApiVersionCheck --loose --location \"{folder}\" --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")

@@ -14,6 +14,7 @@ namespace JalvaDor.Tests
 
         public GcsServer()
         {
+            System.Net.ServicePointManager.MaxServicePointIdleTime = 1000; // see AzuriteServer
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "stubs", "GcsXmlServer", "server.py")))
                 dir = dir.Parent;
