@@ -192,6 +192,24 @@ namespace JalvaDor.Tests
             Assert.Equal("<p>uploaded</p>", Encoding.UTF8.GetString(target.ToArray()));
         }
 
+        // Properties: content type, cache control and metadata saved on the server (a copy onto itself that
+        // replaces them) and read back by the provider's nodes (storage class and location: see the browsing test).
+        [Fact]
+        public void PropertiesAreSavedAndRead()
+        {
+            var provider = Provider(Connection());
+            string bucket = NewBucket(provider);
+            var obj = provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result;
+            obj.Properties.ContentType = "text/csv";
+            obj.Properties.CacheControl = "no-cache";
+            obj.Metadata["Owner"] = "jd";
+            obj.SetPropertiesAsync().Wait();
+
+            var node = provider.GetNodeByID("F:" + bucket + "/b.txt", FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
+            Assert.Equal(("text/csv", "no-cache", 13L), (node.ContentType, node.CacheControl, node.Size.Value));
+            Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result.Metadata["Owner"]);
+        }
+
         // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source).
         [Fact]
         public void CreateAndRename()

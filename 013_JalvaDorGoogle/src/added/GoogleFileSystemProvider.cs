@@ -349,7 +349,8 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
 
     public bool CanReadFrom(string nodeID) => IsObjectID(nodeID);
 
-    public bool CanDeleteNonEmpty(string parentNodeID) => true;
+    // a folder goes object by object: deleting it removes only its marker
+    public bool CanDeleteNonEmpty(string parentNodeID) => false;
 
     public FileSystemNodeType GetAllowedChildNodeTypes(string parentNodeID) =>
         string.IsNullOrEmpty(parentNodeID) ? FileSystemNodeType.Container : FileSystemNodeType.All;
