@@ -1,7 +1,9 @@
 // The string table of JalvaDor.Google.Client (lost): keyed as the calls are, each text inferred from its call site.
 using System.Collections.Generic;
 
-public static class ResourceStrings
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("JalvaDor.Google.Client")]
+
+internal static class ResourceStrings
 {
     static readonly Dictionary<int, string> Strings = new Dictionary<int, string>
     {

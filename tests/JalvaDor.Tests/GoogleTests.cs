@@ -4,7 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using JalvaDor.Contracts.Cloud.Explorer;
+using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
+using JalvaDor.Contracts.Files.ManagementUI;
+using JalvaDor.Contracts.Shell;
+using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
 using JalvaDor.Contracts.Files.BulkOperations.Delete;
@@ -21,6 +26,7 @@ using JalvaDor.Google.Contracts.AccessControl;
 using JalvaDor.Google.Contracts.Connection;
 using JalvaDor.Google.Contracts.Cors;
 using JalvaDor.Google.Contracts.PublicLink;
+using JalvaDor.Google.Contracts.UI;
 using JalvaDor.Google.Contracts.FileSystem;
 using JalvaDor.Google.Contracts.FileSystem.StorageClass;
 using JalvaDor.Google.Contracts.Region;
@@ -258,6 +264,34 @@ namespace JalvaDor.Tests
             cors.SetCorsAsync(provider, "D:" + bucket, new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "https://a.example", Methods = CorsMethods.Get | CorsMethods.Put } } }).Wait();
             var read = cors.GetCorsAsync(provider, "D:" + bucket).Result.Entries.Single();
             Assert.Equal(("https://a.example", CorsMethods.Get | CorsMethods.Put), (read.Value, read.Methods));
+        }
+
+        // The Cloud Explorer nodes of a connection: the connection node with its storage node, registered with the
+        // Cloud Explorer when the UI is added (the window services are answered by the test).
+        [Fact]
+        public void CloudExplorerNodesOfAConnection()
+        {
+            var added = new List<string>();
+            object Ui(string method, object[] args) { added.Add(method); return null; }
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IToolWindowsService>(Ui));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<ICloudExplorerService>(Ui));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IShellService>(Ui));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>(Ui));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IGoogleCloudConnectionUIService>(Ui));
+            var project = Connection();
+            project.Name = "My GCS";
+
+            ICloudUIProvider provider = null;
+            Assert.Single(composition.ResolveAll<ICloudUIProviderFactory>(), f => f.TryGetProvider(project, out provider));
+            provider.AddUI(null);
+            Assert.Contains("AddNodeProvider", added);
+
+            var nodes = provider.CloudExplorerNodeProvider;
+            var root = nodes.ProviderNode;
+            Assert.Equal("My GCS", root.Name);
+            var storage = nodes.GetNodeByID(nodes.GetChildNodeIDs(root.ID).Single());
+            Assert.Equal("Cloud Storage", storage.Name);
+            Assert.Empty(nodes.GetChildNodeIDs(storage.ID));
         }
     }
 }

@@ -381,7 +381,7 @@ namespace JalvaDor.Tests
         }
 
         /// <summary>Answers every call of a UI contract through one handler (method name, arguments).</summary>
-        sealed class Fake : RealProxy
+        internal sealed class Fake : RealProxy
         {
             readonly Func<string, object[], object> handler;
             Fake(Type type, Func<string, object[], object> handler) : base(type) { this.handler = handler; }

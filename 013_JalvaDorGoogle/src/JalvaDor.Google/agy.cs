@@ -161,7 +161,7 @@ internal sealed partial class GoogleStorageUIProvider : ICloudUIProvider, ICloud
 
     private void ToolWindows_Activated(object sender, ToolWindowActivatedEventArgs e)
     {
-        GoogleStorageSettings uiObject = _uis.Where(ui => ui.GetHost() != null && ui.GetHost().ID == e.ToolWindowID).FirstOrDefault();
+        GoogleStorageSettings uiObject = _uis.Where(ui => ui.GetHost() != null && ui.GetHost().ID == e.ID).FirstOrDefault();
         if (uiObject == null)
             return;
 

@@ -6,6 +6,7 @@ namespace JalvaDor.Google.Properties
     {
         internal static string ConnectionStringFormatIsInvalid => "The connection string format is invalid.";
         internal static string ConnectionStringFormatIsInvalidKeyRepeatedFormat => "The connection string format is invalid: the key '{0}' is repeated.";
+        internal static string WebSiteAppServiceName => "Cloud Storage";
         internal static string GoogleAclScopeIdCannotBeNull => "The ID of the grantee cannot be empty.";
         internal static string InvalidDomainScopeId => "The domain name is not valid.";
         internal static string InvalidUserScopeId => "A user or group ID has 64 hexadecimal digits.";

@@ -21,10 +21,10 @@ internal sealed class GoogleStorageClassService :
         classes.Add(GoogleStorageClass.Standard, standardInfo);
 
         var nearlineInfo = new GoogleStorageClassInfo {
-            StorageClass = GoogleStorageClass.Nearline
+            StorageClass = GoogleStorageClass.DurableReducedAvailability
         };
         nearlineInfo.SetDescription(ResourceStrings.ml(-421963643));
-        classes.Add(GoogleStorageClass.Nearline, nearlineInfo);
+        classes.Add(GoogleStorageClass.DurableReducedAvailability, nearlineInfo);
 
         storageClasses = classes;
     }

@@ -18,6 +18,8 @@ namespace JalvaDor.Contracts.Cloud.Explorer
         /// <summary>
         /// The specified node has a type that's not described by <see cref="CloudExplorerNodeType"/>.
         /// </summary>
-        Other
+        Other,
+        Leaf,
+        Node
     }
 }

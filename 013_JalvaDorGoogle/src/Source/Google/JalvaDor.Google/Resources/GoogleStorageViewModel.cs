@@ -65,7 +65,7 @@ internal sealed class GoogleStorageSettings
     {
         string servicePrefix = null;
 
-        if (GetServiceType() == GoogleStorageServiceType.Site)
+        if (GetServiceType() == GoogleStorageServiceType.Blob)
         {
             servicePrefix = Resources.WebSiteAppServiceName;
         }
