@@ -28,6 +28,9 @@ internal static class ResourceStrings
         // GoogleStorageClassService: the descriptions of the storage classes.
         { -421963660, "Standard" },
         { -421963643, "Durable Reduced Availability" },
+        // Same- and cross-project copy list builders: the annotation that has a copy keep the source's ACL
+        // (GoogleFileOperationAnnotations.PreserveAcl, read by FileOperationAgent2).
+        { -421969432, "Google.PreserveAcl" },
         // GoogleFileSystemProvider: the prefixes of object and folder node IDs.
         { -421969036, "F:" },
         { -421969025, "D:" },
