@@ -33,12 +33,12 @@ namespace SshAuthenticationPrompts {
                 this.ResponseGrid.RowDefinitions.Add(new System.Windows.Controls.RowDefinition() {
                     Height = System.Windows.GridLength.Auto});
                 System.Windows.Controls.TextBlock label = new System.Windows.Controls.TextBlock() {
-                    VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new System.Windows.Thickness(0, 0, 10, 10)};
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new System.Windows.Thickness(0, 0, 10, 10), Text = this.request.Items[i].Prompt};
                 System.Windows.Controls.Grid.SetRow(label, (i + 1));
                 System.Windows.Controls.Grid.SetColumn(label, 0);
                 this.ResponseGrid.Children.Add(label);
                 System.Windows.Controls.TextBox box = new System.Windows.Controls.TextBox() {
-                    Margin = new System.Windows.Thickness(0, 0, 10, 10), Padding = new System.Windows.Thickness(2), IsReadOnly = true};
+                    Margin = new System.Windows.Thickness(0, 0, 10, 10), Padding = new System.Windows.Thickness(2)};
                 System.Windows.Controls.Grid.SetRow(box, (i + 1));
                 System.Windows.Controls.Grid.SetColumn(box, 1);
                 this.ResponseGrid.Children.Add(box);
@@ -51,6 +51,9 @@ namespace SshAuthenticationPrompts {
             this.DialogResult = false;
         }
         private void OkButton_Click(object sender, System.Windows.RoutedEventArgs e) {
+            for (int i = 0; (i < this.responseBoxes.Count); i++) {
+                this.request.Items[i].Response = this.responseBoxes[i].Text;
+            }
             this.DialogResult = true;
         }
         private void CloseCommand_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e) {

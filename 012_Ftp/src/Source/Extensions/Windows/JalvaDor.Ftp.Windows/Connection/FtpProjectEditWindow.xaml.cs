@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using JalvaDor.Contracts.Cloud.Connection;
 using JalvaDor.Contracts.Cloud.Provider;
+using JalvaDor.Contracts.Cloud.Provider.UI.EditOrCreateConnection;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Ftp.Contracts;
@@ -132,7 +133,7 @@ namespace FtpConnectionUI
             this.singleSignOnCheckBox.IsChecked = project.GetIsSingleSignOn();
             this.sftpCheckBox.IsChecked = this.mViewModel.GetProxyEnabled();
 
-            if ((this.mHost.GetEditor()) == (ProjectHostContextMode.Create))
+            if ((this.mHost.GetEditor()) == (EditOrCreateConnectionMode.Create))
             {
                 this.Title = ("Create FTP Connection");
             }
@@ -371,13 +372,13 @@ namespace FtpConnectionUI
 
             switch (testingResult.StopReason)
             {
-                case CloudConnectionTestingStopReason.Succeeded:
+                case CloudConnectionTestingStopReason.Success:
                     mMessageBoxService.Show(this, "Test connection - Successfully completed", "Connection test", MessageBoxUIButton.OK, MessageBoxUIImage.Information);
                     break;
-                case CloudConnectionTestingStopReason.Failed:
+                case CloudConnectionTestingStopReason.Failure:
                     mMessageBoxService.Show(this, "Test connection failed\n\n" + testingResult.Message, "Connection test", MessageBoxUIButton.OK, MessageBoxUIImage.Error);
                     break;
-                case CloudConnectionTestingStopReason.Cancelled:
+                case CloudConnectionTestingStopReason.Cancel:
                     break;
                 default:
                     throw new Exception();
@@ -535,7 +536,7 @@ namespace FtpConnectionUI
 
         private void UpdateName()
         {
-            if (mHost.GetEditor() != ProjectHostContextMode.Create)
+            if (mHost.GetEditor() != EditOrCreateConnectionMode.Create)
             {
                 return;
             }
@@ -690,7 +691,7 @@ namespace FtpConnectionUI
 
         protected override void OnDragOver(DragEventArgs e)
         {
-            var provider = mConnectionImporter.Value.Providers.FirstOrDefault(p => p.CanImportFromDataObject(new CanImportFromDataObjectContext { DataObject = e.Data }));
+            var provider = mConnectionImporter.Value.Providers.FirstOrDefault(p => p.IsDataObjectSupported(e.Data, out _));
             if (provider != null)
             {
                 e.Effects = DragDropEffects.Copy;
@@ -714,7 +715,7 @@ namespace FtpConnectionUI
             };
             IProject project = null;
 
-            provider = mConnectionImporter.Value.Providers.FirstOrDefault(p => p.CanImportFromDataObject(new CanImportFromDataObjectContext { DataObject = e.Data }));
+            provider = mConnectionImporter.Value.Providers.FirstOrDefault(p => p.IsDataObjectSupported(e.Data, out _));
             if (provider != null && provider.ImportFromDataObject(parameters))
             {
                 // Fill project from import results
