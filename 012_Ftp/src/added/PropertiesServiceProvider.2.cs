@@ -1,5 +1,6 @@
 // Missing from the first commit: the other half of PropertiesServiceProvider (Windows.cs): loading the nodes, the
-// name's check and its change (a rename through the provider's Move), the type titles, the size rule.
+// name's check and its change (a rename through the provider's Move), the type titles (named as the local disk's are),
+// the size rule.
 using System;
 using System.Linq;
 using JalvaDor.Contracts.Files.FileSystem;
@@ -51,7 +52,13 @@ internal sealed partial class PropertiesServiceProvider
 
         public string GetTypeTitle(string id)
         {
-            return this.Provider.GetNodeByID(id, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.Container ? "Folder" : "File";
+            var node = this.Provider.GetNodeByID(id, FileSystemNodeProperties.Default);
+            if (node.NodeType == FileSystemNodeType.Container)
+            {
+                return "File folder";
+            }
+            string extension = System.IO.Path.GetExtension(node.Name).TrimStart('.');
+            return extension.Length == 0 ? "File" : extension.ToUpperInvariant() + " File";
         }
     }
 }
