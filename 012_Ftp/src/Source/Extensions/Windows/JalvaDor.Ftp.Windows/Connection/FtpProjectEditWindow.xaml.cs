@@ -354,7 +354,7 @@ namespace FtpConnectionUI
             if (parent == null)
                 return true;
 
-            return parent.Items.OfType<ISolutionItem>().Any(itm => itm.Name == name);
+            return parent.Items.OfType<ISolutionItem>().Any(itm => itm != this.mHost.GetProject() && itm.Name == name);
         }
 
         private void mTest_Button_ClickHandler(object sender, RoutedEventArgs e)
