@@ -151,6 +151,8 @@ internal static class ResourceStrings
         { 1711083557, "The origin must be a scheme and a host (with an optional port), such as https://www.example.com." },
         { 1711083736, "This origin is already in the list." },
         { 1711083651, "{NewItemPlaceholder}" },
+        // opening a file of a storage (FileOpeningService): the title of its download to a temporary folder
+        { 1711089310, "Opening File" },
     };
 
     public static string GetString(int id) => Texts[id];

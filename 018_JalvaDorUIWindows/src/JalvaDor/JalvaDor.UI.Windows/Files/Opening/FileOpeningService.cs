@@ -145,7 +145,7 @@ namespace App.Shell
 				return;
 			}
 
-			var sourceNode = fileSystemProvider.GetNodeByID(filePathOrID, FileSystemNodeProperties.Name | FileSystemNodeProperties.StreamChecksum);
+			var sourceNode = fileSystemProvider.GetNodeByID(filePathOrID, FileSystemNodeProperties.Name | FileSystemNodeProperties.Checksum);
 			var sourceFileName = sourceNode.Name;
 			string targetDirectory;
 			var searchPattern = Path.GetFileNameWithoutExtension(sourceFileName) + ".*";
@@ -157,14 +157,14 @@ namespace App.Shell
 				var tempDir = TemporaryDirectoryPath;
 				if (Directory.Exists(tempDir))
 				{
-					var fileCandDirID = m_LocalFileSystemService.GetProvider().GetNodeIDFromPath(tempDir, FileSystemNodeType.Directory);
+					var fileCandDirID = m_LocalFileSystemService.GetProvider().GetNodeIDFromPath(tempDir, FileSystemNodeType.Container);
 					foreach (var candNode in m_LocalFileSystemService.GetProvider().GetChildNodes(
 						fileCandDirID,
 						new FileSystemChildNodeRetrievalOptions
 						{
 							FilterPattern = searchPattern,
 							NodeTypeFilter = FileSystemNodeType.File,
-							RetrievalMode = FileSystemChildNodeRetrievalMode.Recursive,
+							RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
 						},
 						FileSystemNodeProperties.Path))
 					{
@@ -197,7 +197,7 @@ namespace App.Shell
 							SourceFilesNodeIDsHint = new[] { filePathOrID },
 							SourceProject = fileSystemProvider.Project,
 							SourceServiceName = fileSystemProvider.ServiceName,
-							TargetBaseContainerNodeID = m_LocalFileSystemService.GetProvider().GetNodeIDFromPath(targetDirectory, FileSystemNodeType.Directory),
+							TargetBaseContainerNodeID = m_LocalFileSystemService.GetProvider().GetNodeIDFromPath(targetDirectory, FileSystemNodeType.Container),
 							TargetProject = m_LocalFileSystemService.GetProvider().Project,
 							TargetServiceName = m_LocalFileSystemService.GetProvider().ServiceName,
 						},
