@@ -21,7 +21,13 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
             return false;
         }
 
-        agent = new AmazonFileOperationAgent();
+        // Deletion and directory creation have their own agents, which no other factory hands out.
+        if (parameters.OperationType == FileOperationType.Delete)
+            agent = new FileOperationAgent();
+        else if (parameters.OperationType == FileOperationType.CreateDirectory)
+            agent = new AmazonDirectoryCreationAgent();
+        else
+            agent = new AmazonFileOperationAgent();
 
         _componentCompositionService.SatisfyImportsOnce(agent);
 
@@ -32,9 +38,14 @@ internal sealed class FileOperationAgentFactory : IFileOperationAgentFactory
 
     public bool AreParametersSupported(FileOperationParameters parameters)
     {
-        if (parameters is null || parameters.OperationType != FileOperationType.Copy)
+        if (parameters is null || parameters.OperationType != FileOperationType.Copy && parameters.OperationType != FileOperationType.Delete && parameters.OperationType != FileOperationType.CreateDirectory)
         {
             return false;
+        }
+
+        if (parameters.OperationType == FileOperationType.Delete || parameters.OperationType == FileOperationType.CreateDirectory)
+        {
+            return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project);
         }
 
         return _amazonConnectionService.IsProjectValid(parameters.SourceLocation.Project) && _amazonConnectionService.IsProjectValid(parameters.TargetLocation.Project);

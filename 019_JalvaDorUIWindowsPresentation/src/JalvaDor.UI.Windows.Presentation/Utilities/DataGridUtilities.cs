@@ -12,7 +12,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
     /// <summary>
     ///     Provides utility methods to deal with a <see cref="DataGrid"/> .
     /// </summary>
-    public static class DataGridUtilities
+    public static partial class DataGridUtilities
     {
         /// <summary>
         /// Gets the cell or column header which contains the visual part.
@@ -362,23 +362,6 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
 
                     dataGridCell.IsSelected = selected;
                 }
-            }
-        }
-
-        /// <summary>Makes the row holding <paramref name="element"/> (an editor inside a cell) the selected row of its grid.</summary>
-        public static void FocusSelectedItem(object element)
-        {
-            var dependencyObject = element as DependencyObject;
-            DataGridRow row = null;
-            while (dependencyObject != null && !(dependencyObject is DataGrid))
-            {
-                row = row ?? dependencyObject as DataGridRow;
-                dependencyObject = GetParent(dependencyObject);
-            }
-            var dataGrid = dependencyObject as DataGrid;
-            if (dataGrid != null && row != null && !ReferenceEquals(dataGrid.SelectedItem, row.Item))
-            {
-                dataGrid.SelectedItem = row.Item;
             }
         }
     }
