@@ -1,7 +1,7 @@
 namespace JalvaDor.UI.Windows.FileManagement.Breadcrumbs
 {
     using System;
-    using JalvaDor.Contracts.FileSystem;
+    using JalvaDor.Contracts.Files.FileSystem.Provider;
 
     /// <summary>
     /// Represents a single, stateless item representation in the breadcrumb bar.
