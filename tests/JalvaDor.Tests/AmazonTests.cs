@@ -19,6 +19,8 @@ using JalvaDor.Amazon.Contracts.PublicLink;
 using JalvaDor.Amazon.Contracts.Versioning;
 using JalvaDor.Amazon.Contracts.UI;
 using JalvaDor.Amazon.Contracts.Versioning.UI;
+using JalvaDor.Contracts.Cloud.Explorer;
+using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
@@ -30,7 +32,11 @@ using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Files.FileSystem.UI;
+using JalvaDor.Contracts.Files.ManagementUI;
 using JalvaDor.Contracts.Projects;
+using JalvaDor.Contracts.Shell.Menu;
+using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Core;
 using Xunit;
 
@@ -538,6 +544,45 @@ namespace JalvaDor.Tests
             {
                 Directory.Delete(source, true);
             }
+        }
+
+        // The connection's Cloud Explorer node: root -> "Blob Storage", whose default command opens the Amazon/local window.
+        [Fact]
+        public void CloudExplorerNodeOpensTheFileManagementUI()
+        {
+            S3.PutBucket(bucket);
+            var log = new List<string>();
+            IToolWindow window = null;
+            var panels = new Dictionary<string, IFileSystemProvider>();
+            Func<string, IFileManagementPanelUI> panel = side => WorkspaceTests.Fake.Of<IFileManagementPanelUI>((m, a) =>
+                m == "get_FileSystemUI" ? WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }) : null);
+            var ui = WorkspaceTests.Fake.Of<IFileManagementUI>((m, a) => m == "get_LeftPanel" ? panel("left") : m == "get_RightPanel" ? panel("right") : m == "get_UI" ? "the UI" : null);
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IAmazonCloudConnectionUIService>((m, a) => m == "get_CloudExplorerConnectionImage" ? "image" : null));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => ui));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<JalvaDor.Contracts.Shell.IShellService>((m, a) => { if (m == "Invoke") ((Action)a[0])(); return null; }));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<ICloudExplorerService>((m, a) => { log.Add(m); return null; }));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IToolWindowsService>((m, a) => { log.Add(m); if (m == "AddToolWindow") window = (IToolWindow)a[0]; return null; }));
+            project.Name = "My S3";
+
+            var provider = composition.Resolve<ICloudUIProviderService>().GetCloudUIProvider(project);
+            provider.AddUI(null);
+            var nodes = provider.CloudExplorerNodeProvider;
+            var root = nodes.GetNodeByID(nodes.ProviderNodeID);
+            Assert.Equal(("My S3", "image"), (root.Name, root.Image));
+            Assert.Contains("AddNodeProvider", log);
+            var blob = nodes.GetNodeByID(nodes.GetChildNodeIDs(nodes.ProviderNodeID).Single());
+            Assert.Equal("Blob Storage", blob.Name);
+
+            blob.MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
+            Assert.Equal(("the UI", "Amazon Blob Storage @ 'My S3'"), (window.UI, window.Header));
+            Assert.Contains("MakeToolWindowVisible", log);
+            var s3 = panels["left"];
+            Assert.Contains(s3.GetChildNodes(s3.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name), n => n.Name == bucket);
+            Assert.Equal(composition.Resolve<ILocalFileSystemService>().GetProvider(), panels["right"]);
+
+            project.Name = "Renamed";
+            provider.ApplyItemChanges(project, out bool reload);
+            Assert.Equal(("Renamed", "Amazon Blob Storage @ 'Renamed'"), (root.Name, window.Header));
         }
     }
 }

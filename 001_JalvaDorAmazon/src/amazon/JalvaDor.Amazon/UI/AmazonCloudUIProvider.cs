@@ -10,18 +10,14 @@ using JalvaDor.Amazon.Contracts.FileSystem.BucketVersioning;
 using JalvaDor.Amazon.Contracts.UI;
 using JalvaDor.Contracts;
 using JalvaDor.Contracts.Cloud.Explorer;
-using JalvaDor.Contracts.Cloud.Explorer.Menu;
 using JalvaDor.Contracts.Cloud.Provider.UI;
-using JalvaDor.Contracts.Cloud.UI;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.UI;
 using JalvaDor.Contracts.Files.ManagementUI;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Shell.Actions;
-using JalvaDor.Contracts.Shell.Images;
 using JalvaDor.Contracts.Shell.KeyGesture;
 using JalvaDor.Contracts.Shell.Menu;
-using JalvaDor.Contracts.Shell.MessageBoxes;
 using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Framework;
 
@@ -59,7 +55,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
         ExplorerNode node = new ExplorerNode(GetProject(), false);
         node.SetID(GetProviderNodeID("root"));
-        node.SetText(GetProject().Name);
+        node.SetName(GetProject().Name);
         node.SetProvider(this);
         node.SetImage(m_cloudIconReferenceResolver.CloudExplorerConnectionImage);
         node.SetIconReference(m_cloudIconReferenceResolver.CloudExplorerConnectionIconReference);
@@ -76,33 +72,33 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
         node = new ExplorerNode(GetProject(), true);
         node.SetID(GetProviderNodeID("blob"));
-        node.SetText("Blob Storage");
+        node.SetName("Blob Storage");
         node.SetProvider(this);
         node.SetImage(m_cloudIconReferenceResolver.CloudExplorerBlobStorageImage);
-        node.SetIsPoweredByJalvaDor(true);
-        node.SetActionGroups(new MenuItemGroup { Priority = 100, ItemCommands = new[] { refreshItem, resetToDefaultLocationsItem, showDeletedObjectsItem } });
+        node.SetInitiallyDisplayAsLeaf(true);
+        node.SetMenuItems(new MenuItemGroup { Priority = 100, ItemCommands = new[] { refreshItem, resetToDefaultLocationsItem, showDeletedObjectsItem } });
         blobStorageNode = node;
 
         AddTreeNode(projectNode, blobStorageNode);
         ServiceNodeEntry serviceNode = new ServiceNodeEntry();
         serviceNode.SetTreeNode(blobStorageNode);
-        serviceNode.SetServiceType(AmazonStorageServiceType.BlobStorage);
+        serviceNode.SetServiceType(AmazonStorageServiceType.Blob);
         serviceNodes.Add(serviceNode);
     }
 
     private void OnRefreshItemExecuted(Object sender, MenuItemCommandExecutedEventArgs e)
     {
-        RefreshUI(AmazonStorageServiceType.BlobStorage);
+        RefreshUI(AmazonStorageServiceType.Blob);
     }
 
     private void OnResetToDefaultLocationsItemExecuted(Object sender, MenuItemCommandExecutedEventArgs e)
     {
-        ResetToDefaultLocationsUI(AmazonStorageServiceType.BlobStorage, false);
+        ResetToDefaultLocationsUI(AmazonStorageServiceType.Blob, false);
     }
 
     private void OnShowDeletedObjectsItemExecuted(Object sender, MenuItemCommandExecutedEventArgs e)
     {
-        ResetToDefaultLocationsUI(AmazonStorageServiceType.BlobStorage, true);
+        ResetToDefaultLocationsUI(AmazonStorageServiceType.Blob, true);
     }
 
     private void AddTreeNode(ITreeCloudExplorerNode parentNode, ITreeCloudExplorerNode node)
@@ -131,7 +127,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
         ExplorerNode parentNode;
         switch (serviceType)
         {
-            case AmazonStorageServiceType.BlobStorage:
+            case AmazonStorageServiceType.Blob:
                 parentNode = blobStorageNode;
                 break;
 
@@ -157,13 +153,13 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
     private void OnToolWindowActivated(Object sender, ToolWindowActivatedEventArgs e)
     {
-        ServiceNodeEntry node = serviceNodes.Where(n => n.IsToolWindowCreated() && String.Equals(n.GetToolWindow().ID, e.ToolWindowLocation, StringComparison.Ordinal)).FirstOrDefault();
+        ServiceNodeEntry node = serviceNodes.Where(n => n.IsToolWindowCreated() && String.Equals(n.GetToolWindow().ID, e.ID, StringComparison.Ordinal)).FirstOrDefault();
         if (node == null)
         {
             return;
         }
 
-        if (node.GetServiceType() == AmazonStorageServiceType.BlobStorage)
+        if (node.GetServiceType() == AmazonStorageServiceType.Blob)
         {
             IFileManagementUI fileManagementUI = (IFileManagementUI)node.GetUI();
             fileManagementUI.Focus();
@@ -177,7 +173,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
     private void OnToolWindowCloseRequested(Object sender, ToolWindowCloseRequestedEventArgs e)
     {
-        ServiceNodeEntry node = serviceNodes.Where(n => n.IsToolWindowCreated() && String.Equals(n.GetToolWindow().ID, e.ToolWindowLocation, StringComparison.Ordinal)).FirstOrDefault();
+        ServiceNodeEntry node = serviceNodes.Where(n => n.IsToolWindowCreated() && String.Equals(n.GetToolWindow().ID, e.ToolWindowID, StringComparison.Ordinal)).FirstOrDefault();
         if (node == null)
         {
             return;
@@ -195,7 +191,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
         m_uiDispatcher.SetWaitCursor();
 
-        if (serviceNode.GetServiceType() == AmazonStorageServiceType.BlobStorage)
+        if (serviceNode.GetServiceType() == AmazonStorageServiceType.Blob)
         {
             IAmazonFileSystemProvider sourceFSP = m_amazonStorageAccountProviderFactory.GetProvider(GetProject());
             ILocalFileSystemProvider targetFSP = m_localFileSystemProviderFactory.GetProvider();
@@ -286,7 +282,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
                 String bucketID = fileSystemProvider.GetParentBucketID(folderID);
                 try
                 {
-                    bucketVersionInfo = await Task.Run<AmazonBucketVersioningInfo>(() => m_amazonStorageHelper.GetBucketVersioning(fileSystemProvider.Project, bucketID, invalidateCache: true));
+                    bucketVersionInfo = await Task.Run<AmazonBucketVersioningInfo>(() => m_amazonStorageHelper.GetBucketVersioning(fileSystemProvider.Project, bucketID, allowCachedValue: false));
                 }
                 catch (Exception)
                 {
@@ -299,7 +295,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
                 hasToolbarAction = fileManagementUI.LeftPanel.CustomToolbarActions.Contains(serviceNode.GetShowDeletedObjectsAction());
             }
 
-            if (bucketVersionInfo == null || bucketVersionInfo.Status == AmazonBucketVersioningStatus.NotEnabled)
+            if (bucketVersionInfo == null || bucketVersionInfo.Status == AmazonBucketVersioningStatus.Off)
             {
                 // versioning is not required
                 if (hasToolbarAction)
@@ -415,7 +411,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
         if (!String.Equals(GetProject().Name, projectName, StringComparison.Ordinal))
         {
             // Project name changed
-            projectNode.SetText(GetProject().Name);
+            projectNode.SetName(GetProject().Name);
             m_cloudExplorerNodeManager.RefreshNode(projectNode.ID);
 
             foreach (ServiceNodeEntry node in serviceNodes)
