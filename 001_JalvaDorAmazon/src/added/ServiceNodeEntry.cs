@@ -15,7 +15,6 @@ internal sealed class ServiceNodeEntry
     private UIAction showDeletedObjectsAction;
     private Object alternativeDataProvider;
 
-    public ExplorerNode GetTreeNode() { return treeNode; }
     public void SetTreeNode(ExplorerNode value) { treeNode = value; }
 
     public AmazonStorageServiceType GetServiceType() { return serviceType; }
