@@ -153,6 +153,11 @@ internal static class ResourceStrings
         { 1711083651, "{NewItemPlaceholder}" },
         // opening a file of a storage (FileOpeningService): the title of its download to a temporary folder
         { 1711089310, "Opening File" },
+        // tables windows (issue 16): the property names EntityPropertyValue and EntityRow raise PropertyChanged for
+        { 1711096203, "Value" },
+        { 1711096318, "Type" },
+        { 1711097714, "DisplayOverflowMessage" },
+        // end of tables windows
     };
 
     public static string GetString(int id) => Texts[id];

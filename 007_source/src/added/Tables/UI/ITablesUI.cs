@@ -29,6 +29,13 @@ namespace JalvaDor.Contracts.Tables.UI
         void OpenNamespace(string ns);
     }
 
+    /// <summary>What a tables window shows: the list of tables or one table's entities.</summary>
+    public enum TablesUIMode
+    {
+        Namespaces,
+        Entities
+    }
+
     /// <summary>Makes tables windows.</summary>
     public interface ITablesUIService
     {
