@@ -157,6 +157,8 @@ internal static class ResourceStrings
         { 1711096203, "Value" },
         { 1711096318, "Type" },
         { 1711097714, "DisplayOverflowMessage" },
+        // TableValueParser: a property type it does not know
+        { 1711096250, "Unsupported property type." },
         // end of tables windows
     };
 
