@@ -61,7 +61,7 @@ namespace JalvaDor.Tests
         IProject Connection(string secret = GcsServer.SecretKey)
         {
             var project = composition.Resolve<IProjectService>().CreateProject(composition.Resolve<IProjectService>().CreateSolution().RootFolder);
-            project.SetProperty("JalvaDor.ProjectType", "JalvaDor.Google.Project");
+            project.SetProperty("JalvaDor.ProjectType", "E0615683-938F-4512-8F68-B09CC4D25FEB");
             project.SetProperty("ConnectionString", Connections.MakeConnectionString(new GoogleConnectionData
             {
                 ProjectID = "jd-test",

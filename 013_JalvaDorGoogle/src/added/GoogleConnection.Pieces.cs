@@ -11,7 +11,7 @@ internal static class GoogleProjectProperty
 
 internal static class GoogleProviderDescriptor
 {
-    public const string ProviderType = "JalvaDor.Google.Project";
+    public const string ProviderType = "E0615683-938F-4512-8F68-B09CC4D25FEB";
 }
 
 internal static class GoogleConnectionDataServiceOptions

@@ -1,0 +1,29 @@
+// Missing from the first commit: the obfuscator's string table of JalvaDor.Google.UI.Windows (its texts are lost).
+// Keyed as the calls are; each text inferred from its call site.
+using System.Collections.Generic;
+
+internal static class StringTable
+{
+    private static readonly Dictionary<int, string> Strings = new Dictionary<int, string>
+    {
+        // ResourceImages: the resource base name and the image names in ResourceImages.resx.
+        { -2010399108, "JalvaDor.Google.UI.Windows.ResourceImages" },
+        { -2010399231, "GoogleBlobStorage" },
+        { -2010399207, "BucketLarge" },
+        { -2010399183, "BucketSmall" },
+        { -2010402359, "GoogleFileSystem" },
+        { -2010402334, "GoogleCloud" },
+        // CloudConnectionUiService: the icon index appended to the assembly path.
+        { -2010399652, ",0" },
+        // CloudConnectionUIProvider: the project type property and the Google provider's value of it.
+        { -2010399047, "JalvaDor.ProjectType" },
+        { -2010399145, "E0615683-938F-4512-8F68-B09CC4D25FEB" },
+        // EditOrCreateConnectionDialog (added): the connection string property.
+        { -2010399012, "ConnectionString" },
+    };
+
+    public static string GetString(int key)
+    {
+        return Strings[key];
+    }
+}
