@@ -24,10 +24,10 @@ internal sealed class GooglePublicLinkUIService : IGooglePublicLinkUIService
     /// </param>
     public void ShowPublicLinkUI(GooglePublicLinkRetrievalConfiguration configuration)
     {
-        CloudConnection.PublicLinkDialog dialog = new CloudConnection.PublicLinkDialog();
+        App.PublicLinks.PublicLinkWindow dialog = new App.PublicLinks.PublicLinkWindow();
         compositionService.SatisfyImportsOnce(dialog);
 
-        dialog.lj(configuration);
+        dialog.SetRetrievalConfiguration(configuration);
 
         shellService.ShowModalDialog(new ShowDialogParameters
         {
