@@ -18,6 +18,9 @@ internal static class StringTable
         // CloudConnectionUIProvider: the project type property and the Google provider's value of it.
         { -2010399047, "JalvaDor.ProjectType" },
         { -2010399145, "E0615683-938F-4512-8F68-B09CC4D25FEB" },
+        // AclVisibilityConverter: the ACL shown as private or public.
+        { -2010399665, "Private" },
+        { -2010399658, "Public" },
         // EditOrCreateConnectionDialog (added): the connection string property.
         { -2010399012, "ConnectionString" },
     };
