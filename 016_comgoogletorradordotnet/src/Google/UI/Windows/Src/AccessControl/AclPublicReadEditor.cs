@@ -36,7 +36,7 @@ internal sealed class AclPublicReadEditor : IPropertyValueEditor
 		}
 	}
 
-	public void ShowModalUI()
+	public void ShowModalUi()
 	{
 	}
 
