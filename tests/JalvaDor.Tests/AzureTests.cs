@@ -323,22 +323,7 @@ namespace JalvaDor.Tests
         string[] Names(string id) => blobs.GetChildNodes(id, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name).Select(n => n.Name).OrderBy(n => n).ToArray();
         string Text(string path) => new StreamReader(blobs.OpenFileForReadingAsync(new FileReadingParameters { FileNodeID = ID(path, FileSystemNodeType.File) }).Result).ReadToEnd();
 
-        void Run(IFileBulkOperationPreparationAgent builder)
-        {
-            var controller = Bulk.GetBulkOperationController(builder);
-            var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
-            var errors = new List<Exception>();
-            controller.PhaseChanging += (s, e) =>
-            {
-                if (e.NewPhase == FileBulkOperationControllerPhases.Operation)
-                    controller.GetOperationAgent().ErrorOccured += (s2, e2) => { errors.Add(e2.Exception); e2.Resolution = FileBulkOperationErrorResolution.Cancel; };
-            };
-            controller.Stopped += (s, e) => stopped.TrySetResult(e);
-            controller.Start();
-            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(60)), "the operation did not stop");
-            Assert.Empty(errors);
-            Assert.Equal(FileBulkOperationControllerStopReason.Completed, stopped.Task.Result.Reason);
-        }
+        void Run(IFileBulkOperationPreparationAgent builder) => Bulk.RunToCompletion(builder);
 
         void Create(string parentPath, string path) =>
             Run(Bulk.GetDirectoryCreationFileListBuilder(new DirectoryCreationParameters { Project = project, ServiceName = "Blobs", ParentFileNodeID = ID(parentPath), DirectoryFileNodeID = ID(path) }));

@@ -180,23 +180,7 @@ namespace JalvaDor.Tests
 
         IFileBulkOperationsService Bulk => c.Resolve<IFileBulkOperationsService>();
 
-        FileBulkOperationControllerStopEventArgs Run(IFileBulkOperationPreparationAgent builder)
-        {
-            var controller = Bulk.GetBulkOperationController(builder);
-            var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
-            var errors = new List<Exception>();
-            controller.PhaseChanging += (x, e) =>
-            {
-                if (e.NewPhase == FileBulkOperationControllerPhases.Operation)
-                    controller.GetOperationAgent().ErrorOccured += (y, e2) => { errors.Add(e2.Exception); e2.Resolution = FileBulkOperationErrorResolution.Cancel; };
-            };
-            controller.Stopped += (x, e) => stopped.TrySetResult(e);
-            controller.Start();
-            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(60)), "the operation did not stop");
-            Assert.Empty(errors);
-            Assert.True(FileBulkOperationControllerStopReason.Completed == stopped.Task.Result.Reason, stopped.Task.Result.ErrorException?.ToString());
-            return stopped.Task.Result;
-        }
+        FileBulkOperationControllerStopEventArgs Run(IFileBulkOperationPreparationAgent builder) => Bulk.RunToCompletion(builder);
 
         IFileBulkOperationPreparationAgent CopyOrMove(UniformBulkOperationType type, IProject from, string fromBase, IProject to, string toBase, params string[] sources) =>
             Bulk.GetDefaultUniformCopyOrMoveFileListBuilder(new UniformBulkCopyOrMoveParameters

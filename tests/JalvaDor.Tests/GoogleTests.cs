@@ -136,23 +136,7 @@ namespace JalvaDor.Tests
         }
 
         // Runs a bulk operation to its end; fails on any error.
-        void Run(IFileBulkOperationPreparationAgent builder)
-        {
-            var bulk = composition.Resolve<IFileBulkOperationsService>();
-            var controller = bulk.GetBulkOperationController(builder);
-            var stopped = new TaskCompletionSource<FileBulkOperationControllerStopEventArgs>();
-            var errors = new List<Exception>();
-            controller.PhaseChanging += (s, e) =>
-            {
-                if (e.NewPhase == FileBulkOperationControllerPhases.Operation)
-                    controller.GetOperationAgent().ErrorOccured += (s2, e2) => { errors.Add(e2.Exception); e2.Resolution = FileBulkOperationErrorResolution.Cancel; };
-            };
-            controller.Stopped += (s, e) => stopped.TrySetResult(e);
-            controller.Start();
-            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)), "the operation did not stop");
-            Assert.Empty(errors);
-            Assert.True(stopped.Task.Result.Reason == FileBulkOperationControllerStopReason.Completed, stopped.Task.Result.ErrorException?.ToString());
-        }
+        void Run(IFileBulkOperationPreparationAgent builder) => composition.Resolve<IFileBulkOperationsService>().RunToCompletion(builder);
 
         UniformBulkCopyOrMoveParameters CopyOrMove(UniformBulkOperationType type, IProject from, string fromBase, IProject to, string toBase, params string[] sources) => new UniformBulkCopyOrMoveParameters
         {
