@@ -6,6 +6,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving
     {
         public const string Name = "Name";
         public const string ContentType = "ContentType";
+        public const string CacheControl = "CacheControl";
         public const string StorageClass = "StorageClass";
         public const string ServerSideEncryption = "ServerSideEncryption";
         /// <summary>A bucket's public access level (NewValue: the storage's access level).</summary>

@@ -20,6 +20,8 @@ namespace JalvaDor.Contracts.PropertyEditor
         void Initialize();
         void BringUIToFront(CommandExecutionOrigin executionOrigin = CommandExecutionOrigin.Undefined);
         string CurrentSessionID { get; }
+        /// <summary>The annotations of the properties shown now (what their provider put in PropertyEditorLoadingResult.Annotations).</summary>
+        Annotations Annotations { get; }
         void Load(string sessionID, Func<CancellationToken, Task<PropertyEditorLoadingResult>> load);
         void Clear();
         void Clear(string sessionID);

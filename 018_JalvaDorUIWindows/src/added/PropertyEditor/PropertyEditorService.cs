@@ -29,6 +29,7 @@ namespace Dialogs
         private PropertiesEditorControl control;
         private CancellationTokenSource pendingLoad;
         private string currentSessionID;
+        private JalvaDor.Contracts.Annotations annotations;
 
         public void Initialize()
         {
@@ -44,6 +45,11 @@ namespace Dialogs
         public string CurrentSessionID
         {
             get { return currentSessionID; }
+        }
+
+        public JalvaDor.Contracts.Annotations Annotations
+        {
+            get { return annotations; }
         }
 
         /// <summary>Starts a loading session; its result is shown only if no other session started or cleared it meanwhile.</summary>
@@ -68,6 +74,7 @@ namespace Dialogs
                 return;
             }
             pendingLoad = null;
+            annotations = result == null ? null : result.Annotations;
             if (result == null)
             {
                 control.Show(null, null, new PropertyItem[0]);
@@ -80,6 +87,7 @@ namespace Dialogs
         {
             CancelPendingLoad();
             currentSessionID = null;
+            annotations = null;
             control.Show(null, null, new PropertyItem[0]);
         }
 

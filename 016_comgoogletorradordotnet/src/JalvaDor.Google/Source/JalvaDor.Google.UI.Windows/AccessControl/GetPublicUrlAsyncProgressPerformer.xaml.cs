@@ -10,13 +10,12 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using JalvaDor.Contracts;
-using JalvaDor.Contracts.FileSystem;
-using JalvaDor.Contracts.FileSystem.Provider;
-using JalvaDor.Contracts.FileSystem.UI.Properties;
-using JalvaDor.Contracts.PropertiesEditor;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties;
+using JalvaDor.Contracts.PropertyEditor;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Shell;
-using JalvaDor.Contracts.Windows;
+using JalvaDor.Framework.Threading;
 
 using JalvaDor.Google.Contracts;
 using JalvaDor.Google.Contracts.AccessControl;
@@ -24,7 +23,7 @@ using JalvaDor.Google.Contracts.FileSystem;
 using JalvaDor.Google.Contracts.PublicLink;
 using JalvaDor.Google.UI.Windows;
 
-using JalvaDor.Windows.Contracts.Ui.MessageBox;
+using JalvaDor.Contracts.Shell.MessageBox;
 
 namespace JalvaDor.Google.UI.Windows
 {
@@ -49,7 +48,7 @@ namespace App.PublicLinks
         private IMessageBoxService MessageBoxService;
 
         [Import]
-        private Lazy<IPropertiesEditorService> PropertiesEditor;
+        private Lazy<IPropertyEditorService> PropertiesEditor;
 
         [Import]
         private Lazy<IFileSystemPropertiesService> FileSystemProperties;
@@ -106,11 +105,11 @@ namespace App.PublicLinks
             {
                 if (acl != null)
                 {
-                    this.AclService.SetAcl(
+                    AsyncBridge.RunSync(() => this.AclService.SetAclAsync(
                         this.GetRetrievalConfiguration().Project,
                         this.GetRetrievalConfiguration().FileSystemNodeID,
                         acl,
-                        false);
+                        false));
 
                     IProject project = null;
                     string[] propertySourceNames = null;
@@ -133,13 +132,13 @@ namespace App.PublicLinks
                         propertySourceNames != null &&
                         propertySourceNames.Any(this.MatchesNodeId))
                     {
-                        this.FileSystemProperties.Value.EditProperties(project, propertySourceNames, activeProfileName);
+                        this.FileSystemProperties.Value.EditProperties(project, this.provider.ServiceName, propertySourceNames, activeProfileName);
                     }
                 }
 
                 var url=
-                    this.PublicLinkService.GetPublicLink(
-                            this.GetRetrievalConfiguration());
+                    AsyncBridge.RunSync(() => this.PublicLinkService.GetPublicLinkAsync(
+                            this.GetRetrievalConfiguration()));
 
                 this.Dispatcher.Invoke(
                     delegate
@@ -168,10 +167,10 @@ namespace App.PublicLinks
             try
             {
                 var acl =
-                    this.AclService.GetAcl(
+                    AsyncBridge.RunSync(() => this.AclService.GetAclAsync(
                         this.GetRetrievalConfiguration().Project,
                         this.GetRetrievalConfiguration().FileSystemNodeID,
-                        false);
+                        false));
 
                 if (AclService.IsPubliclyReadable(acl))
                 {
@@ -241,7 +240,7 @@ namespace App.PublicLinks
                         delegate(GooglePublicLinkRetrievalMode value)
                         {
                             return
-                                (value == GooglePublicLinkRetrievalMode.NonInteractive);
+                                (value == GooglePublicLinkRetrievalMode.SignedUrl);
                         }))
             {
                 this.RetrieveLink(null);
@@ -300,7 +299,7 @@ namespace App.PublicLinks
                                     this.GetRetrievalConfiguration().FileSystemNodeID,
                                     FileSystemNodeProperties.None);
 
-                            if (!(node is IFileSystemObjectNode))
+                            if (node.NodeType != FileSystemNodeType.File)
                             {
                                 throw new InvalidOperationException(
                                     string.Format(

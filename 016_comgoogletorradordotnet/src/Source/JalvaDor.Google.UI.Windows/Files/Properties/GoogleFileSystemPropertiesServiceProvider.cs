@@ -146,12 +146,12 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
                 Description = FileSystemProviderHelperService.Value.GetContentTypePropertyDescription() + @" (Google Cloud Storage)",
             };
 
-            contentType.ValueChanged += async delegate
+            contentType.ValueChanged += (_, e) =>
             {
                 var node = fileSystemNodes.First();
 
                 var savingService = FilePropertySavingUIService.Value;
-                await savingService.TrySaveFilePropertyAsync(Strings.ContentTypeTitle, () => googleProvider.GetNodeProperty<string>(node.ID, PredefinedFileSystemNodePropertyItemCategories.ContentStream.CONTENT_TYPE_NODE_PROPERTY_ITEM), x => googleProvider.SaveNodePropertyAsync(node.ID, PredefinedFileSystemNodePropertyItemCategories.ContentStream.CONTENT_TYPE_NODE_PROPERTY_ITEM, default, x)).ConfigureAwait(true);
+                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = new[] { new FilePropertyChangeInfo { FileNodeID = node.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.ContentType } } });
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -167,12 +167,12 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
                 Description = FileSystemProviderHelperService.Value.GetCacheControlPropertyDescription()
             };
 
-            cacheControl.ValueChanged += async delegate
+            cacheControl.ValueChanged += (_, e) =>
             {
                 var node = fileSystemNodes.First();
 
                 var savingService = FilePropertySavingUIService.Value;
-                await savingService.TrySaveFilePropertyAsync(Strings.CacheControlTitle, () => googleProvider.GetNodeProperty<string>(node.ID, PropertyItems.CACHE_CONTROL_PROPERTY_ITEM), x => googleProvider.SaveNodePropertyAsync(node.ID, PropertyItems.CACHE_CONTROL_PROPERTY_ITEM, null, x)).ConfigureAwait(true);
+                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = new[] { new FilePropertyChangeInfo { FileNodeID = node.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.CacheControl } } });
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -197,7 +197,7 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
 
             if (requestedIds.Length == 1)
             {
-                var googleAcl = await GoogleAclService.Value.GetAclAsync(Project, requestedIds[0], cancellationToken: cancellationToken).ConfigureAwait(false);
+                var googleAcl = await GoogleAclService.Value.GetAclAsync(Project, requestedIds[0], false, cancellationToken: cancellationToken).ConfigureAwait(false);
 
                 var aclItem = new PropertyItem
                 {
@@ -232,7 +232,7 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
                 Name = PropertyItems.PUBLIC_LINK_PROPERTY_ITEM,
                 IsEditable = false,
                 Tag = requestedIds,
-                Value = requestedIds.Length > 1 ? null : await GooglePublicLinkService.Value.GetPublicLinkAsync(new GooglePublicLinkRetrievalConfiguration { Mode = GooglePublicLinkRetrievalMode.Existing, Project = Project, FileSystemNodeID = requestedIds[0] }, cancellationToken).ConfigureAwait(false)
+                Value = requestedIds.Length > 1 ? null : await GooglePublicLinkService.Value.GetPublicLinkAsync(new GooglePublicLinkRetrievalConfiguration { Mode = GooglePublicLinkRetrievalMode.Auto, Project = Project, FileSystemNodeID = requestedIds[0] }, cancellationToken).ConfigureAwait(false)
             };
             properties.Add(publicLink);
 
@@ -280,7 +280,7 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
 
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var corsEditor = new CorsPropertyEditor(ct => AsyncBridge.RunAsynchronously(() => GoogleCorsService.Value.GetCorsConfigurationAsync(googleProvider.Project, googleProvider.ServiceName, requestedIds[0]), ct));
+                var corsEditor = new CorsPropertyEditor(ct => AsyncBridge.RunAsynchronously(() => GoogleCorsService.Value.GetCorsAsync(googleProvider, requestedIds[0], ct), ct));
                 corsEditor.SetProject(googleProvider.Project);
                 corsEditor.SetCurrentValue(googleProvider.ServiceName);
                 corsEditor.SetOriginalValue(requestedIds[0]);

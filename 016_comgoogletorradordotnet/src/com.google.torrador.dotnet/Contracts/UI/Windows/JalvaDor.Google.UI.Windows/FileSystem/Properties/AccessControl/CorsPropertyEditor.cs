@@ -152,14 +152,14 @@ internal sealed partial class CorsPropertyEditor : IPropertyValueEditor
     {
         get
         {
-            return PropertyValueEditorMode.ModalUI;
+            return PropertyValueEditorMode.Modal;
         }
     }
 
     /// <summary>
     /// Shows modal UI.
     /// </summary>
-    public void ShowModalUI()
+    public void ShowModalUi()
     {
         CorsEditorState state = new CorsEditorState();
         state.owner = this;

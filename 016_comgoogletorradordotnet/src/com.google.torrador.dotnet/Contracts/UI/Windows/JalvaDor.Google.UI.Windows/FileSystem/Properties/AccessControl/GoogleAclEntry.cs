@@ -1,6 +1,8 @@
 using JalvaDor.Google.Contracts.AccessControl;
 using JalvaDor.Google.UI.Windows.FileSystem.Properties.AccessControl;
 
+namespace JalvaDor.Google.UI.Windows.FileSystem.Properties.AccessControl;
+
 /// <summary>
 /// Represents a model for an ACL editor.
 /// </summary>

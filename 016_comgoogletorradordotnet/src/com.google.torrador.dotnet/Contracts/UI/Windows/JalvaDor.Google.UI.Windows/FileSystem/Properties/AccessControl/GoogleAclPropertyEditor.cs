@@ -59,14 +59,14 @@ internal sealed partial class GoogleAclPropertyEditor : IPropertyValueEditor
     {
         get
         {
-            return PropertyValueEditorMode.ModalUI;
+            return PropertyValueEditorMode.Modal;
         }
     }
 
     /// <summary>
     /// Shows the ACL editor.
     /// </summary>
-    public void ShowModalUI()
+    public void ShowModalUi()
     {
         AclEditorState state = new AclEditorState();
         state.owner = this;
