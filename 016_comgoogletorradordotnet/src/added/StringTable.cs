@@ -23,6 +23,20 @@ internal static class StringTable
         { -2010399658, "Public" },
         // EditOrCreateConnectionDialog (added): the connection string property.
         { -2010399012, "ConnectionString" },
+        // ContextMenuProvider: the public link command, its key and modifiers.
+        { -2010400611, "Get public link" },
+        { -2010400585, "P" },
+        { -2010400577, "Control,Shift" },
+        // CorsPropertyEditor: the value shown for the CORS rules, and its constructor's parameter name.
+        { -2010400297, "(CORS rules)" },
+        { -2010400292, "corsConfigurationLoader" },
+        // PropertyLoader: the names of the Google properties and the cache control's category.
+        { -2010399242, "Content type" },
+        { -2010399375, "Cache-Control" },
+        { -2010399475, "HTTP" },
+        { -2010399439, "ACL" },
+        { -2010399535, "Storage class" },
+        { -2010399489, "Default object permissions" },
     };
 
     public static string GetString(int key)
