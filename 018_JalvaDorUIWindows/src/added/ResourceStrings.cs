@@ -151,6 +151,37 @@ internal static class ResourceStrings
         { 1711083557, "The origin must be a scheme and a host (with an optional port), such as https://www.example.com." },
         { 1711083736, "This origin is already in the list." },
         { 1711083651, "{NewItemPlaceholder}" },
+        // bulk progress (BulkOperationProgressWindow): misuse, annotation keys (title override, the folder paths are shown
+        // relative to), the status and details lines, the title with its percentage
+        { 1711085238, "The window already follows an operation agent; it cannot follow a controller too." },
+        { 1711085430, "The window already follows an operation controller; it cannot follow an agent too." },
+        { 1711085366, "BulkOperationTitle" },
+        { 1711084012, "ActiveParentNodeID" },
+        { 1711085532, "Processing..." },
+        { 1711085562, "{0} several items..." },
+        { 1711085458, "{0} several items at once..." },
+        { 1711084633, "{0} of {1} {2}" },
+        { 1711084652, "{0} of {1} files {2}, {3} left" },
+        { 1711084547, "{0} of {1} {2} at {3}, {4} left" },
+        { 1711084594, "Calculating the size..." },
+        { 1711084776, "{0} - {1}%" },
+        { 1711084792, "Cancelling..." },
+        { 1711084805, "synchronized" },
+        { 1711084920, "Preparing the list of items..." },
+        // file already exists (FileAlreadyExistsDialog): size and date of each file
+        { 1711085076, "{0} bytes, modified {1}" },
+        { 1711085093, "N0" },
+        // file operation error (FileOperationErrorDialog): what failed, the automatic skip-all countdown, the title
+        { 1711083970, "The item could not be written to:" },
+        { 1711083978, " could not be deleted:" },
+        { 1711083984, "The folder could not be created:" },
+        { 1711083810, "Skip All ({0})" },
+        { 1711083935, "{0} - Error" },
+        // new folder (CreateDirectoryUIDialog, DirectoryCreationUI): the annotation key of the suggested name
+        { 1711086295, "SuggestedName" },
+        // new queue (CreateQueueDialog)
+        { 1711092661, "Create Queue" },
+        { 1711091782, "Enter a name for the new queue:" },
         // opening a file of a storage (FileOpeningService): the title of its download to a temporary folder
         { 1711089310, "Opening File" },
         // tables windows (issue 16): the property names EntityPropertyValue and EntityRow raise PropertyChanged for

@@ -5,7 +5,6 @@ using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Shell;
 using JalvaDor.UI.Windows.Presentation.DataProcessing;
-using JalvaDor.UI.Windows.Presentation.System.Windows.Input;
 using JalvaDor.UI.Windows.Presentation.Windows;
 using JalvaDor.Windows.Contracts.UI.MessageBox;
 using System;

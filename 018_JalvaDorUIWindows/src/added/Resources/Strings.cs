@@ -12,18 +12,18 @@ namespace JalvaDor.UI.Windows.Resources
         internal static string ErrorPathCanNotBeEmpty => "The path cannot be empty.";
         internal static string ErrorSeparatorCharacterIsInvalid => "The path separator character is not valid.";
 
-        // bulk file operations (BulkOperationLabels): the name, the gerund and the past of each operation
-        internal static string FileBulkOperationDelete => "Delete";
-        internal static string FileBulkOperationDownload => "Download";
-        internal static string FileBulkOperationMove => "Move";
-        internal static string FileBulkOperationUpload => "Upload";
+        // bulk file operations (BulkOperationLabels): the title (gerund) of each operation, the past tense its progress counts
+        // with ("3 of 10 files copied"), and its short name
+        internal static string FileBulkOperationDelete => "deleted";
+        internal static string FileBulkOperationCopy => "copied";
+        internal static string FileBulkOperationMove => "moved";
         internal static string FileBulkOperationGerundDelete => "Deleting";
-        internal static string FileBulkOperationGerundDownload => "Downloading";
+        internal static string FileBulkOperationGerundCopy => "Copying";
         internal static string FileBulkOperationGerundMove => "Moving";
-        internal static string FileBulkOperationGerundUpload => "Uploading";
+        internal static string FileBulkOperationGerundRename => "Renaming";
+        internal static string FileBulkOperationGerundCreateDirectory => "Creating Folder";
         internal static string FileBulkOperationPastDelete => "Deleted";
-        internal static string FileBulkOperationPastDownload => "Downloaded";
+        internal static string FileBulkOperationPastCopy => "Copied";
         internal static string FileBulkOperationPastMove => "Moved";
-        internal static string FileBulkOperationPastUpload => "Uploaded";
     }
 }

@@ -506,7 +506,7 @@ namespace Dialogs
 
         private void Continue()
         {
-            errorModel.SetResolution(FileBulkOperationErrorResolution.Continue);
+            errorModel.SetResolution(FileBulkOperationErrorResolution.SkipAll);
             WindowUtilities.CloseGracefully(this);
         }
 
@@ -528,7 +528,7 @@ namespace Dialogs
         {
             StopTimers();
 
-            errorModel.SetResolution(FileBulkOperationErrorResolution.Ignore);
+            errorModel.SetResolution(FileBulkOperationErrorResolution.Skip);
             WindowUtilities.CloseGracefully(this);
         }
 

@@ -27,7 +27,7 @@ namespace App.Shell
             {
                 var dialog = new Dialogs.FileOperations.CopyOrMoveUIDialog(parameters);
 
-                dialog.Owner = (Window)parameters.UIOwner;
+                dialog.Owner = (Window)parameters.Owner;
 
                 compositionService.SatisfyImportsOnce(dialog);
 
@@ -41,7 +41,7 @@ namespace App.Shell
             {
                 var dialog = new Dialogs.FileOperations.RenameUIDialog(parameters);
 
-                dialog.Owner = (Window)parameters.UIOwner;
+                dialog.Owner = (Window)parameters.Owner;
 
                 compositionService.SatisfyImportsOnce(dialog);
 
@@ -55,7 +55,7 @@ namespace App.Shell
             {
                 var dialog = new Dialogs.FileOperations.DeleteUIDialog(parameters);
 
-                dialog.Owner = (Window)parameters.UIOwner;
+                dialog.Owner = (Window)parameters.Owner;
 
                 compositionService.SatisfyImportsOnce(dialog);
 
@@ -69,7 +69,7 @@ namespace App.Shell
             {
                 var dialog = new Dialogs.FileOperations.CreateDirectoryUIDialog(parameters);
 
-                dialog.Owner = (Window)parameters.UIOwner;
+                dialog.Owner = (Window)parameters.Owner;
 
                 compositionService.SatisfyImportsOnce(dialog);
 

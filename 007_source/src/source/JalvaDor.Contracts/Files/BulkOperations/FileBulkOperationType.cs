@@ -6,6 +6,11 @@ namespace JalvaDor.Contracts.Files.BulkOperations
 		Move,
 		Rename,
 		Delete,
-		CreateDirectory
+		CreateDirectory,
+
+		/// <summary>
+		/// A synchronization (the bulk progress window names it so).
+		/// </summary>
+		Sync
     }
 }

@@ -5,6 +5,11 @@ namespace JalvaDor.Contracts.Files.Operations
 		Copy,
 		Move,
 		Delete,
-		CreateDirectory
+		CreateDirectory,
+
+		/// <summary>
+		/// An operation of the provider's own, shown without source and target (the bulk progress window names it so).
+		/// </summary>
+		Custom
 	}
 }

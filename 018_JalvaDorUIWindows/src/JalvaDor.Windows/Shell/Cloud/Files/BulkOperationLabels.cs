@@ -25,16 +25,20 @@ namespace App.Shell {
                result = Resources.Strings.FileBulkOperationGerundDelete;
                break;
 
-            case FileBulkOperationType.Download:
-               result = Resources.Strings.FileBulkOperationGerundDownload;
+            case FileBulkOperationType.Copy:
+               result = Resources.Strings.FileBulkOperationGerundCopy;
                break;
 
             case FileBulkOperationType.Move:
                result = Resources.Strings.FileBulkOperationGerundMove;
                break;
 
-            case FileBulkOperationType.Upload:
-               result = Resources.Strings.FileBulkOperationGerundUpload;
+            case FileBulkOperationType.Rename:
+               result = Resources.Strings.FileBulkOperationGerundRename;
+               break;
+
+            case FileBulkOperationType.CreateDirectory:
+               result = Resources.Strings.FileBulkOperationGerundCreateDirectory;
                break;
          }
 
@@ -52,16 +56,12 @@ namespace App.Shell {
                result = Resources.Strings.FileBulkOperationDelete;
                break;
 
-            case FileBulkOperationType.Download:
-               result = Resources.Strings.FileBulkOperationDownload;
+            case FileBulkOperationType.Copy:
+               result = Resources.Strings.FileBulkOperationCopy;
                break;
 
             case FileBulkOperationType.Move:
                result = Resources.Strings.FileBulkOperationMove;
-               break;
-
-            case FileBulkOperationType.Upload:
-               result = Resources.Strings.FileBulkOperationUpload;
                break;
          }
 
@@ -79,16 +79,12 @@ namespace App.Shell {
                result = Resources.Strings.FileBulkOperationPastDelete;
                break;
 
-            case FileBulkOperationType.Download:
-               result = Resources.Strings.FileBulkOperationPastDownload;
+            case FileBulkOperationType.Copy:
+               result = Resources.Strings.FileBulkOperationPastCopy;
                break;
 
             case FileBulkOperationType.Move:
                result = Resources.Strings.FileBulkOperationPastMove;
-               break;
-
-            case FileBulkOperationType.Upload:
-               result = Resources.Strings.FileBulkOperationPastUpload;
                break;
          }
 

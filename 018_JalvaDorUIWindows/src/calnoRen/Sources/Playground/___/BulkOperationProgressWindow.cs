@@ -156,7 +156,7 @@ namespace Dialogs
 		{
 			if (controller != null)
 			{
-				if (phase == FileBulkOperationControllerPhases.PreparationAgentRunning)
+				if (phase == FileBulkOperationControllerPhases.Preparation)
 				{
 					totalProgressUpdated = false;
 					base.Dispatcher.Invoke(delegate
@@ -164,7 +164,7 @@ namespace Dialogs
 						ApplyPreparationPhaseUIChanges();
 					});
 				}
-				else if (phase == FileBulkOperationControllerPhases.OperationAgentRunning)
+				else if (phase == FileBulkOperationControllerPhases.Operation)
 				{
 					base.Dispatcher.Invoke(delegate
 					{
@@ -248,7 +248,7 @@ namespace Dialogs
 			if (agent != null)
 			{
 				provider = providerService.GetProvider(agent.Parameters.SourceProject, agent.Parameters.SourceServiceName);
-				if (this.controller != null && this.controller.Phase == FileBulkOperationControllerPhases.PreparationAgentRunning)
+				if (this.controller != null && this.controller.Phase == FileBulkOperationControllerPhases.Preparation)
 				{
 					targetLabel.Visibility = Visibility.Collapsed;
 				}
@@ -286,8 +286,8 @@ namespace Dialogs
 
 		private void OnAgentFileAlreadyExists(object sender, FileBulkOperationFileAlreadyExistsEventArgs e)
 		{
-			IFileSystemNode source = provider.GetNodeByID(e.Operation.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.Size | FileSystemNodeProperties.LastModified);
-			IFileSystemNode target = targetProvider.GetNodeByID(e.Operation.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.Size | FileSystemNodeProperties.LastModified);
+			IFileSystemNode source = provider.GetNodeByID(e.Operation.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.Size | FileSystemNodeProperties.LastModificationTimeUtc);
+			IFileSystemNode target = targetProvider.GetNodeByID(e.Operation.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.Size | FileSystemNodeProperties.LastModificationTimeUtc);
 			CancelAndWait();
 			base.Dispatcher.Invoke(delegate
 			{
@@ -301,7 +301,7 @@ namespace Dialogs
 			IFileSystemNode target = null;
 			if (!e.IsFatal)
 			{
-				if (e.Operation.Mode != FileOperationMode.Simple)
+				if (e.Operation.Mode != FileOperationMode.Single)
 				{
 					if (e.Operation.Operations[0].SourceLocation != null)
 					{
@@ -316,7 +316,7 @@ namespace Dialogs
 					IFileSystemProvider provider2 = providerService.GetProvider(sourceLocation2.Project, sourceLocation2.ServiceName);
 					source = provider2.GetNodeByID(e.Operation.SourceLocation.FileSystemNodeID, FileSystemNodeProperties.Path);
 				}
-				if (e.Operation.OperationType != FileOperationType.Remove && e.Operation.TargetLocation != null)
+				if (e.Operation.OperationType != FileOperationType.Delete && e.Operation.TargetLocation != null)
 				{
 					target = targetProvider.GetNodeByID(e.Operation.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Path);
 				}
@@ -373,7 +373,7 @@ namespace Dialogs
 					statusText.Text = ResourceStrings.GetString(1711085532);
 					statusText.Visibility = Visibility.Visible;
 				}
-				else if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Simple)
+				else if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Single)
 				{
 					primaryText.Visibility = Visibility.Visible;
 					sourceIcon.Width = (targetIcon.Width = (sourceIcon.Height = (targetIcon.Height = 16.0)));
@@ -406,17 +406,17 @@ namespace Dialogs
 					sourceIcon.Margin = (targetIcon.Margin = default(Thickness));
 					sourcePath.Visibility = Visibility.Collapsed;
 					string text2 = module.GetTitle(agent.Parameters.OperationType).ToLower();
-					if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Delete)
+					if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Multiple)
 					{
 						statusText.Text = string.Format(ResourceStrings.GetString(1711085562), text2);
 					}
-					else if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Pause)
+					else if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.MultipleParallel)
 					{
 						statusText.Text = string.Format(ResourceStrings.GetString(1711085458), text2);
 					}
 					statusText.Visibility = Visibility.Visible;
 				}
-				if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Simple && agent.Parameters.OperationType != FileBulkOperationType.Delete && progressChangeEventArgs.CurrentOperation.TargetLocation != null)
+				if (progressChangeEventArgs.CurrentOperation.Mode == FileOperationMode.Single && agent.Parameters.OperationType != FileBulkOperationType.Delete && progressChangeEventArgs.CurrentOperation.TargetLocation != null)
 				{
 					targetLabel.Visibility = Visibility.Visible;
 					targetPath.Visibility = Visibility.Visible;
@@ -444,7 +444,7 @@ namespace Dialogs
 			if (progressChangeEventArgs.IsTotalFilesSizeCalculated)
 			{
 				Lazy<string> operationVerb = new Lazy<string>(GetOperationVerbPastTense);
-				if (progressChangeEventArgs.CurrentOperation == null || progressChangeEventArgs.CurrentOperation.Mode != FileOperationMode.Simple || agent.Parameters.OperationType == FileBulkOperationType.Delete)
+				if (progressChangeEventArgs.CurrentOperation == null || progressChangeEventArgs.CurrentOperation.Mode != FileOperationMode.Single || agent.Parameters.OperationType == FileBulkOperationType.Delete)
 				{
 					detailsText.Text = string.Format(ResourceStrings.GetString(1711084633), progressChangeEventArgs.ProcessedFilesCount, progressChangeEventArgs.TotalFilesCount, operationVerb.Value);
 				}
@@ -594,7 +594,7 @@ namespace Dialogs
 				if (Win32Utilities.IsActive(Application.Current))
 				{
 					Window window = Window.GetWindow(this);
-					Window window2 = Win32Utilities.SortWindowsTopToBottom(Enumerable.Cast<Window>((IEnumerable)Application.Current.Windows)).Where((Window w) => w != window)
+					Window window2 = Win32Utilities.WindowsZOrder(Enumerable.Cast<Window>((IEnumerable)Application.Current.Windows)).Where((Window w) => w != window)
 						.FirstOrDefault();
 					if (window2 == null)
 					{
@@ -680,7 +680,7 @@ namespace Dialogs
 
 		private void UpdateTitle()
 		{
-			if (controller.Phase == FileBulkOperationControllerPhases.PreparationAgentRunning && agent2 != null)
+			if (controller.Phase == FileBulkOperationControllerPhases.Preparation && agent2 != null)
 			{
 				if (agent2.OperationType.HasValue)
 				{
