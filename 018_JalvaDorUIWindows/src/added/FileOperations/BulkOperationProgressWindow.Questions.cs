@@ -73,10 +73,11 @@ namespace Dialogs
             e.Resolution = model.GetResolution() == FileBulkOperationErrorResolution.None ? FileBulkOperationErrorResolution.Cancel : model.GetResolution();
         }
 
-        /// <summary>The preparation of the list failed: says why; the controller then stops and closes the window.</summary>
+        /// <summary>The preparation of the list failed: says why, over the window this one was opened over (the stopped
+        /// controller closes this one meanwhile).</summary>
         private void ApplyDiagnosticsState(FileBulkOperationPreparationStopEventArgs e)
         {
-            messageBoxService.Show(GetQuestionOwner(), e.ErrorException.Message, Title, MessageBoxUIButton.OK, MessageBoxUIImage.Error);
+            messageBoxService.Show(Owner, e.ErrorException.Message, Title, MessageBoxUIButton.OK, MessageBoxUIImage.Error);
         }
 
         /// <summary>While the list is prepared, keeps the title up to date (the builder may name its operation late).</summary>

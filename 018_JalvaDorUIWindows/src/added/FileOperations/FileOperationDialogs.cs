@@ -148,10 +148,7 @@ namespace Dialogs.FileOperations
                 var node = nodeIDs.Length == 1 ? provider.GetNodeByID(nodeIDs[0], FileSystemNodeProperties.Name) : null;
                 question = node != null ? string.Format("Delete \"{0}\"?", node.Name) : string.Format("Delete these {0} items?", nodeIDs.Length);
             }
-            var answer = Owner != null
-                ? messageBoxService.Show(Owner, question, "Delete", MessageBoxUIButton.YesNo, MessageBoxUIImage.Warning)
-                : messageBoxService.Show(question, "Delete", MessageBoxUIButton.YesNo, MessageBoxUIImage.Warning);
-            if (answer != MessageBoxUIResult.Yes)
+            if (messageBoxService.Show(Owner, question, "Delete", MessageBoxUIButton.YesNo, MessageBoxUIImage.Warning) != MessageBoxUIResult.Yes)
             {
                 parameters.CompletionDelegate?.Invoke(new DeleteCompletionArguments { IsCancelled = true });
                 return false;
