@@ -18,7 +18,7 @@ sealed class TableEntityKey : ITableEntityID
         "RowKey"
     };
 
-    System.Collections.Generic.IEnumerable<string> ITableEntityID.KeyNames => DefaultKeyNames;
+    string[] ITableEntityID.KeyNames => DefaultKeyNames;
 
     internal string GetRowKey() => m_RowKey;
 

@@ -159,6 +159,19 @@ internal static class ResourceStrings
         { 1711097714, "DisplayOverflowMessage" },
         // TableValueParser: a property type it does not know
         { 1711096250, "Unsupported property type." },
+        // SelectableGridBase (the table browser's base): parts of the data grid's template it looks for by name
+        { 1711084048, "DG_ScrollViewer" },
+        { 1711084091, "PART_ScrollContentPresenter" },
+        // EntityPropertyEditorWindow: its title ("Edit Entity", "Add Entity"), its messages and their captions
+        { 1711082347, "{0} {1}" },
+        { 1711095846, "Edit" },
+        { 1711095851, "Add" },
+        { 1711095859, "Invalid {0}" },
+        { 1711096028, "The name of a key property cannot be changed." },
+        { 1711095937, "The type of a key property cannot be changed." },
+        { 1711095986, "The value cannot be converted to the property's type." },
+        { 1711096074, "A property with this name already exists." },
+        { 1711096165, "Invalid Property" },
         // end of tables windows
     };
 

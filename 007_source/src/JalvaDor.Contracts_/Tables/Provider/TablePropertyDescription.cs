@@ -25,5 +25,10 @@ namespace JalvaDor.Contracts.Tables.Provider
         /// Gets the type.
         /// </summary>
         public TableEntityPropertyType Type { get; private set; }
+
+        /// <summary>
+        /// Gets or sets the value a new entity starts with (null: the type's default).
+        /// </summary>
+        public object Value { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace JalvaDor.Contracts.Queues.Provider
     /// <summary>A storage's queues and their messages.</summary>
     public interface IQueuesProvider
     {
+        /// <summary>The connection the provider serves (the queues window hands it on to its dialogs).</summary>
+        IProject Project { get; }
         string[] GetQueues();
         void CreateQueue(string queueName);
         void DeleteQueue(string queueName);

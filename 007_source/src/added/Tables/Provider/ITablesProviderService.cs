@@ -8,6 +8,8 @@ namespace JalvaDor.Contracts.Tables.Provider
     /// <summary>A storage's tables (namespaces) and their entities; members follow 004's AzureTablesProvider2.</summary>
     public interface ITablesProvider
     {
+        /// <summary>The connection the provider serves (the tables window hands it on to its dialogs).</summary>
+        IProject Project { get; }
         int IDKeyCount { get; }
         ITableEntity CreateNewEntity();
         string[] GetNamespaces();

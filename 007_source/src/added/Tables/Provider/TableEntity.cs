@@ -20,7 +20,7 @@ namespace JalvaDor.Contracts.Tables.Provider
 
     public interface ITableEntityID : IEquatable<ITableEntityID>, IComparable<ITableEntityID>
     {
-        IEnumerable<string> KeyNames { get; }
+        string[] KeyNames { get; }
         ITableEntityProperty GetKey(string name);
         void SetKey(string name, object value);
     }

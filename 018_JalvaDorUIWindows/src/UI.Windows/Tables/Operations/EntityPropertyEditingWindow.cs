@@ -165,7 +165,7 @@ namespace Dialogs
                     entry.Value = TableValueParser.GetDefaultValue(entry.Type);
             }
 
-            var stringComparer = GetTablesProvider().PropertyNameComparer;
+            var stringComparer = GetTablesContextInfoProvider().PropertyNameComparer;
 
             var entity = m_parameters.Entity;
             var keyNames = entity.ID.KeyNames;
@@ -232,7 +232,7 @@ namespace Dialogs
 
                 if (validationResult != null)
                 {
-                    m_messageBoxService.Show(validationResult, string.Format(ResourceStrings.GetString(1711095859), entry.Name), MessageBoxUIButton.Ok, MessageBoxUIImage.Error);
+                    m_messageBoxService.Show(validationResult, string.Format(ResourceStrings.GetString(1711095859), entry.Name), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
                     return;
                 }
 
@@ -241,7 +241,7 @@ namespace Dialogs
             // Check if any changes were made
             var changesMade = false;
             var entity = m_parameters.Entity;
-            var comparer = GetTablesProvider().PropertyNameComparer;
+            var comparer = GetTablesContextInfoProvider().PropertyNameComparer;
             //If this is Editing and the number of properties dont match, then there is a change somewhere
             if (m_parameters.EditMode)
             {
@@ -1053,7 +1053,7 @@ namespace Dialogs
                 //verify for typed values that the text can be converted
                 if (TableValueParser.IsTypedValue(editingItem.Type) && !TableValueParser.IsValidOrUntyped(editingItem.Type, textEditValue.Value.Text))
                 {
-                    m_messageBoxService.Show(ResourceStrings.GetString(1711095986), ResourceStrings.GetString(1711096165), MessageBoxUIButton.Ok, MessageBoxUIImage.Error);
+                    m_messageBoxService.Show(ResourceStrings.GetString(1711095986), ResourceStrings.GetString(1711096165), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
                     HandleError(eventArgs, textEditValue.Value);
                     return;
                 }
@@ -1065,7 +1065,7 @@ namespace Dialogs
 
                     if (validationResult != null)
                     {
-                        m_messageBoxService.Show(validationResult, ResourceStrings.GetString(1711096165), MessageBoxUIButton.Ok, MessageBoxUIImage.Error);
+                        m_messageBoxService.Show(validationResult, ResourceStrings.GetString(1711096165), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
                         HandleError(eventArgs, textEditValue.Value);
                         return;
                     }
@@ -1086,18 +1086,18 @@ namespace Dialogs
 
                 if (nameValidationResult != null)
                 {
-                    m_messageBoxService.Show(nameValidationResult, ResourceStrings.GetString(1711096165), MessageBoxUIButton.Ok, MessageBoxUIImage.Error);
+                    m_messageBoxService.Show(nameValidationResult, ResourceStrings.GetString(1711096165), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
                     HandleError(eventArgs, textEditValue.Value);
                     return;
                 }
 
-                var stringComparer = GetTablesProvider().PropertyNameComparer;
+                var stringComparer = GetTablesContextInfoProvider().PropertyNameComparer;
 
                 var checkEntry = new Lazy<EntityPropertyEditingDataModel>(() => m_columnEntries.Where(x => stringComparer.Equals(entry, x.Name)).FirstOrDefault());
 
                 if (checkEntry.Value != null && checkEntry.Value != nameItem)
                 {
-                    m_messageBoxService.Show(ResourceStrings.GetString(1711096074), ResourceStrings.GetString(1711096165), MessageBoxUIButton.Ok, MessageBoxUIImage.Error);
+                    m_messageBoxService.Show(ResourceStrings.GetString(1711096074), ResourceStrings.GetString(1711096165), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
 
                     HandleError(eventArgs, textEditValue.Value);
                     return;

@@ -12,7 +12,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using JalvaDor.Contracts.Shell;
-using JalvaDor.Contracts.Shell.ExceptionHandling;
 using JalvaDor.Contracts.Shell.KeyGesture;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Tables.ContextInfo;
