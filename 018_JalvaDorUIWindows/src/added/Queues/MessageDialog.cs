@@ -37,7 +37,7 @@ namespace Dialogs
             panel.Children.Add(contentBox);
             panel.Children.Add(new TextBlock { Text = "Time to live (seconds, empty: 7 days):" });
             panel.Children.Add(ttlBox);
-            panel.Children.Add(new TextBlock { Text = "Visible after (seconds, empty: at once):" });
+            panel.Children.Add(new TextBlock { Text = "Visible after (seconds, empty: 10):" });
             panel.Children.Add(delayBox);
             panel.Children.Add(buttons);
             Content = panel;

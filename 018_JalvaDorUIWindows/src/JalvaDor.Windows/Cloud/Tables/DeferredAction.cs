@@ -17,7 +17,9 @@ namespace JalvaDor.UI.Windows.Tables {
       /// </summary>
       /// <param name="action">The action that will be executed by this instance.</param>
       private DeferredAction( Action action ) {
-         this._Timer = new Timer( state => action() );
+         // The action runs on the thread that created it (the UI thread of the view that filters).
+         SynchronizationContext context = SynchronizationContext.Current;
+         this._Timer = new Timer( state => { if ( context == null ) action(); else context.Post( _ => action(), null ); } );
       }
 
       /// <summary>

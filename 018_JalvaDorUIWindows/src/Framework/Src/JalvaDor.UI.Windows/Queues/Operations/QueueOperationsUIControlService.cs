@@ -26,7 +26,7 @@ namespace App.Shell
             var createQueue = new CreateQueueDialog();
             this.ComponentCompositionService.SatisfyImportsOnce(createQueue);
 
-            createQueue.Parameters = parameters;
+            createQueue.SetParameters(parameters);
             this.ShellService.ShowModalDialog(new ShowDialogParameters { Dialog = createQueue });
         }
 

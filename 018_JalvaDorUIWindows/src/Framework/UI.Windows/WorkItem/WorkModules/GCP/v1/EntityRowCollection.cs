@@ -60,7 +60,7 @@ internal sealed class EntityRowCollection : ObservableCollection<EntityRow>
         {
             ID = entity.ID,
             TimestampUtc = entity.Timestamp,
-            DisplayOverflowMessage = (entity.Flags & TableEntityFlags.HasMorePropertyValues) != TableEntityFlags.None
+            DisplayOverflowMessage = (entity.Flags & TableEntityFlags.Warning) != TableEntityFlags.None
         };
 
         Items.Add(item);
