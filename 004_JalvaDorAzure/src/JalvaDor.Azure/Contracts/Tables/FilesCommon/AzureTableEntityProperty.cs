@@ -36,7 +36,7 @@ internal sealed class TableEntityProperty : ITableEntityProperty
                 SetValue(property.Value.BooleanValue);
                 break;
             case EdmType.DateTime:
-                SetType(TableEntityPropertyType.DateTimeOffset);
+                SetType(TableEntityPropertyType.DateTime);
                 SetValue(property.Value.DateTimeOffsetValue);
                 break;
             case EdmType.Double:
