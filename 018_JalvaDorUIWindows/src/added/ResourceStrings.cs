@@ -172,6 +172,9 @@ internal static class ResourceStrings
         { 1711095986, "The value cannot be converted to the property's type." },
         { 1711096074, "A property with this name already exists." },
         { 1711096165, "Invalid Property" },
+        // TimestampPropertyCache: its argument's name and the property it answers (the Properties window's "Timestamp")
+        { 1711096247, "parameter" },
+        { 1711097408, "Timestamp" },
         // end of tables windows
     };
 

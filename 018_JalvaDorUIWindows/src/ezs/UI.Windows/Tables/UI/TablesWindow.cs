@@ -2,7 +2,8 @@
 // (TablesUIServiceProvider, 004's AzureStorageCloudProvider) and the parts it joins, in its plainest working form.
 // The list of the storage's tables is the first commit's TableBrowserView; opening a table shows its entities
 // (EntityRowCollection, queried with the filter box) in a grid. Tables are created through the
-// ITableOperationsUIControlService's NamespaceDialog, entities added and edited through its EntityPropertyEditorWindow.
+// ITableOperationsUIControlService's NamespaceDialog, entities added and edited through its EntityPropertyEditorWindow;
+// the selected entities are shown in the Properties window (ITablePropertiesService) from the rows (TablePropertyCache).
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel.Composition;
@@ -17,6 +18,7 @@ using JalvaDor.Contracts.Tables.ContextInfo;
 using JalvaDor.Contracts.Tables.Provider;
 using JalvaDor.Contracts.Tables.UI;
 using JalvaDor.Contracts.Tables.UI.Operations;
+using JalvaDor.Contracts.Tables.UI.Properties;
 using JalvaDor.Windows.Contracts.UI.MessageBox;
 using EntityGrid = JalvaDor.UI.Windows.Presentation.Controls.DataGrid;
 
@@ -35,6 +37,9 @@ namespace Dialogs
 
         [Import]
         private IMessageBoxService messageBoxService = null;
+
+        [Import]
+        private ITablePropertiesService tablePropertiesService = null;
 
         private readonly TablesTermConverter termConverter = new TablesTermConverter();
         private readonly EntityRowCollection rows = new EntityRowCollection();
@@ -63,7 +68,7 @@ namespace Dialogs
 
             entityGrid.ItemsSource = rows;
             entityGrid.MouseDoubleClick += (sender, e) => EditEntity();
-            entityGrid.SelectionChanged += (sender, e) => UpdateButtons();
+            entityGrid.SelectionChanged += OnEntitySelectionChanged;
             rows.ColumnCollection.CollectionChanged += OnColumnsChanged;
             DockPanel.SetDock(overflowText, Dock.Bottom);
             entitiesPanel.Children.Add(overflowText);
@@ -174,6 +179,21 @@ namespace Dialogs
             refreshButton.IsEnabled = createButton.IsEnabled = addEntityButton.IsEnabled = loaded;
             editEntityButton.IsEnabled = loaded && entityGrid.SelectedItems.Count == 1;
             deleteButton.IsEnabled = loaded && (Mode == TablesUIMode.Entities ? entityGrid.SelectedItems.Count > 0 : true);
+        }
+
+        private void OnEntitySelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            UpdateButtons();
+
+            var ids = entityGrid.SelectedItems.Cast<EntityRow>().Select(row => row.ID).ToArray();
+            if (ids.Length == 0 || tablesProvider == null)
+            {
+                return;
+            }
+
+            var cache = new TablePropertyCache(rows.ToArray());
+            cache.SetPropertyNames(new[] { ResourceStrings.GetString(1711097408) });
+            tablePropertiesService.EditProperties(Project, ids, cache);
         }
 
         private void OnFilterKeyDown(object sender, KeyEventArgs e)

@@ -1,0 +1,19 @@
+// Missing from the first commit: the selectors TablePropertyCache (0dfp_fp.cs) builds its per-entity caches with:
+// one TimestampPropertyCache per row, keyed by the row's entity ID.
+using JalvaDor.Contracts.Tables.Provider;
+
+internal sealed partial class TablePropertyCache
+{
+    private sealed partial class SelectorHolder
+    {
+        public TimestampPropertyCache CreateCache(EntityRow row)
+        {
+            return new TimestampPropertyCache(row);
+        }
+
+        public ITableEntityID GetKey(TimestampPropertyCache cache)
+        {
+            return cache.GetSource().ID;
+        }
+    }
+}
