@@ -184,9 +184,14 @@ namespace Dialogs
         private void OnEntitySelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             UpdateButtons();
+            UpdatePropertiesEditor();
+        }
 
+        /// <summary>Shows the selected entities in the Properties window (when the window is activated, or its selection changes).</summary>
+        public void UpdatePropertiesEditor()
+        {
             var ids = entityGrid.SelectedItems.Cast<EntityRow>().Select(row => row.ID).ToArray();
-            if (ids.Length == 0 || tablesProvider == null)
+            if (Mode != TablesUIMode.Entities || ids.Length == 0 || tablesProvider == null)
             {
                 return;
             }
