@@ -46,6 +46,27 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
             }
         }
 
+        private int selectedItemsUpdateCount;
+
+        /// <summary>Whether a batch change of the selected items is under way.</summary>
+        public bool IsUpdatingSelectedItems
+        {
+            get { return selectedItemsUpdateCount > 0; }
+        }
+
+        /// <summary>Starts a batch change of the selected items.</summary>
+        public void BeginUpdateSelectedItems()
+        {
+            selectedItemsUpdateCount++;
+        }
+
+        /// <summary>Ends a batch change of the selected items.</summary>
+        public void EndUpdateSelectedItems()
+        {
+            if (selectedItemsUpdateCount > 0)
+                selectedItemsUpdateCount--;
+        }
+
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new SelectionAwareListViewItem();

@@ -12,7 +12,8 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
 		/// <summary>
 		/// Shows a pop up control listing all the visited past (and their Breadcrumbs) and allows navigation between them.
 		/// </summary>
-		RecentPathsPopup
+		RecentPathsPopup,
+		Inactive
 	}
 
 	/// <summary>

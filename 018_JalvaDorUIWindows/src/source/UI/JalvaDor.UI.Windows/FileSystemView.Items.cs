@@ -112,7 +112,7 @@ namespace Dialogs
 
                 dataProvider = value;
                 if (fileList != null)
-                    fileList.SetDataProvider(value);
+                    fileList.SetUIDataProvider(value);
 
                 UpdateCurrentLocationVisibility();
             }
@@ -140,7 +140,7 @@ namespace Dialogs
                 {
                     ID = parentID,
                     Name = ResourceStrings.GetString(1711088533),
-                    NodeType = FileSystemNodeType.Folder,
+                    NodeType = FileSystemNodeType.Container,
                     FileTypeSmallImage = imageSourceFactory.GetImageSource(Icons.GetParentFolderImage())
                 };
                 nodes.Add(anchorNode);
@@ -154,7 +154,7 @@ namespace Dialogs
             if ((kind & ChangeKind.ForListingPurposes) == ChangeKind.ForListingPurposes)
                 properties |= FileSystemNodeProperties.Name | FileSystemNodeProperties.Path;
             if ((kind & ChangeKind.ForDetailsPurpose) == ChangeKind.ForDetailsPurpose)
-                properties |= FileSystemNodeProperties.NodeType | FileSystemNodeProperties.LastModificationTimeUtc | FileSystemNodeProperties.Size;
+                properties |= FileSystemNodeProperties.Type | FileSystemNodeProperties.LastModificationTimeUtc | FileSystemNodeProperties.Size;
             if ((kind & ChangeKind.ForFileTypeImages) == ChangeKind.ForFileTypeImages)
                 properties |= GetNodeProperties(true, viewMode);
 
@@ -205,13 +205,13 @@ namespace Dialogs
 
                 if (provider == null) 
                 {
-                    var retrievalMode = FileSystemChildNodeRetrievalMode.AllChildNodes;
+                    var retrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly;
                     var searchFilter = GetSearchFilter();
 
                     if (searchFilter != null) 
                     {
                         properties |= FileSystemNodeProperties.Annotations;
-                        retrievalMode = FileSystemChildNodeRetrievalMode.ChildNodesWithNameMatchingKeywords;
+                        retrievalMode = FileSystemChildNodeRetrievalMode.FlatListing;
                     }
 
                     var childNodes = FileSystemProvider.GetChildNodes(
@@ -336,7 +336,7 @@ namespace Dialogs
 
             if (ShouldShowCurrentLocation()) 
             {
-                Breadcrumbs.Path = FileSystemProvider.GetNodeByID(currentPath, FileSystemNodeProperties.Annotations).Path;
+                Breadcrumbs.Path = FileSystemProvider.GetNodeByID(currentPath, FileSystemNodeProperties.Path).Path;
             }
 
             searchPanel.Visibility = Visibility.Collapsed;
@@ -365,7 +365,7 @@ namespace Dialogs
             UpdateEmptyFolderHint();
             QueueNodeImageLoad(null);
 
-            viewNotifier.RaiseIdle();
+            notifier.RaiseIdle();
         }
 
         private ClipboardItemList CreateFilteredView(ObservableCollection<IFileSystemNode> nodes)
@@ -400,7 +400,7 @@ namespace Dialogs
             if (!CanCreateDirectory || !activeProvider.CompareNodesByID(CurrentLocationID, activeProvider.RootNodeID))
                 return;
 
-            var containerTerm = contextInfoProvider.GetChildContainerTerm(CurrentLocationID, TermCompositionFlags.IncludePreposition);
+            var containerTerm = contextInfoProvider.GetChildContainerTerm(CurrentLocationID, TermCompositionFlags.None);
             locationLabel.Text = String.Format(ResourceStrings.GetString(1711087638), containerTerm.ToLower());
 
             var plainContainerTerm = contextInfoProvider.GetChildContainerTerm(CurrentLocationID, TermCompositionFlags.None);
@@ -504,13 +504,13 @@ namespace Dialogs
                 return false;
 
             var keys = new HashSet<string>(from itemID in nodeIDs
-                        select FileSystemProvider.GetNodeIDComparisonKey(itemID, IDComparisonType.CaseInsensitive),
+                        select FileSystemProvider.GetNodeIDComparisonKey(itemID, IDComparisonType.Normalized),
                     StringComparer.Ordinal);
 
             var selected = false;
             foreach (var node in GetFileList().GetItemsControl().Items.Cast<IFileSystemNode>()) 
             {
-                var key = FileSystemProvider.GetNodeIDComparisonKey(node.ID, IDComparisonType.TypeSpecific);
+                var key = FileSystemProvider.GetNodeIDComparisonKey(node.ID, IDComparisonType.Normalized);
                 if (keys.Contains(key)) 
                 {
                     GetFileList().GetSelectedItems().Add(node);
@@ -527,7 +527,7 @@ namespace Dialogs
             if (node == null)
                 return;
 
-            if ((FileSystemProvider.GetNodeByID(node.ID, FileSystemNodeProperties.NodeType).NodeType &
+            if ((FileSystemProvider.GetNodeByID(node.ID, FileSystemNodeProperties.Type).NodeType &
                         FileSystemNodeType.File) == 0) 
             {
                 CurrentLocationID = node.ID;
@@ -685,8 +685,8 @@ namespace Dialogs
                 copyCommand.IsEnabled = CanPasteFromClipboard;
                 deleteCommand.IsEnabled = CanRenameSelectedItem;
                 renameCommand.IsEnabled = CanDeleteSelectedItems;
-                createDirectoryCommand.IsVisible = createDirectoryCommand.IsEnabled = CanCreateDirectory;
-                createDirectoryCommand.Text = String.Format(ResourceStrings.GetString(1711087811),
+                openItemCommand.IsVisible = openItemCommand.IsEnabled = CanCreateDirectory;
+                openItemCommand.Text = String.Format(ResourceStrings.GetString(1711087811),
                     contextInfoProvider.GetChildContainerTerm(CurrentLocationID, TermCompositionFlags.None));
 
                 cutCommand.IsEnabled = CanOpenSelection();
@@ -755,7 +755,7 @@ namespace Dialogs
                 UIElement uIElement;
                 PlacementMode placementMode;
 
-                GetFileList().GetContextMenuPlacement(out uIElement, out placementMode);
+                GetFileList().GetItemPlacementTarget(out uIElement, out placementMode);
 
                 if (uIElement != null) 
                 {

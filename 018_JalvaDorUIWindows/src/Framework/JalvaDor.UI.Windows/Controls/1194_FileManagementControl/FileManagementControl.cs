@@ -223,7 +223,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void LoadSettings()
     {
-        FileSystemViewMode viewMode = FileSystemViewMode.List;
+        FileSystemViewMode viewMode = FileSystemViewMode.Details;
         string str1;
         if ((str1 = this.ReadSetting(ResourceStrings.GetString(1711085902))) == null)
         {
@@ -235,7 +235,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         if (str1 != null && Enum.TryParse<FileSystemViewMode>(str1, out parsedViewMode))
             viewMode = parsedViewMode;
         this.SetViewMode(viewMode);
-        FileManagementUIMode fileManagementUiMode = FileManagementUIMode.File;
+        FileManagementUIMode fileManagementUiMode = FileManagementUIMode.SinglePanel;
         string str2;
         if ((str2 = this.ReadSetting(ResourceStrings.GetString(1711085950))) == null)
         {
@@ -374,7 +374,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         this.deleteButton.IsEnabled = state1.CanDeleteSelectedItems;
         this.renameButton.IsEnabled = state1.CanRenameSelectedItem;
         this.createFolderButton.IsEnabled = state1.CanCreateDirectory;
-        if (this.Mode == FileManagementUIMode.Commander)
+        if (this.Mode == FileManagementUIMode.TwoPanel)
         {
             this.copyButton.Visibility = Visibility.Visible;
             this.moveButton.Visibility = Visibility.Visible;
@@ -528,7 +528,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void Download()
     {
-        if (this.Mode == FileManagementUIMode.Commander)
+        if (this.Mode == FileManagementUIMode.TwoPanel)
             return;
         this.SelectedPanel.FileSystemUI.ShowDownloadUIForSelectedItems();
     }
@@ -537,7 +537,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void UploadFile()
     {
-        if (this.Mode == FileManagementUIMode.Commander || !this.uploadFileButton.IsEnabled)
+        if (this.Mode == FileManagementUIMode.TwoPanel || !this.uploadFileButton.IsEnabled)
             return;
         this.SelectedPanel.FileSystemUI.ShowUploadFileUI();
     }
@@ -546,7 +546,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void UploadFolder()
     {
-        if (this.Mode == FileManagementUIMode.Commander || !this.uploadFolderButton.IsEnabled)
+        if (this.Mode == FileManagementUIMode.TwoPanel || !this.uploadFolderButton.IsEnabled)
             return;
         this.SelectedPanel.FileSystemUI.ShowUploadFolderUI();
     }
@@ -587,7 +587,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void CopyOrMove(UniformBulkOperationType operationType, bool duplicate)
     {
-        if (!duplicate && this.Mode == FileManagementUIMode.File || this.SelectedPanel == null || operationType == UniformBulkOperationType.Copy && !this.copyButton.IsEnabled || operationType == UniformBulkOperationType.Move && !this.moveButton.IsEnabled)
+        if (!duplicate && this.Mode == FileManagementUIMode.SinglePanel || this.SelectedPanel == null || operationType == UniformBulkOperationType.Copy && !this.copyButton.IsEnabled || operationType == UniformBulkOperationType.Move && !this.moveButton.IsEnabled)
             return;
         IFileSystemUI fileSystemUi1;
         IFileSystemUI fileSystemUi2;
@@ -619,7 +619,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         if (duplicate)
         {
             string currentNodeId = fileSystemUi1.CurrentNodeID;
-            if (!fileSystemUi1.FileSystemProvider.ContainsNodeID((IEnumerable<string>) selectedNodeIds, currentNodeId, IDComparisonType.Relative))
+            if (!fileSystemUi1.FileSystemProvider.ContainsNodeID((IEnumerable<string>) selectedNodeIds, currentNodeId, IDComparisonType.Normalized))
                 return;
             string duplicatedNodeId = FileManagementControl.FindDuplicateNodeID(fileSystemUi1.FileSystemProvider, object.ReferenceEquals((object) this.SelectedPanel, (object) this.leftPanel) ? this.leftContextInfoProvider : this.rightContextInfoProvider, fileSystemUi1.NodeIDs, currentNodeId, 100U);
             if (string.IsNullOrEmpty(duplicatedNodeId))
@@ -639,12 +639,12 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         if (!window.ShowDialog().Value)
             return;
         Guid id = ((ISolutionItem) bulkCopyOrMoveParameters.TargetProject).ID;
-        bool flag1 = id.Equals(((ISolutionItem) fileSystemUi2.FileSystemProvider.Project).ID) && FileSystemProviderExtensions.CompareNodesByID(fileSystemUi2.FileSystemProvider, bulkCopyOrMoveParameters.TargetBaseContainerNodeID, fileSystemUi2.CurrentLocationID, IDComparisonType.Absolute);
+        bool flag1 = id.Equals(((ISolutionItem) fileSystemUi2.FileSystemProvider.Project).ID) && FileSystemProviderExtensions.CompareNodesByID(fileSystemUi2.FileSystemProvider, bulkCopyOrMoveParameters.TargetBaseContainerNodeID, fileSystemUi2.CurrentLocationID, IDComparisonType.Normalized);
         bool flag2;
         if (!flag1)
         {
             id = ((ISolutionItem) bulkCopyOrMoveParameters.TargetProject).ID;
-            flag2 = id.Equals(((ISolutionItem) fileSystemUi1.FileSystemProvider.Project).ID) && FileSystemProviderExtensions.CompareNodesByID(fileSystemUi1.FileSystemProvider, bulkCopyOrMoveParameters.TargetBaseContainerNodeID, fileSystemUi1.CurrentLocationID, IDComparisonType.Absolute);
+            flag2 = id.Equals(((ISolutionItem) fileSystemUi1.FileSystemProvider.Project).ID) && FileSystemProviderExtensions.CompareNodesByID(fileSystemUi1.FileSystemProvider, bulkCopyOrMoveParameters.TargetBaseContainerNodeID, fileSystemUi1.CurrentLocationID, IDComparisonType.Normalized);
         }
         else
             flag2 = false;
@@ -696,7 +696,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
                 string duplicatedNodeId = contextInfoProvider.GetDuplicatedNodeID(nodeID, index);
                 if (string.IsNullOrEmpty(duplicatedNodeId))
                     break;
-                if (!provider.ContainsNodeID((IEnumerable<string>) nodeIDs, duplicatedNodeId, IDComparisonType.Relative))
+                if (!provider.ContainsNodeID((IEnumerable<string>) nodeIDs, duplicatedNodeId, IDComparisonType.Normalized))
                 {
                     str = duplicatedNodeId;
                     break;
@@ -722,7 +722,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         switch (e.Key)
         {
             case Key.Tab:
-                if (this.Mode == FileManagementUIMode.Commander && (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.None || System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Shift) && this.focusManager.Value.ShouldProcessKeyboardNavigation((DependencyObject) this, e.Key))
+                if (this.Mode == FileManagementUIMode.TwoPanel && (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.None || System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Shift) && this.focusManager.Value.ShouldProcessKeyboardNavigation((DependencyObject) this, e.Key))
                 {
                     IFileManagementPanelUI selectedPanel = this.SelectedPanel;
                     if (selectedPanel == null || object.ReferenceEquals((object) selectedPanel, (object) this.rightPanel))
@@ -735,7 +735,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
             case Key.F5:
                 if (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.None)
                 {
-                    if (this.Mode == FileManagementUIMode.Commander)
+                    if (this.Mode == FileManagementUIMode.TwoPanel)
                     {
                         this.CopyOrMove(UniformBulkOperationType.Copy, false);
                         e.Handled = true;
@@ -812,8 +812,8 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
     private void SetViewMode(FileSystemViewMode value)
     {
         this.viewMode = value;
-        Bitmap imageArray;
-        if (this.viewMode == FileSystemViewMode.Icon)
+        object imageArray;
+        if (this.viewMode == FileSystemViewMode.Thumbnails)
         {
             imageArray = Icons.IconViewMode();
             this.viewModeButton.ToolTip = (object) ResourceStrings.GetString(1711087111);
@@ -840,7 +840,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         set
         {
             this.mode = value;
-            if (this.mode == FileManagementUIMode.File)
+            if (this.mode == FileManagementUIMode.SinglePanel)
             {
                 this.rightPanelBorder.Visibility = Visibility.Collapsed;
                 this.panelSplitter.Visibility = Visibility.Collapsed;
@@ -911,7 +911,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void ScheduleColumnWidthUpdate()
     {
-        if (this.mode == FileManagementUIMode.File)
+        if (this.mode == FileManagementUIMode.SinglePanel)
         {
             this.isWidthUpdatePending = false;
         }
@@ -926,7 +926,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void OnLeftBorderSizeChanged(object sender, SizeChangedEventArgs e)
     {
-        if (this.mode == FileManagementUIMode.File)
+        if (this.mode == FileManagementUIMode.SinglePanel)
             return;
         string s = ResourceStrings.GetString(1711082396);
         if (!this.leftColumn.Width.IsStar || this.leftColumn.Width.Value != 1.0)
@@ -939,10 +939,10 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void ToggleViewMode()
     {
-        if (this.viewMode == FileSystemViewMode.List)
-            this.SetViewMode(FileSystemViewMode.Icon);
+        if (this.viewMode == FileSystemViewMode.Details)
+            this.SetViewMode(FileSystemViewMode.Thumbnails);
         else
-            this.SetViewMode(FileSystemViewMode.List);
+            this.SetViewMode(FileSystemViewMode.Details);
         this.settingsService.SetValue(ResourceStrings.GetString(1711085919), this.viewMode.ToString());
     }
 
@@ -954,10 +954,10 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void ToggleMode()
     {
-        if (this.mode == FileManagementUIMode.File)
-            this.Mode = FileManagementUIMode.Commander;
+        if (this.mode == FileManagementUIMode.SinglePanel)
+            this.Mode = FileManagementUIMode.TwoPanel;
         else
-            this.Mode = FileManagementUIMode.File;
+            this.Mode = FileManagementUIMode.SinglePanel;
         this.settingsService.SetValue(ResourceStrings.GetString(1711085835), this.mode.ToString());
         this.UpdateLeftColumnMaxWidth();
     }
@@ -1022,7 +1022,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void ApplyLeftWidthPercent(double percent)
     {
-        if (this.mode != FileManagementUIMode.Commander)
+        if (this.mode != FileManagementUIMode.TwoPanel)
             return;
         double leftWidth = (this.rootGrid.ActualWidth - this.splitterColumn.ActualWidth) * percent / 100.0;
         this.leftColumn.Width = new GridLength(leftWidth, GridUnitType.Star);
@@ -1031,7 +1031,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
 
     private void UpdateLeftColumnMaxWidth()
     {
-        if (this.mode == FileManagementUIMode.Commander)
+        if (this.mode == FileManagementUIMode.TwoPanel)
         {
             double num = this.rootGrid.ActualWidth - 150.0;
             if (num >= 150.0)

@@ -287,7 +287,7 @@ namespace Dialogs
             if (args.Project != dragAndDropFS.Project)
                 return false;
 
-            var droppedNode = dragAndDropFS.GetNodeByID(args.FileNodeID, FileSystemNodeProperties.AllStatic);
+            var droppedNode = dragAndDropFS.GetNodeByID(args.FileNodeID, FileSystemNodeProperties.Default);
 
             if (droppedNode.Path.StartsWith(GetTemporaryDirectory()))
                 return false;
@@ -520,13 +520,13 @@ namespace Dialogs
 
             if (theMostSpecificTargetNode != null)
             {
-                IFileSystemNode actualTargetNode = FileSystemProvider.GetNodeByID(theMostSpecificTargetNode.ID, FileSystemNodeProperties.HierarchyInfo);
+                IFileSystemNode actualTargetNode = FileSystemProvider.GetNodeByID(theMostSpecificTargetNode.ID, FileSystemNodeProperties.Type);
 
-                if (actualTargetNode != null && actualTargetNode.NodeType != FileSystemNodeType.Leaf)
+                if (actualTargetNode != null && actualTargetNode.NodeType != FileSystemNodeType.File)
                 {
                     if (!dragAndDropData.GetId().Equals(FileSystemProvider.Project.ID) ||
                         dragAndDropData.GetFiles()?.Length == 0 ||
-                        !FileSystemProvider.ContainsNodeID(dragAndDropData.GetFiles(), theMostSpecificTargetNode.ID, IDComparisonType.IgnoreGroups))
+                        !FileSystemProvider.ContainsNodeID(dragAndDropData.GetFiles(), theMostSpecificTargetNode.ID, IDComparisonType.Normalized))
                     {
                         targetNode = theMostSpecificTargetNode;
                     }
@@ -569,18 +569,18 @@ namespace Dialogs
             if (paths != null && paths.Length == 0)
                 return false;
 
-            if (allowedTypesInTargetContainer == (FileSystemNodeType.Leaf | FileSystemNodeType.Container))
+            if (allowedTypesInTargetContainer == (FileSystemNodeType.File | FileSystemNodeType.Container))
             {
                 return false;
             }
 
             FileSystemNodeType pathType;
             var sourceProject = workspaceManagement.Value.Solution.TryGetItem(projectId) as IProject;
-            var sourceFileSystemProvider = fileSystemProviderService.GetProvider(sourceProject, serviceName);
+            var sourceFileSystemProvider = providerService.GetProvider(sourceProject, serviceName);
 
             foreach (string path in paths)
             {
-                pathType = sourceFileSystemProvider.GetNodeByID(path, FileSystemNodeProperties.HierarchyInfo).NodeType;
+                pathType = sourceFileSystemProvider.GetNodeByID(path, FileSystemNodeProperties.Type).NodeType;
 
                 if ((allowedTypesInTargetContainer & pathType) != pathType)
                 {
@@ -602,7 +602,7 @@ namespace Dialogs
                 var projectedTargetNode = GetProjectedTargetNode();
                 string effectiveTargetNodeID;
 
-                if (projectedTargetNode != null && FileSystemProvider.GetNodeByID(projectedTargetNode.ID, FileSystemNodeProperties.HierarchyInfo).NodeType == FileSystemNodeType.Container)
+                if (projectedTargetNode != null && FileSystemProvider.GetNodeByID(projectedTargetNode.ID, FileSystemNodeProperties.Type).NodeType == FileSystemNodeType.Container)
                     effectiveTargetNodeID = projectedTargetNode.ID;
                 else
                     effectiveTargetNodeID = CurrentLocationID;
@@ -663,7 +663,7 @@ namespace Dialogs
 
                     foreach (FileSystemNode sourceItem in clipboardItems)
                     {
-                        if (FileSystemProvider.ContainsNodeID(data.GetFiles(), sourceItem.ID, IDComparisonType.IgnoreGroups))
+                        if (FileSystemProvider.ContainsNodeID(data.GetFiles(), sourceItem.ID, IDComparisonType.Normalized))
                         {
                             sourceItem.IsCut = highlight = true;
                         }
@@ -780,7 +780,7 @@ namespace Dialogs
             state.SourceProject = workspaceManagement.Value.Solution.TryGetItem(data.GetId()) as IProject;
 
             var sourceProject = state.SourceProject;
-            var sourceFileSystemProvider = fileSystemProviderService.GetProvider(sourceProject, data.GetText());
+            var sourceFileSystemProvider = providerService.GetProvider(sourceProject, data.GetText());
             string baseContainerNodeID;
 
             if (data.GetFiles() != null)
@@ -788,7 +788,7 @@ namespace Dialogs
             else
                 baseContainerNodeID = data.GetDataObject().GetDirectoryName();
 
-            if (bulkOperationType == UniformBulkOperationType.Move && sourceFileSystemProvider.CompareNodesByID(baseContainerNodeID, targetNodeId, IDComparisonType.IgnoreGroups))
+            if (bulkOperationType == UniformBulkOperationType.Move && sourceFileSystemProvider.CompareNodesByID(baseContainerNodeID, targetNodeId, IDComparisonType.Normalized))
             {
                 data.Dispose();
 

@@ -4,17 +4,11 @@ namespace Dialogs
     using JalvaDor.Contracts.Files.FileSystem.Provider;
     using JalvaDor.Contracts.Files.FileSystem.UI;
     using JalvaDor.Contracts.Files.FileSystem.UI.Support;
-    using JalvaDor.Contracts.Properties;
     using JalvaDor.Contracts.Shell.Clipboard;
-    using JalvaDor.Contracts.Shell.UI;
     using JalvaDor.Framework;
     using JalvaDor.UI.Windows.Presentation;
     using JalvaDor.UI.Windows.Presentation.Controls;
-    using JalvaDor.UI.Windows.Utilities.Extensions;
-    using JalvaDor.UI.Windows.Utilities.FileSystem;
     using JalvaDor.UI.Windows.Utilities.Input;
-    using JalvaDor.UI.Windows.Utilities.Mouse;
-    using JalvaDor.UI.Windows.Utilities.Theme;
     using JalvaDor.Windows.Contracts.UI.Files;
     using JalvaDor.Windows.Contracts.UI.Input;
     using Gapotchenko.FX;
@@ -299,7 +293,7 @@ namespace Dialogs
                     {
                         if (this.focusedNodeId != null)
                         {
-                            if (FileSystemProvider.CompareNodesByID(this.focusedNodeId, this.anchorNode.ID, IDComparisonType.Strict))
+                            if (FileSystemProvider.CompareNodesByID(this.focusedNodeId, this.anchorNode.ID, IDComparisonType.Normalized))
                             {
                                 if (!newList.Reset())
                                     doFocus = true;
@@ -330,7 +324,7 @@ namespace Dialogs
             {
                 isDisabled = false;
             }
-            this.idleMonitor.RaiseIdle();
+            this.notifier.RaiseIdle();
         }
 
         bool IsSelectionStale(object item)
@@ -349,9 +343,9 @@ namespace Dialogs
             IFileListView info = null;
 
             if (viewMode == FileSystemViewMode.Details)
-                info = new FileListControl();
-            else
                 info = new DetailsView();
+            else
+                info = new FileListControl();
 
             return info;
         }
@@ -381,7 +375,7 @@ namespace Dialogs
             {
                 if (currentLocationPath != null)
                     nodeID = this.FileSystemProvider.GetNodeIDFromPath(currentLocationPath,
-                                                                       FileSystemNodeType.Directory);
+                                                                       FileSystemNodeType.Container);
                 this.CurrentLocationID = nodeID ?? this.DefaultLocationID;
             }
             catch
@@ -432,7 +426,7 @@ namespace Dialogs
         void EnsureSortCriteria(ref ColumnSelection sortCriteria)
         {
             if (sortCriteria == null)
-                sortCriteria = this.defaultWorkQueue;
+                sortCriteria = FileSystemView.defaultWorkQueue;
         }
 
         void ApplySort()
@@ -480,7 +474,7 @@ namespace Dialogs
 
             if (FileSystemProvider.CompareNodesByID(this.pendingLocation,
                                                     locationID,
-                                                    IDComparisonType.Strict))
+                                                    IDComparisonType.Normalized))
             {
                 if (TrySetSearchFilter(pathToGo))
                     this.RefreshItems();
@@ -516,7 +510,7 @@ namespace Dialogs
                                                  NewLocationID = this.pendingLocation
                                              };
             this.currentLocationChangedHandler?.Invoke(this, changedArgs);
-            this.idleMonitor.RaiseIdle();
+            this.notifier.RaiseIdle();
         }
 
         public event EventHandler<FileSystemUICurrentLocationChangedEventArgs> CurrentLocationChanged
@@ -556,12 +550,12 @@ namespace Dialogs
                 if (this.pendingSelection == null)
                 {
                     if (this.fileList == null)
-                        this.pendingSelection = Empty<string>.Array;
+                        this.pendingSelection = JalvaDor.Framework.Empty<string>.Array;
                     else
                         this.pendingSelection = this.fileList
                                        .GetSelectedItems()
                                        .OfType<IFileSystemNode>()
-                                       .Where(i => i.IsSelected)
+                                       .Where(i => i != this.anchorNode)
                                        .Select(i => i.ID)
                                        .ToArray();
                 }
@@ -580,7 +574,7 @@ namespace Dialogs
                                           .Items
                                           .OfType<IFileSystemNode>()
 #pragma warning disable S3828 // "Contains" should be used instead of "Any"
-                                          .Where(i => this.pendingSelection.Any(id => FileSystemProvider.CompareNodesByID(id, i.ID, IDComparisonType.Strict)))
+                                          .Where(i => this.pendingSelection.Any(id => FileSystemProvider.CompareNodesByID(id, i.ID, IDComparisonType.Normalized)))
 #pragma warning restore S3828 // "Contains" should be used instead of "Any"
                                           .ToArray();
 
@@ -603,12 +597,12 @@ namespace Dialogs
                 if (this.selectedNodes == null)
                 {
                     if (this.fileList == null)
-                        this.selectedNodes = Empty<IFileSystemNode>.Array;
+                        this.selectedNodes = JalvaDor.Framework.Empty<IFileSystemNode>.Array;
                     else
                         this.selectedNodes = this.fileList
                                        .GetSelectedItems()
                                        .OfType<IFileSystemNode>()
-                                       .Where(i => i.IsSelected)
+                                       .Where(i => i != this.anchorNode)
                                        .ToArray();
                 }
 
@@ -629,7 +623,7 @@ namespace Dialogs
                                        .GetListBox()
                                        .Items
                                        .OfType<IFileSystemNode>()
-                                       .Where(i => !i.IsDimmed)
+                                       .Where(i => i != this.anchorNode)
                                        .Select(i => i.ID)
                                        .ToArray();
                 }
@@ -729,7 +723,7 @@ namespace Dialogs
         {
             if (this.GetSearchFilter() != null && 
                 !this.isLayoutPending &&
-                this.breadcrumbStyle != BreadcrumbsPathControlType.Linear)
+                this.breadcrumbStyle != BreadcrumbsPathControlType.Header)
             {
                 this.Breadcrumbs.Header = this.imageSourceFactory.GetImageSource(Icons.GetSearchIcon());
                 return;
@@ -946,8 +940,8 @@ namespace Dialogs
             if (this.focusedNodeId != null)
             {
                 var nodes = this.GetFileList().GetListBox().Items.OfType<IFileSystemNode>();
-                var focusedKey = this.FileSystemProvider.GetNodeIDComparisonKey(this.focusedNodeId, IDComparisonType.Fuzzy);
-                var node = nodes.FirstOrDefault(i => this.FileSystemProvider.CompareNodeIDComparisonKeys(focusedKey, this.FileSystemProvider.GetNodeIDComparisonKey(i.ID, IDComparisonType.Fuzzy)));
+                var focusedKey = this.FileSystemProvider.GetNodeIDComparisonKey(this.focusedNodeId, IDComparisonType.Normalized);
+                var node = nodes.FirstOrDefault(i => this.FileSystemProvider.CompareNodeIDComparisonKeys(focusedKey, this.FileSystemProvider.GetNodeIDComparisonKey(i.ID, IDComparisonType.Normalized)));
                 if (node != null)
                     index = this.GetFileList().GetListBox().Items.IndexOf(node);
             }
@@ -976,8 +970,8 @@ namespace Dialogs
 
             if (this.focusedNodeId != null)
             {
-                var focusedKey = this.FileSystemProvider.GetNodeIDComparisonKey(this.focusedNodeId, IDComparisonType.Strict);
-                isFocusedNodeListed = this.GetFileList().GetSelectedItems().OfType<IFileSystemNode>().Any(i => this.FileSystemProvider.CompareNodeIDComparisonKeys(focusedKey, this.FileSystemProvider.GetNodeIDComparisonKey(i.ID, IDComparisonType.Strict)));
+                var focusedKey = this.FileSystemProvider.GetNodeIDComparisonKey(this.focusedNodeId, IDComparisonType.Normalized);
+                isFocusedNodeListed = this.GetFileList().GetSelectedItems().OfType<IFileSystemNode>().Any(i => this.FileSystemProvider.CompareNodeIDComparisonKeys(focusedKey, this.FileSystemProvider.GetNodeIDComparisonKey(i.ID, IDComparisonType.Normalized)));
             }
 
             this.lastSelection = snapshot;

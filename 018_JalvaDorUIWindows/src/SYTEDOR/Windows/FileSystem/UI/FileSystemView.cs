@@ -45,7 +45,7 @@ namespace Dialogs
             if (provider == null)
                 return false;
 
-            if (provider.CompareNodesByID(provider.RootNodeID, CurrentLocationID, IDComparisonType.CaseInsensitiveNameMatching))
+            if (provider.CompareNodesByID(provider.RootNodeID, CurrentLocationID, IDComparisonType.Normalized))
                 return false;
 
             return true;
@@ -87,7 +87,7 @@ namespace Dialogs
                     return false;
 
                 return contextInfoProvider != null &&
-                    (contextInfoProvider.GetAllowedChildNodeTypes(CurrentLocationID) & FileSystemUINodeTypes.Container) == FileSystemUINodeTypes.Container;
+                    (contextInfoProvider.GetAllowedChildNodeTypes(CurrentLocationID) & FileSystemNodeType.Container) == FileSystemNodeType.Container;
             }
         }
 
@@ -102,7 +102,7 @@ namespace Dialogs
                     return false;
 
                 return contextInfoProvider != null &&
-                    (contextInfoProvider.GetAllowedChildNodeTypes(CurrentLocationID) & FileSystemUINodeTypes.Item) == FileSystemUINodeTypes.Item;
+                    (contextInfoProvider.GetAllowedChildNodeTypes(CurrentLocationID) & FileSystemNodeType.File) == FileSystemNodeType.File;
             }
         }
 
@@ -185,15 +185,15 @@ namespace Dialogs
 
             switch (requestSource)
             {
-                case BreadcrumbsPathControlType.RootNode:
+                case BreadcrumbsPathControlType.Header:
                     nodeID = FileSystemProvider.RootNodeID;
                     break;
 
-                case BreadcrumbsPathControlType.CurrentLocation:
-                case BreadcrumbsPathControlType.PathTextBox:
+                case BreadcrumbsPathControlType.BreadcrumbItem:
+                case BreadcrumbsPathControlType.PathEditor:
 
                     rawPath = e.Path;
-                    if (requestSource == BreadcrumbsPathControlType.PathTextBox)
+                    if (requestSource == BreadcrumbsPathControlType.PathEditor)
                     {
                         try
                         {
@@ -216,7 +216,7 @@ namespace Dialogs
                         {
                             if (!String.IsNullOrEmpty(rawPath))
                             {
-                                itemNodeID = FileSystemProvider.GetNodeIDFromPath(rawPath, FileSystemNodeType.Any);
+                                itemNodeID = FileSystemProvider.GetNodeIDFromPath(rawPath, FileSystemNodeType.All);
                             }
                         }
                         catch
@@ -231,7 +231,7 @@ namespace Dialogs
                             if (containerNodeID != null)
                             {
                                 if (!IsSuppressed() &&
-                                    FileSystemProvider.CompareNodesByID(CurrentLocationID, containerNodeID, IDComparisonType.CaseInsensitiveNameMatching) &&
+                                    FileSystemProvider.CompareNodesByID(CurrentLocationID, containerNodeID, IDComparisonType.Normalized) &&
                                     TryFindBreadcrumbItem(itemNodeID, out var item))
                                 {
                                     SelectItem(item.Node);
@@ -271,7 +271,7 @@ namespace Dialogs
             // At this point we should have the container node ID available.
             //
 
-            if (FileSystemProvider.CompareNodesByID(CurrentLocationID, nodeID, IDComparisonType.CaseInsensitiveNameMatching))
+            if (FileSystemProvider.CompareNodesByID(CurrentLocationID, nodeID, IDComparisonType.Normalized))
             {
                 SetSearchFilter(null);
                 return;
@@ -317,12 +317,12 @@ namespace Dialogs
         {
             switch (e.DropTargetType)
             {
-                case BreadcrumbsPathControlType.CurrentLocation:
+                case BreadcrumbsPathControlType.BreadcrumbItem:
                     if (!String.IsNullOrEmpty(e.Path))
                         return FileSystemProvider.GetNodeIDFromPath(e.Path, FileSystemNodeType.Container);
                     break;
 
-                case BreadcrumbsPathControlType.RootNode:
+                case BreadcrumbsPathControlType.Header:
                     return FileSystemProvider.RootNodeID;
             }
 
@@ -338,8 +338,8 @@ namespace Dialogs
 
             if (e.DropTargetType != breadcrumbStyle)
             {
-                if ((e.DropTargetType == BreadcrumbsPathControlType.RootNode) ||
-                    (breadcrumbStyle == BreadcrumbsPathControlType.RootNode))
+                if ((e.DropTargetType == BreadcrumbsPathControlType.Header) ||
+                    (breadcrumbStyle == BreadcrumbsPathControlType.Header))
                 {
                     needsRefresh = true;
                 }
@@ -468,14 +468,14 @@ namespace Dialogs
             // Perform enumeration.
             //
 
-            string expectedCompareKey = provider.GetNodeIDComparisonKey(nodeID, IDComparisonType.CaseInsensitiveNameMatching);
+            string expectedCompareKey = provider.GetNodeIDComparisonKey(nodeID, IDComparisonType.Normalized);
 
             for (int i = 0; i < GetFileList().PositionComboBox.Items.Count; i++)
             {
                 if (!(GetFileList().PositionComboBox.Items[i] is IFileSystemNode node))
                     continue;
 
-                string compareKey = provider.GetNodeIDComparisonKey(node.ID, IDComparisonType.CaseInsensitiveNameMatching);
+                string compareKey = provider.GetNodeIDComparisonKey(node.ID, IDComparisonType.Normalized);
 
                 if (String.CompareOrdinal(expectedCompareKey, compareKey) != 0)
                     continue;
@@ -518,11 +518,6 @@ namespace Dialogs
             // Update the path suggestions.
             //
 
-            GetFileList().BeginSuggestionListReloading();
-            GetFileList().PositionComboBox.Items.Clear();
-            GetFileList().PositionComboBox.Items.Add(node);
-
-            GetFileList().EndSuggestionListReloading();
 
             //
             // Mark the node as the breadcrumbs current location.
@@ -830,7 +825,7 @@ namespace Dialogs
 
         private FileSystemNodeProperties GetNodeProperties(bool isFileType, FileSystemViewMode viewMode)
         {
-            bool preferSmall = viewMode == FileSystemViewMode.List && filterText == null;
+            bool preferSmall = viewMode == FileSystemViewMode.Details && filterText == null;
 
             if (isFileType)
                 return preferSmall ? FileSystemNodeProperties.FileTypeSmallImage : FileSystemNodeProperties.FileTypeLargeImage;
@@ -840,7 +835,7 @@ namespace Dialogs
 
         private object GetNodeImage(IFileSystemNode node, bool isFileType, FileSystemViewMode viewMode)
         {
-            bool preferSmall = viewMode == FileSystemViewMode.List && filterText == null;
+            bool preferSmall = viewMode == FileSystemViewMode.Details && filterText == null;
 
             if (isFileType)
                 return preferSmall ? node.FileTypeSmallImage : node.FileTypeLargeImage;
@@ -852,13 +847,13 @@ namespace Dialogs
         {
             if (isFileType)
             {
-                if (viewMode == FileSystemViewMode.List)
+                if (viewMode == FileSystemViewMode.Details)
                     return ResourceStrings.GetString(1711089408);
 
                 return ResourceStrings.GetString(1711089442);
             }
 
-            if (viewMode == FileSystemViewMode.List)
+            if (viewMode == FileSystemViewMode.Details)
                 return ResourceStrings.GetString(1711089604);
 
             return ResourceStrings.GetString(1711089646);
@@ -887,7 +882,7 @@ namespace Dialogs
         {
             if (isFileType)
             {
-                if (viewMode == FileSystemViewMode.List)
+                if (viewMode == FileSystemViewMode.Details)
                 {
                     node.FileTypeSmallImage = image;
                     node.DisplaySmallImage = node.SmallImage ?? image;
@@ -900,7 +895,7 @@ namespace Dialogs
             }
             else
             {
-                if (viewMode == FileSystemViewMode.List)
+                if (viewMode == FileSystemViewMode.Details)
                 {
                     node.SmallImage = image;
                     node.DisplaySmallImage = image ?? node.FileTypeSmallImage;

@@ -280,9 +280,9 @@ namespace Dialogs
 
 
                 // Column Ordering
-                sortByNameCommand.IsChecked = workQueue.Column == SortColumn.Name;
-                sortByDateCommand.IsChecked = workQueue.Column == SortColumn.DateModified;
-                sortBySizeCommand.IsChecked = workQueue.Column == SortColumn.Size;
+                sortByNameCommand.IsChecked = workQueue.Column == SortField.Name;
+                sortByDateCommand.IsChecked = workQueue.Column == SortField.DateModified;
+                sortBySizeCommand.IsChecked = workQueue.Column == SortField.Size;
 
                 // Column Order
                 propertiesCommand.IsChecked = workQueue.IsSelected();
@@ -294,7 +294,7 @@ namespace Dialogs
             }
         }
 
-        private void DispatchSortCriteriaChange(SortCriteria criteria)
+        private void DispatchSortCriteriaChange(ColumnSelection criteria)
         {
             if (isMenuBuilt)
             {
@@ -333,7 +333,7 @@ namespace Dialogs
             UpdateFilter(selectionSnapshot);
 
             string parentNodeID = this.FileSystemProvider.GetParentNodeID(fileNode.ID);
-            if (this.FileSystemProvider.CompareNodesByID(CurrentLocationID, parentNodeID, IDComparisonType.Exact))
+            if (this.FileSystemProvider.CompareNodesByID(CurrentLocationID, parentNodeID, IDComparisonType.Normalized))
             {
                 SetSearchFilter(null);
                 return;
@@ -398,7 +398,7 @@ namespace Dialogs
                 return;
             }
 
-            SelectionSnapshot focusSnapshot = GetAdjacentSelectionInfo(null);
+            SelectionSnapshot focusSnapshot = GetAdjacentSelectionInfo((IEnumerable)null);
 
             int totalItems = GetFileList().Items.Count;
             if (anchorNode != null)
@@ -518,7 +518,7 @@ namespace Dialogs
 
             bool sameContainers =
                 this.FileSystemProvider.Project.ID.Equals(source.FileSystemProvider.Project.ID) &&
-                this.FileSystemProvider.CompareNodesByID(CurrentLocationID, source.CurrentLocationID, IDComparisonType.Exact);
+                this.FileSystemProvider.CompareNodesByID(CurrentLocationID, source.CurrentLocationID, IDComparisonType.Normalized);
             if (sameContainers)
             {
                 copyOrMoveOperationParams.Annotations[ResourceStrings.GetString(1711086828)] = null;
@@ -549,7 +549,7 @@ namespace Dialogs
             IFileSystemProvider provider = this.FileSystemProvider;
 
             string[] existingNodeIDs = GetFileList().Items
-                .OfType<ClipboardNodeItem>()
+                .OfType<IFileSystemNode>()
                 .Select(item => item.ID)
                 .ToArray();
 
@@ -567,13 +567,13 @@ namespace Dialogs
                 string candidatePath = provider.GetAbsolutePathFromRelativePath(parentPath, candidateName);
 
                 string containerNodeID = provider.GetNodeIDFromPath(candidatePath, FileSystemNodeType.Container);
-                if (provider.ContainsNodeID(existingNodeIDs, containerNodeID, IDComparisonType.IgnoreCase))
+                if (provider.ContainsNodeID(existingNodeIDs, containerNodeID, IDComparisonType.Normalized))
                 {
                     continue;
                 }
 
                 string fileNodeID = provider.GetNodeIDFromPath(candidatePath, FileSystemNodeType.File);
-                if (!provider.ContainsNodeID(existingNodeIDs, fileNodeID, IDComparisonType.IgnoreCase))
+                if (!provider.ContainsNodeID(existingNodeIDs, fileNodeID, IDComparisonType.Normalized))
                 {
                     uniqueName = candidateName;
                     break;

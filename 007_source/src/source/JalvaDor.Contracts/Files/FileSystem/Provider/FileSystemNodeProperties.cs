@@ -20,6 +20,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 		LargeImage = 1 << 12,
 		FileTypeLargeImage = 1 << 13,
 		CacheControl = 1 << 14,
+		Annotations = 1 << 15,
 		Default = Name | Path | Type | Size | LastModificationTimeUtc | ID
 	}
 }

@@ -12,49 +12,34 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using JalvaDor.Contracts.ComponentModel.Composition;
-using JalvaDor.Contracts.Entity.Properties;
-using JalvaDor.Contracts.Files.FileOperations;
 using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Monitoring;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.FileSystem.UI;
-using JalvaDor.Contracts.Files.FileSystem.UI.Field;
 using JalvaDor.Contracts.Files.FileSystem.UI.Menu;
 using JalvaDor.Contracts.Files.FileSystem.UI.Support;
 using JalvaDor.Contracts.Files.Opening;
-using JalvaDor.Contracts.ProcessManagement;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.PropertyEditor;
 using JalvaDor.Contracts.Shell;
 using JalvaDor.Contracts.Shell.Clipboard;
-using JalvaDor.Contracts.Shell.Form;
-using JalvaDor.Contracts.Shell.ImageManagement;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Shell.ResourceLocation;
 using JalvaDor.Contracts.Shell.Settings;
 using JalvaDor.Contracts.Workspace;
-using JalvaDor.Framework.Helpers;
 using JalvaDor.Framework.Threading;
 using JalvaDor.UI.Windows.Files.FileSystem;
-using JalvaDor.UI.Windows.Files.FileSystem.UI;
-using JalvaDor.UI.Windows.Files.FileSystem.UI.Controls;
-using JalvaDor.UI.Windows.Native.Shell;
 using JalvaDor.UI.Windows.Presentation;
 using JalvaDor.UI.Windows.Presentation.Controls;
 using JalvaDor.UI.Windows.Presentation.Utilities;
 using JalvaDor.UI.Windows.Utilities;
-using JalvaDor.Windows.Contracts.Presentation;
 using JalvaDor.Windows.Contracts.UI.Files;
 using JalvaDor.Windows.Contracts.UI.Files.FileOperations;
 using JalvaDor.Windows.Contracts.UI.Images;
 using JalvaDor.Windows.Contracts.UI.Input;
 using JalvaDor.Windows.Contracts.UI.MessageBox;
 using JalvaDor.Windows.Contracts.UI.Menu;
-using JalvaDor.Windows.Contracts.UI.Modality;
-using JalvaDor.Windows.Contracts.UI.Notification;
-using JalvaDor.Windows.Contracts.UI.Tooltip;
-using JalvaDor.Windows.Contracts.UI.Workspace;
 using Image = System.Windows.Controls.Image;
 using Path = System.IO.Path;
 
@@ -199,17 +184,6 @@ namespace Dialogs
         private EventHandler locationChangedHandler;
         private bool isFocusRestoring;
         private Thread backgroundThread;
-        internal BreadcrumbsControl Breadcrumbs;
-        internal TextBlock statusTextBlock;
-        internal TextBlock titleTextBlock;
-        internal StackPanel locationPanel;
-        internal TextBlock locationLabel;
-        internal Run locationRun;
-        internal StackPanel searchPanel;
-        internal TextBox searchBox;
-        internal Button searchButton;
-        internal TextBox pathBox;
-        internal Grid rootGrid;
         private bool isInitialized;
 
         private List<PendingNodeChange> pendingChanges = new List<PendingNodeChange>();
@@ -262,7 +236,7 @@ namespace Dialogs
             ChangeKind kind = ChangeKind.None;
             switch (change.ChangeType)
             {
-                case FileSystemNodeChangeType.Created:
+                case FileSystemNodeChangeType.Added:
                     kind = ChangeKind.Created;
                     break;
                 case FileSystemNodeChangeType.Changed:
@@ -274,7 +248,7 @@ namespace Dialogs
             }
 
             FileSystemNodeChangeType changeType = change.ChangeType;
-            if (changeType == FileSystemNodeChangeType.Created || changeType == FileSystemNodeChangeType.Renamed || changeType == FileSystemNodeChangeType.Changed)
+            if (changeType == FileSystemNodeChangeType.Added || changeType == FileSystemNodeChangeType.Renamed || changeType == FileSystemNodeChangeType.Changed)
             {
                 try
                 {
@@ -331,12 +305,12 @@ namespace Dialogs
                 string key = provider.GetNodeIDComparisonKey(change.FileNodeID, IDComparisonType.Default);
                 switch (change.ChangeType)
                 {
-                    case FileSystemNodeChangeType.Created:
+                    case FileSystemNodeChangeType.Added:
                         if (change.Node != null)
                             addedNodes[key] = change.Node;
                         break;
 
-                    case FileSystemNodeChangeType.Deleted:
+                    case FileSystemNodeChangeType.Removed:
                         removedKeys.Add(key);
                         addedNodes.Remove(key);
                         changedNodes.Remove(key);
@@ -394,7 +368,7 @@ namespace Dialogs
                 if (GetFileList().GetSelectedItems().Count <= removedNodes.Length
                     && GetFileList().GetSelectedItems().Cast<IFileSystemNode>().All(node => removedKeys.Contains(provider.GetNodeIDComparisonKey(node.ID, IDComparisonType.Default))))
                 {
-                    selection = GetAdjacentSelectionInfo(removedNodes);
+                    selection = GetAdjacentSelectionInfo((System.Collections.IEnumerable)removedNodes);
                 }
 
                 foreach (IFileSystemNode node in removedNodes)
@@ -404,8 +378,8 @@ namespace Dialogs
                         focusedNodeId = null;
                 }
 
-                if (GetFileList().GetControl() is DataGrid)
-                    DataGridUtilities.SyncVisibleCellsSelectionState((DataGrid)GetFileList().GetControl());
+                if (GetFileList().GetControl() is System.Windows.Controls.DataGrid)
+                    DataGridUtilities.SyncVisibleCellsSelectionState((System.Windows.Controls.DataGrid)GetFileList().GetControl());
 
                 if (selection != null)
                     RestoreSelection(selection);
@@ -490,11 +464,11 @@ namespace Dialogs
             if (provider == null)
                 return;
 
-            if (e.ChangeType == FileSystemNodeChangeType.Created && OnLocalFileChanged(e))
+            if (e.ChangeType == FileSystemNodeChangeType.Added && OnLocalFileChanged(e))
                 return;
 
             FileSystemNodeChangeType changeType = e.ChangeType;
-            if (changeType == FileSystemNodeChangeType.Created || changeType == FileSystemNodeChangeType.Deleted
+            if (changeType == FileSystemNodeChangeType.Added || changeType == FileSystemNodeChangeType.Removed
                 || changeType == FileSystemNodeChangeType.Renamed || changeType == FileSystemNodeChangeType.Changed)
             {
                 if (((ISolutionItem)e.Project).ID != ((ISolutionItem)provider.Project).ID)
@@ -512,7 +486,7 @@ namespace Dialogs
                 workerLazy.Value.EnqueueAction(() => CaptureSelection(change));
             }
 
-            if (e.ChangeType == FileSystemNodeChangeType.Invalidated)
+            if (e.ChangeType == FileSystemNodeChangeType.ContainerContentsChanged)
             {
                 if (e.Project != provider.Project)
                     return;
