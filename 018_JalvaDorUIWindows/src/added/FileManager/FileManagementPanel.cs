@@ -40,9 +40,17 @@ namespace Dialogs
             get { return fileSystemView; }
         }
 
+        /// <summary>The toolbar actions of the file manager that holds the panel (its toolbar shows them); the panel's own outside one.</summary>
         public ObservableCollection<UIAction> CustomToolbarActions
         {
-            get { return customToolbarActions; }
+            get
+            {
+                DependencyObject element = this;
+                while (element != null && !(element is FileManagementControl))
+                    element = LogicalTreeHelper.GetParent(element) ?? System.Windows.Media.VisualTreeHelper.GetParent(element);
+                var owner = element as FileManagementControl;
+                return owner != null && owner.CustomToolbarActions != null ? owner.CustomToolbarActions : customToolbarActions;
+            }
         }
 
         public bool IsPanelSelected
