@@ -12,6 +12,7 @@ using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.FileSystem.UI;
 using JalvaDor.Contracts.Projects;
+using JalvaDor.Contracts.Shell.KeyGesture;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.UI.Windows.Files.FileSystem;
 using JalvaDor.UI.Windows.Presentation.Controls;
@@ -174,6 +175,28 @@ namespace Dialogs
         #endregion
 
         #region Menu commands
+
+        /// <summary>The key gestures of the view's commands (the menu the context menu shows), and the context menu key.</summary>
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (e.Handled || IsSuppressed() || FileSystemProvider == null || Breadcrumbs.IsKeyboardFocusWithin)
+                return;
+            Key key = e.Key == Key.System ? e.SystemKey : e.Key;
+            if (key == Key.Apps || (key == Key.F10 && Keyboard.Modifiers == ModifierKeys.Shift))
+            {
+                ShowContextMenu(false);
+                e.Handled = true;
+                return;
+            }
+            var gesture = new KeyGestureInfo
+            {
+                Key = key.ToString(),
+                Modifiers = Keyboard.Modifiers == ModifierKeys.None ? null : Keyboard.Modifiers.ToString(),
+            };
+            if (menuService.Value.ExecuteMenuCommand(gesture, BuildContextMenuGroups(), CreateContextMenuCommandContext()))
+                e.Handled = true;
+        }
 
         private void OnOpenCommandExecuted(object sender, MenuItemCommandExecutedEventArgs e)
         {
