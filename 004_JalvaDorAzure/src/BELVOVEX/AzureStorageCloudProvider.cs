@@ -4,18 +4,18 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaDor.Azure.Contracts;
-using JalvaDor.Azure.Contracts.FileSystem;
+using JalvaDor.Azure.Contracts.Blobs.FileSystem;
 using JalvaDor.Azure.Contracts.UI;
 using JalvaDor.Contracts;
 using JalvaDor.Contracts.Cloud.Explorer;
 using JalvaDor.Contracts.Cloud.Provider.UI;
-using JalvaDor.Contracts.FileSystem.Local;
+using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Settings;
 using JalvaDor.Contracts.Shell;
 using JalvaDor.Contracts.Shell.KeyGesture;
 using JalvaDor.Contracts.Shell.ToolWindows;
-using JalvaDor.Contracts.Files.FileManagementUI;
+using JalvaDor.Contracts.Files.ManagementUI;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Tables.UI;
 using JalvaDor.Contracts.Queues.UI;
@@ -51,12 +51,12 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
     private void CreateExplorerUIElements()
     {
         nodesById.Clear();
-        ProviderTreeNode providerNode = new ProviderTreeNode(GetProject(), false);
-        providerNode.Init(GetToolWindowID(StringTable.Get(1536783720)));
-        providerNode.SetText(GetProject().Name);
+        CloudExplorerNode providerNode = new CloudExplorerNode(GetProject(), false);
+        providerNode.SetId(GetToolWindowID(StringTable.Get(1536783720)));
+        providerNode.SetName(GetProject().Name);
         
-        providerNode.Init(this);
-        providerNode.Init(imageResources.CloudExplorerConnectionImage);
+        providerNode.SetProvider(this);
+        providerNode.SetImage(imageResources.CloudExplorerConnectionImage);
         rootNode = providerNode;
         nodesById.Add(rootNode.ID, rootNode);
 
@@ -95,13 +95,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         blobsReloadCommand.Executed += BlobsReloadCommandExecuted;
         blobsUnloadCommand.Executed += BlobsUnloadCommandExecuted;
 
-        ProviderTreeNode blobsNode = new ProviderTreeNode(GetProject(), true);
-        blobsNode.Init(GetToolWindowID(StringTable.Get(1536783852)));
-        blobsNode.SetText(StringTable.Get(1536783852));
-        blobsNode.Init(this);
-        blobsNode.Init(imageResources.CloudExplorerBlobStorageImage);
-        blobsNode.SetAutoExpand(true);
-        blobsNode.Init(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { blobsLoadCommand,
+        CloudExplorerNode blobsNode = new CloudExplorerNode(GetProject(), true);
+        blobsNode.SetId(GetToolWindowID(StringTable.Get(1536783852)));
+        blobsNode.SetName(StringTable.Get(1536783852));
+        blobsNode.SetProvider(this);
+        blobsNode.SetImage(imageResources.CloudExplorerBlobStorageImage);
+        blobsNode.SetInitiallyDisplayAsLeaf(true);
+        blobsNode.SetMenuItems(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { blobsLoadCommand,
                                                                                                  blobsReloadCommand,
                                                                                                  blobsUnloadCommand} });
         blobStorageNode = blobsNode;
@@ -145,13 +145,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         tablesReloadCommand.Executed += TablesReloadCommandExecuted;
         tablesUnloadCommand.Executed += TablesUnloadCommandExecuted;
 
-        ProviderTreeNode tablesNode = new ProviderTreeNode(GetProject(), true);
-        tablesNode.Init(GetToolWindowID(StringTable.Get(1536783811)));
-        tablesNode.SetText(StringTable.Get(1536783811));
-        tablesNode.Init(this);
-        tablesNode.Init(imageResources.CloudExplorerTableStorageImage);
-        tablesNode.SetAutoExpand(true);
-        tablesNode.Init(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { tablesLoadCommand,
+        CloudExplorerNode tablesNode = new CloudExplorerNode(GetProject(), true);
+        tablesNode.SetId(GetToolWindowID(StringTable.Get(1536783811)));
+        tablesNode.SetName(StringTable.Get(1536783811));
+        tablesNode.SetProvider(this);
+        tablesNode.SetImage(imageResources.CloudExplorerTableStorageImage);
+        tablesNode.SetInitiallyDisplayAsLeaf(true);
+        tablesNode.SetMenuItems(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { tablesLoadCommand,
                                                                                                    tablesReloadCommand,
                                                                                                    tablesUnloadCommand} });
         tableStorageNode = tablesNode;
@@ -196,13 +196,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         queuesReloadCommand.Executed += QueuesReloadCommandExecuted;
         queuesUnloadCommand.Executed += QueuesUnloadCommandExecuted;
 
-        ProviderTreeNode queuesNode = new ProviderTreeNode(GetProject(), true);
-        queuesNode.Init(GetToolWindowID(StringTable.Get(1536783824)));
-        queuesNode.SetText(StringTable.Get(1536783824));
-        queuesNode.Init(this);
-        queuesNode.Init(imageResources.CloudExplorerQueueStorageImage);
-        queuesNode.SetAutoExpand(true);
-        queuesNode.Init(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { queuesLoadCommand,
+        CloudExplorerNode queuesNode = new CloudExplorerNode(GetProject(), true);
+        queuesNode.SetId(GetToolWindowID(StringTable.Get(1536783824)));
+        queuesNode.SetName(StringTable.Get(1536783824));
+        queuesNode.SetProvider(this);
+        queuesNode.SetImage(imageResources.CloudExplorerQueueStorageImage);
+        queuesNode.SetInitiallyDisplayAsLeaf(true);
+        queuesNode.SetMenuItems(new MenuItemGroup { Priority = 100, ItemCommands = new MenuItemCommand[] { queuesLoadCommand,
                                                                                                    queuesReloadCommand,
                                                                                                    queuesUnloadCommand} });
         queueStorageNode = queuesNode;
@@ -280,7 +280,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
     private ServiceToolWindowItem GetToolWindowInfo(AzureStorageServiceType serviceType)
     {
-        ProviderTreeNode parent;
+        CloudExplorerNode parent;
         switch (serviceType)
         {
             case AzureStorageServiceType.Blob:
@@ -364,7 +364,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
     {
         ServiceToolWindowItem toolWindowInfo = 
                 (from tw in toolWindows
-               where tw.GetToolWindow()?.ID == e.ToolWindow.ID
+               where tw.GetToolWindow()?.ID == e.ID
                select tw).FirstOrDefault();
         if (toolWindowInfo == null)
         {
@@ -400,7 +400,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
     private void ShellSolutionClosing(object sender, ToolWindowCloseRequestedEventArgs e)
     {
         ServiceToolWindowItem toolWindowInfo = (from tw in toolWindows
-                                                where tw.GetToolWindow()?.ID == e.ToolWindow.ID
+                                                where tw.GetToolWindow()?.ID == e.ToolWindowID
                                                 select tw).FirstOrDefault();
         if (toolWindowInfo == null)
         {
@@ -420,7 +420,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         {
             case AzureStorageServiceType.Blob:
                 {
-                    IAzureFileSystemProvider azureFSProvider = azureFileSystemProviders.GetProvider(GetProject());
+                    IAzureBlobFileSystemProvider azureFSProvider = azureFileSystemProviders.GetBlobsProvider(GetProject());
                     ILocalFileSystemProvider localFSProvider = localFileSystemProviders.GetProvider();
                     IFileManagementUI fmUI = fileManagementFactory.GetFileManagementUI();
                     fmUI.SettingsPrefix = GetProject().ID.ToString();
@@ -430,13 +430,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                     fmUI.RightPanel.FileSystemUI.FileSystemProvider = localFSProvider;
                     fmUI.RightPanel.FileSystemUI.DefaultLocationID = localFSProvider.GetRootNodeID();
                     fmUI.RightPanel.FileSystemUI.SettingsPrefix = string.Format(StringTable.Get(1536783481), GetProject().ID);
-                    ToolWindowDescriptor toolWindow = new ToolWindowDescriptor();
+                    DefaultToolWindow toolWindow = new DefaultToolWindow();
                     toolWindow.SetID(GetToolWindowID(string.Format(StringTable.Get(1536783433), fileCounter++)));
-                    toolWindow.SetParentID(ProviderNodeID);
-                    toolWindow.SetNodeID(blobStorageNode.ID);
-                    toolWindow.SetText(toolWindowInfo.GetToolWindowText(GetProject().Name, null));
+                    toolWindow.SetProviderID(ProviderNodeID);
+                    toolWindow.SetServiceID(blobStorageNode.ID);
+                    toolWindow.SetHeader(toolWindowInfo.GetToolWindowText(GetProject().Name, null));
                     toolWindow.SetImage(imageResources.CloudExplorerConnectionImage);
-                    toolWindow.SetContents(fmUI.UI);
+                    toolWindow.SetUI(fmUI.UI);
                     toolWindowInfo.Init(fmUI);
                     toolWindowInfo.Init(toolWindow);
                     break;
@@ -470,13 +470,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                     }
                     tablesUI.TablesProvider = tableProviders.GetProvider(GetProject());
                     tablesUI.TitleSuffixChanged += ToolWindowTitleSuffixChanged;
-                    ToolWindowDescriptor toolWindow = new ToolWindowDescriptor();
+                    DefaultToolWindow toolWindow = new DefaultToolWindow();
                     toolWindow.SetID(GetToolWindowID(string.Format(StringTable.Get(1536783407), tableCounter++)));
-                    toolWindow.SetParentID(ProviderNodeID);
-                    toolWindow.SetNodeID(tableStorageNode.ID);
-                    toolWindow.SetText(toolWindowInfo.GetToolWindowText(GetProject().Name, tablesUI.TitleSuffix));
+                    toolWindow.SetProviderID(ProviderNodeID);
+                    toolWindow.SetServiceID(tableStorageNode.ID);
+                    toolWindow.SetHeader(toolWindowInfo.GetToolWindowText(GetProject().Name, tablesUI.TitleSuffix));
                     toolWindow.SetImage(imageResources.CloudExplorerConnectionImage);
-                    toolWindow.SetContents(tablesUI.UI);
+                    toolWindow.SetUI(tablesUI.UI);
                     toolWindowInfo.Init(toolWindow);
                     toolWindowInfo.Init(tablesUI);
                     break;
@@ -491,13 +491,13 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                     }
                     queuesUI.QueuesProvider = queueProviders.GetProvider(GetProject());
                     queuesUI.TitleSuffixChanged += ToolWindowTitleSuffixChanged;
-                    ToolWindowDescriptor toolWindow = new ToolWindowDescriptor();
+                    DefaultToolWindow toolWindow = new DefaultToolWindow();
                     toolWindow.SetID(GetToolWindowID(string.Format(StringTable.Get(1536783409), queueCounter++)));
-                    toolWindow.SetParentID(ProviderNodeID);
-                    toolWindow.SetNodeID(queueStorageNode.ID);
-                    toolWindow.SetText(toolWindowInfo.GetToolWindowText(GetProject().Name, queuesUI.TitleSuffix));
+                    toolWindow.SetProviderID(ProviderNodeID);
+                    toolWindow.SetServiceID(queueStorageNode.ID);
+                    toolWindow.SetHeader(toolWindowInfo.GetToolWindowText(GetProject().Name, queuesUI.TitleSuffix));
                     toolWindow.SetImage(imageResources.CloudExplorerConnectionImage);
-                    toolWindow.SetContents(queuesUI.UI);
+                    toolWindow.SetUI(queuesUI.UI);
                     toolWindowInfo.Init(toolWindow);
                     toolWindowInfo.Init(queuesUI);
                     break;
@@ -512,7 +512,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         ServiceToolWindowItem toolWindowInfo = (from ti in toolWindows where sender == ti.GetToolWindowUI() select ti).FirstOrDefault();
         if (toolWindowInfo != null && toolWindowInfo.IsOpened())
         {
-            toolWindowInfo.GetToolWindow().SetText(toolWindowInfo.GetToolWindowText(GetProject().Name, e));
+            toolWindowInfo.GetToolWindow().SetHeader(toolWindowInfo.GetToolWindowText(GetProject().Name, e));
             toolWindowManager.RefreshToolWindow(toolWindowInfo.GetToolWindow().ID);
         }
     }
@@ -646,7 +646,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                     toolWindowPositioningInfo = toolWindowManager.GetToolWindowPositioning(toolWindowInfo.GetToolWindow().ID);
                     UnloadAzureStorageToolWindow(toolWindowInfo);
                 }
-                toolWindowInfo.Init((ToolWindowDescriptor)null);
+                toolWindowInfo.Init((DefaultToolWindow)null);
                 toolWindowInfo.Init((object)null);
                 if (isToolWindowAlive)
                 {
@@ -657,7 +657,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
 
         if (!GetProject().Name.Equals(cachedProjectName, StringComparison.Ordinal))
         {
-            rootNode.SetText(GetProject().Name);
+            rootNode.SetName(GetProject().Name);
             explorerNodeRegistry.RefreshNode(rootNode.ID);
             if (!isToolWindowDepricated)
             {
@@ -665,7 +665,7 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
                 {
                     if (tooltWindowInfo.IsOpened())
                     {
-                        tooltWindowInfo.GetToolWindow().SetText(tooltWindowInfo.GetToolWindowText(GetProject().Name, null));
+                        tooltWindowInfo.GetToolWindow().SetHeader(tooltWindowInfo.GetToolWindowText(GetProject().Name, null));
                         toolWindowManager.RefreshToolWindow(tooltWindowInfo.GetToolWindow().ID);
                     }
                 }

@@ -27,6 +27,9 @@ namespace JalvaDor.Contracts.Queues.UI
 
         /// <summary>Shows the messages of one queue.</summary>
         void OpenQueue(string queueName);
+
+        /// <summary>Gives the window the keyboard focus (a WPF control's own Focus answers it).</summary>
+        bool Focus();
     }
 
     /// <summary>Makes queues windows.</summary>

@@ -27,6 +27,12 @@ namespace JalvaDor.Contracts.Tables.UI
 
         /// <summary>Shows the entities of one table.</summary>
         void OpenNamespace(string ns);
+
+        /// <summary>Gives the window the keyboard focus (a WPF control's own Focus answers it).</summary>
+        bool Focus();
+
+        /// <summary>Shows the selected entities in the Properties tool window.</summary>
+        void UpdatePropertiesEditor();
     }
 
     /// <summary>What a tables window shows: the list of tables or one table's entities.</summary>

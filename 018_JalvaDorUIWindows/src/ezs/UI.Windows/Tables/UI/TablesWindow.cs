@@ -53,6 +53,11 @@ namespace Dialogs
             Reload();
         }
 
+        // This plain window lists entities as text and keeps no selected entity to show in the Properties window.
+        public void UpdatePropertiesEditor()
+        {
+        }
+
         private void OnListDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (currentNamespace == null && list.SelectedItem is string ns)

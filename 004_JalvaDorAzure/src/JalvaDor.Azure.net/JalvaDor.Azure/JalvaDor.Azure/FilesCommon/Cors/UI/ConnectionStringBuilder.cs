@@ -1,7 +1,7 @@
 using System;
 using JalvaDor.Azure.Contracts.UI;
 
-sealed class ConnectionStringBuilder
+sealed class ServiceToolWindowItem
 {
 	CloudExplorerNode m_Panel;
 	DefaultToolWindow m_StoragePathEx;
@@ -13,34 +13,36 @@ sealed class ConnectionStringBuilder
 	public CloudExplorerNode GetProjectRecord() =>
 		m_Panel;
 
-	public void SetProjectRecord(CloudExplorerNode value) =>
+	public void Init(CloudExplorerNode value) =>
 		m_Panel = value;
 
-	public DefaultToolWindow GetStorageAccount() =>
+	public DefaultToolWindow GetToolWindow() =>
 		m_StoragePathEx;
 
-	public void SetStorageAccount(DefaultToolWindow value) =>
+	public void Init(DefaultToolWindow value) =>
 		m_StoragePathEx = value;
 
 	public AzureStorageServiceType GetServiceType() =>
 		m_ServiceType;
 
-	public void SetServiceType(AzureStorageServiceType value) =>
+	public void Init(AzureStorageServiceType value) =>
 		m_ServiceType = value;
 
-	public object GetTag() =>
+	public object GetToolWindowUI() =>
 		m_StoredSnapshot;
 
-	public void SetTag(object value) =>
+	public void Init(object value) =>
 		m_StoredSnapshot = value;
 
-	public bool GetIsDefaultAccount() =>
+	public bool IsOpened() =>
 		m_ChangesApplied;
 
-	public void SetIsDefaultAccount(bool value) =>
+	public void SetOpenStatus(bool value) =>
 		m_ChangesApplied = value;
 
-	public string BuildConnectionString(string path, string cs)
+	public string StorageName { get; }
+
+	public string GetToolWindowText(string path, string cs)
 	{
 		string baseUri = null;
 
