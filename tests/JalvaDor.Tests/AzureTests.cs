@@ -13,7 +13,10 @@ using JalvaDor.Azure.Contracts.Connection;
 using JalvaDor.Azure.Contracts.FilesCommon;
 using JalvaDor.Azure.Contracts.FilesCommon.Cors;
 using JalvaDor.Azure.Contracts.FilesCommon.PublicLink;
+using JalvaDor.Azure.Contracts.Tables;
 using JalvaDor.Azure.Contracts.UI;
+using JalvaDor.Contracts.Cloud.Explorer;
+using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
@@ -24,14 +27,21 @@ using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
+using JalvaDor.Contracts.Files.FileSystem.UI;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
+using JalvaDor.Contracts.Files.ManagementUI;
 using JalvaDor.Contracts.Files.PublicLink;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Queues.ContextInfo;
 using JalvaDor.Contracts.Queues.Provider;
+using JalvaDor.Contracts.Queues.UI;
+using JalvaDor.Contracts.Shell.Menu;
+using JalvaDor.Contracts.Shell.Settings;
+using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Contracts.Tables.ContextInfo;
 using JalvaDor.Contracts.Tables.Provider;
+using JalvaDor.Contracts.Tables.UI;
 using JalvaDor.Core;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Xunit;
@@ -455,6 +465,58 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "made" }, List(S(share)));
             Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, ServiceName = "Files", FilesNodeIDs = new[] { S(share) } }));
             Assert.DoesNotContain(container, List(shares.RootNodeID));
+        }
+
+        // The connection's Cloud Explorer nodes: root -> Blob, Table and Queue Storage; Blob Storage's default command opens the
+        // Azure/local file manager, Table Storage's the tables window; a blob-only account keeps only Blob Storage.
+        [Fact]
+        public void CloudExplorerNodesOpenTheirWindows()
+        {
+            Create("/", "/" + container);
+            var log = new List<string>();
+            var windows = new List<IToolWindow>();
+            var panels = new Dictionary<string, IFileSystemProvider>();
+            Func<string, IFileManagementPanelUI> panel = side => WorkspaceTests.Fake.Of<IFileManagementPanelUI>((m, a) =>
+                m == "get_FileSystemUI" ? WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }) : null);
+            var files = WorkspaceTests.Fake.Of<IFileManagementUI>((m, a) => m == "get_LeftPanel" ? panel("left") : m == "get_RightPanel" ? panel("right") : m == "get_UI" ? "files" : null);
+            object tablesProvider = null;
+            var tables = WorkspaceTests.Fake.Of<ITablesUI>((m, a) => { log.Add(m); if (m == "set_TablesProvider") tablesProvider = a[0]; return m == "get_UI" ? "tables" : null; });
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IAzureCloudConnectionUIService>((m, a) => m == "get_CloudExplorerConnectionImage" ? "image" : null));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => files));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<ITablesUIService>((m, a) => tables));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IQueuesUIService>((m, a) => null));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<JalvaDor.Contracts.Shell.IShellService>((m, a) => null));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IShellSettingsService>((m, a) => null));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<ICloudExplorerService>((m, a) => { log.Add(m); return null; }));
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IToolWindowsService>((m, a) => { log.Add(m); if (m == "AddToolWindow") windows.Add((IToolWindow)a[0]); return null; }));
+            project.Name = "My Azure";
+            project.SetProperty("JalvaDor.ProjectType", "5B130074-52DF-477D-B72E-9135B359E9E2");
+            project.SetIsBlobStorage(false); // known, so that no probe of the table service is made
+
+            var provider = composition.Resolve<ICloudUIProviderService>().GetCloudUIProvider(project);
+            provider.AddUI(null);
+            var nodes = provider.CloudExplorerNodeProvider;
+            var root = nodes.GetNodeByID(nodes.ProviderNodeID);
+            Assert.Equal(("My Azure", "image"), (root.Name, root.Image));
+            Assert.Contains("AddNodeProvider", log);
+            ICloudExplorerNode[] Children() => nodes.GetChildNodeIDs(nodes.ProviderNodeID).Select(nodes.GetNodeByID).ToArray();
+            Assert.Equal(new[] { "Blob Storage", "Table Storage", "Queue Storage" }, Children().Select(n => n.Name));
+
+            Children()[0].MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
+            Assert.Equal(("files", "Azure Blobs @ 'My Azure'"), (windows[0].UI, windows[0].Header));
+            Assert.Contains(container, panels["left"].GetChildNodes(panels["left"].RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name).Select(n => n.Name));
+            Assert.Equal(local, panels["right"]);
+
+            Children()[1].MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
+            Assert.Equal("tables", windows[1].UI);
+            Assert.Equal(project, ((IAzureTablesProvider)tablesProvider).Project);
+            Assert.Contains("OpenNamespaces", log);
+
+            project.SetIsBlobStorage(true);
+            provider.ApplyItemChanges(project, out bool reload);
+            Assert.True(reload);
+            Assert.Contains("RemoveToolWindow", log);
+            Assert.Equal(new[] { "Blob Storage" }, Children().Select(n => n.Name));
         }
 
         static FilePropertyChangeInfo Change(string id, string type, object value) => new FilePropertyChangeInfo { FileNodeID = id, ChangeType = type, NewValue = value };
