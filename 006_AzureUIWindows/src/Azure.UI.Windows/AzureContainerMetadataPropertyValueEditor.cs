@@ -67,12 +67,12 @@ internal sealed partial class AzureBlobPropertyValueEditor : IPropertyValueEdito
 
     public PropertyValueEditorMode Mode => PropertyValueEditorMode.Modal;
 
-    public void ShowModalUI()
+    public void ShowModalUi()
     {
         var cts = new CancellationTokenSource();
         var operationParameters = new OperationParameters<IDictionary<string, string>>()
         {
-            Type = OperationType.ModalIndeterminateWithCancel,
+            Type = OperationType.Load,
             AsyncWorker = QueryContainerMetadataAsync,
             CancellationRequestedCallback = () => cts.Cancel(),
             StoppedCallback = ValueQueried,

@@ -91,12 +91,12 @@ internal sealed partial class CloudPropertyValueEditor : IPropertyValueEditor
 
     public PropertyValueEditorMode Mode => PropertyValueEditorMode.Modal;
 
-    public void ShowModalUI()
+    public void ShowModalUi()
     {
         var cts = new CancellationTokenSource();
         var operationParameters = new OperationParameters<CorsConfiguration>()
         {
-            Type = OperationType.ModalIndeterminateWithCancel,
+            Type = OperationType.Load,
             AsyncWorker = QueryCorsSettingAsync,
             CancellationRequestedCallback = () => cts.Cancel(),
             StoppedCallback = ValueQueried,

@@ -32,7 +32,7 @@ internal sealed class FileSystemPropertiesServiceProviderFactory : IFileSystemPr
             return false;
 
         // Determine kind...
-        if (fileSystemNodeId == AzureBlobFileSystemProvider.CorsFileSystemNodeId)
+        if (fileSystemNodeId == AzureDefaults.SecureServiceName)
         {
             var newProvider = new AzureShareFilePropertiesProvider();
             newProvider.SetProject(project);

@@ -19,7 +19,7 @@ using JalvaDor.Windows.Contracts.Files.Properties;
 using Gapotchenko.FX.Threading.Async;
 using Microsoft.WindowsAzure.Storage.Blob;
 
-internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServiceProviderBase, IFileSystemPropertiesServiceProvider
+internal sealed partial class BlobContainerPropertiesProvider : FileSystemPropertiesServiceProviderBase, IFileSystemPropertiesServiceProvider
 {
     #region Fields
 
@@ -65,7 +65,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
     private async Task<BlobContainerPublicAccessType?> GetPublicAccessLevel(IAzureBlobFileSystemProvider provider, string[] containerNames, CancellationToken cancellationToken)
     {
-        var permissionTasks = containerNames.Select(x => provider.GetContainerPermissionsAsync(x, cancellationToken)).ToList();
+        var permissionTasks = containerNames.Select(x => provider.GetContainerReference(x).GetPermissionsAsync(null, null, null, cancellationToken)).ToList();
         await Task.WhenAll(permissionTasks).ConfigureAwait(false);
 
         var publicAccessLevels = permissionTasks.Select(x => x.Result.PublicAccess);
@@ -90,7 +90,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
         var blobContainerProvider = _fileSystemService.Value.GetBlobsProvider(GetProject());
         var blobContainerContentInfoProvider = _fileSystemService.Value.GetBlobsContextInfoProvider(GetProject());
 
-        var fileSystemNodes = await AsyncBridge.RunAsynchronously(() => fileSystemNodeIDs.Select(x => blobContainerProvider.GetNodeByID<IAzureBlobFileSystemNode>(x)).ToArray(), cancellationToken).ConfigureAwait(false);
+        var fileSystemNodes = await AsyncBridge.RunAsynchronously(() => fileSystemNodeIDs.Select(x => blobContainerProvider.GetNodeByID(x, NodeProperties, AzureBlobFileSystemNodeProperties.BlobType)).ToArray(), cancellationToken).ConfigureAwait(false);
         cancellationToken.ThrowIfCancellationRequested();
 
         PropertyItem nameProperty = new PropertyItem()
@@ -109,7 +109,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
         nameProperty.ValueChanged += (s, e) =>
         {
-            var result = blobContainerProvider.Rename(fileSystemNodeIDs[0], e.Value as string);
+            Rename(blobContainerProvider, fileSystemNodeIDs[0], e.NewValue as string);
         };
 
         cancellationToken.ThrowIfCancellationRequested();
@@ -126,8 +126,8 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
         PropertyItem sourcePathProperty = new PropertyItem()
         {
-            ID = nameof(IAzureBlobFileSystemNode.SourcePath),
-            Name = nameof(IAzureBlobFileSystemNode.SourcePath),
+            ID = MetadataPropertyName,
+            Name = MetadataPropertyName,
             IsEditable = fileSystemNodeIDs.Length == 1,
             Tag = fileSystemNodeIDs,
             ValueConverter = _pdes.Value.CreateMultipleEntriesPropertyValueConverter()
@@ -141,7 +141,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
         PropertyItem[] properties;
 
-        if (fileSystemNodes.Count(x => x is IAzureBlobEntity) == fileSystemNodes.Length)
+        if (fileSystemNodes.Count(x => x.NodeType == FileSystemNodeType.File) == fileSystemNodes.Length)
         {
             PropertyItem sizeProperty = new PropertyItem()
             {
@@ -206,7 +206,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
             contentTypeProperty.ValueChanged += (s, e) =>
             {
-                _fileSystemService.Value.GetBlobsProvider(GetProject()).SetBlobProperties(fileSystemNodeIDs, BlobPropertyType.ContentType, e.Value as string);
+                SaveChanges(fileSystemNodeIDs, ContentTypeChange, e.NewValue);
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -224,7 +224,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
             cacheControlProperty.ValueChanged += (s, e) =>
             {
-                _fileSystemService.Value.GetBlobsProvider(GetProject()).SetBlobProperties(fileSystemNodeIDs, BlobPropertyType.CacheControl, e.Value as string);
+                SaveChanges(fileSystemNodeIDs, CacheControlChange, e.NewValue);
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -268,7 +268,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
                 ? null
                 : await _publicLinkService.Value.GetPublicLinkAsync(new AzurePublicLinkRetrievalConfiguration()
                 {
-                    Mode = AzurePublicLinkRetrievalMode.Uri,
+                    Mode = AzurePublicLinkRetrievalMode.PublicContainer,
                     Project = GetProject(),
                     FileSystemNodeID = fileSystemNodeIDs[0]
                 }, cancellationToken).ConfigureAwait(false);
@@ -282,7 +282,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
             {
                 PropertyItem cdnPublicLinkProperty = new PropertyItem()
                 {
-                    ID = nameof(IAzureBlobFileSystemNode.CdnPublicLink),
+                    ID = CdnPublicLinkPropertyName,
                     Name = LocalizedStrings.AzureBlobEntityCdnPublicLinkPropertyName,
                     IsEditable = false,
                     Tag = fileSystemNodeIDs
@@ -292,7 +292,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
                     ? null
                     : await _publicLinkService.Value.GetPublicLinkAsync(new AzurePublicLinkRetrievalConfiguration()
                     {
-                        Mode = AzurePublicLinkRetrievalMode.Uri,
+                        Mode = AzurePublicLinkRetrievalMode.PublicContainer,
                         Project = GetProject(),
                         FileSystemNodeID = fileSystemNodeIDs[0],
                         ConsiderCdn = true
@@ -305,7 +305,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
             properties = propertyCollection.ToArray();
         }
-        else if (fileSystemNodeIDs.Where(x => _fileSystemService.Value.IsBlobsProvider(((IProject)blobContainerProvider.Project).ServiceName)).Count() == fileSystemNodeIDs.Length)
+        else if (fileSystemNodeIDs.Where(blobContainerProvider.IsContainerID).Count() == fileSystemNodeIDs.Length)
         {
             PropertyItem publicAccessLevelProperty = new PropertyItem()
             {
@@ -324,6 +324,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
 
             publicAccessLevelProperty.ValueChanged += (s, e) =>
             {
+                SaveChanges(fileSystemNodeIDs, PublicAccessChange, e.NewValue);
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -337,7 +338,7 @@ internal sealed class BlobContainerPropertiesProvider : FileSystemPropertiesServ
                 ValueConverter = _pdes.Value.CreateMultipleEntriesPropertyValueConverter()
             };
 
-            var corsRulesEditor = new CloudPropertyValueEditor(token => blobContainerProvider.GetCorsConfiguration(token));
+            var corsRulesEditor = new CloudPropertyValueEditor(token => _corsService.Value.GetCorsAsync(GetProject(), blobContainerProvider.ServiceName, token));
             corsRulesEditor.SetProject(blobContainerProvider.Project);
             corsRulesEditor.SetDisplayName(blobContainerProvider.ServiceName);
             corsRulesProperty.ValueEditor = corsRulesEditor;

@@ -24,7 +24,7 @@ using JalvaDor.Windows.Contracts.Files.Properties;
 using Microsoft.WindowsAzure.Storage.File;
 using Microsoft.WindowsAzure.Storage.File.Protocol;
 
-internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesServiceProviderBase, IFileSystemPropertiesServiceProvider
+internal sealed partial class AzureShareFilePropertiesProvider : FileSystemPropertiesServiceProviderBase, IFileSystemPropertiesServiceProvider
 {
   #region Fields
 
@@ -67,7 +67,7 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
 
   private async Task<int?> GetFileShareNominalQuotaAsync(IAzureShareFileSystemProvider shareFileSystemProvider, string[] fileShareIDs, CancellationToken cancellationToken)
   {
-    var azureFileShares = fileShareIDs.Select(item => new CloudFileShare(new Uri(item))).ToArray();
+    var azureFileShares = fileShareIDs.Select(shareFileSystemProvider.GetShareReference).ToArray();
     await Task.WhenAll(azureFileShares.Select(item => item.FetchAttributesAsync(cancellationToken))).ConfigureAwait(false);
 
     var quotas = azureFileShares.Select(item => item.Properties.Quota);
@@ -77,7 +77,7 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
 
   private async Task<int?> GetFileShareUsedCapacityAsync(IAzureShareFileSystemProvider shareFileSystemProvider, string[] fileShareIDs, CancellationToken cancellationToken)
   {
-    var getFileShareUsageTasks = fileShareIDs.Select(item => new CloudFileShare(new Uri(item))).Select(item => item.GetStatsAsync(cancellationToken)).ToList();
+    var getFileShareUsageTasks = fileShareIDs.Select(shareFileSystemProvider.GetShareReference).Select(item => item.GetStatsAsync(cancellationToken)).ToList();
     await Task.WhenAll(getFileShareUsageTasks).ConfigureAwait(false);
 
     var usages = getFileShareUsageTasks.Select(item => item.Result.Usage);
@@ -93,7 +93,7 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
     var shareFileSystemProvider = m_AzureFileSystemServiceLazy.Value.GetSharesProvider(GetProject());
     var shareFileSystemContextInfoProvider = m_AzureFileSystemServiceLazy.Value.GetSharesContextInfoProvider(GetProject());
 
-    var getFileSystemNodesTasks = fileSystemNodeIDs.Select(fileSystemNodeID => shareFileSystemProvider.GetNodeAsync(fileSystemNodeID)).ToList();
+    var getFileSystemNodesTasks = fileSystemNodeIDs.Select(fileSystemNodeID => shareFileSystemProvider.GetNodeByIDAsync(fileSystemNodeID, NodeProperties)).ToList();
     await Task.WhenAll(getFileSystemNodesTasks).ConfigureAwait(false);
     var fileSystemNodes = getFileSystemNodesTasks.Select(task => task.Result).ToArray();
 
@@ -107,7 +107,7 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
       Tag = fileSystemNodeIDs,
       Value = fileSystemNodes.GroupBy(item => item.Name).Count() > 1 ? LocalizedStrings.PropertiesEditor_MultipleEntriesValue : fileSystemNodes[0].Name
     };
-    nameProperty.ValidateValue += (sender, e) => OnValidatePropertyValue(sender as PropertyItem, e.Value as string, e);
+    nameProperty.ValidateValue += (sender, e) => OnValidatePropertyValue(sender as PropertyItem, e.NewValue as string, e);
     nameProperty.ValueChanged += async (sender, e) => await OnNamePropertyValueChangedAsync(shareFileSystemProvider, sender as PropertyItem, e);
 
     cancellationToken.ThrowIfCancellationRequested();
@@ -125,7 +125,7 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
 
     PropertyItem[] properties;
 
-    var isOnlyFiles = fileSystemNodes.Count(item => item.Type != FileSystemNodeType.Folder) == fileSystemNodes.Length;
+    var isOnlyFiles = fileSystemNodes.Count(item => item.NodeType != FileSystemNodeType.Container) == fileSystemNodes.Length;
 
     if (isOnlyFiles)
     {
@@ -219,25 +219,26 @@ internal sealed class AzureShareFilePropertiesProvider : FileSystemPropertiesSer
           {
             Project = GetProject(),
             ServiceName = shareFileSystemProvider.ServiceName,
-            Mode = AzurePublicLinkRetrievalMode.Direct,
+            Mode = AzurePublicLinkRetrievalMode.SharedAccessSignature,
             FileSystemNodeID = fileSystemNodeIDs[0]
           }, cancellationToken).ConfigureAwait(false);
       fileProperties.Add(publicLinkProperty);
 
       properties = fileProperties.ToArray();
     }
-    else if (fileSystemNodeIDs.Count(item => String.IsNullOrEmpty(shareFileSystemProvider.GetParentNodeID(item))) == fileSystemNodeIDs.Length)
+    else if (fileSystemNodeIDs.Count(item => shareFileSystemProvider.IsShareID(item)) == fileSystemNodeIDs.Length)
     {
       var fileShareNominalQuotaProperty = new PropertyItem
       {
         ID = "FileShareNominalQuota",
         Name = "FileShareNominalQuota",
         IsEditable = true,
+        Tag = fileSystemNodeIDs,
         ValueConverter = new PassThroughValueConverter()
       };
       fileShareNominalQuotaProperty.Value = await GetFileShareNominalQuotaAsync(shareFileSystemProvider, fileSystemNodeIDs, cancellationToken).ConfigureAwait(false);
       fileShareNominalQuotaProperty.Description = LocalizedStrings.PropertiesEditor_FileShareNominalQuotaProperty_Description;
-      fileShareNominalQuotaProperty.ValidateValue += (sender, e) => OnValidateQuotaPropertyValue(sender as PropertyItem, e.Value, e);
+      fileShareNominalQuotaProperty.ValidateValue += (sender, e) => OnValidateQuotaPropertyValue(sender as PropertyItem, e.NewValue, e);
       fileShareNominalQuotaProperty.ValueChanged += async (sender, e) => await OnFileShareNominalQuotaPropertyValueChangedAsync(shareFileSystemProvider, sender as PropertyItem, e);
 
       cancellationToken.ThrowIfCancellationRequested();
