@@ -454,6 +454,13 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "sub", "x.txt" }, List(S(share + "/a")));
             Assert.Equal(3000000, shares.GetNodeByID(S(share + "/a/sub/y.txt", FileSystemNodeType.File), FileSystemNodeProperties.Size).Size);
 
+            // a file's properties saved as the Properties window saves them, through the shares' saving provider
+            string x = S(share + "/a/x.txt", FileSystemNodeType.File);
+            Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, "Files", out var p) &&
+                Save(p, Change(x, "ContentType", "text/markdown"), Change(x, "CacheControl", "no-cache"))));
+            var saved = shares.GetNodeByID(x, FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
+            Assert.Equal(("text/markdown", "no-cache"), (saved.ContentType, saved.CacheControl));
+
             var back = Directory.CreateDirectory(Path.Combine(folder, "back")).FullName;
             Copy(project, "Files", S(share + "/a"), S(share), local.Project, null, back);
             Assert.Equal(new string('y', 3000000), File.ReadAllText(Path.Combine(back, "a", "sub", "y.txt")));
