@@ -23,7 +23,7 @@ internal sealed partial class AzureShareFilePropertiesProvider
     // A share's quota in GB (Azure Files: 1 to 5120).
     private const int MaxQuota = 5120;
 
-    [Import]
+    [Import(AllowDefault = true)] // the file operations UI (018) may be absent: then only the name stays unsaved
     private Lazy<IFileOperationsUIControlService> m_FileOperationsUIControlServiceLazy = null;
 
     private void OnValidatePropertyValue(PropertyItem item, string value, ValidatePropertyValueEventArgs e)
@@ -40,7 +40,7 @@ internal sealed partial class AzureShareFilePropertiesProvider
 
     private Task OnNamePropertyValueChangedAsync(IAzureShareFileSystemProvider provider, PropertyItem item, PropertyValueChangedEventArgs e)
     {
-        BlobContainerPropertiesProvider.Rename(provider, m_FileOperationsUIControlServiceLazy.Value, ((string[])item.Tag)[0], e.NewValue as string);
+        BlobContainerPropertiesProvider.Rename(provider, m_FileOperationsUIControlServiceLazy?.Value, ((string[])item.Tag)[0], e.NewValue as string);
         return Task.CompletedTask;
     }
 

@@ -20,7 +20,7 @@ internal sealed partial class BlobContainerPropertiesProvider
     internal const string CacheControlChange = "CacheControl";
     internal const string PublicAccessChange = "PublicAccess";
 
-    [Import]
+    [Import(AllowDefault = true)] // the file operations UI (018) may be absent: then only the name stays unsaved
     private Lazy<IFileOperationsUIControlService> _fileOperationsUIService;
 
     private void SaveChanges(string[] fileSystemNodeIDs, string changeType, object newValue)
@@ -35,6 +35,9 @@ internal sealed partial class BlobContainerPropertiesProvider
 
     internal static void Rename(IFileSystemProvider provider, IFileOperationsUIControlService operations, string nodeID, string newName)
     {
+        if (operations == null)
+            return;
+
         var node = provider.GetNodeByID(nodeID, FileSystemNodeProperties.Type);
         var parentPath = provider.GetNodeByID(provider.GetParentNodeID(nodeID), FileSystemNodeProperties.Path).Path;
         operations.ShowRenameUI(new RenameUIParameters
@@ -48,7 +51,7 @@ internal sealed partial class BlobContainerPropertiesProvider
     }
 
     private void Rename(IFileSystemProvider provider, string nodeID, string newName) =>
-        Rename(provider, _fileOperationsUIService.Value, nodeID, newName);
+        Rename(provider, _fileOperationsUIService?.Value, nodeID, newName);
 }
 
 /// <summary>The access levels a container may be given (Unknown is only read).</summary>
