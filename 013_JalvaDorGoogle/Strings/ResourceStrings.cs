@@ -31,6 +31,10 @@ internal static class ResourceStrings
         // Same- and cross-project copy list builders: the annotation that has a copy keep the source's ACL
         // (GoogleFileOperationAnnotations.PreserveAcl, read by FileOperationAgent2).
         { -421969432, "Google.PreserveAcl" },
+        // DeletionFileListBuilder: the annotation (and its value) that has a deletion leave the parents of the deleted
+        // nodes alone.
+        { -421967827, "Deletion.NormalizeParents" },
+        { -421967808, "No" },
         // GoogleFileSystemProvider: the prefixes of object and folder node IDs.
         { -421969036, "F:" },
         { -421969025, "D:" },

@@ -219,6 +219,20 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "d/", "d/z.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects("d/", true).OfType<CloudObject>().Select(o => o.Key));
         }
 
+        // Delete a file and two folders with what they hold (their markers too), then a whole bucket with its objects.
+        [Fact]
+        public void DeleteFilesFoldersAndBuckets()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { "F:" + bucket + "/a.txt", "D:" + bucket + "/d", "D:" + bucket + "/e" } }));
+            Assert.Equal(new[] { "b.txt", "c.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key));
+
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { "D:" + bucket } }));
+            Assert.False(provider.DoesNodeExist("D:" + bucket));
+        }
+
         // An object made public through the ACL service gets a plain public link; a private one a signed link that
         // opens without credentials; the bucket's CORS rules are saved and read back.
         [Fact]

@@ -30,6 +30,12 @@ internal sealed class FileOperationExecutor
 
     async Task DeleteSourceAsync(FileOperationParameters parameters, CancellationToken cancellationToken)
     {
+        if (parameters.Mode != FileOperationMode.Single)
+        {
+            await ExecuteAsync(parameters, null, cancellationToken).ConfigureAwait(false);
+            return;
+        }
+
         var nodeId = parameters.SourceLocation.FileSystemNodeID;
 
         var provider = GoogleFileSystemService.Value.GetProvider(parameters.SourceLocation.Project);

@@ -21,7 +21,7 @@ internal sealed partial class DeletionFileListBuilder
         CancellationToken cancellationToken)
     {
         var result = new FileBulkOperationParameters {
-            OperationType = FileBulkOperationType.Deletion,
+            OperationType = FileBulkOperationType.Delete,
             SourceProject = parameters.Project,
             SourceServiceName = parameters.ServiceName
         };
@@ -67,11 +67,11 @@ internal sealed partial class DeletionFileListBuilder
 
             var node =
                 await provider.GetNodeByIDAsync(nodeID,
-                    FileSystemNodeProperties.NodeType,
+                    FileSystemNodeProperties.Type,
                     cancellationToken).ConfigureAwait(false);
 
             if (node.NodeType ==
-                FileSystemNodeType.DataContainer)
+                FileSystemNodeType.File)
             {
                 dataContainerIDs.Add(nodeID);
                 continue;
@@ -88,17 +88,17 @@ internal sealed partial class DeletionFileListBuilder
 
             var childNodeProperties =
                 FileSystemNodeProperties.ID |
-                FileSystemNodeProperties.NodeType |
+                FileSystemNodeProperties.Type |
                 FileSystemNodeProperties.Path;
 
             var retrievalOptions =
                 new FileSystemChildNodeRetrievalOptions {
                     RetrievalMode =
                         FileSystemChildNodeRetrievalMode.
-                            Recursive,
+                            AllChildren,
                     Flags =
                         FileSystemChildNodeRetrievalFlags.
-                            IncludeDirectories
+                            IncludeDirPlaceholdingFiles
                 };
 
             var childNodes = await
@@ -140,7 +140,7 @@ internal sealed partial class DeletionFileListBuilder
             foreach (var childNode in childNodes)
             {
                 if (childNode.NodeType ==
-                    FileSystemNodeType.DataContainer)
+                    FileSystemNodeType.File)
                 {
                     dataContainerIDs.Add(childNode.ID);
                     continue;
@@ -160,8 +160,8 @@ internal sealed partial class DeletionFileListBuilder
                     ConfigureAwait(false);
 
             if (!((selfNode.Attributes &
-                   FileSystemNodeAttributeType.ReadOnly) ==
-                  FileSystemNodeAttributeType.ReadOnly))
+                   FileSystemNodeAttributes.Readonly) ==
+                  FileSystemNodeAttributes.Readonly))
             {
                 containerNodes.Add(selfNode);
             }
@@ -193,8 +193,8 @@ internal sealed partial class DeletionFileListBuilder
         {
             var removalGroup =
                 new FileOperationParameters {
-                    Mode = FileOperationMode.Parallel,
-                    OperationType = FileOperationType.Removal,
+                    Mode = FileOperationMode.MultipleParallel,
+                    OperationType = FileOperationType.Delete,
                     SourceLocation =
                         new FileOperationLocation {
                             Project = parameters.Project,
@@ -223,9 +223,9 @@ internal sealed partial class DeletionFileListBuilder
         {
             var hierarchicalGroup =
                 new FileOperationParameters {
-                    Mode = FileOperationMode.Parallel,
+                    Mode = FileOperationMode.MultipleParallel,
                     OperationType =
-                        FileOperationType.Removal,
+                        FileOperationType.Delete,
                     SourceLocation =
                         new FileOperationLocation {
                             Project = parameters.Project,
@@ -263,8 +263,8 @@ internal sealed partial class DeletionFileListBuilder
                         ConfigureAwait(false);
 
                 if ((parentNode.Attributes &
-                     FileSystemNodeAttributeType.ReadOnly) ==
-                    FileSystemNodeAttributeType.ReadOnly)
+                     FileSystemNodeAttributes.Readonly) ==
+                    FileSystemNodeAttributes.Readonly)
                 {
                     parentNodes.Add(parentNode);
                 }
@@ -321,7 +321,7 @@ internal sealed partial class DeletionFileListBuilder
                 {
                     var normalizedGroup =
                         new FileOperationParameters {
-                            Mode = FileOperationMode.Parallel,
+                            Mode = FileOperationMode.MultipleParallel,
                             OperationType = FileOperationType.
                                 NormalizedRemoval,
                             SourceLocation =

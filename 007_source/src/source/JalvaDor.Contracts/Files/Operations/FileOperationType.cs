@@ -5,6 +5,7 @@ namespace JalvaDor.Contracts.Files.Operations
 		Copy,
 		Move,
 		Delete,
-		CreateDirectory
+		CreateDirectory,
+		NormalizedRemoval
 	}
 }

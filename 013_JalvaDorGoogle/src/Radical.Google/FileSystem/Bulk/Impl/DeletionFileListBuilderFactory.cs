@@ -29,7 +29,7 @@ sealed class DeletionFileListBuilderFactory :
 		m_CompositionService.SatisfyImportsOnce(operationsService);
 
 		builder = new AsyncDeletionFileListBuilder(
-			ct => operationsService.GetDeletionParametersAsync(parameters.Project, parameters.FileSystemNodes, ct));
+			ct => operationsService.BuildDeletionFileListAsync(parameters, ct));
 
 		m_CompositionService.SatisfyImportsOnce(builder);
 
