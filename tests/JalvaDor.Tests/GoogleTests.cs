@@ -217,6 +217,10 @@ namespace JalvaDor.Tests
 
             Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "F:" + bucket + "/d/x.txt", TargetFileNodeID = "F:" + bucket + "/d/z.txt" }));
             Assert.Equal(new[] { "d/", "d/z.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects("d/", true).OfType<CloudObject>().Select(o => o.Key));
+
+            // a folder: its objects and its marker move under the new name
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "D:" + bucket + "/d", TargetFileNodeID = "D:" + bucket + "/g" }));
+            Assert.Equal(new[] { "a.txt", "b.txt", "c.txt", "e/f/y.txt", "g/", "g/z.txt", "made/" }, provider.AquireClient().GetBucketReference(bucket).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key));
         }
 
         // Delete a file and two folders with what they hold (their markers too), then a whole bucket with its objects.
