@@ -182,6 +182,23 @@ namespace JalvaDor.Tests
             Assert.Equal("<p>uploaded</p>", Encoding.UTF8.GetString(target.ToArray()));
         }
 
+        // Moves: a local file up into a folder of the bucket, and an object down to the local disk; each source goes.
+        [Fact]
+        public void MoveToAndFromLocalDisk()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            File.WriteAllText(Path.Combine(root, "m.txt"), "moved up");
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Move, LocalDisk, root, project, "D:" + bucket + "/e", Path.Combine(root, "m.txt"))));
+            Assert.False(File.Exists(Path.Combine(root, "m.txt")));
+            Assert.True(provider.DoesNodeExist("F:" + bucket + "/e/m.txt"));
+
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Move, project, "D:" + bucket, LocalDisk, root, "F:" + bucket + "/a.txt")));
+            Assert.Equal("text of a.txt", File.ReadAllText(Path.Combine(root, "a.txt")));
+            Assert.False(provider.DoesNodeExist("F:" + bucket + "/a.txt"));
+        }
+
         // Properties: content type, cache control and metadata saved on the server (a copy onto itself that
         // replaces them) and read back by the provider's nodes (storage class and location: see the browsing test).
         [Fact]

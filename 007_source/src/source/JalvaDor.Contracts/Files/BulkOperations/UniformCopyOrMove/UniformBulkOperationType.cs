@@ -3,6 +3,7 @@ namespace JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove
 	public enum UniformBulkOperationType
 	{
 		Copy,
-		Move
+		Move,
+		CopyOrMove
 	}
 }
