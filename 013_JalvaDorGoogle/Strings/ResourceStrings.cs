@@ -35,6 +35,8 @@ internal static class ResourceStrings
         // nodes alone.
         { -421967827, "Deletion.NormalizeParents" },
         { -421967808, "No" },
+        // FilePropertySavingProvider: the kind of change that saves a bucket's CORS rules (the one other panels send).
+        { -421969588, "BucketCORS" },
         // GoogleFileSystemProvider: the prefixes of object and folder node IDs.
         { -421969036, "F:" },
         { -421969025, "D:" },

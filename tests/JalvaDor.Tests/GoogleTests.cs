@@ -17,6 +17,8 @@ using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
 using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.FileSystem.Security;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Core;
@@ -199,22 +201,32 @@ namespace JalvaDor.Tests
             Assert.False(provider.DoesNodeExist("F:" + bucket + "/a.txt"));
         }
 
-        // Properties: content type, cache control and metadata saved on the server (a copy onto itself that
-        // replaces them) and read back by the provider's nodes (storage class and location: see the browsing test).
+        // Properties: the content type and an object's ACL saved through the host's saving provider for the connection;
+        // cache control and metadata through the client (a copy onto itself that replaces them); all read back by the
+        // provider's nodes (storage class and location: see the browsing test).
         [Fact]
         public void PropertiesAreSavedAndRead()
         {
-            var provider = Provider(Connection());
-            string bucket = NewBucket(provider);
-            var obj = provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result;
-            obj.Properties.ContentType = "text/csv";
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider), b = "F:" + bucket + "/b.txt";
+            var acls = composition.Resolve<IGoogleAclService>();
+            var changes = new[]
+            {
+                new FilePropertyChangeInfo { FileNodeID = b, ChangeType = FilePropertyChangeTypes.ContentType, NewValue = "text/csv" },
+                new FilePropertyChangeInfo { FileNodeID = b, ChangeType = SecurityPropertyChangeInfo.SECURITY_CHANGE_RECURSIVE_ACL_ADD, NewValue = acls.Normalize(acls.MakePubliclyReadable(acls.GetAclAsync(project, b, false).Result, true)) },
+            };
+            Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, null, out var saver) && saver.SaveChangesAsync(changes, null).Wait(30000)));
+            Assert.True(acls.IsPubliclyReadable(acls.GetAclAsync(project, b, false).Result));
+
+            var obj = provider.GetObjectReferenceFromServerAsync(b).Result;
             obj.Properties.CacheControl = "no-cache";
             obj.Metadata["Owner"] = "jd";
             obj.SetPropertiesAsync().Wait();
 
-            var node = provider.GetNodeByID("F:" + bucket + "/b.txt", FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
+            var node = provider.GetNodeByID(b, FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
             Assert.Equal(("text/csv", "no-cache", 13L), (node.ContentType, node.CacheControl, node.Size.Value));
-            Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result.Metadata["Owner"]);
+            Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync(b).Result.Metadata["Owner"]);
         }
 
         // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source).

@@ -51,7 +51,7 @@ internal sealed class FilePropertySavingProvider : IFilePropertySavingProvider
             {
                 case SecurityPropertyChangeInfo.SECURITY_CHANGE_NAME:
                     {
-                        if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.NodeType).NodeType != FileSystemNodeType.File) throw new Exception();
+                        if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.File) throw new Exception();
 
                         var obj = await provider.GetObjectReferenceFromServerAsync(c.FileNodeID, cancellationToken).ConfigureAwait(false);
 
@@ -70,7 +70,7 @@ internal sealed class FilePropertySavingProvider : IFilePropertySavingProvider
                     break;
                 case ".":
                     {
-                        if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.NodeType).NodeType != FileSystemNodeType.File) throw new Exception();
+                        if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.File) throw new Exception();
 
                         var obj = await provider.GetObjectReferenceFromServerAsync(c.FileNodeID, cancellationToken).ConfigureAwait(false);
 
