@@ -9,6 +9,9 @@ namespace JalvaDor.Google.Properties
         internal static string WebSiteAppServiceName => "Cloud Storage";
         internal static string GoogleAclScopeIdCannotBeNull => "The ID of the grantee cannot be empty.";
         internal static string InvalidDomainScopeId => "The domain name is not valid.";
+        internal static string GoogleOAuth_ProcessUserAuthorization_CannotReetrieveCode => "The authorization code could not be retrieved from the sign-in page.";
+        internal static string GoogleOAuth_CheckDialogError_PermissionIsNotGranted => "The permission to access Google Cloud Storage was not granted.";
+        internal static string GoogleOAuth_CheckDialogError_RequestIsInvalid => "The sign-in request is not valid.";
         internal static string InvalidUserScopeId => "A user or group ID has 64 hexadecimal digits.";
     }
 }

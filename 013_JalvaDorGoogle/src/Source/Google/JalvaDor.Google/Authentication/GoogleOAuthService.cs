@@ -10,6 +10,7 @@ using System.Collections.Specialized;
 using System.Net;
 using System.Runtime.Caching;
 using System.Web;
+using JalvaDor.Google.Properties;
 
 namespace JalvaDor.Google.Authentication
 {
