@@ -135,6 +135,8 @@ namespace JalvaDor.Tests
             var node = provider.GetNodeByID(bucketID, FileSystemNodeProperties.Default, GoogleFileSystemNodeProperties.BucketLocation | GoogleFileSystemNodeProperties.BucketStorageClass);
             Assert.Equal((GoogleBucketLocation.EU, GoogleStorageClass.DurableReducedAvailability), (node.BucketLocation.Location, node.BucketStorageClass.StorageClass));
             Assert.False(provider.DoesNodeExist(provider.GetNodeIDFromPath("/" + bucket + "/nothing.txt", FileSystemNodeType.File)));
+            var ids = new[] { "a.txt", "b.txt", "nothing.txt", "c.txt" }.Select(n => "F:" + bucket + "/" + n).ToArray();
+            Assert.Equal(new[] { ids[0], ids[1], ids[3] }, provider.GetExistingNodeIDs(ids).OrderBy(id => id));
         }
 
         // Runs a bulk operation to its end; fails on any error.

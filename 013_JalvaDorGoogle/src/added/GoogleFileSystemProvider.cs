@@ -302,7 +302,7 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
         }
     }
 
-    public ISet<string> GetExistingNodeIDs(IEnumerable<string> nodeIDsToCheck) => new HashSet<string>(nodeIDsToCheck.Where(DoesNodeExist));
+    public ISet<string> GetExistingNodeIDs(IEnumerable<string> nodeIDsToCheck) => this.FilterExistingNodeIDs(nodeIDsToCheck, StringComparer.Ordinal);
 
     #endregion
 

@@ -95,7 +95,7 @@ static partial class TreeNodeFilter
                     var childIDs = new HashSet<string>(
                         provider.GetChildNodeIDs(
                             parent.GetId(),
-                            new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.All }),
+                            new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly }),
                         comparer);
 
                     foreach (var sibling in parent.GetChildren())
