@@ -24,7 +24,11 @@ using JalvaDor.Contracts.Projects;
 using JalvaDor.Core;
 using JalvaDor.Google.Client.Storage;
 using JalvaDor.Google.Client.Storage.Data;
+using JalvaDor.Google.Client.Storage.Auth.OAuth;
+using JalvaDor.Google.Client.Storage.Shared;
 using JalvaDor.Google.Contracts.AccessControl;
+using JalvaDor.Google.Contracts.Authentication;
+using JalvaDor.Google.Contracts.Authentication.UI;
 using JalvaDor.Google.Contracts.Connection;
 using JalvaDor.Google.Contracts.Cors;
 using JalvaDor.Google.Contracts.PublicLink;
@@ -297,6 +301,25 @@ namespace JalvaDor.Tests
             cors.SetCorsAsync(provider, "D:" + bucket, new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "https://a.example", Methods = CorsMethods.Get | CorsMethods.Put } } }).Wait();
             var read = cors.GetCorsAsync(provider, "D:" + bucket).Result.Entries.Single();
             Assert.Equal(("https://a.example", CorsMethods.Get | CorsMethods.Put), (read.Value, read.Methods));
+        }
+
+        // OAuth2 (DotNetOpenAuth is a plain stand-in here): the sign-in window is given Google's authorization page for
+        // the client, out of band; a permission the user refused on that page ends in the service's own message.
+        [Fact]
+        public void OAuthSignInRefusedOnThePage()
+        {
+            GoogleOAuthUserAuthorizationRequestParameters shown = null;
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IGoogleOAuthUserAuthorizationRequestUIService>((method, args) =>
+            {
+                shown = (GoogleOAuthUserAuthorizationRequestParameters)args[0];
+                shown.DocumentTitle = "Denied";
+                shown.DocumentContent = "error=access_denied";
+                return null;
+            }));
+            var client = new NativeApplicationClient(NativeApplicationClient.GoogleAuthenticationServer, "jd-client", "jd-secret");
+            var refused = Assert.Throws<NoRetryException>(() => composition.Resolve<IGoogleOAuthService>().GetAuthorization(client));
+            Assert.Equal("The permission to access Google Cloud Storage was not granted.", refused.Message);
+            Assert.StartsWith("https://accounts.google.com/o/oauth2/auth?response_type=code&client_id=jd-client&redirect_uri=urn%3Aietf%3Awg%3Aoauth%3A2.0%3Aoob&scope=", shown.RequestUri.AbsoluteUri);
         }
 
         // The Cloud Explorer nodes of a connection: the connection node with its storage node, registered with the
