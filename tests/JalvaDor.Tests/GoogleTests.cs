@@ -17,12 +17,18 @@ using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.BulkOperations.UniformCopyOrMove;
 using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.Local;
+using JalvaDor.Contracts.Files.FileSystem.Security;
+using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Core;
 using JalvaDor.Google.Client.Storage;
 using JalvaDor.Google.Client.Storage.Data;
+using JalvaDor.Google.Client.Storage.Auth.OAuth;
+using JalvaDor.Google.Client.Storage.Shared;
 using JalvaDor.Google.Contracts.AccessControl;
+using JalvaDor.Google.Contracts.Authentication;
+using JalvaDor.Google.Contracts.Authentication.UI;
 using JalvaDor.Google.Contracts.Connection;
 using JalvaDor.Google.Contracts.Cors;
 using JalvaDor.Google.Contracts.PublicLink;
@@ -133,6 +139,8 @@ namespace JalvaDor.Tests
             var node = provider.GetNodeByID(bucketID, FileSystemNodeProperties.Default, GoogleFileSystemNodeProperties.BucketLocation | GoogleFileSystemNodeProperties.BucketStorageClass);
             Assert.Equal((GoogleBucketLocation.EU, GoogleStorageClass.DurableReducedAvailability), (node.BucketLocation.Location, node.BucketStorageClass.StorageClass));
             Assert.False(provider.DoesNodeExist(provider.GetNodeIDFromPath("/" + bucket + "/nothing.txt", FileSystemNodeType.File)));
+            var ids = new[] { "a.txt", "b.txt", "nothing.txt", "c.txt" }.Select(n => "F:" + bucket + "/" + n).ToArray();
+            Assert.Equal(new[] { ids[0], ids[1], ids[3] }, provider.GetExistingNodeIDs(ids).OrderBy(id => id));
         }
 
         // Runs a bulk operation to its end; fails on any error.
@@ -182,22 +190,49 @@ namespace JalvaDor.Tests
             Assert.Equal("<p>uploaded</p>", Encoding.UTF8.GetString(target.ToArray()));
         }
 
-        // Properties: content type, cache control and metadata saved on the server (a copy onto itself that
-        // replaces them) and read back by the provider's nodes (storage class and location: see the browsing test).
+        // Moves: a local file up into a folder of the bucket, and an object down to the local disk; each source goes.
+        [Fact]
+        public void MoveToAndFromLocalDisk()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            File.WriteAllText(Path.Combine(root, "m.txt"), "moved up");
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Move, LocalDisk, root, project, "D:" + bucket + "/e", Path.Combine(root, "m.txt"))));
+            Assert.False(File.Exists(Path.Combine(root, "m.txt")));
+            Assert.True(provider.DoesNodeExist("F:" + bucket + "/e/m.txt"));
+
+            Run(Bulk.GetUniformCopyOrMoveFileListBuilder(CopyOrMove(UniformBulkOperationType.Move, project, "D:" + bucket, LocalDisk, root, "F:" + bucket + "/a.txt")));
+            Assert.Equal("text of a.txt", File.ReadAllText(Path.Combine(root, "a.txt")));
+            Assert.False(provider.DoesNodeExist("F:" + bucket + "/a.txt"));
+        }
+
+        // Properties: the content type and an object's ACL saved through the host's saving provider for the connection;
+        // cache control and metadata through the client (a copy onto itself that replaces them); all read back by the
+        // provider's nodes (storage class and location: see the browsing test).
         [Fact]
         public void PropertiesAreSavedAndRead()
         {
-            var provider = Provider(Connection());
-            string bucket = NewBucket(provider);
-            var obj = provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result;
-            obj.Properties.ContentType = "text/csv";
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider), b = "F:" + bucket + "/b.txt";
+            var acls = composition.Resolve<IGoogleAclService>();
+            var changes = new[]
+            {
+                new FilePropertyChangeInfo { FileNodeID = b, ChangeType = FilePropertyChangeTypes.ContentType, NewValue = "text/csv" },
+                new FilePropertyChangeInfo { FileNodeID = b, ChangeType = SecurityPropertyChangeInfo.SECURITY_CHANGE_RECURSIVE_ACL_ADD, NewValue = acls.Normalize(acls.MakePubliclyReadable(acls.GetAclAsync(project, b, false).Result, true)) },
+            };
+            Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, null, out var saver) && saver.SaveChangesAsync(changes, null).Wait(30000)));
+            Assert.True(acls.IsPubliclyReadable(acls.GetAclAsync(project, b, false).Result));
+
+            var obj = provider.GetObjectReferenceFromServerAsync(b).Result;
             obj.Properties.CacheControl = "no-cache";
             obj.Metadata["Owner"] = "jd";
             obj.SetPropertiesAsync().Wait();
 
-            var node = provider.GetNodeByID("F:" + bucket + "/b.txt", FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
+            var node = provider.GetNodeByID(b, FileSystemNodeProperties.Default | FileSystemNodeProperties.ContentType | FileSystemNodeProperties.CacheControl);
             Assert.Equal(("text/csv", "no-cache", 13L), (node.ContentType, node.CacheControl, node.Size.Value));
-            Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync("F:" + bucket + "/b.txt").Result.Metadata["Owner"]);
+            Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync(b).Result.Metadata["Owner"]);
         }
 
         // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source).
@@ -217,6 +252,24 @@ namespace JalvaDor.Tests
 
             Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "F:" + bucket + "/d/x.txt", TargetFileNodeID = "F:" + bucket + "/d/z.txt" }));
             Assert.Equal(new[] { "d/", "d/z.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects("d/", true).OfType<CloudObject>().Select(o => o.Key));
+
+            // a folder: its objects and its marker move under the new name
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "D:" + bucket + "/d", TargetFileNodeID = "D:" + bucket + "/g" }));
+            Assert.Equal(new[] { "a.txt", "b.txt", "c.txt", "e/f/y.txt", "g/", "g/z.txt", "made/" }, provider.AquireClient().GetBucketReference(bucket).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key));
+        }
+
+        // Delete a file and two folders with what they hold (their markers too), then a whole bucket with its objects.
+        [Fact]
+        public void DeleteFilesFoldersAndBuckets()
+        {
+            var project = Connection();
+            var provider = Provider(project);
+            string bucket = NewBucket(provider);
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { "F:" + bucket + "/a.txt", "D:" + bucket + "/d", "D:" + bucket + "/e" } }));
+            Assert.Equal(new[] { "b.txt", "c.txt" }, provider.AquireClient().GetBucketReference(bucket).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key));
+
+            Run(Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { "D:" + bucket } }));
+            Assert.False(provider.DoesNodeExist("D:" + bucket));
         }
 
         // An object made public through the ACL service gets a plain public link; a private one a signed link that
@@ -248,6 +301,25 @@ namespace JalvaDor.Tests
             cors.SetCorsAsync(provider, "D:" + bucket, new CorsConfiguration { Entries = new List<CorsEntry> { new CorsEntry { Value = "https://a.example", Methods = CorsMethods.Get | CorsMethods.Put } } }).Wait();
             var read = cors.GetCorsAsync(provider, "D:" + bucket).Result.Entries.Single();
             Assert.Equal(("https://a.example", CorsMethods.Get | CorsMethods.Put), (read.Value, read.Methods));
+        }
+
+        // OAuth2 (DotNetOpenAuth is a plain stand-in here): the sign-in window is given Google's authorization page for
+        // the client, out of band; a permission the user refused on that page ends in the service's own message.
+        [Fact]
+        public void OAuthSignInRefusedOnThePage()
+        {
+            GoogleOAuthUserAuthorizationRequestParameters shown = null;
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IGoogleOAuthUserAuthorizationRequestUIService>((method, args) =>
+            {
+                shown = (GoogleOAuthUserAuthorizationRequestParameters)args[0];
+                shown.DocumentTitle = "Denied";
+                shown.DocumentContent = "error=access_denied";
+                return null;
+            }));
+            var client = new NativeApplicationClient(NativeApplicationClient.GoogleAuthenticationServer, "jd-client", "jd-secret");
+            var refused = Assert.Throws<NoRetryException>(() => composition.Resolve<IGoogleOAuthService>().GetAuthorization(client));
+            Assert.Equal("The permission to access Google Cloud Storage was not granted.", refused.Message);
+            Assert.StartsWith("https://accounts.google.com/o/oauth2/auth?response_type=code&client_id=jd-client&redirect_uri=urn%3Aietf%3Awg%3Aoauth%3A2.0%3Aoob&scope=", shown.RequestUri.AbsoluteUri);
         }
 
         // The Cloud Explorer nodes of a connection: the connection node with its storage node, registered with the

@@ -10,6 +10,7 @@ namespace JalvaDor.Contracts.Files.Operations
 		/// <summary>
 		/// An operation of the provider's own, shown without source and target (the bulk progress window names it so).
 		/// </summary>
-		Custom
+		Custom,
+		NormalizedRemoval
 	}
 }
