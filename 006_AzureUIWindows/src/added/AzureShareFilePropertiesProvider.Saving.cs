@@ -23,7 +23,7 @@ internal sealed partial class AzureShareFilePropertiesProvider
     // A share's quota in GB (Azure Files: 1 to 5120).
     private const int MaxQuota = 5120;
 
-    [Import(AllowDefault = true)] // the file operations UI (018) may be absent: then only the name stays unsaved
+    [Import]
     private Lazy<IFileOperationsUIControlService> m_FileOperationsUIControlServiceLazy = null;
 
     private void OnValidatePropertyValue(PropertyItem item, string value, ValidatePropertyValueEventArgs e)

@@ -20,7 +20,7 @@ internal sealed partial class BlobContainerPropertiesProvider
     internal const string CacheControlChange = "CacheControl";
     internal const string PublicAccessChange = "PublicAccess";
 
-    [Import(AllowDefault = true)] // the file operations UI (018) may be absent: then only the name stays unsaved
+    [Import]
     private Lazy<IFileOperationsUIControlService> _fileOperationsUIService;
 
     private void SaveChanges(string[] fileSystemNodeIDs, string changeType, object newValue)
