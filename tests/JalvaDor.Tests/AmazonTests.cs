@@ -24,6 +24,7 @@ using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
+using JalvaDor.Contracts.Files.BulkOperations.Delete;
 using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
@@ -385,6 +386,21 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "+docs" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
             Delete(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container));
             Assert.DoesNotContain("+" + bucket, Children(Provider.RootNodeID));
+        }
+
+        // Deleting a folder through JalvaDor.Core's bulk operations: the provider's own deletion plan takes its
+        // contents, sub-folders and folder markers with it.
+        [Fact]
+        public void DeleteFolderWithContents()
+        {
+            S3.PutBucket(bucket);
+            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/", "docs/sub/z.txt", "keep.txt" })
+                Put(key, key);
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            var builder = Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { Provider.GetNodeIDFromPath(bucket + "/docs", FileSystemNodeType.Container) } });
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(builder).Reason);
+            Assert.Equal(new[] { "keep.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
+            Assert.Equal(new[] { "keep.txt" }, Children(bucketID));
         }
 
         // Properties saved through the host's saving provider for the connection: content type, storage class and

@@ -13,6 +13,12 @@ namespace JalvaDor.Amazon.Contracts.FileSystem
         public AmazonFileSystemObjectName()
         { }
 
+        /// <summary>The version ID S3 gives an object written while the bucket's versioning was off.</summary>
+        public const string UnversionedID = "null";
+
+        /// <summary>The name part that ends a folder's marker object: its key ends with the separator alone.</summary>
+        public const string FolderSpecialNameID = "";
+
         public AmazonFileSystemObjectType Type { get { return _Type; } set { _Type = value; } }
 
         public string BucketName { get { return _BucketName; } set { _BucketName = value; } }

@@ -66,10 +66,10 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
 
             var versioningInfoFactory = new Func<string, AmazonBucketVersioningInfo>(bucketName =>
             {
-                return provider.GetBucketVersioning(new AmazonFileSystemObjectInfo(bucketName));
+                return _VersioningService.Value.GetBucketVersioning(operationParameters.Project, provider.GetNodeIDFromPath(bucketName, FileSystemNodeType.Container));
             });
 
-            var comparer = provider.GetNodeIDComparer(IDComparisonType.Strict);
+            var comparer = provider.GetNodeIDComparer(IDComparisonType.Default);
 
             var deletedIds = new HashSet<string>(StringComparer.Ordinal);
             var fileOperationBuckets = new Dictionary<string, HashSet<string>>(StringComparer.Ordinal);
@@ -87,7 +87,7 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                     return versioningInfoByBucket.GetOrAdd(objectName.BucketName, versioningInfoFactory);
                 });
 
-                if (objectName.Type == AmazonFileSystemObjectType.Service)
+                if (objectName.Type == AmazonFileSystemObjectType.Bucket)
                 {
                     deletedIds.Add(nodeId);
                     continue;
@@ -154,7 +154,7 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                         fileOperationBucket.Add(nodeId);
                     }
                 }
-                else // Is AmazonFileSystemObjectType.Folder
+                else // Is AmazonFileSystemObjectType.Directory
                 {
                     if (objectName.IsDeleted || objectName.IsDeleteMarker)
                     {
@@ -231,12 +231,12 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                         {
                             var getChildNodeArgs = new FileSystemChildNodeRetrievalOptions()
                             {
-                                RetrievalMode = FileSystemChildNodeRetrievalMode.RecursiveOneLevelDown,
+                                RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
                                 NodeTypeFilter = FileSystemNodeType.File,
-                                Flags = FileSystemChildNodeRetrievalFlags.ExcludeVirtualNodes
+                                Flags = FileSystemChildNodeRetrievalFlags.VirtualDirectoryFiles // the folders' marker objects, which the checks below look for
                             };
 
-                            if (getBucketVersioning.Value.Status != AmazonBucketVersioningStatus.Unversioned)
+                            if (getBucketVersioning.Value.Status != AmazonBucketVersioningStatus.Off)
                             {
                                 string grouping = null;
 
@@ -307,7 +307,7 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                         {
                             Project = operationParameters.Project,
                             ServiceName = operationParameters.ServiceName,
-                            NodeID = n
+                            FileSystemNodeID = n
                         }
                     }));
 
@@ -315,8 +315,8 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                     {
                         var task = new FileOperationParameters()
                         {
-                            Mode = FileOperationMode.Serial,
-                            OperationType = FileOperationType.Composite,
+                            Mode = FileOperationMode.Multiple,
+                            OperationType = FileOperationType.Delete,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = operationParameters.Project,
@@ -343,7 +343,7 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                     {
                         Project = operationParameters.Project,
                         ServiceName = operationParameters.ServiceName,
-                        NodeID = n
+                        FileSystemNodeID = n
                     }
                 }));
 
@@ -352,8 +352,8 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                     {
                         var task = new FileOperationParameters()
                         {
-                            Mode = FileOperationMode.Parallel,
-                            OperationType = FileOperationType.Composite,
+                            Mode = FileOperationMode.MultipleParallel,
+                            OperationType = FileOperationType.Delete,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = operationParameters.Project,
@@ -373,7 +373,7 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                 if (recursive && foldersToDeletePath.Count > 0)
                 {
                     var sortedFolders = new List<string>(foldersToDeletePath
-                        .Where(n => provider.GetObjectName(n).Type == AmazonFileSystemObjectType.Folder)
+                        .Where(n => provider.GetObjectName(n).Type == AmazonFileSystemObjectType.Directory)
                         .OrderBy(n => n));
 
                     if (sortedFolders.Count > 0)
@@ -398,12 +398,12 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                         var folderDeleteTasks = new List<FileOperationParameters>(foldersToDeletePath.Count);
                         folderDeleteTasks.AddRange(sortedFolders.Select(n => new FileOperationParameters()
                         {
-                            OperationType = FileOperationType.Remove,
+                            OperationType = FileOperationType.Delete,
                             SourceLocation = new FileOperationLocation()
                             {
                                 Project = operationParameters.Project,
                                 ServiceName = operationParameters.ServiceName,
-                                NodeID = n
+                                FileSystemNodeID = n
                             }
                         }));
 
@@ -411,8 +411,8 @@ sealed class DeletionFileListBuilder : IDeletionFileListBuilder
                         {
                             var task = new FileOperationParameters()
                             {
-                                Mode = FileOperationMode.Parallel,
-                                OperationType = FileOperationType.Remove,
+                                Mode = FileOperationMode.MultipleParallel,
+                                OperationType = FileOperationType.Delete,
                                 SourceLocation = new FileOperationLocation()
                                 {
                                     Project = operationParameters.Project,
