@@ -403,6 +403,24 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "keep.txt" }, Children(bucketID));
         }
 
+        // Renaming a folder (a prefix) through the host's rename plan: its objects move, the old folder and its marker go.
+        [Fact]
+        public void RenameFolder()
+        {
+            S3.PutBucket(bucket);
+            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/z.txt" })
+                Put(key, key);
+            var e = Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters
+            {
+                Project = project,
+                SourceFileNodeID = Provider.GetNodeIDFromPath(bucket + "/docs", FileSystemNodeType.Container),
+                TargetFileNodeID = Provider.GetNodeIDFromPath(bucket + "/papers", FileSystemNodeType.Container)
+            }));
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+            Assert.Equal(new[] { "papers/sub/z.txt", "papers/y.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
+            Assert.Equal(new[] { "+papers" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
+        }
+
         // Properties saved through the host's saving provider for the connection: content type, storage class and
         // encryption (each copied in place on the server), versioning, the bucket's access level and its CORS rules.
         [Fact]

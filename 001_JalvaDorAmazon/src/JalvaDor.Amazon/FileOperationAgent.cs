@@ -70,6 +70,11 @@ internal sealed class FileOperationAgent : IFileOperationAgent
                     AmazonS3Util.DeleteS3BucketWithObjects(client, objectName.BucketName);
                     break;
 
+                // A folder's contents come as operations of their own (the deletion and rename plans); the folder itself is its marker object.
+                case AmazonFileSystemObjectType.Directory:
+                    client.DeleteObject(objectName.BucketName, objectName.Key);
+                    break;
+
                 case AmazonFileSystemObjectType.File:
                     if (flexibleDeletion == true)
                     {

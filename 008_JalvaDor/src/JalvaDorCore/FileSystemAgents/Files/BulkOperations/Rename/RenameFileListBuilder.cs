@@ -91,7 +91,7 @@ internal sealed class RenameFileListBuilder :
                                                                                                           FileSystemNodeID      = thisSnapshot.Parameters.TargetFileNodeID } } );
             else
             {
-                var SourceNode          = thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.SourceFileNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes);
+                var SourceNode          = thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.SourceFileNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes | FileSystemNodeProperties.Type);
                 var TargetNode         = thisSnapshot.FileSystemProvider.GetNodeByID(thisSnapshot.Parameters.TargetFileNodeID, FileSystemNodeProperties.Path | FileSystemNodeProperties.ID | FileSystemNodeProperties.Attributes);
                 var SourceNodeDeletable        = ContextInfoProvider.CanDeleteNonEmpty(thisSnapshot.Parameters.SourceFileNodeID);
                 var SourceNodeChildren         = thisSnapshot.FileSystemProvider.GetChildNodes(thisSnapshot.Parameters.SourceFileNodeID, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
