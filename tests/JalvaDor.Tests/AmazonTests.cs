@@ -586,11 +586,21 @@ namespace JalvaDor.Tests
         public void CloudExplorerNodeOpensTheFileManagementUI()
         {
             S3.PutBucket(bucket);
+            S3.PutBucketVersioning(new PutBucketVersioningRequest { BucketName = bucket, VersioningConfig = new S3BucketVersioningConfig { Status = VersionStatus.Enabled } });
+            Put("a.txt", "a");
             var log = new List<string>();
             IToolWindow window = null;
             var panels = new Dictionary<string, IFileSystemProvider>();
+            object view = null;
+            var toolbar = new System.Collections.ObjectModel.ObservableCollection<JalvaDor.Contracts.Shell.Actions.UIAction>();
+            var left = WorkspaceTests.Fake.Of<IFileSystemUI>((m, a) =>
+            {
+                if (m == "set_FileSystemProvider") panels["left"] = (IFileSystemProvider)a[0];
+                if (m == "set_AlternativeDataProvider") view = a[0];
+                return m == "get_CurrentLocationID" ? Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container) : null;
+            });
             Func<string, IFileManagementPanelUI> panel = side => WorkspaceTests.Fake.Of<IFileManagementPanelUI>((m, a) =>
-                m == "get_FileSystemUI" ? WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }) : null);
+                m == "get_CustomToolbarActions" ? toolbar : m != "get_FileSystemUI" ? null : side == "left" ? left : WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }));
             var ui = WorkspaceTests.Fake.Of<IFileManagementUI>((m, a) => m == "get_LeftPanel" ? panel("left") : m == "get_RightPanel" ? panel("right") : m == "get_UI" ? "the UI" : null);
             composition.RegisterComponent(WorkspaceTests.Fake.Of<IAmazonCloudConnectionUIService>((m, a) => m == "get_CloudExplorerConnectionImage" ? "image" : null));
             composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => ui));
@@ -614,6 +624,15 @@ namespace JalvaDor.Tests
             var s3 = panels["left"];
             Assert.Contains(s3.GetChildNodes(s3.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name), n => n.Name == bucket);
             Assert.Equal(composition.Resolve<ILocalFileSystemService>().GetProvider(), panels["right"]);
+
+            // A versioned bucket gives the S3 panel the "Show deleted objects" toggle, which switches it to the deleted-objects view and back.
+            for (var deadline = DateTime.UtcNow.AddSeconds(10); toolbar.Count == 0 && DateTime.UtcNow < deadline; Thread.Sleep(50)) { }
+            toolbar.Single().IsChecked = true;
+            var deletedObjects = Assert.IsAssignableFrom<IAmazonFileSystemContainer>(view);
+            Assert.False(deletedObjects.NeedToDisplayStandardContextMenuItems);
+            Assert.Equal(new[] { "a.txt" }, deletedObjects.LoadFiles(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container), FileSystemNodeProperties.Name).Select(n => n.Name));
+            toolbar.Single().IsChecked = false;
+            Assert.Null(view);
 
             project.Name = "Renamed";
             provider.ApplyItemChanges(project, out bool reload);

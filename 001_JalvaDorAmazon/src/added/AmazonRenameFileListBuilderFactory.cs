@@ -1,5 +1,5 @@
 // Missing from the first commit: the factory that gives a rename on S3 its plan (nothing did; AmazonBulkRenamer,
-// which annotates the host's default plan, does not compile yet). It hands out the host's default rename plan,
+// which annotates the host's default plan, stays out: nothing calls it). It hands out the host's default rename plan,
 // whose moves the provider's copy and delete agents carry out.
 using System;
 using System.ComponentModel.Composition;

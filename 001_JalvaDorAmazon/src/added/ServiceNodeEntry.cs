@@ -36,6 +36,7 @@ internal sealed class ServiceNodeEntry
     public void SetShowDeletedObjectsAction(UIAction value) { showDeletedObjectsAction = value; }
 
     public Object GetAlternativeDataProvider() { return alternativeDataProvider; }
+    public void SetAlternativeDataProvider(Object value) { alternativeDataProvider = value; }
 
     public String CreateToolWindowHeaderText(String projectName, String suffix)
     {

@@ -200,6 +200,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
             fileManagementUI.SettingsPrefix = GetProject().ID.ToString();
             serviceNode.SetUI(fileManagementUI);
             serviceNode.SetFileSystemProvider(sourceFSP);
+            serviceNode.SetAlternativeDataProvider(new DeletedObjectsDataProvider(sourceFSP));
 
             fileManagementUI.LeftPanel.FileSystemUI.FileSystemProvider = sourceFSP;
             fileManagementUI.LeftPanel.FileSystemUI.DefaultLocationID = sourceFSP.RootNodeID;
