@@ -24,6 +24,7 @@ using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
 using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
+using JalvaDor.Contracts.Files.BulkOperations.Delete;
 using JalvaDor.Contracts.Files.BulkOperations.Rename;
 using JalvaDor.Contracts.Files.Cors;
 using JalvaDor.Contracts.Files.FileSystem.UI.Properties.Saving;
@@ -387,6 +388,39 @@ namespace JalvaDor.Tests
             Assert.DoesNotContain("+" + bucket, Children(Provider.RootNodeID));
         }
 
+        // Deleting a folder through JalvaDor.Core's bulk operations: the provider's own deletion plan takes its
+        // contents, sub-folders and folder markers with it.
+        [Fact]
+        public void DeleteFolderWithContents()
+        {
+            S3.PutBucket(bucket);
+            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/", "docs/sub/z.txt", "keep.txt" })
+                Put(key, key);
+            var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
+            var builder = Bulk.GetDeletionFileListBuilder(new DeletionFileListBuilderParameters { Project = project, FilesNodeIDs = new[] { Provider.GetNodeIDFromPath(bucket + "/docs", FileSystemNodeType.Container) } });
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(builder).Reason);
+            Assert.Equal(new[] { "keep.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
+            Assert.Equal(new[] { "keep.txt" }, Children(bucketID));
+        }
+
+        // Renaming a folder (a prefix) through the host's rename plan: its objects move, the old folder and its marker go.
+        [Fact]
+        public void RenameFolder()
+        {
+            S3.PutBucket(bucket);
+            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/z.txt" })
+                Put(key, key);
+            var e = Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters
+            {
+                Project = project,
+                SourceFileNodeID = Provider.GetNodeIDFromPath(bucket + "/docs", FileSystemNodeType.Container),
+                TargetFileNodeID = Provider.GetNodeIDFromPath(bucket + "/papers", FileSystemNodeType.Container)
+            }));
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+            Assert.Equal(new[] { "papers/sub/z.txt", "papers/y.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
+            Assert.Equal(new[] { "+papers" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
+        }
+
         // Properties saved through the host's saving provider for the connection: content type, storage class and
         // encryption (each copied in place on the server), versioning, the bucket's access level and its CORS rules.
         [Fact]
@@ -552,11 +586,21 @@ namespace JalvaDor.Tests
         public void CloudExplorerNodeOpensTheFileManagementUI()
         {
             S3.PutBucket(bucket);
+            S3.PutBucketVersioning(new PutBucketVersioningRequest { BucketName = bucket, VersioningConfig = new S3BucketVersioningConfig { Status = VersionStatus.Enabled } });
+            Put("a.txt", "a");
             var log = new List<string>();
             IToolWindow window = null;
             var panels = new Dictionary<string, IFileSystemProvider>();
+            object view = null;
+            var toolbar = new System.Collections.ObjectModel.ObservableCollection<JalvaDor.Contracts.Shell.Actions.UIAction>();
+            var left = WorkspaceTests.Fake.Of<IFileSystemUI>((m, a) =>
+            {
+                if (m == "set_FileSystemProvider") panels["left"] = (IFileSystemProvider)a[0];
+                if (m == "set_AlternativeDataProvider") view = a[0];
+                return m == "get_CurrentLocationID" ? Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container) : null;
+            });
             Func<string, IFileManagementPanelUI> panel = side => WorkspaceTests.Fake.Of<IFileManagementPanelUI>((m, a) =>
-                m == "get_FileSystemUI" ? WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }) : null);
+                m == "get_CustomToolbarActions" ? toolbar : m != "get_FileSystemUI" ? null : side == "left" ? left : WorkspaceTests.Fake.Of<IFileSystemUI>((m2, a2) => { if (m2 == "set_FileSystemProvider") panels[side] = (IFileSystemProvider)a2[0]; return null; }));
             var ui = WorkspaceTests.Fake.Of<IFileManagementUI>((m, a) => m == "get_LeftPanel" ? panel("left") : m == "get_RightPanel" ? panel("right") : m == "get_UI" ? "the UI" : null);
             composition.RegisterComponent(WorkspaceTests.Fake.Of<IAmazonCloudConnectionUIService>((m, a) => m == "get_CloudExplorerConnectionImage" ? "image" : null));
             composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => ui));
@@ -580,6 +624,15 @@ namespace JalvaDor.Tests
             var s3 = panels["left"];
             Assert.Contains(s3.GetChildNodes(s3.RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name), n => n.Name == bucket);
             Assert.Equal(composition.Resolve<ILocalFileSystemService>().GetProvider(), panels["right"]);
+
+            // A versioned bucket gives the S3 panel the "Show deleted objects" toggle, which switches it to the deleted-objects view and back.
+            for (var deadline = DateTime.UtcNow.AddSeconds(10); toolbar.Count == 0 && DateTime.UtcNow < deadline; Thread.Sleep(50)) { }
+            toolbar.Single().IsChecked = true;
+            var deletedObjects = Assert.IsAssignableFrom<IAmazonFileSystemContainer>(view);
+            Assert.False(deletedObjects.NeedToDisplayStandardContextMenuItems);
+            Assert.Equal(new[] { "a.txt" }, deletedObjects.LoadFiles(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container), FileSystemNodeProperties.Name).Select(n => n.Name));
+            toolbar.Single().IsChecked = false;
+            Assert.Null(view);
 
             project.Name = "Renamed";
             provider.ApplyItemChanges(project, out bool reload);
