@@ -235,7 +235,8 @@ namespace JalvaDor.Tests
             Assert.Equal("jd", provider.GetObjectReferenceFromServerAsync(b).Result.Metadata["Owner"]);
         }
 
-        // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source).
+        // Create a folder (its marker object) and a bucket; rename a file (server-side copy, then delete the source), a folder
+        // and a bucket.
         [Fact]
         public void CreateAndRename()
         {
@@ -256,6 +257,14 @@ namespace JalvaDor.Tests
             // a folder: its objects and its marker move under the new name
             Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "D:" + bucket + "/d", TargetFileNodeID = "D:" + bucket + "/g" }));
             Assert.Equal(new[] { "a.txt", "b.txt", "c.txt", "e/f/y.txt", "g/", "g/z.txt", "made/" }, provider.AquireClient().GetBucketReference(bucket).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key));
+
+            // a bucket: its objects move to a new bucket and the old one goes, the deepest folder markers first
+            string renamed = "r" + bucket.Substring(1);
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = "D:" + bucket, TargetFileNodeID = "D:" + renamed }));
+            Assert.False(provider.DoesNodeExist("D:" + bucket));
+            var keys = provider.AquireClient().GetBucketReference(renamed).ListObjects(null, true).OfType<CloudObject>().Select(o => o.Key).ToArray();
+            Assert.Contains("e/f/y.txt", keys);
+            Assert.Contains("g/z.txt", keys);
         }
 
         // Delete a file and two folders with what they hold (their markers too), then a whole bucket with its objects.

@@ -114,7 +114,7 @@ internal sealed class RenameFileListBuilder :
                                                                                                                                                                     ServiceName      = thisSnapshot.Parameters.ServiceName,
                                                                                                                                                                     FileSystemNodeID = node.ID } } ));
 
-                mainOperationItems.AddRange(from node in fileNodeOperationItems orderby node.OperationType descending select node);
+                mainOperationItems.AddRange(from node in fileNodeOperationItems orderby node.OperationType descending, node.SourceLocation.FileSystemNodeID.Length descending select node);
 
 
                 var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Container).ToArray();
