@@ -220,13 +220,13 @@ namespace JalvaDor.Tests
             var changes = new[]
             {
                 new FilePropertyChangeInfo { FileNodeID = b, ChangeType = FilePropertyChangeTypes.ContentType, NewValue = "text/csv" },
+                new FilePropertyChangeInfo { FileNodeID = b, ChangeType = FilePropertyChangeTypes.CacheControl, NewValue = "no-cache" },
                 new FilePropertyChangeInfo { FileNodeID = b, ChangeType = SecurityPropertyChangeInfo.SECURITY_CHANGE_RECURSIVE_ACL_ADD, NewValue = acls.Normalize(acls.MakePubliclyReadable(acls.GetAclAsync(project, b, false).Result, true)) },
             };
             Assert.True(composition.ResolveAll<IFilePropertySavingProviderFactory>().Any(f => f.TryGetProvider(project, null, out var saver) && saver.SaveChangesAsync(changes, null).Wait(30000)));
             Assert.True(acls.IsPubliclyReadable(acls.GetAclAsync(project, b, false).Result));
 
             var obj = provider.GetObjectReferenceFromServerAsync(b).Result;
-            obj.Properties.CacheControl = "no-cache";
             obj.Metadata["Owner"] = "jd";
             obj.SetPropertiesAsync().Wait();
 

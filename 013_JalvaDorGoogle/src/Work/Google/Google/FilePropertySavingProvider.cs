@@ -68,7 +68,7 @@ internal sealed class FilePropertySavingProvider : IFilePropertySavingProvider
                 case string corsChange when corsChange == ResourceStrings.ml(-421969588):
                     await corsService.Value.SetCorsAsync(provider, c.FileNodeID, (CorsConfiguration)c.NewValue, cancellationToken).ConfigureAwait(false);
                     break;
-                case ".":
+                case FilePropertyChangeTypes.CacheControl:
                     {
                         if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.File) throw new Exception();
 
