@@ -40,10 +40,6 @@ internal sealed class ServiceNodeEntry
 
     public String CreateToolWindowHeaderText(String projectName, String suffix)
     {
-        if (GetServiceType() != AmazonStorageServiceType.Blob)
-        {
-            throw new IndexOutOfRangeException();
-        }
-        return String.Format(System.Globalization.CultureInfo.InvariantCulture, "Amazon Blob Storage @ '{0}'", projectName);
+        return AmazonProjectCloudProvider.CreateToolWindowHeaderTextFromProject(projectName);
     }
 }

@@ -84,7 +84,7 @@ namespace JalvaDor.Contracts.PropertyEditor.UI
 
         public void ShowModalUi()
         {
-            throw new NotSupportedException();
+            Host.ShowDropDownUi(DropDownItems);
         }
 
         public object[] DropDownItems =>

@@ -260,7 +260,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
         }
     }
 
-    private static String CreateToolWindowHeaderTextFromProject(String projectName)
+    internal static String CreateToolWindowHeaderTextFromProject(String projectName)
     {
         return String.Format(CultureInfo.InvariantCulture, "Amazon Blob Storage @ '{0}'", projectName);
     }
