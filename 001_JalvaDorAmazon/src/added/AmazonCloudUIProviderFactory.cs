@@ -9,7 +9,7 @@ using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Projects;
 
-[ExportMetadata("ProjectType", "JalvaDor.Amazon.Project")]
+[ExportMetadata("ProjectType", AmazonConnectionService.ProjectTypeName)]
 [Export(typeof(ICloudUIProviderFactory))]
 internal sealed class AmazonCloudUIProviderFactory : ICloudUIProviderFactory, IDisposable
 {
