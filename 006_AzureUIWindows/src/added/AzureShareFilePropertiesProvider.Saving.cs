@@ -40,7 +40,7 @@ internal sealed partial class AzureShareFilePropertiesProvider
 
     private Task OnNamePropertyValueChangedAsync(IAzureShareFileSystemProvider provider, PropertyItem item, PropertyValueChangedEventArgs e)
     {
-        BlobContainerPropertiesProvider.Rename(provider, m_FileOperationsUIControlServiceLazy?.Value, ((string[])item.Tag)[0], e.NewValue as string);
+        BlobContainerPropertiesProvider.Rename(provider, m_FileOperationsUIControlServiceLazy.Value, ((string[])item.Tag)[0], e.NewValue as string);
         return Task.CompletedTask;
     }
 

@@ -35,9 +35,6 @@ internal sealed partial class BlobContainerPropertiesProvider
 
     internal static void Rename(IFileSystemProvider provider, IFileOperationsUIControlService operations, string nodeID, string newName)
     {
-        if (operations == null)
-            return;
-
         var node = provider.GetNodeByID(nodeID, FileSystemNodeProperties.Type);
         var parentPath = provider.GetNodeByID(provider.GetParentNodeID(nodeID), FileSystemNodeProperties.Path).Path;
         operations.ShowRenameUI(new RenameUIParameters
@@ -51,7 +48,7 @@ internal sealed partial class BlobContainerPropertiesProvider
     }
 
     private void Rename(IFileSystemProvider provider, string nodeID, string newName) =>
-        Rename(provider, _fileOperationsUIService?.Value, nodeID, newName);
+        Rename(provider, _fileOperationsUIService.Value, nodeID, newName);
 }
 
 /// <summary>The access levels a container may be given (Unknown is only read).</summary>
