@@ -1,6 +1,6 @@
 // Missing from the first commit: the hash the file-share upload (UploadOperation) computes over each block and the
 // whole file: several algorithms fed the same data at once. Its Hash is the first algorithm's (the MD5 that goes
-// into Content-MD5 and the range checksums); Hashes holds each one. Internal to JalvaDor.Azure.
+// into Content-MD5 and the range checksums). Internal to JalvaDor.Azure.
 using System.Linq;
 using System.Security.Cryptography;
 
@@ -17,8 +17,6 @@ namespace JalvaDor.Framework.Security.Cryptography
             algorithms = types.Select(t => t == HashAlgorithmType.Md5 ? (HashAlgorithm)MD5.Create() : SHA1.Create()).ToArray();
             HashSizeValue = algorithms[0].HashSize;
         }
-
-        public byte[][] Hashes => algorithms.Select(a => a.Hash).ToArray();
 
         public override void Initialize()
         {
