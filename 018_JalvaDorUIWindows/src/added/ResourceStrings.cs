@@ -72,6 +72,7 @@ internal static class ResourceStrings
         { 1711097858, "Remove" },
         { 1711084846, "Delete" },
         { 1711088113, "Rename" },
+        { 1711088001, "F2" },
         { 1711097873, "Edit Connection..." },
         { 1711097903, "Alt" },
         { 1711097913, "New Folder" },
