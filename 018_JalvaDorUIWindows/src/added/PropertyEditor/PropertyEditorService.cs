@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using JalvaDor.Contracts.Data.Formatting;
 using JalvaDor.Contracts.PropertyEditor;
 using JalvaDor.Contracts.Shell.Commands;
 using JalvaDor.Contracts.Shell.ToolWindows;
@@ -25,6 +26,9 @@ namespace Dialogs
 
         [Import]
         private IToolWindowsService toolWindowsService;
+
+        [Import]
+        private IDataFormattingService dataFormattingService;
 
         private PropertiesEditorControl control;
         private CancellationTokenSource pendingLoad;
@@ -110,7 +114,7 @@ namespace Dialogs
 
         public IPropertyValueConverter CreateFileSizePropertyValueConverter(bool allowMultipleValue = false)
         {
-            return new FileSizePropertyValueConverter(allowMultipleValue);
+            return new FileSizePropertyValueConverter(dataFormattingService, allowMultipleValue);
         }
 
         public IPropertyValueConverter CreateDateTimePropertyValueConverter()
@@ -279,9 +283,12 @@ namespace Dialogs
 
         public PropertyItem PropertyItem { get; set; }
 
+        private ContextMenu dropDown;
+
         public void ShowDropDownUi(object[] items)
         {
             var menu = new ContextMenu { PlacementTarget = list };
+            dropDown = menu;
             foreach (object item in items)
             {
                 object value = item;
@@ -294,6 +301,11 @@ namespace Dialogs
 
         public void HideDropDownUi()
         {
+            if (dropDown != null)
+            {
+                dropDown.IsOpen = false;
+                dropDown = null;
+            }
         }
 
         public void ShowInlineUi(object ui)

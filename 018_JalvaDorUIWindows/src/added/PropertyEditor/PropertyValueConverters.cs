@@ -6,21 +6,24 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using JalvaDor.Contracts.Data.Formatting;
 using JalvaDor.Contracts.PropertyEditor;
 
 namespace Dialogs
 {
     internal sealed class FileSizePropertyValueConverter : IPropertyValueConverter
     {
-        static readonly string[] Units = { "bytes", "KB", "MB", "GB", "TB", "PB" };
+        private readonly IDataFormattingService dataFormattingService;
 
         private readonly bool allowMultipleValue;
 
-        public FileSizePropertyValueConverter(bool allowMultipleValue)
+        public FileSizePropertyValueConverter(IDataFormattingService dataFormattingService, bool allowMultipleValue)
         {
+            this.dataFormattingService = dataFormattingService;
             this.allowMultipleValue = allowMultipleValue;
         }
 
+        /// <summary>"1.50 MB (1,572,864 bytes)"; below 1 KB only the bytes.</summary>
         public object ConvertTo(object value, Type resultDesiredType)
         {
             if (value == null)
@@ -28,25 +31,8 @@ namespace Dialogs
                 return allowMultipleValue ? "(multiple values)" : string.Empty;
             }
             long size = Convert.ToInt64(value, CultureInfo.InvariantCulture);
-            return Format(size);
-        }
-
-        /// <summary>"1.5 MB (1,572,864 bytes)"; below 1 KB only the bytes.</summary>
-        public static string Format(long size)
-        {
             string bytes = size.ToString("N0", CultureInfo.CurrentCulture) + " bytes";
-            if (size < 1024)
-            {
-                return bytes;
-            }
-            double scaled = size;
-            int unit = 0;
-            while (scaled >= 1024 && unit < Units.Length - 1)
-            {
-                scaled /= 1024;
-                unit++;
-            }
-            return scaled.ToString(scaled < 10 ? "0.##" : scaled < 100 ? "0.#" : "0", CultureInfo.CurrentCulture) + " " + Units[unit] + " (" + bytes + ")";
+            return size < 1024 ? bytes : dataFormattingService.FormatDataSize(size) + " (" + bytes + ")";
         }
 
         public object ConvertFrom(object value)
