@@ -197,6 +197,17 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
             }
         }
 
+        /// <summary>Selects the loaded node and runs its default command, as a double click on it does (the start page's recent connections).</summary>
+        public void OpenNode(string nodeID)
+        {
+            NodeItem item;
+            if (nodeID != null && loadedItems.TryGetValue(nodeID, out item))
+            {
+                SelectNode(nodeID);
+                ExecuteDefaultCommand(item, CommandExecutionOrigin.Undefined);
+            }
+        }
+
         public void AddNodeDragStartHandler(EventHandler<CloudExplorerNodeDragStartEventArgs> handler)
         {
             nodeDragStart += handler;

@@ -1,6 +1,6 @@
 // Missing from the first commit: what the start page (RecentConnectionsPanel) calls, written from its calls.
-// NodeLookupService finds the recent connections' nodes through the Cloud Explorer (ICloudExplorerService, under
-// whose members it looks them up and names their paths) and brings them forward; CompositionBrowser reports the
+// NodeLookupService finds the recent connections' nodes through the Cloud Explorer (CloudExplorerControl, under
+// whose members it looks them up and names their paths) and opens them there; CompositionBrowser reports the
 // state of the background update check, which the start page shows in its footer; JalvaDorSettings holds the
 // product's web addresses.
 using System;
@@ -17,7 +17,7 @@ namespace App.Shell
     internal sealed class NodeLookupService
     {
         [Import]
-        private Lazy<ICloudExplorerService> cloudExplorerService = null;
+        private Lazy<JalvaDor.UI.Windows.Cloud.CloudExplorer.CloudExplorerControl> cloudExplorerService = null;
 
         public ICloudExplorerNode TryGetLoadedNodeByID(string nodeID) => cloudExplorerService.Value.TryGetLoadedNodeByID(nodeID);
 
@@ -26,10 +26,11 @@ namespace App.Shell
         /// <summary>The node of a recent connection, or null when the workspace no longer has it.</summary>
         public Task<ICloudExplorerNode> LoadNode(RecentConnectionDescriptor descriptor) => Task.FromResult(TryGetLoadedNodeByID(descriptor.ConnectionID));
 
-        /// <summary>Brings the Cloud Explorer, where the node stands, to the front.</summary>
+        /// <summary>Brings the Cloud Explorer, where the node stands, to the front and opens the node there.</summary>
         public void OpenNodeOn(ICloudExplorerNode node, bool openInNewWindow, bool forceNew, bool activate)
         {
             cloudExplorerService.Value.BringUIToFront();
+            cloudExplorerService.Value.OpenNode(node.ID);
         }
     }
 
