@@ -1,6 +1,5 @@
 // Added: the pieces of Win32Utilities that JalvaDor.UI.Windows's file views call (owner windows, child windows, error texts).
 using System;
-using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
@@ -11,7 +10,7 @@ namespace JalvaDor.UI.Windows.Utilities.Win32
     public static partial class Win32Utilities
     {
         /// <summary>Gets the system message of an error code that concerns the named file.</summary>
-        public static string GetErrorMessage(int error, string name) => string.Format("{0}: {1}", name, new Win32Exception(error).Message);
+        public static string GetErrorMessage(int error, string name) => string.Format("{0}: {1}", name, GetErrorMessage(error));
 
         /// <summary>The window that holds the element, as a Windows Forms dialog owner (null when the element is in no window).</summary>
         public static System.Windows.Forms.IWin32Window GetIWin32Window(DependencyObject element)
