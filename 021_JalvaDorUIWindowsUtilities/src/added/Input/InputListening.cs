@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using JalvaDor.UI.Windows.Utilities.Native.Types;
 
 namespace JalvaDor.UI.Windows.Utilities.Input
 {
@@ -134,8 +135,8 @@ namespace JalvaDor.UI.Windows.Utilities.Input
                 }
                 if (button != MouseButtons.None)
                 {
-                    var data = (NativeHooks.MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(NativeHooks.MOUSEHOOKSTRUCT));
-                    var args = new InputListenerMouseEventArgs(button, data.x, data.y);
+                    var data = (MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(MouseHookStruct));
+                    var args = new InputListenerMouseEventArgs(button, data.pt.X, data.pt.Y);
                     handler(null, args);
                     if (args.EatMouse)
                         return new IntPtr(1);
@@ -167,9 +168,6 @@ namespace JalvaDor.UI.Windows.Utilities.Input
 
         [StructLayout(LayoutKind.Sequential)]
         public struct CWPSTRUCT { public IntPtr lParam; public IntPtr wParam; public int message; public IntPtr hwnd; }
-
-        [StructLayout(LayoutKind.Sequential)]
-        public struct MOUSEHOOKSTRUCT { public int x; public int y; public IntPtr hwnd; public uint wHitTestCode; public IntPtr dwExtraInfo; }
 
         public static IntPtr Set(int type, HookProc proc) => SetWindowsHookEx(type, proc, IntPtr.Zero, GetCurrentThreadId());
 
