@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using JalvaDor.UI.Windows.Presentation.Utilities;
 
 namespace JalvaDor.UI.Windows.Presentation.Controls
 {
@@ -132,7 +133,7 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
             {
                 return;
             }
-            if (e.OriginalSource is DependencyObject source && FindAncestor<ScrollBar>(source) != null)
+            if (e.OriginalSource is DependencyObject source && (source is ScrollBar || VisualTreeUtilities.GetVisualParent<ScrollBar>(source, true) != null))
             {
                 return;
             }
@@ -243,15 +244,6 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
                     Selector.SetIsSelected(container, false);
                 }
             }
-        }
-
-        private static T FindAncestor<T>(DependencyObject element) where T : DependencyObject
-        {
-            while (element != null && !(element is T))
-            {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-            return (T)element;
         }
     }
 

@@ -15,6 +15,7 @@ using JalvaDor.Contracts.Cloud.Explorer;
 using JalvaDor.Contracts.Shell.Commands;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Shell.ToolWindows;
+using JalvaDor.UI.Windows.Presentation.Utilities;
 using JalvaDor.Windows.Contracts.UI.Images;
 using JalvaDor.Windows.Contracts.UI.Menu;
 
@@ -412,11 +413,7 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
 
         private static NodeItem ItemAt(DependencyObject element)
         {
-            while (element != null && !(element is NodeItem))
-            {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-            return (NodeItem)element;
+            return element as NodeItem ?? VisualTreeUtilities.GetVisualParent<NodeItem>(element, true);
         }
 
         #endregion
