@@ -90,8 +90,8 @@ namespace Dialogs
         private static string GetMessage(WorkspaceSyncConflictType type, string providerName)
         {
             if (type == WorkspaceSyncConflictType.Save)
-                return string.Format("the workspace in {0} has changed since it was loaded. Choose OK to replace it with the workspace of this computer, or No to load the one in {0}.", providerName);
-            return string.Format("the workspace has changed on this computer and in {0}. Choose OK to use the workspace in {0}, or No to keep the workspace of this computer and replace the one in {0}.", providerName);
+                return string.Format("The workspace in {0} has changed since it was loaded. Choose OK to replace it with the workspace of this computer, or No to load the one in {0}.", providerName);
+            return string.Format("The workspace has changed on this computer and in {0}. Choose OK to use the workspace in {0}, or No to keep the workspace of this computer and replace the one in {0}.", providerName);
         }
 
         private static WorkspaceSyncConflictResolution? GetResolution(WorkspaceSyncConflictType type, ConfirmationChoice choice)
