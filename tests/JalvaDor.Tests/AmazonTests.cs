@@ -52,10 +52,7 @@ namespace JalvaDor.Tests
         public MotoServer()
         {
             ServicePointManager.MaxServicePointIdleTime = 1000; // see AzuriteServer
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = TestHost.FreePort();
             Url = "http://127.0.0.1:" + port;
 
             var shim = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", ".pyenv/shims/moto_server");
@@ -67,12 +64,7 @@ namespace JalvaDor.Tests
             process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
-
-            for (var deadline = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(200))
-            {
-                try { using (new TcpClient("127.0.0.1", port)) return; }
-                catch (SocketException) when (DateTime.UtcNow < deadline && !process.HasExited) { }
-            }
+            TestHost.WaitForPort(port, process);
         }
 
         public void Dispose()
@@ -102,7 +94,7 @@ namespace JalvaDor.Tests
     public sealed class AmazonTests : IClassFixture<MotoServer>, IDisposable
     {
         readonly MotoServer moto;
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly IAmazonConnectionService connections;
         readonly IProject project;
@@ -111,11 +103,9 @@ namespace JalvaDor.Tests
         public AmazonTests(MotoServer moto)
         {
             this.moto = moto;
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
             connections = composition.Resolve<IAmazonConnectionService>();
-            var projects = composition.Resolve<IProjectService>();
-            project = projects.CreateProject(projects.CreateSolution().RootFolder);
+            project = composition.NewProject();
             project.SetProperty("JalvaDor.ProjectType", "JalvaDor.Amazon.Project");
             project.SetProperty("ConnectionString", connections.MakeConnectionString(new AmazonConnectionData
             {

@@ -64,14 +64,14 @@ namespace JalvaDor.Tests
             // A test server's port may come again for the next server: pooled connections to the old one must be gone by then
             // (Mono would send the next request down them). Every test server sets this before it serves.
             System.Net.ServicePointManager.MaxServicePointIdleTime = 1000;
-            int blob = FreePort(), queue = FreePort(), table = FreePort();
+            int blob = TestHost.FreePort(), queue = TestHost.FreePort(), table = TestHost.FreePort();
             process = Process.Start(new ProcessStartInfo("azurite",
                 $"--silent --skipApiVersionCheck --loose --location \"{folder}\" --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            int file = FreePort();
+            int file = TestHost.FreePort();
             files = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(Stubs(), "AzureFileService", "server.js")}\" {file}") { UseShellExecute = false });
             foreach (var port in new[] { blob, queue, table, file })
-                WaitForPort(port);
+                TestHost.WaitForPort(port);
             ConnectionString = $"DefaultEndpointsProtocol=http;AccountName={Account};AccountKey={Key};" +
                 $"BlobEndpoint=http://127.0.0.1:{blob}/{Account};QueueEndpoint=http://127.0.0.1:{queue}/{Account};TableEndpoint=http://127.0.0.1:{table}/{Account};FileEndpoint=http://127.0.0.1:{file}/{Account}";
         }
@@ -85,25 +85,6 @@ namespace JalvaDor.Tests
             throw new DirectoryNotFoundException("stubs/AzureFileService");
         }
 
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        public static void WaitForPort(int port)
-        {
-            for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until; Thread.Sleep(200))
-            {
-                try { using (new TcpClient("127.0.0.1", port)) return; }
-                catch (SocketException) { }
-            }
-            throw new TimeoutException("no server on port " + port);
-        }
-
         public void Dispose()
         {
             foreach (var p in new[] { process, files })
@@ -115,7 +96,7 @@ namespace JalvaDor.Tests
     /// <summary>Azure Storage (JalvaDor.Azure): connections, tables and queues against Azurite, through the composed services.</summary>
     public sealed class AzureTests : IClassFixture<AzuriteServer>, IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly AzuriteServer server;
         readonly IProject project;
@@ -123,7 +104,6 @@ namespace JalvaDor.Tests
         public AzureTests(AzuriteServer server)
         {
             this.server = server;
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
             composition.RegisterComponent<IAzureFileSystemUIService>(new NoImages());
             project = Connection(server.ConnectionString);
@@ -133,8 +113,7 @@ namespace JalvaDor.Tests
 
         IProject Connection(string connectionString)
         {
-            var projects = composition.Resolve<IProjectService>();
-            var p = projects.CreateProject(projects.CreateSolution().RootFolder);
+            var p = composition.NewProject();
             p.Name = "Azurite";
             p.SetProperty("CloudProviderID", "Azure");
             p.SetProperty("ConnectionString", connectionString);
@@ -168,7 +147,7 @@ namespace JalvaDor.Tests
             // the Azurite connection has tables, so it is no blob-only account; its test lists the containers
             Assert.False(Connections.IsBlobStorageConnection(server.ConnectionString).Result);
             Connections.Test(project);
-            string dead = System.Text.RegularExpressions.Regex.Replace(server.ConnectionString, @"BlobEndpoint=http://127\.0\.0\.1:\d+", "BlobEndpoint=http://127.0.0.1:" + AzuriteServer.FreePort());
+            string dead = System.Text.RegularExpressions.Regex.Replace(server.ConnectionString, @"BlobEndpoint=http://127\.0\.0\.1:\d+", "BlobEndpoint=http://127.0.0.1:" + TestHost.FreePort());
             Assert.ThrowsAny<Microsoft.WindowsAzure.Storage.StorageException>(() => Connections.Test(Connection(dead)));
         }
 
@@ -304,7 +283,7 @@ namespace JalvaDor.Tests
     /// <summary>Blobs (JalvaDor.Azure) against Azurite, through the composed services, the file operations of JalvaDor.Core and the provider's own agents.</summary>
     public sealed class AzureBlobTests : IClassFixture<AzuriteServer>, IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly IProject project;
         readonly IFileSystemProvider blobs, local;
@@ -313,11 +292,9 @@ namespace JalvaDor.Tests
 
         public AzureBlobTests(AzuriteServer server)
         {
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
             composition.RegisterComponent<IAzureFileSystemUIService>(new NoImages()); // the window part's images
-            var projects = composition.Resolve<IProjectService>();
-            project = projects.CreateProject(projects.CreateSolution().RootFolder).With("CloudProviderID", "Azure").With("ConnectionString", server.ConnectionString);
+            project = composition.NewProject().With("CloudProviderID", "Azure").With("ConnectionString", server.ConnectionString);
             blobs = composition.Resolve<IFileSystemProviderService>().GetProvider(project, "Blobs");
             local = composition.Resolve<ILocalFileSystemService>().GetProvider();
         }

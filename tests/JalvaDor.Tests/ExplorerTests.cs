@@ -61,9 +61,8 @@ namespace JalvaDor.Tests
         [Fact]
         public void NewConnectionOffersThePluginsStoragesByName()
         {
-            using (var chassis = new ChassisService { CommandLineArguments = new[] { "/install" } })
+            using (var chassis = TestHost.Compose())
             {
-                chassis.LoadPackages();
                 var composition = chassis.ComponentCompositionService;
                 // The storages' pictures come from their UI parts, which need WPF.
                 var container = composition.Resolve<CompositionContainer>();

@@ -19,7 +19,7 @@ namespace JalvaDor.Tests
     // Copy, move, delete, rename and create directories between two temporary local folders, through the composed services.
     public sealed class FileOperationsTests : IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly IFileSystemProvider local;
         readonly string root, a, b;
@@ -31,7 +31,6 @@ namespace JalvaDor.Tests
             root = Path.Combine(Path.GetTempPath(), "jd-fileops-" + Guid.NewGuid().ToString("N"));
             a = Directory.CreateDirectory(Path.Combine(root, "a")).FullName;
             b = Directory.CreateDirectory(Path.Combine(root, "b")).FullName;
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
             local = composition.Resolve<ILocalFileSystemService>().GetProvider();
         }

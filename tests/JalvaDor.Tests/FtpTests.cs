@@ -41,7 +41,7 @@ namespace JalvaDor.Tests
         public readonly string Password = "Pw" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "jd-ftp-" + Guid.NewGuid().ToString("N"));
         public readonly string FtpRoot;
-        public readonly int FtpPort = FreePort(), SftpPort = FreePort();
+        public readonly int FtpPort = TestHost.FreePort(), SftpPort = TestHost.FreePort();
         readonly List<Process> servers = new List<Process>();
 
         public FtpServers()
@@ -65,15 +65,6 @@ namespace JalvaDor.Tests
             Start("/usr/sbin/sshd", $"-D -e -f {Dir}/sshd_config", SftpPort);
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         public static void Shell(string command)
         {
             using (var p = Process.Start(new ProcessStartInfo("/bin/bash", "-c \"" + command.Replace("\"", "\\\"") + "\"") { UseShellExecute = false }))
@@ -86,11 +77,7 @@ namespace JalvaDor.Tests
         void Start(string file, string arguments, int port)
         {
             servers.Add(Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true }));
-            for (var until = DateTime.UtcNow.AddSeconds(20); ; Thread.Sleep(100))
-            {
-                try { using (new TcpClient("127.0.0.1", port)) return; }
-                catch (SocketException) when (DateTime.UtcNow < until) { }
-            }
+            TestHost.WaitForPort(port);
         }
 
         public void Dispose()
@@ -108,7 +95,7 @@ namespace JalvaDor.Tests
     public sealed class FtpTests : IClassFixture<FtpServers>, IDisposable
     {
         readonly FtpServers s;
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService c;
         readonly SecurityUI ui = new SecurityUI();
         readonly string local;
@@ -116,7 +103,6 @@ namespace JalvaDor.Tests
         public FtpTests(FtpServers servers)
         {
             s = servers;
-            chassis.LoadPackages();
             c = chassis.ComponentCompositionService;
             c.RegisterComponent<IFtpSecurityUIService>(ui);
             local = Directory.CreateDirectory(Path.Combine(s.Dir, "local-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -153,8 +139,7 @@ namespace JalvaDor.Tests
 
         IProject Connection(bool sftp = false, SslMode ssl = SslMode.None, string password = null)
         {
-            var projects = c.Resolve<IProjectService>();
-            var p = projects.CreateProject(projects.CreateSolution().RootFolder);
+            var p = c.NewProject();
             p.SetFtpProjectType();
             p.SetIsSftp(sftp);
             p.SetHost("127.0.0.1");

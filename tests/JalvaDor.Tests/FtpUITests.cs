@@ -12,20 +12,17 @@ namespace JalvaDor.Tests
     // IProjectExtensions and tests a clone of it; the connection pool reads them back as FtpConnectionData.
     public sealed class FtpUITests : IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
-
-        public FtpUITests() => chassis.LoadPackages();
+        readonly ChassisService chassis = TestHost.Compose();
 
         public void Dispose() => chassis.Dispose();
 
         [Fact]
         public void DialogFieldsReachTheConnectionDataOfEveryProxyTypeAndSecurity()
         {
-            var projects = chassis.ComponentCompositionService.Resolve<IProjectService>();
             foreach (FtpProxyType proxy in Enum.GetValues(typeof(FtpProxyType)))
             foreach (SslMode ssl in Enum.GetValues(typeof(SslMode)))
             {
-                var project = projects.CreateProject(projects.CreateSolution().RootFolder);
+                var project = chassis.ComponentCompositionService.NewProject();
                 project.SetFtpProjectType();
                 // as FtpProjectEditWindow.ApplyView writes them
                 project.SetHost("ftp.example.test");

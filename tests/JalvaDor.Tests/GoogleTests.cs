@@ -44,14 +44,13 @@ namespace JalvaDor.Tests
     public sealed class GoogleTests : IClassFixture<GcsServer>, IDisposable
     {
         readonly GcsServer server;
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly string root = Path.Combine(Path.GetTempPath(), "jd-google-" + Guid.NewGuid().ToString("N"));
 
         public GoogleTests(GcsServer server)
         {
             this.server = server;
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
             Directory.CreateDirectory(root);
         }
@@ -66,7 +65,7 @@ namespace JalvaDor.Tests
 
         IProject Connection(string secret = GcsServer.SecretKey)
         {
-            var project = composition.Resolve<IProjectService>().CreateProject(composition.Resolve<IProjectService>().CreateSolution().RootFolder);
+            var project = composition.NewProject();
             project.SetProperty("JalvaDor.ProjectType", "E0615683-938F-4512-8F68-B09CC4D25FEB");
             project.SetProperty("ConnectionString", Connections.MakeConnectionString(new GoogleConnectionData
             {

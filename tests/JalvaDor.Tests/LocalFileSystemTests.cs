@@ -37,7 +37,7 @@ namespace JalvaDor.Tests
 
         public LocalFileSystemTests()
         {
-            chassis = Compose();
+            chassis = TestHost.Compose();
             composition = chassis.ComponentCompositionService;
             Directory.CreateDirectory(root);
         }
@@ -46,13 +46,6 @@ namespace JalvaDor.Tests
         {
             chassis.Dispose();
             Directory.Delete(root, true);
-        }
-
-        internal static ChassisService Compose()
-        {
-            var result = new ChassisService { CommandLineArguments = new[] { "/install" } };
-            result.LoadPackages();
-            return result;
         }
 
         ILocalFileSystemService Local => composition.Resolve<ILocalFileSystemService>();
@@ -265,7 +258,7 @@ namespace JalvaDor.Tests
         public LocalSettingsTests()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
-            chassis = LocalFileSystemTests.Compose();
+            chassis = TestHost.Compose();
             composition = chassis.ComponentCompositionService;
         }
 
@@ -292,7 +285,7 @@ namespace JalvaDor.Tests
             shellSettings.ReloadData();
             Assert.Equal("shell value", shellSettings.GetValue(key));
             shellSettings.SetValue(key, null);
-            using (var other = LocalFileSystemTests.Compose())
+            using (var other = TestHost.Compose())
             {
                 var settings = other.ComponentCompositionService.Resolve<ISettingsService>();
                 Assert.True(settings.TryGetValue(key, out int value));

@@ -13,14 +13,13 @@ namespace JalvaDor.Tests
     // JSON) and the list of background operations it offers to cancel on exit.
     public sealed class ShellTests : IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 
         public ShellTests()
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
         }
 

@@ -12,16 +12,14 @@ namespace JalvaDor.Tests
     /// what the editor reads it writes back, with the property types its value parser (TableValueParser) knows.</summary>
     public sealed class TablesUITests : IClassFixture<AzuriteServer>, IDisposable
     {
-        readonly ChassisService chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+        readonly ChassisService chassis = TestHost.Compose();
         readonly IComponentCompositionService composition;
         readonly IProject project;
 
         public TablesUITests(AzuriteServer server)
         {
-            chassis.LoadPackages();
             composition = chassis.ComponentCompositionService;
-            var projects = composition.Resolve<IProjectService>();
-            project = projects.CreateProject(projects.CreateSolution().RootFolder);
+            project = composition.NewProject();
             project.SetProperty("CloudProviderID", "Azure");
             project.SetProperty("ConnectionString", server.ConnectionString);
         }

@@ -61,7 +61,7 @@ namespace JalvaDor.Tests
         /// <summary>One start of the program: composed as ChassisService composes it, with the UI parts answered by the test.</summary>
         sealed class Session
         {
-            public readonly ChassisService Chassis = new ChassisService { CommandLineArguments = new[] { "/install" } };
+            public readonly ChassisService Chassis = TestHost.Compose();
             public readonly IComponentCompositionService C;
             public readonly List<string> Log = new List<string>();
             public readonly Queue<string> Passwords = new Queue<string>(); // null: the user cancels the prompt
@@ -73,7 +73,6 @@ namespace JalvaDor.Tests
 
             public Session(string syncedFolder)
             {
-                Chassis.LoadPackages();
                 C = Chassis.ComponentCompositionService;
                 C.RegisterComponent(Fake.Of<IShellService>(Ui));
                 C.RegisterComponent(Fake.Of<IMessageBoxService>(Ui));
