@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using JalvaDor.Contracts.Cloud.Explorer;
 using JalvaDor.Contracts.Cloud.Provider.UI;
