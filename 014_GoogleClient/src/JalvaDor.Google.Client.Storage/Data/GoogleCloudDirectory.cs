@@ -84,7 +84,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 			{
 				if (this.bucket == null)
 				{
-					this.bucket = new CloudBucket(UriHelpers.GetAbsolutePath(this.Uri, this.Client.resolveRelativeUri()), this.Client);
+					this.bucket = new CloudBucket(UriHelpers.GetAbsolutePath(this.Uri, this.Client.IsVirtualDirectoryStyleUri()), this.Client);
 				}
 
 				return this.bucket;
@@ -102,7 +102,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 			{
 				if (this.parent == null)
 				{
-					System.Uri parentUri = UriHelpers.StripOffLastPathSegment(this.Uri, this.Client.DefaultDelimiter, this.Client.resolveRelativeUri());
+					System.Uri parentUri = UriHelpers.GetParentUri(this.Uri, this.Client.DefaultDelimiter, this.Client.IsVirtualDirectoryStyleUri());
 
 					if (parentUri != null)
 					{
@@ -341,7 +341,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		/// <returns><c>true</c> if path exists; otherwise, <c>false</c>.</returns>
 		public bool PathExists(ObjectRequestOptions options = null, OperationContext operationContext = null)
 		{
-			string prefix = UriHelpers.BaseUriCombine(this.Uri, this.Client.resolveRelativeUri(), true);
+			string prefix = UriHelpers.BaseUriCombine(this.Uri, this.Client.IsVirtualDirectoryStyleUri(), true);
 			try
 			{
 				return this.Bucket.ListObjectsSegmented(prefix, false, ObjectListingDetails.None, 1, null, null, null).Results.Any();
@@ -368,7 +368,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		/// <returns>A task that represents the asynchronous operation. The <see cref="Task.Result"/> property returns <c>true</c> if path exists; otherwise, <c>false</c>.</returns>
 		public async Task<bool> PathExistsAsync(ObjectRequestOptions options = null, OperationContext operationContext = null, CancellationToken cancellationToken = default(CancellationToken))
 		{
-			string prefix = UriHelpers.BaseUriCombine(this.Uri, this.Client.resolveRelativeUri(), true);
+			string prefix = UriHelpers.BaseUriCombine(this.Uri, this.Client.IsVirtualDirectoryStyleUri(), true);
 			try
 			{
 				ObjectResultSegment segment = await this.Bucket.ListObjectsSegmentedAsync(

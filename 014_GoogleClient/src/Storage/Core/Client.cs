@@ -73,11 +73,6 @@ namespace JalvaDor.Google.Client
         /// <summary>The parent directory of an object or directory URI; null at the bucket's root.</summary>
         public static Uri GetParentUri(Uri uri, string delimiter, bool usePathStyleUris)
         {
-            return StripOffLastPathSegment(uri, delimiter, usePathStyleUris);
-        }
-
-        public static Uri StripOffLastPathSegment(Uri uri, string delimiter, bool usePathStyleUris)
-        {
             string key = BaseUriCombine(uri, usePathStyleUris, false);
             int last = key.LastIndexOf(delimiter, StringComparison.Ordinal);
             if (key.Length == 0 || last < 0)
@@ -145,8 +140,6 @@ namespace JalvaDor.Google.Client.Storage
     using System.Collections.Generic;
     using System.Linq;
     using System.Net;
-    using System.Threading;
-    using System.Threading.Tasks;
     using JalvaDor.Google.Client.Storage.Auth;
     using JalvaDor.Google.Client.Storage.Core.Auth;
     using JalvaDor.Google.Client.Storage.Data;
@@ -198,11 +191,6 @@ namespace JalvaDor.Google.Client.Storage
             return true;
         }
 
-        internal bool resolveRelativeUri()
-        {
-            return this.IsVirtualDirectoryStyleUri();
-        }
-
         internal IAuthenticationHandler GetAuthenticationHandler()
         {
             return this.authenticationHandler;
@@ -227,10 +215,10 @@ namespace JalvaDor.Google.Client.Storage
             return new CloudObject(key, this.GetBucketReference(bucketName));
         }
 
-        RequestBuilder<List<CloudBucket>> ListBucketsImpl()
+        RequestBuilder<List<CloudBucket>> ListBucketsImpl(ObjectRequestOptions modOptions)
         {
             var builder = new RequestBuilder<List<CloudBucket>>(this.BaseUri);
-            builder.SetRequestOptions(ObjectRequestOptions.ApplyDefaults(null, this));
+            builder.SetRequestOptions(modOptions);
             builder.BuildRequest = (uri, context, timeout, operationContext) =>
             {
                 HttpWebRequest request = HttpWebRequestFactory.Create(uri, "GET", timeout, null);
@@ -251,23 +239,7 @@ namespace JalvaDor.Google.Client.Storage
         public IEnumerable<CloudBucket> ListBuckets(ObjectRequestOptions options = null, OperationContext operationContext = null)
         {
             ObjectRequestOptions modOptions = ObjectRequestOptions.ApplyDefaults(options, this);
-            return AsyncResultFactory.ExecuteSync(this.ListBucketsImpl(), modOptions.RetryPolicy, operationContext);
-        }
-
-        public ICancellableAsyncResult BeginListBuckets(ObjectRequestOptions options, OperationContext operationContext, AsyncCallback callback, object state)
-        {
-            ObjectRequestOptions modOptions = ObjectRequestOptions.ApplyDefaults(options, this);
-            return AsyncResultFactory.BeginExecuteAsync(this.ListBucketsImpl(), modOptions.RetryPolicy, operationContext, callback, state);
-        }
-
-        public IEnumerable<CloudBucket> EndListBuckets(IAsyncResult asyncResult)
-        {
-            return AsyncResultFactory.EndExecuteAsync<List<CloudBucket>>(asyncResult);
-        }
-
-        public Task<IEnumerable<CloudBucket>> ListBucketsAsync(CancellationToken cancellationToken = default(CancellationToken))
-        {
-            return AsyncTaskAdapters.FromAsyncCancellable<ObjectRequestOptions, OperationContext, IEnumerable<CloudBucket>>(this.BeginListBuckets, this.EndListBuckets, null, null, cancellationToken);
+            return AsyncResultFactory.ExecuteSync(this.ListBucketsImpl(modOptions), modOptions.RetryPolicy, operationContext);
         }
     }
 }

@@ -15,21 +15,9 @@ namespace JalvaDor.Google.Client.Storage
         public OperationContext()
         {
             this.RequestResults = new List<RequestResult>();
-            this.ClientRequestID = Guid.NewGuid().ToString();
         }
-
-        public string ClientRequestID { get; set; }
-
-        public DateTime StartTime { get; set; }
-
-        public DateTime EndTime { get; set; }
 
         public IList<RequestResult> RequestResults { get; private set; }
-
-        public RequestResult LastResult
-        {
-            get { return this.RequestResults.Count == 0 ? null : this.RequestResults[this.RequestResults.Count - 1]; }
-        }
     }
 
     /// <summary>The conditions a request is made under (If-Match, If-None-Match, If-Modified-Since, If-Unmodified-Since).</summary>
@@ -42,21 +30,6 @@ namespace JalvaDor.Google.Client.Storage
         public DateTimeOffset? IfModifiedSinceTime { get; set; }
 
         public DateTimeOffset? IfNotModifiedSinceTime { get; set; }
-
-        public static AccessCondition GenerateEmptyCondition()
-        {
-            return new AccessCondition();
-        }
-
-        public static AccessCondition GenerateIfMatchCondition(string etag)
-        {
-            return new AccessCondition { IfMatchETag = etag };
-        }
-
-        public static AccessCondition GenerateIfNoneMatchCondition(string etag)
-        {
-            return new AccessCondition { IfNoneMatchETag = etag };
-        }
 
         internal static void Apply(HttpWebRequest request, AccessCondition condition)
         {
@@ -88,19 +61,7 @@ namespace JalvaDor.Google.Client.Storage
     {
         public int HttpStatusCode { get; set; }
 
-        public string HttpStatusMessage { get; set; }
-
-        public string ServiceRequestID { get; set; }
-
-        public string Etag { get; set; }
-
-        public DateTime StartTime { get; set; }
-
-        public DateTime EndTime { get; set; }
-
         public StorageExtendedErrorInformation ExtendedErrorInformation { get; set; }
-
-        public Exception Exception { get; set; }
     }
 
     /// <summary>The service's error body: &lt;Error&gt;&lt;Code/&gt;&lt;Message/&gt;&lt;Details/&gt;&lt;/Error&gt;.</summary>

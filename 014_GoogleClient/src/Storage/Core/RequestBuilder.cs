@@ -83,16 +83,12 @@ namespace JalvaDor.Google.Client.Storage
         internal T Execute(IRetryPolicy policy, OperationContext context, CancellationToken cancellationToken)
         {
             context = context ?? new OperationContext();
-            if (context.StartTime == default(DateTime))
-            {
-                context.StartTime = DateTime.UtcNow;
-            }
             policy = policy == null ? new NoRetry() : policy.CreateInstance();
             int retryCount = 0;
             while (true)
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                this.Result = new RequestResult { StartTime = DateTime.UtcNow };
+                this.Result = new RequestResult();
                 context.RequestResults.Add(this.Result);
                 try
                 {
@@ -100,14 +96,11 @@ namespace JalvaDor.Google.Client.Storage
                 }
                 catch (Exception exception) when (!(exception is OperationCanceledException))
                 {
-                    this.Result.EndTime = DateTime.UtcNow;
-                    this.Result.Exception = exception;
                     var storageException = exception as StorageException ??
                         new StorageException(this.Result, exception.Message, exception);
                     TimeSpan pause;
                     if (!policy.ShouldRetry(retryCount++, this.Result.HttpStatusCode, storageException, out pause, context))
                     {
-                        context.EndTime = DateTime.UtcNow;
                         throw storageException;
                     }
                     if (this.RecoveryAction != null)
@@ -166,10 +159,6 @@ namespace JalvaDor.Google.Client.Storage
                 {
                     int status = (int)response.StatusCode;
                     this.Result.HttpStatusCode = status;
-                    this.Result.HttpStatusMessage = response.StatusDescription;
-                    this.Result.Etag = response.Headers[HttpResponseHeader.ETag];
-                    this.Result.ServiceRequestID = response.Headers["x-guploader-uploadid"];
-                    this.Result.EndTime = DateTime.UtcNow;
                     // 308 answers a resumable upload's status query; an existence check reads its 404 itself.
                     bool success = (status >= 200 && status < 300) || status == 308 ||
                         (status == (int)HttpStatusCode.NotFound && typeof(T) == typeof(bool));
@@ -206,7 +195,6 @@ namespace JalvaDor.Google.Client.Storage
                     {
                         result = this.PostProcessResponse(this, response, null, context);
                     }
-                    context.EndTime = DateTime.UtcNow;
                     return result;
                 }
             }

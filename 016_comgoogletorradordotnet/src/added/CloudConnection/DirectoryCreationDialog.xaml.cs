@@ -10,6 +10,7 @@ using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Google.Client.Storage;
 using JalvaDor.Google.Client.Storage.Data;
+using JalvaDor.Google.Contracts;
 using JalvaDor.Google.Contracts.FileSystem;
 
 namespace CloudConnection
@@ -62,8 +63,8 @@ namespace CloudConnection
                 string parentPath = provider.GetNodeByID(_parameters.ParentFileNodeID, FileSystemNodeProperties.Path).Path;
                 string path = provider.GetAbsolutePathFromRelativePath(parentPath, NameTextBox.Text);
                 _parameters.DirectoryFileNodeID = provider.GetNodeIDFromPath(path, FileSystemNodeType.Container);
-                _parameters.Annotations["Annotation.BucketLocation"] = (BucketLocation)LocationComboBox.SelectedItem;
-                _parameters.Annotations["Annotation.StorageClass"] = (StorageClass)StorageClassComboBox.SelectedItem;
+                _parameters.Annotations[GoogleStorageProperty.FileOperationBucketLocation] = (BucketLocation)LocationComboBox.SelectedItem;
+                _parameters.Annotations[GoogleStorageProperty.FileOperationBucketStorageClass] = (StorageClass)StorageClassComboBox.SelectedItem;
             }
             catch (Exception ex)
             {

@@ -101,12 +101,6 @@ namespace JalvaDor.Google.Client.Storage.Data
             AsyncResultFactory.EndExecuteAsync<EmptyResult>(asyncResult);
         }
 
-        public void SetProperties(AccessCondition accessCondition = null, ObjectRequestOptions options = null, OperationContext operationContext = null)
-        {
-            var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            AsyncResultFactory.ExecuteSync(RequestFactory.CreateDeleteRequest(this, this._properties, accessCondition, modifiedOptions), modifiedOptions.RetryPolicy, operationContext);
-        }
-
         public void EndSetProperties(IAsyncResult asyncResult)
         {
             AsyncResultFactory.EndExecuteAsync<EmptyResult>(asyncResult);
@@ -121,11 +115,6 @@ namespace JalvaDor.Google.Client.Storage.Data
                 RequestFactory.CreateCopyRequest(this, this._properties, source, sourceAccessCondition, destAccessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext);
-        }
-
-        public Task CopyFromObjectAsync(Uri source, CancellationToken cancellationToken = default)
-        {
-            return Task.Run(() => this.CopyFromObject(source), cancellationToken);
         }
 
         /// <summary>Starts a resumable upload session (POST, x-goog-resumable: start); returns its URL.</summary>
