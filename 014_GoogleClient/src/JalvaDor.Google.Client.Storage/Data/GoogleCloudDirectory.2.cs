@@ -12,7 +12,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         public void Delete(AccessCondition accessCondition = null, ObjectRequestOptions options = null, OperationContext operationContext = null)
         {
             ObjectRequestOptions actualOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            AsyncResultFactory.ExecuteSync(RequestFactory.CreateDownloadRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext);
+            AsyncResultFactory.ExecuteSync(RequestFactory.CreateDeleteRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext);
         }
 
         public void EndDelete(IAsyncResult asyncResult)

@@ -525,7 +525,7 @@ namespace JalvaDor.Google.Client.Storage.Data
 		public ICancellableAsyncResult BeginDelete(AccessCondition accessCondition, ObjectRequestOptions options, OperationContext operationContext, AsyncCallback callback, object state)
 		{
 			ObjectRequestOptions actualOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-			return AsyncResultFactory.BeginExecuteAsync<EmptyResult>(RequestFactory.CreateDownloadRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
+			return AsyncResultFactory.BeginExecuteAsync<EmptyResult>(RequestFactory.CreateDeleteRequest(this, this.Uri, accessCondition, actualOptions), actualOptions.RetryPolicy, operationContext, callback, state);
 		}
 
 		/// <summary>

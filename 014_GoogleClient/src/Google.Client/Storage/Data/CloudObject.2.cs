@@ -44,7 +44,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         public void Delete(AccessCondition accessCondition = null, ObjectRequestOptions options = null, OperationContext operationContext = null)
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
-            AsyncResultFactory.ExecuteSync(RequestFactory.CreateDownloadRequest(this, this._properties, accessCondition, modifiedOptions), modifiedOptions.RetryPolicy, operationContext);
+            AsyncResultFactory.ExecuteSync(RequestFactory.CreateDeleteRequest(this, this._properties, accessCondition, modifiedOptions), modifiedOptions.RetryPolicy, operationContext);
         }
 
         public void EndDelete(IAsyncResult asyncResult)

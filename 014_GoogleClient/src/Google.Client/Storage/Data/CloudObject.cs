@@ -737,7 +737,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
             return AsyncResultFactory.BeginExecuteAsync(
-                RequestFactory.CreateDownloadRequest(this, this._properties, accessCondition, modifiedOptions),
+                RequestFactory.CreateDeleteRequest(this, this._properties, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,
                 callback,
@@ -973,7 +973,7 @@ namespace JalvaDor.Google.Client.Storage.Data
         {
             var modifiedOptions = ObjectRequestOptions.ApplyDefaults(options, this.Client);
             return AsyncResultFactory.BeginExecuteAsync(
-                RequestFactory.CreateDeleteRequest(this, this._properties, accessCondition, modifiedOptions),
+                RequestFactory.CreateSetPropertiesRequest(this, this._properties, accessCondition, modifiedOptions),
                 modifiedOptions.RetryPolicy,
                 operationContext,
                 callback,

@@ -33,12 +33,12 @@ static partial class RequestFactory
 		return request;
 	}
 
-	internal static RequestBuilder<EmptyResult> CreateDownloadRequest(ICloudItem item, ObjectRecord record, AccessCondition condition, ObjectRequestOptions options)
+	internal static RequestBuilder<EmptyResult> CreateDeleteRequest(ICloudItem item, ObjectRecord record, AccessCondition condition, ObjectRequestOptions options)
 	{
-		return CreateDownloadRequest(item, record.GetUri(), condition, options);
+		return CreateDeleteRequest(item, record.GetUri(), condition, options);
 	}
 
-	internal static RequestBuilder<EmptyResult> CreateDownloadRequest(ICloudItem item, Uri uri, AccessCondition condition, ObjectRequestOptions options)
+	internal static RequestBuilder<EmptyResult> CreateDeleteRequest(ICloudItem item, Uri uri, AccessCondition condition, ObjectRequestOptions options)
 	{
 		ConditionContext context = new ConditionContext();
 		context.Condition = condition;
@@ -158,7 +158,7 @@ static partial class RequestFactory
 		return context.Request;
 	}
 
-	internal static RequestBuilder<EmptyResult> CreateDeleteRequest(ICloudItem item, ObjectRecord record, AccessCondition condition, ObjectRequestOptions options)
+	internal static RequestBuilder<EmptyResult> CreateSetPropertiesRequest(ICloudItem item, ObjectRecord record, AccessCondition condition, ObjectRequestOptions options)
 	{
 		DownloadContext context = new DownloadContext();
 		context.Source = record;
