@@ -18,6 +18,8 @@ namespace DotNetOpenAuth.OAuth2
 
         public string RefreshToken { get; set; }
 
+        public string AccessToken { get; set; }
+
         public virtual void SaveChanges()
         {
         }

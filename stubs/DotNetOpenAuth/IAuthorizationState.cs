@@ -1,5 +1,5 @@
 // A plain stand-in for DotNetOpenAuth's OAuth2 client (DotNetOpenAuth.OAuth2.IAuthorizationState): it performs no real
-// sign-in. The state of one authorization: where the code goes back to, the scopes asked for, the refresh token.
+// sign-in. The state of one authorization: where the code goes back to, the scopes asked for, the refresh and access tokens.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,8 @@ namespace DotNetOpenAuth.OAuth2
         HashSet<string> Scope { get; }
 
         string RefreshToken { get; set; }
+
+        string AccessToken { get; set; }
 
         void SaveChanges();
 

@@ -14,6 +14,8 @@ using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Google.Client.Storage;
 using JalvaDor.Google.Client.Storage.Auth;
+using JalvaDor.Google.Client.Storage.Auth.OAuth;
+using JalvaDor.Google.Contracts.Authentication;
 using JalvaDor.Google.Client.Storage.Data;
 using JalvaDor.Google.Contracts.Connection;
 using JalvaDor.Google.Contracts.FileSystem;
@@ -34,6 +36,9 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
 
     [Import]
     IGoogleConnectionService m_ConnectionService = null;
+
+    [Import]
+    Lazy<IGoogleOAuthService> m_OAuthService = null;
 
     public void Initialize(GoogleFileSystemProviderConfiguration configuration)
     {
@@ -63,7 +68,11 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
         Uri endpoint = string.IsNullOrEmpty(data.Endpoint)
             ? new Uri((data.UseSsl ? "https://" : "http://") + GoogleStorageClient.DefaultBaseUri.Host)
             : new Uri(data.Endpoint);
-        return new GoogleStorageClient(endpoint, new StorageCredentials(data.AccessKey, data.SecretKey)) { ProjectId = data.ProjectID };
+        // an OAuth2 connection's requests carry the bearer token of the sign-in GoogleOAuthService keeps for its client
+        var credentials = data.IsOpenAuth
+            ? new StorageCredentials(() => m_OAuthService.Value.GetAuthorization(new NativeApplicationClient(NativeApplicationClient.GoogleAuthenticationServer, data.ClientID, data.ClientSecret)).AccessToken)
+            : new StorageCredentials(data.AccessKey, data.SecretKey);
+        return new GoogleStorageClient(endpoint, credentials) { ProjectId = data.ProjectID };
     }
 
     public void RevokeClient(GoogleStorageClient client)
