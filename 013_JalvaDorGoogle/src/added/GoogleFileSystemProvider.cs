@@ -37,7 +37,8 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
     [Import]
     IGoogleConnectionService m_ConnectionService = null;
 
-    [Import]
+    // an OAuth2 connection's sign-in (the service needs the sign-in window, which only the Windows UI exports)
+    [Import(AllowDefault = true)]
     Lazy<IGoogleOAuthService> m_OAuthService = null;
 
     public void Initialize(GoogleFileSystemProviderConfiguration configuration)
