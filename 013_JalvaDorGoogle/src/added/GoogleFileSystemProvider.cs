@@ -116,7 +116,8 @@ internal sealed partial class GoogleFileSystemProvider : IGoogleFileSystemProvid
     public string GetNodeUriByID(string nodeID)
     {
         var client = AquireClient();
-        return nodeID.Length == 0 ? client.BaseUri.AbsoluteUri : new Uri(client.BaseUri, PathOf(nodeID)).AbsoluteUri;
+        // each name escaped: a key may hold '#', '?' or '%'
+        return nodeID.Length == 0 ? client.BaseUri.AbsoluteUri : new Uri(client.BaseUri, string.Join("/", PathOf(nodeID).Split(Delimiter).Select(Uri.EscapeDataString))).AbsoluteUri;
     }
 
     public string GetParentNodeID(string childID)
