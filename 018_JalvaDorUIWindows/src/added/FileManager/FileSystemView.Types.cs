@@ -36,12 +36,6 @@ namespace Dialogs
             public int StartIndex { get; set; } = -1;
             public int Count { get; set; } = 1;
             public bool ResetFocus { get; set; }
-
-            // The same values under the names other pieces use.
-            public string[] NodeIDs { get { return SelectedIDs; } set { SelectedIDs = value; } }
-            public string[] FileNodeIDs { get { return SelectedIDs; } set { SelectedIDs = value; } }
-            public string[] NextSelectedFileNodeIDs { get { return AlternateIDs; } set { AlternateIDs = value; } }
-            public int NextSelectedFileNodesIndex { get { return StartIndex; } set { StartIndex = value; } }
         }
 
         /// <summary>The arguments of one background load of the current location.</summary>

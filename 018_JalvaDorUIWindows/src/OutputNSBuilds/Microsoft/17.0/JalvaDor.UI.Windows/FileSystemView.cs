@@ -976,8 +976,8 @@ namespace Dialogs
 
             this.lastSelection = snapshot;
 
-            if (snapshot != null && snapshot.NodeIDs != null && this.focusedNodeId != null)
-                isInSnapshot = snapshot.NodeIDs.Contains(this.focusedNodeId);
+            if (snapshot != null && snapshot.SelectedIDs != null && this.focusedNodeId != null)
+                isInSnapshot = snapshot.SelectedIDs.Contains(this.focusedNodeId);
 
             if (isFocusedNodeListed && !isInSnapshot)
                 this.focusedNodeId = null;

@@ -328,7 +328,7 @@ namespace Dialogs
             }
 
             var selectionSnapshot = new SelectionSnapshot();
-            selectionSnapshot.FileNodeIDs = new[] { fileNode.ID };
+            selectionSnapshot.SelectedIDs = new[] { fileNode.ID };
 
             UpdateFilter(selectionSnapshot);
 
@@ -462,15 +462,15 @@ namespace Dialogs
             if (nextSelectedItemID != null)
             {
                 SelectionSnapshot selectNextItemArguments = new SelectionSnapshot();
-                selectNextItemArguments.FileNodeIDs = currentlySelectedIDs.Value;
-                selectNextItemArguments.NextSelectedFileNodeIDs = new[] { nextSelectedItemID };
-                selectNextItemArguments.NextSelectedFileNodesIndex = index;
+                selectNextItemArguments.SelectedIDs = currentlySelectedIDs.Value;
+                selectNextItemArguments.AlternateIDs = new[] { nextSelectedItemID };
+                selectNextItemArguments.StartIndex = index;
                 return selectNextItemArguments;
             }
             else if (selectedItems != null)
             {
                 SelectionSnapshot selectNextItemArguments = new SelectionSnapshot();
-                selectNextItemArguments.FileNodeIDs = currentlySelectedIDs.Value;
+                selectNextItemArguments.SelectedIDs = currentlySelectedIDs.Value;
                 return selectNextItemArguments;
             }
 
