@@ -13,11 +13,10 @@ using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Queues.Provider;
 using JalvaDor.Contracts.Queues.UI;
 using JalvaDor.Contracts.Queues.UI.Operations;
-using JalvaDor.Windows.Contracts.UI.MessageBox;
 
 namespace Dialogs
 {
-    internal sealed class QueueSystemUI : UserControl, IQueuesUI
+    internal sealed class QueueSystemUI : StorageBrowserControl, IQueuesUI
     {
         // The queue message defaults CreateMessageUIParameters names: 7 days to live, visible after 10 seconds.
         private const int DefaultTimeToLiveSeconds = 7 * 24 * 60 * 60;
@@ -26,12 +25,8 @@ namespace Dialogs
         [Import]
         private IComponentCompositionService compositionService = null;
 
-        [Import]
-        private IMessageBoxService messageBoxService = null;
-
         private readonly ListBox queueList = new ListBox();
         private readonly DataGrid messageGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, HeadersVisibility = DataGridHeadersVisibility.Column };
-        private readonly ContentControl viewHost = new ContentControl();
         private readonly Button backButton = new Button { Content = "All Queues" };
         private readonly Button refreshButton = new Button { Content = "Refresh" };
         private readonly Button createButton = new Button { Content = "Create Queue" };
@@ -42,7 +37,6 @@ namespace Dialogs
         private readonly Button clearButton = new Button { Content = "Clear Queue" };
         private IQueuesProvider queuesProvider;
         private string currentQueue;
-        private string titleSuffix;
 
         public void Setup()
         {
@@ -65,26 +59,12 @@ namespace Dialogs
             dequeueButton.Click += (sender, e) => DequeueMessage();
             clearButton.Click += (sender, e) => ClearQueue();
 
-            var toolBar = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };
-            foreach (Button button in new[] { backButton, refreshButton, createButton, deleteButton, addMessageButton, viewMessageButton, dequeueButton, clearButton })
-            {
-                button.Margin = new Thickness(0, 0, 6, 0);
-                button.Padding = new Thickness(6, 1, 6, 1);
-                toolBar.Children.Add(button);
-            }
-
-            var root = new DockPanel();
-            DockPanel.SetDock(toolBar, Dock.Top);
-            root.Children.Add(toolBar);
-            root.Children.Add(viewHost);
-            Content = root;
+            BuildLayout(new[] { backButton, refreshButton, createButton, deleteButton, addMessageButton, viewMessageButton, dequeueButton, clearButton });
 
             UpdateMode();
         }
 
-        public object UI => this;
-
-        public string SettingsPrefix { get; set; }
+        protected override string ErrorCaption => "Queues";
 
         public IQueuesProvider QueuesProvider
         {
@@ -95,10 +75,6 @@ namespace Dialogs
                 Reload();
             }
         }
-
-        public string TitleSuffix => titleSuffix;
-
-        public event EventHandler<string> TitleSuffixChanged;
 
         public void OpenQueueList()
         {
@@ -229,33 +205,6 @@ namespace Dialogs
         {
             Run(() => queuesProvider.GetMessage(currentQueue));
             Reload();
-        }
-
-        private bool Confirm(string question, string caption)
-        {
-            return messageBoxService.Show(question, caption, MessageBoxUIButton.YesNo, MessageBoxUIImage.Question) == MessageBoxUIResult.Yes;
-        }
-
-        private void Run(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                messageBoxService.Show(e.Message, "Queues", MessageBoxUIButton.OK, MessageBoxUIImage.Error);
-            }
-        }
-
-        private void SetTitleSuffix(string value)
-        {
-            if (titleSuffix == value)
-            {
-                return;
-            }
-            titleSuffix = value;
-            TitleSuffixChanged?.Invoke(this, value);
         }
     }
 }

@@ -19,12 +19,11 @@ using JalvaDor.Contracts.Tables.Provider;
 using JalvaDor.Contracts.Tables.UI;
 using JalvaDor.Contracts.Tables.UI.Operations;
 using JalvaDor.Contracts.Tables.UI.Properties;
-using JalvaDor.Windows.Contracts.UI.MessageBox;
 using EntityGrid = JalvaDor.UI.Windows.Presentation.Controls.DataGrid;
 
 namespace Dialogs
 {
-    internal sealed class TablesWindow : UserControl, ITablesUI
+    internal sealed class TablesWindow : StorageBrowserControl, ITablesUI
     {
         [Import]
         private IComponentCompositionService compositionService = null;
@@ -34,9 +33,6 @@ namespace Dialogs
 
         [Import]
         private Lazy<ITablesContextInfoProviderService> tablesContextInfoProviderService = null;
-
-        [Import]
-        private IMessageBoxService messageBoxService = null;
 
         [Import]
         private ITablePropertiesService tablePropertiesService = null;
@@ -53,12 +49,10 @@ namespace Dialogs
         private readonly Button addEntityButton = new Button();
         private readonly Button editEntityButton = new Button();
         private readonly Button refreshButton = new Button { Content = "Refresh" };
-        private readonly ContentControl viewHost = new ContentControl();
         private readonly DockPanel entitiesPanel = new DockPanel();
         private TableBrowserView namespacesView;
         private ITablesProvider tablesProvider;
         private string currentNamespace;
-        private string titleSuffix;
 
         public void Initialize()
         {
@@ -84,30 +78,12 @@ namespace Dialogs
             filterBox.KeyDown += OnFilterKeyDown;
             filterBox.TextChanged += OnFilterTextChanged;
 
-            var toolBar = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };
-            foreach (Button button in new[] { backButton, refreshButton, createButton, addEntityButton, editEntityButton, deleteButton })
-            {
-                button.Margin = new Thickness(0, 0, 6, 0);
-                button.Padding = new Thickness(6, 1, 6, 1);
-                toolBar.Children.Add(button);
-            }
-            toolBar.Children.Add(filterBox);
             queryButton.Padding = new Thickness(6, 1, 6, 1);
             queryButton.Content = "Query";
-            toolBar.Children.Add(queryButton);
-
-            var root = new DockPanel();
-            DockPanel.SetDock(toolBar, Dock.Top);
-            root.Children.Add(toolBar);
-            root.Children.Add(viewHost);
-            Content = root;
+            BuildLayout(new[] { backButton, refreshButton, createButton, addEntityButton, editEntityButton, deleteButton }, filterBox, queryButton);
 
             UpdateMode();
         }
-
-        public object UI => this;
-
-        public string SettingsPrefix { get; set; }
 
         public ITablesProvider TablesProvider
         {
@@ -122,10 +98,6 @@ namespace Dialogs
                 Reload();
             }
         }
-
-        public string TitleSuffix => titleSuffix;
-
-        public event EventHandler<string> TitleSuffixChanged;
 
         public void OpenNamespaces()
         {
@@ -142,6 +114,8 @@ namespace Dialogs
             UpdateMode();
             Reload();
         }
+
+        protected override string ErrorCaption => Term("{AggregateNamespace}");
 
         private TablesUIMode Mode => currentNamespace == null ? TablesUIMode.Namespaces : TablesUIMode.Entities;
 
@@ -370,29 +344,7 @@ namespace Dialogs
 
         private bool Confirm(string question)
         {
-            return messageBoxService.Show(question, Term("Delete"), MessageBoxUIButton.YesNo, MessageBoxUIImage.Question) == MessageBoxUIResult.Yes;
-        }
-
-        private void Run(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                messageBoxService.Show(e.Message, Term("{AggregateNamespace}"), MessageBoxUIButton.OK, MessageBoxUIImage.Error);
-            }
-        }
-
-        private void SetTitleSuffix(string value)
-        {
-            if (titleSuffix == value)
-            {
-                return;
-            }
-            titleSuffix = value;
-            TitleSuffixChanged?.Invoke(this, value);
+            return Confirm(question, Term("Delete"));
         }
     }
 }
