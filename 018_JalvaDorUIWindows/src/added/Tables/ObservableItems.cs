@@ -1,4 +1,4 @@
-// Missing from the first commit: written from its callers (TableBrowserView, EntityPropertyEditorWindow):
+// Missing from the first commit: written from its callers (TableBrowserView, EntityPropertyEditorWindow, EntityRowCollection):
 // an observable list whose whole content can be replaced at once, raising one Reset.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

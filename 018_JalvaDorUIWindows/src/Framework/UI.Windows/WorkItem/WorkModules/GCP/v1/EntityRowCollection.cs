@@ -10,7 +10,7 @@ using JalvaDor.Contracts.Tables.Provider;
 internal sealed class EntityRowCollection : ObservableCollection<EntityRow>
 {
     private Style textBlockStyle;
-    private readonly ColumnList columnList = new ColumnList();
+    private readonly ObservableItems<DataGridColumn> columnList = new ObservableItems<DataGridColumn>();
     private readonly Dictionary<string, TableEntityPropertyType> propertyTypes = new Dictionary<string, TableEntityPropertyType>(StringComparer.Ordinal);
     public EntityRowCollection()
     {
@@ -36,7 +36,7 @@ internal sealed class EntityRowCollection : ObservableCollection<EntityRow>
             AddRow(entity, columns);
         }
 
-        columnList.ReplaceAll(columns);
+        columnList.OverwriteWith(columns);
         OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
     public EntityRow AddEntity(ITableEntity entity)
