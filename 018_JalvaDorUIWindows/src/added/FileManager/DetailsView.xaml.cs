@@ -24,10 +24,25 @@ namespace Dialogs
         {
             InitializeComponent();
             AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(OnItemGotFocus));
+            FileList.PreviewMouseLeftButtonDown += OnFileListPreviewMouseLeftButtonDown;
         }
 
         private event EventHandler ActiveItemChanged;
         private event SelectionChangedEventHandler SelectionChanged;
+        private event EventHandler<NavigationEventArgs> MouseSelectionStarting;
+
+        /// <summary>As the icons view (FileListControl): asks before a click on an item changes the selection; a cancelled click keeps it.</summary>
+        private void OnFileListPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            var container = ItemAt(e.GetPosition(FileList));
+            var handler = MouseSelectionStarting;
+            if (container == null || handler == null)
+                return;
+            var args = new NavigationEventArgs(container.DataContext as IFileSystemNode);
+            handler(this, args);
+            if (args.Cancel)
+                e.Handled = true;
+        }
 
         private void OnFileListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -75,8 +90,8 @@ namespace Dialogs
         public void RemoveItemsChangedHandler(EventHandler handler) { ActiveItemChanged -= handler; }
         public void AddSelectionHandler(SelectionChangedEventHandler handler) { SelectionChanged += handler; }
         public void RemoveSelectionHandler(SelectionChangedEventHandler handler) { SelectionChanged -= handler; }
-        public void AddNavigationHandler(EventHandler<NavigationEventArgs> handler) { }
-        public void RemoveNavigationHandler(EventHandler<NavigationEventArgs> handler) { }
+        public void AddNavigationHandler(EventHandler<NavigationEventArgs> handler) { MouseSelectionStarting += handler; }
+        public void RemoveNavigationHandler(EventHandler<NavigationEventArgs> handler) { MouseSelectionStarting -= handler; }
         public void RemoveEntry(object item) { FileList.SelectedItems.Remove(item); }
         public bool IsSelectionEmpty() { return FileList.SelectedItems.Count == 0; }
         public void BeginInitialization() { FileList.BeginInit(); }
