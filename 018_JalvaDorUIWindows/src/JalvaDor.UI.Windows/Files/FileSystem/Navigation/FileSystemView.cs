@@ -141,8 +141,6 @@ namespace Dialogs
             dataObject.SetData(ResourceStrings.GetString(1711087103), null);
             dataObject.SetData(ResourceStrings.GetString(1711087013), null);
             dataObject.SetData(ResourceStrings.GetString(1711087000), null);
-            dataObject.SetData(ResourceStrings.GetString(1711087755), draggedData);
-            dataObject.SetData(DataFormats.FileDrop, new[] { path });
 
             var effect = FileSystemDataObject.DoDragDrop(GetFileList().ListView, dataObject, DragDropEffects.All);
 
