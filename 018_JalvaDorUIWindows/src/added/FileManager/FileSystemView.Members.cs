@@ -33,11 +33,6 @@ namespace Dialogs
             CommandManager.InvalidateRequerySuggested();
         }
 
-        private void UpdateView()
-        {
-            RefreshItems();
-        }
-
         private void OnStatusTimerTick(object sender, EventArgs e)
         {
             statusTimer.Stop();
@@ -161,11 +156,6 @@ namespace Dialogs
                 node.IsInactiveHighlighted = value;
         }
 
-        private void MarkNodesSelected(IEnumerable<IFileSystemNode> nodes, bool value)
-        {
-            ApplyInactiveHighlight(nodes, value);
-        }
-
         private void SetNodesContextMenuState(IEnumerable<IFileSystemNode> nodes, bool value)
         {
             foreach (FileSystemNode node in nodes.OfType<FileSystemNode>())
@@ -287,7 +277,7 @@ namespace Dialogs
 
         private bool CanMoveNode(string nodeID)
         {
-            return contextInfoProvider != null && contextInfoProvider.CanReadFrom(nodeID);
+            return CanCopyNode(nodeID);
         }
 
         /// <summary>Whether the window of an operation in the project may wait a moment before it shows (short operations then show none).</summary>
@@ -296,18 +286,8 @@ namespace Dialogs
             return project != null;
         }
 
-        private bool IsUIDelayAllowed(IProject project)
-        {
-            return IsLongRunningOperationEnabled(project);
-        }
-
-        internal static bool IsUIDelayAllowed(IProject sourceProject, IProject targetProject, Guid localProjectID, FilesDragAndDropData data)
-        {
-            return CanTransferBetweenProjects(sourceProject, targetProject, localProjectID, data);
-        }
-
         /// <summary>Whether the window of a transfer may wait a moment before it shows: the transfer stays in one storage or on the local disk.</summary>
-        private static bool CanTransferBetweenProjects(IProject project, IProject otherProject, Guid localProjectID, FilesDragAndDropData data)
+        internal static bool CanTransferBetweenProjects(IProject project, IProject otherProject, Guid localProjectID, FilesDragAndDropData data)
         {
             if (project == null || otherProject == null)
                 return false;

@@ -608,7 +608,7 @@ namespace Dialogs
             isSearching = true;
 
             if (isRenaming)
-                MarkNodesSelected(e.RemovedItems.OfType<IFileSystemNode>(), false);
+                ApplyInactiveHighlight(e.RemovedItems.OfType<IFileSystemNode>(), false);
 
             pendingSelection = null;
             selectedNodes = null;
@@ -616,7 +616,7 @@ namespace Dialogs
             RaiseSelectionChanged(EventArgs.Empty);
 
             if (isRenaming)
-                MarkNodesSelected(e.AddedItems.OfType<IFileSystemNode>(), true);
+                ApplyInactiveHighlight(e.AddedItems.OfType<IFileSystemNode>(), true);
 
             isSearching = false;
 

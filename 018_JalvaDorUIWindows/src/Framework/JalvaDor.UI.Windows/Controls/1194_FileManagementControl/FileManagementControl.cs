@@ -675,7 +675,7 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
                 OperationParameters = bulkCopyOrMoveParameters,
                 StartWithoutDialog = true,
                 Owner = Window.GetWindow((DependencyObject) this),
-                UIDelayAllowed = FileSystemView.IsUIDelayAllowed(bulkCopyOrMoveParameters.SourceProject, bulkCopyOrMoveParameters.TargetProject, ((ISolutionItem) ((IFileSystemProvider) this.localFileSystemService.Value.GetProvider()).Project).ID, (FilesDragAndDropData) null)
+                UIDelayAllowed = FileSystemView.CanTransferBetweenProjects(bulkCopyOrMoveParameters.SourceProject, bulkCopyOrMoveParameters.TargetProject, ((ISolutionItem) ((IFileSystemProvider) this.localFileSystemService.Value.GetProvider()).Project).ID, (FilesDragAndDropData) null)
             });
             this.RegisterRecentLocation(fileSystemUi1);
         }

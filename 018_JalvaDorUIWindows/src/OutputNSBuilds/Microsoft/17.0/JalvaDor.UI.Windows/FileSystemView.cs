@@ -501,7 +501,7 @@ namespace Dialogs
 
             this.Dispatcher.Invoke(delegate
                                       {
-                                          view.UpdateView();
+                                          view.RefreshItems();
                                       });
 
             var changedArgs = new FileSystemUICurrentLocationChangedEventArgs

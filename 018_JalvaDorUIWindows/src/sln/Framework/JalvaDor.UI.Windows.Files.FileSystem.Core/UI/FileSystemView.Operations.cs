@@ -628,7 +628,7 @@ namespace Dialogs
                     ServiceName = this.FileSystemProvider.ServiceName,
                     StartWithoutDialog = false,
                     SuppressFileSystemEvents = true,
-                    UIDelayAllowed = IsUIDelayAllowed(this.FileSystemProvider.Project),
+                    UIDelayAllowed = IsLongRunningOperationEnabled(this.FileSystemProvider.Project),
                     CompletionDelegate = args => RenamingUI_Completion(args, indirectlyOpenedNode.ID)
                 });
 
