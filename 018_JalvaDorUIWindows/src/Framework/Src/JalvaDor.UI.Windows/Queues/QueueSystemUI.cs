@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Queues.Provider;
 using JalvaDor.Contracts.Queues.UI;
 using JalvaDor.Contracts.Queues.UI.Operations;
@@ -23,7 +22,7 @@ namespace Dialogs
         private const int DefaultDelaySeconds = 10;
 
         [Import]
-        private IComponentCompositionService compositionService = null;
+        private IQueueOperationsUIControlService queueOperations = null;
 
         private readonly ListBox queueList = new ListBox();
         private readonly DataGrid messageGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, HeadersVisibility = DataGridHeadersVisibility.Column };
@@ -90,10 +89,6 @@ namespace Dialogs
             Reload();
         }
 
-        // Resolved when an operation asks for it: its part (QueueOperationsUIControl) joins the build with the
-        // queue creation dialog (CreateQueueDialog) it opens.
-        private IQueueOperationsUIControlService QueueOperations => compositionService.Resolve<IQueueOperationsUIControlService>();
-
         private string SelectedQueue => currentQueue ?? queueList.SelectedItem as string;
 
         private void OnListDoubleClick(object sender, MouseButtonEventArgs e)
@@ -146,7 +141,7 @@ namespace Dialogs
         private void CreateQueue()
         {
             var parameters = new CreateQueueUIParameters { Project = queuesProvider.Project };
-            QueueOperations.ShowCreateQueueUI(parameters);
+            queueOperations.ShowCreateQueueUI(parameters);
             if (parameters.NewQueueName == null)
             {
                 return;
@@ -183,7 +178,7 @@ namespace Dialogs
         private void AddMessage()
         {
             var parameters = new CreateMessageUIParameters { SettingsPrefix = SettingsPrefix };
-            QueueOperations.ShowCreateMessageUI(parameters);
+            queueOperations.ShowCreateMessageUI(parameters);
             if (parameters.Content == null)
             {
                 return;
@@ -197,7 +192,7 @@ namespace Dialogs
         {
             if (messageGrid.SelectedItem is IQueueMessage message)
             {
-                QueueOperations.ShowViewMessageUI(new ViewMessageUIParameters { Message = message, SettingsPrefix = SettingsPrefix });
+                queueOperations.ShowViewMessageUI(new ViewMessageUIParameters { Message = message, SettingsPrefix = SettingsPrefix });
             }
         }
 
