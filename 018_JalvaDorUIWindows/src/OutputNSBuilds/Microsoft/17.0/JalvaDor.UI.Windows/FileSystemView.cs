@@ -501,7 +501,7 @@ namespace Dialogs
 
             this.Dispatcher.Invoke(delegate
                                       {
-                                          view.UpdateView();
+                                          view.RefreshItems();
                                       });
 
             var changedArgs = new FileSystemUICurrentLocationChangedEventArgs
@@ -976,8 +976,8 @@ namespace Dialogs
 
             this.lastSelection = snapshot;
 
-            if (snapshot != null && snapshot.NodeIDs != null && this.focusedNodeId != null)
-                isInSnapshot = snapshot.NodeIDs.Contains(this.focusedNodeId);
+            if (snapshot != null && snapshot.SelectedIDs != null && this.focusedNodeId != null)
+                isInSnapshot = snapshot.SelectedIDs.Contains(this.focusedNodeId);
 
             if (isFocusedNodeListed && !isInSnapshot)
                 this.focusedNodeId = null;
