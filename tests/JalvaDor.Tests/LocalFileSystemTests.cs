@@ -105,6 +105,18 @@ namespace JalvaDor.Tests
         }
 
         [Fact]
+        public void AWorkspaceGivesTheLocalConnectionForItsID()
+        {
+            // As a drop or paste of local files finds its source: the workspace's item for the data's ID, then its provider.
+            var solution = composition.Resolve<JalvaDor.Contracts.Projects.IProjectService>().CreateSolution();
+            var project = solution.TryGetItem(Provider.Project.ID) as JalvaDor.Contracts.Projects.IProject;
+
+            Assert.Same(Provider.Project, project);
+            Assert.Same(Provider, composition.Resolve<IFileSystemProviderService>().GetProvider(project, Provider.ServiceName));
+            Assert.Same(solution.RootFolder, solution.TryGetItem(solution.RootFolder.ID));
+        }
+
+        [Fact]
         public async System.Threading.Tasks.Task PropertiesAndReadingOfAFile()
         {
             var path = Write("a.txt", "hello");

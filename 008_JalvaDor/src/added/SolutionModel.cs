@@ -1,5 +1,5 @@
 // Missing pieces of 008's solution model (lost from the first commit), written from their callers:
-// the root folder, the root item, property groups, load options and results.
+// the root folder, the local disk's connection, property groups, load options and results.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,17 +21,26 @@ internal sealed class SolutionFolderNode : SolutionNode
     internal void bdi(EventHandler handler) => Renamed += handler;
 }
 
-/// <summary>The item that stands for the solution itself.</summary>
-internal sealed class SolutionRootItem : ISolutionItem
+/// <summary>The local disk's connection ("This computer"), in no workspace: every solution gives it for its ID (TryGetItem),
+/// and 009's local file system provider is its file system (LocalFileSystemService knows it by its CloudProviderID).</summary>
+public sealed class SolutionRootItem : IProject
 {
     static readonly SolutionRootItem Instance = new SolutionRootItem();
 
-    internal static SolutionRootItem bdd() => Instance;
+    public static SolutionRootItem bdd() => Instance;
 
+    readonly Dictionary<string, string> m_Properties = new Dictionary<string, string> { { "CloudProviderID", "Local" } };
+
+    // Not Guid.Empty: that is the ID of every solution's root folder, which TryGetItem would then no longer find.
     public Guid ID => new Guid("6D1E0C4B-3F0B-4B7E-9E0A-52D7A1F3C001");
-    public string Name { get; set; }
+    public string Name { get; set; } = "This computer";
     public ISolutionItem Parent { get; set; }
     public JalvaDor.Contracts.Annotations Annotations { get; } = new JalvaDor.Contracts.Annotations();
+    public string ETag => "local";
+    public IList<IProjectPropertyGroup> PropertyGroups { get; } = new List<IProjectPropertyGroup>();
+    public string GetProperty(string propertyName) => m_Properties.TryGetValue(propertyName, out var value) ? value : null;
+    public void SetProperty(string propertyName, string propertyValue) => m_Properties[propertyName] = propertyValue;
+    public IProject Clone() => this;
 }
 
 internal sealed class ProjectProperty : IProjectProperty

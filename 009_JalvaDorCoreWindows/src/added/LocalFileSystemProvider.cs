@@ -16,7 +16,7 @@ internal sealed class LocalFileSystemProvider : FileSystemProviderBase, ILocalFi
 {
 	static readonly LocalFileSystemNode s_Root = new LocalFileSystemNode { ID = "", Name = "This computer", Path = "", NodeType = FileSystemNodeType.Container };
 
-	public override IProject Project { get; } = new LocalProject();
+	public override IProject Project => SolutionRootItem.bdd();
 
 	public override string ServiceName => null;
 
@@ -171,21 +171,5 @@ internal sealed class LocalFileSystemProvider : FileSystemProviderBase, ILocalFi
 		if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.IndexOfAny(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }) >= 0)
 			return "A name cannot contain any of the following characters: \\ / : * ? \" < > |";
 		return null;
-	}
-
-	/// <summary>The connection that stands for the local disk.</summary>
-	sealed class LocalProject : IProject
-	{
-		readonly Dictionary<string, string> m_Properties = new Dictionary<string, string> { { StringResolver.GetString(-1741634852), StringResolver.GetString(-1741634875) } };
-
-		public Guid ID { get; } = Guid.Empty;
-		public string Name { get; set; } = "This computer";
-		public ISolutionItem Parent { get; set; }
-		public Annotations Annotations { get; } = new Annotations();
-		public string ETag => "local";
-		public IList<IProjectPropertyGroup> PropertyGroups { get; } = new List<IProjectPropertyGroup>();
-		public string GetProperty(string propertyName) => m_Properties.TryGetValue(propertyName, out var value) ? value : null;
-		public void SetProperty(string propertyName, string propertyValue) => m_Properties[propertyName] = propertyValue;
-		public IProject Clone() => this;
 	}
 }
