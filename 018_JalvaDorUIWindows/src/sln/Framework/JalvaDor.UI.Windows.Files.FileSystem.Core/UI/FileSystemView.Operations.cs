@@ -719,7 +719,7 @@ namespace Dialogs
         {
             IFileSystemProvider localProvider = localFileSystem;
 
-            string[] thefirstpathsToItems = pathsToItems.Select(obj => obj.Split('\\')[0]).ToArray();
+            string[] thefirstpathsToItems = pathsToItems.Select(obj => localProvider.GetNodeIDFromPath(obj, placeItemsInTheNextLevelOfTheFolderHierarchy ? FileSystemNodeType.Container : FileSystemNodeType.File)).ToArray();
 
             string selectedFolderNodeID = localProvider.GetParentNodeID(thefirstpathsToItems[0]);
 
