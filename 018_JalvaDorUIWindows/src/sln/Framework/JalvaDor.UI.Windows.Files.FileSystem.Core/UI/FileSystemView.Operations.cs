@@ -781,7 +781,7 @@ namespace Dialogs
             }
 
             var indirectlyOpenedNode =
-                GetFileList().Items.Cast<IFileSystemNode>().FirstOrDefault(obj => obj.ID == anchorNode.ID);
+                GetFileList().SelectedItems.Cast<IFileSystemNode>().FirstOrDefault(obj => obj.ID == anchorNode.ID);
 
             return indirectlyOpenedNode != null;
         }
