@@ -203,6 +203,14 @@ namespace App.Shell
 						},
 						CompletionDelegate = arguments =>
 						{
+							if (!arguments.Succeeded)
+							{
+								return;
+							}
+
+							// the checksum beside the download, which the lookup above finds by the file's name
+							File.WriteAllText(Path.Combine(targetDirectory, sourceFileName + ".checksum"), sourceNode.Checksum);
+							LaunchExternalApplication(Path.Combine(targetDirectory, sourceFileName));
 						}
 					}
 					);
