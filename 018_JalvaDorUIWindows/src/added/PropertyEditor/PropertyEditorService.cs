@@ -59,6 +59,11 @@ namespace Dialogs
         /// <summary>Starts a loading session; its result is shown only if no other session started or cleared it meanwhile.</summary>
         public async void Load(string sessionID, Func<CancellationToken, Task<PropertyEditorLoadingResult>> load)
         {
+            if (!control.Dispatcher.CheckAccess())
+            {
+                control.Dispatcher.Invoke(() => Load(sessionID, load));
+                return;
+            }
             CancelPendingLoad();
             var cancellation = new CancellationTokenSource();
             pendingLoad = cancellation;
@@ -89,6 +94,11 @@ namespace Dialogs
 
         public void Clear()
         {
+            if (!control.Dispatcher.CheckAccess())
+            {
+                control.Dispatcher.Invoke(new Action(Clear));
+                return;
+            }
             CancelPendingLoad();
             currentSessionID = null;
             annotations = null;
