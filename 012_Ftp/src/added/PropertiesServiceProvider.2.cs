@@ -1,15 +1,19 @@
 // Missing from the first commit: the other half of PropertiesServiceProvider (Windows.cs): loading the nodes, the
-// name's check and its change (a rename through the provider's Move), the type titles (named as the local disk's are),
-// the size rule.
+// name's check and its change (a rename through the provider's Move, announced as the rename command announces it),
+// the type titles (named as the local disk's are), the size rule.
 using System;
 using System.Linq;
 using JalvaDor.Contracts.Files.FileSystem;
 using JalvaDor.Contracts.Files.FileSystem.ContextInfo;
+using JalvaDor.Contracts.Files.FileSystem.Monitoring;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.PropertyEditor;
 
 internal sealed partial class PropertiesServiceProvider
 {
+    [System.ComponentModel.Composition.Import]
+    private IFileSystemMonitoringService monitoringService;
+
     private void OnValidateNameValue(object sender, ValidatePropertyValueEventArgs e)
     {
         var item = (PropertyItem)sender;
@@ -48,6 +52,7 @@ internal sealed partial class PropertiesServiceProvider
             var parentPath = this.Provider.GetNodeByID(this.Provider.GetParentNodeID(sourceID), FileSystemNodeProperties.Path).Path;
             var targetID = this.Provider.GetNodeIDFromPath(this.Provider.GetAbsolutePathFromRelativePath(parentPath, (string)e.NewValue), node.NodeType);
             this.Provider.Move(sourceID, targetID);
+            this.Owner.monitoringService.RaiseFileSystemNodeChangeEvent(new FileSystemNodeChangedEventArgs { ChangeType = FileSystemNodeChangeType.Renamed, Project = this.Owner.GetProject(), OldFileNodeID = sourceID, FileNodeID = targetID });
         }
 
         public string GetTypeTitle(string id)
