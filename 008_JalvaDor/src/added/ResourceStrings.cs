@@ -113,6 +113,17 @@ internal static class ResourceStrings
         { 461353899, ".tmp" },
         { 461353913, "~rename-" },
         { 461353946, "?" },
+
+        // serialized fields (LabelCountPair)
+        { 461361156, "count" },
+        { 461361183, "label" },
+        { 461361204, "tag" },
+
+        // XML resources embedded in the assembly (EmbeddedResourceResolver): resources:///<name>
+        { 461350957, "JalvaDor.Core." },
+        { 461350962, ".." },
+        { 461350969, "resources:///" },
+        { 461351129, "The embedded resource '{0}' was not found." },
     };
 
     public static string GetResourceText(int id) => Texts[id];

@@ -27,27 +27,22 @@ internal sealed class NativeUIntValue : TypedValue
 			result = new NativeUIntValue ( );
 
 		result.SetNativeValue ( this.Value_ );
-		result.SetTypeId ( this.GetTypeId ( ) );
+		result.SetTag ( this.GetTag ( ) );
 
 		return result;
 	}
 
 	public override object
-		GetValue ( )
+		Content
 	{
-		return GetNativeValue ( );
-	}
-
-	public override void
-		SetValue ( object value )
-	{
-		SetNativeValue ( ( UIntPtr ) value );
+		get { return GetNativeValue ( ); }
+		set { SetNativeValue ( ( UIntPtr ) value ); }
 	}
 
 	public override TypedValue
-		CopyFrom ( TypedValue source )
+		AssignFrom ( TypedValue source )
 	{
-		this.SetTypeId ( source.GetTypeId ( ) );
+		this.SetTag ( source.GetTag ( ) );
 
 		switch ( source.GetKind ( ) )
 		{
@@ -56,7 +51,7 @@ internal sealed class NativeUIntValue : TypedValue
 				break;
 
 			case 1:
-				SetNativeValue ( ( UIntPtr ) ( UInt32 ) ( ( BooleanValue2 ) source ).GetBoolean ( ) );
+				SetNativeValue ( ( UIntPtr ) ( UInt32 ) ( ( BooleanValue2 ) source ).GetValue ( ) );
 				break;
 
 			case 23:
@@ -64,15 +59,15 @@ internal sealed class NativeUIntValue : TypedValue
 				break;
 
 			case 7:
-				SetNativeValue ( ( UIntPtr ) ( UInt32 ) ( ( FloatValue ) source ).GetSingle ( ) );
+				SetNativeValue ( ( UIntPtr ) ( UInt32 ) ( ( FloatValue ) source ).GetValue ( ) );
 				break;
 
 			case 12:
-				SetNativeValue ( ( UIntPtr ) ( ( DoubleValue ) source ).GetDouble ( ) );
+				SetNativeValue ( ( UIntPtr ) ( ( DoubleValue ) source ).GetValue ( ) );
 				break;
 
 			case 26:
-				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( DoubleValue2 ) source ).GetDouble ( ) );
+				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( DoubleValue2 ) source ).GetValue ( ) );
 				break;
 
 			case 14:
@@ -80,19 +75,19 @@ internal sealed class NativeUIntValue : TypedValue
 				break;
 
 			case 16:
-				SetNativeValue ( ( UIntPtr ) ( ( BooleanValue ) source ).GetBoxedValue ( ) );
+				SetNativeValue ( ( UIntPtr ) ( ( BooleanValue ) source ).GetValue ( ) );
 				break;
 
 			case 25:
-				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( CharValue ) source ).GetChar ( ) );
+				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( CharValue ) source ).GetValue ( ) );
 				break;
 
 			case 19:
-				SetNativeValue ( new UIntPtr ( Convert.ToUInt64 ( ( object ) ( ( ConvertibleValue ) source ).GetConvertible ( ) ) ) );
+				SetNativeValue ( new UIntPtr ( Convert.ToUInt64 ( ( object ) ( ( ConvertibleValue ) source ).GetValue ( ) ) ) );
 				break;
 
 			case 17:
-				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( DecimalValue ) source ).GetDecimal ( ) );
+				SetNativeValue ( ( UIntPtr ) ( UInt64 ) ( ( DecimalValue ) source ).GetValue ( ) );
 				break;
 
 			default:

@@ -254,8 +254,13 @@ internal static class ResourceStrings
         { 1711083984, "The folder could not be created:" },
         { 1711083810, "Skip All ({0})" },
         { 1711083935, "{0} - Error" },
-        // new folder (CreateDirectoryUIDialog, DirectoryCreationUI): the annotation key of the suggested name
+        // new folder (CreateDirectoryOperation, DirectoryCreationUI): the annotation key of the suggested name
         { 1711086295, "SuggestedName" },
+        // PartialTrustCheck (UnsafeAPI_Ex.cs): the attribute that names an assembly's security rule set, and its property
+        { 1711079533, "System.Security.SecurityRulesAttribute" },
+        { 1711079448, "RuleSet" },
+        // MirrorAdorner: the main window's resource it draws beside the element it adorns
+        { 1711083126, "MirrorAdornerVisual" },
         // new queue (CreateQueueDialog)
         { 1711092661, "Create Queue" },
         { 1711091782, "Enter a name for the new queue:" },

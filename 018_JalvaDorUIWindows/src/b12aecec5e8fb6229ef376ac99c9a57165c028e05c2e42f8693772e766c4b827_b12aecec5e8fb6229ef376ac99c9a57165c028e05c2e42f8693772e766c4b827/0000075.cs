@@ -71,38 +71,38 @@ internal sealed class Int32Value : TypedValue
     {
         Int32Value clone = new Int32Value();
         clone.Value = this.intValue;
-        clone.brx(this.fmw());
+        clone.SetTag(this.GetTag());
         return clone;
     }
 
     public override TypedValue AssignFrom(TypedValue source)
     {
-        this.brx(source.fmw());
-        switch (source.brx())
+        this.SetTag(source.GetTag());
+        switch (source.GetKind())
         {
             case 1:
             {
-                this.Value = (int)((BooleanValue2)source).bsl();
+                this.Value = (int)((BooleanValue2)source).GetValue();
                 break;
             }
             case 6:
             {
-                this.Value = (int)((ByteValue)source).aps();
+                this.Value = (int)((ByteValue)source).GetValue();
                 break;
             }
             case 7:
             {
-                this.Value = (int)((FloatValue)source).bej();
+                this.Value = (int)((FloatValue)source).GetValue();
                 break;
             }
             case 12:
             {
-                this.Value = (int)((DoubleValue)source).btg();
+                this.Value = (int)((DoubleValue)source).GetValue();
                 break;
             }
             case 13:
             {
-                this.Value = (int)((PointerValue)source).bti();
+                this.Value = (int)((PointerValue)source).GetValue();
                 break;
             }
             case 14:
@@ -112,22 +112,22 @@ internal sealed class Int32Value : TypedValue
             }
             case 16:
             {
-                this.Value = Convert.ToInt32(((BooleanValue)source).vy());
+                this.Value = Convert.ToInt32(((BooleanValue)source).GetValue());
                 break;
             }
             case 17:
             {
-                this.Value = (int)((DecimalValue)source).api();
+                this.Value = (int)((DecimalValue)source).GetValue();
                 break;
             }
             case 19:
             {
-                this.Value = Convert.ToInt32(((ConvertibleValue)source).uq());
+                this.Value = Convert.ToInt32(((ConvertibleValue)source).GetValue());
                 break;
             }
             case 21:
             {
-                this.Value = Convert.ToInt32((int)Convert.ToByte(((ByteValue2)source).bjl()));
+                this.Value = Convert.ToInt32((int)Convert.ToByte(((ByteValue2)source).GetValue()));
                 break;
             }
             case 22:
@@ -147,12 +147,12 @@ internal sealed class Int32Value : TypedValue
             }
             case 25:
             {
-                this.Value = (int)((CharValue)source).bdv();
+                this.Value = (int)((CharValue)source).GetValue();
                 break;
             }
             case 26:
             {
-                this.Value = Convert.ToInt32(((DoubleValue2)source).vf());
+                this.Value = Convert.ToInt32(((DoubleValue2)source).GetValue());
                 break;
             }
             default:

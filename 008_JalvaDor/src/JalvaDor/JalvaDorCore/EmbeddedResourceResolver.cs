@@ -27,7 +27,7 @@ internal sealed class EmbeddedResourceResolver : XmlResolver
             {
                 string resourceName = uri.Substring(13);
                 Type type = typeof(EmbeddedResourceResolver);
-                Stream stream = ResourceLoader.OpenResourceStream(type.Assembly, type, ResourceStrings.GetResourceText(461350957) + resourceName);
+                Stream stream = type.Assembly.GetManifestResourceStream(type, ResourceStrings.GetResourceText(461350957) + resourceName);
                 if (stream == null)
                 {
                     throw new Exception(string.Format(ResourceStrings.GetResourceText(461351129), resourceName));

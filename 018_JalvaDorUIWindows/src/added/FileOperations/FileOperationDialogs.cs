@@ -3,14 +3,13 @@
 // file manager, FileOpeningService). Each asks what the operation needs (unless told to start without asking: the
 // target, the new name, the confirmation of a deletion), then runs the bulk operation of JalvaDor.Core under its
 // progress window and reports the end to the parameters' completion delegate. The rename is RenameCommand's
-// (0bfy_fn.cs).
+// (0bfy_fn.cs), the creation of a folder CreateDirectoryOperation's (PropertyValueEditorHost.cs).
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Files.BulkOperations;
-using JalvaDor.Contracts.Files.BulkOperations.CreateDirectory;
 using JalvaDor.Contracts.Files.BulkOperations.Delete;
 using JalvaDor.Contracts.Files.BulkOperations.UI;
 using JalvaDor.Contracts.Files.FileSystem.Local;
@@ -189,16 +188,13 @@ namespace Dialogs.FileOperations
         }
     }
 
-    /// <summary>Creates a folder: its name (DirectoryCreationUI), then the pending-operation window.</summary>
+    /// <summary>Creates a folder: CreateDirectoryOperation asks its name (DirectoryCreationUI) and runs the creation.</summary>
     internal sealed class CreateDirectoryUIDialog
     {
         private readonly CreateDirectoryUIParameters parameters;
 
         [Import]
-        private IFileBulkOperationsService bulkOperationsService = null;
-
-        [Import]
-        private IFileBulkOperationsUIService bulkOperationsUIService = null;
+        private IComponentCompositionService compositionService = null;
 
         public CreateDirectoryUIDialog(CreateDirectoryUIParameters parameters)
         {
@@ -209,42 +205,10 @@ namespace Dialogs.FileOperations
 
         public bool? ShowDialog()
         {
-            var creationParameters = new DirectoryCreationParameters
-            {
-                ParentFileNodeID = parameters.ParentDirectoryID,
-                Project = parameters.Project,
-                ServiceName = parameters.ServiceName
-            };
-            creationParameters.Annotations[ResourceStrings.GetString(1711086295)] = parameters.SuggestedName;
-
-            if (!parameters.StartWithoutDialog)
-            {
-                var window = (Window)bulkOperationsUIService.GetDirectoryCreationUI(creationParameters);
-                FileOperationWindows.SetOwner(window, Owner);
-                if (window.ShowDialog() != true)
-                {
-                    parameters.CompletionDelegate?.Invoke(new CreateDirectoryCompletionArguments { IsCancelled = true });
-                    return false;
-                }
-            }
-            else
-            {
-                creationParameters.DirectoryFileNodeID = parameters.NewDirectoryID;
-            }
-
-            var builder = bulkOperationsService.GetDirectoryCreationFileListBuilder(creationParameters);
-            var controller = bulkOperationsService.GetBulkOperationController(builder);
-            controller.Stopped += (sender, e) => parameters.CompletionDelegate?.Invoke(new CreateDirectoryCompletionArguments
-            {
-                Succeeded = e.Reason == FileBulkOperationControllerStopReason.Completed,
-                IsCancelled = e.Reason == FileBulkOperationControllerStopReason.Canceled,
-                NewDirectoryID = e.Reason == FileBulkOperationControllerStopReason.Completed ? controller.GetOperationAgent().Parameters.OperationItems[0].SourceLocation.FileSystemNodeID : null
-            });
-
-            var pending = (Window)bulkOperationsUIService.GetDirectoryCreationPendingUI(controller);
-            FileOperationWindows.SetOwner(pending, Owner);
-            DialogDisplay.Show(pending, true);
-            controller.Start();
+            var operation = new CreateDirectoryOperation();
+            compositionService.SatisfyImportsOnce(operation);
+            operation.SetParameters(parameters);
+            operation.Run();
             return true;
         }
     }

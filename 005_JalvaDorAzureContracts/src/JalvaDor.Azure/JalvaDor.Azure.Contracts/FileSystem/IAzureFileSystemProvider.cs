@@ -1,5 +1,5 @@
 using JalvaDor.Azure.Contracts.FileSystem;
-using JalvaDor.Contracts.FileSystem;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
 using Microsoft.WindowsAzure.Storage.Blob;
 
 namespace JalvaDor.Azure.Contracts.FileSystem
@@ -106,7 +106,7 @@ namespace JalvaDor.Azure.Contracts.FileSystem
 
         IAzureFileSystemNode[] GetChildNodes(
             string parentId,
-            FileSystemChildNodeRetreivalOptions options,
+            FileSystemChildNodeRetrievalOptions options,
             FileSystemNodeProperties requiredProperties,
             AzureFileSystemNodeProperties requiredAzureProperties);
 

@@ -1,4 +1,4 @@
-using JalvaDor.Contracts.FileSystem;
+using JalvaDor.Contracts.Files.FileSystem.Provider;
 
 namespace JalvaDor.Azure.Contracts.FileSystem
 {

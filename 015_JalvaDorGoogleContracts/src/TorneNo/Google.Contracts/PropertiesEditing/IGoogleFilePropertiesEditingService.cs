@@ -1,6 +1,5 @@
 namespace JalvaDor.Google.Contracts.PropertiesEditing 
 {
-	using JalvaDor.Contracts.Plugins;
 	
     /// <summary>
 	/// Provides a method to save changes made to file properties.

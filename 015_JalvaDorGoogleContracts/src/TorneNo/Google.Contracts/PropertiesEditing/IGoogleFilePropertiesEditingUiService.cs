@@ -1,6 +1,5 @@
 namespace JalvaDor.Google.Contracts.PropertiesEditing 
 {
-	using JalvaDor.Contracts.UI;
 	
 	/// <summary>
 	/// Provides methods to obtain UI for saving changes made to file properties.

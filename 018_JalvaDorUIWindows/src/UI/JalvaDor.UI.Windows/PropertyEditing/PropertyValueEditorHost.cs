@@ -34,29 +34,29 @@ internal sealed class WindowValueEditorHost : IPropertyValueEditorHost
 		ownerWindow = window;
 	}
 
-	public void ShowModalUI(object ui)
+	public void ShowModalUi(object ui)
 	{
 		Window window = (Window)ui;
 		window.Owner = GetOwnerWindow();
 		window.ShowDialog();
 	}
 
-	public void ShowDropDownUI(object[] ui)
+	public void ShowDropDownUi(object[] ui)
 	{
 		throw new NotSupportedException();
 	}
 
-	public void HideDropDownUI()
+	public void HideDropDownUi()
 	{
 		throw new NotSupportedException();
 	}
 
-	public void ShowInlineUI(object ui)
+	public void ShowInlineUi(object ui)
 	{
 		throw new NotSupportedException();
 	}
 
-	public void HideInlineUI()
+	public void HideInlineUi()
 	{
 		throw new NotSupportedException();
 	}
@@ -1291,10 +1291,10 @@ internal sealed class CreateDirectoryOperation
 		case JalvaDor.Contracts.Files.BulkOperations.FileBulkOperationControllerStopReason.Completed:
 			ReportSuccess(controller.GetOperationAgent().Parameters.OperationItems[0].SourceLocation.FileSystemNodeID);
 			return;
-		case JalvaDor.Contracts.Files.BulkOperations.FileBulkOperationControllerStopReason.Cancelled:
+		case JalvaDor.Contracts.Files.BulkOperations.FileBulkOperationControllerStopReason.Canceled:
 			ReportCancelled();
 			return;
-		case JalvaDor.Contracts.Files.BulkOperations.FileBulkOperationControllerStopReason.Failed:
+		case JalvaDor.Contracts.Files.BulkOperations.FileBulkOperationControllerStopReason.Error:
 			ReportFailure();
 			return;
 		}

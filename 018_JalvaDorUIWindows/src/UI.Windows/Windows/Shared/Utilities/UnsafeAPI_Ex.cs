@@ -15,7 +15,7 @@ static class PartialTrustCheck
                 return false;
             }
 
-            var myAssembly = typeof(MethodCompiler).Assembly;
+            var myAssembly = typeof(PartialTrustCheck).Assembly;
 
             var corlib = typeof(System.Security.SecurityCriticalAttribute).Assembly;
 
