@@ -4,10 +4,17 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Threading;
+using JalvaDor.Contracts.Cloud.Explorer;
+using JalvaDor.Contracts.Cloud.Folder.UI;
 using JalvaDor.Contracts.Cloud.Provider;
+using JalvaDor.Contracts.Cloud.Provider.UI;
 using JalvaDor.Contracts.Cloud.Support;
+using JalvaDor.Contracts.Files.ManagementUI;
+using JalvaDor.Contracts.Projects;
+using JalvaDor.Contracts.Shell.ToolWindows;
 using JalvaDor.Azure.Contracts.UI;
 using JalvaDor.Contracts.Shell;
+using JalvaDor.Ftp.Contracts;
 using JalvaDor.Ftp.Contracts.UI;
 using JalvaDor.Core;
 using Xunit;
@@ -73,6 +80,42 @@ namespace JalvaDor.Tests
                 Assert.True(names.Length >= 2, string.Join(", ", names));
                 Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCultureIgnoreCase), names);
                 Assert.NotEmpty(composition.Resolve<ICloudConnectionImportService>().Providers);
+            }
+        }
+
+        // The workspace in the Cloud Explorer as the start adds it: the root folder's provider, added hidden, gives the
+        // providers of its items; a subfolder is a Folder node with the folder picture, and gives its connection's provider.
+        [Fact]
+        public void WorkspaceFoldersGiveTheProvidersOfTheirItems()
+        {
+            using (var chassis = TestHost.Compose())
+            {
+                var composition = chassis.ComponentCompositionService;
+                var added = new List<string>();
+                composition.RegisterComponent(WorkspaceTests.Fake.Of<ICloudExplorerService>((m, a) => { added.Add(m + " " + a[0]); return null; }));
+                composition.RegisterComponent(WorkspaceTests.Fake.Of<IFolderCloudExplorerUIService>((m, a) => "folder image"));
+                // The FTP connection's provider needs these window services.
+                composition.RegisterComponent(WorkspaceTests.Fake.Of<IFtpCloudConnectionUIService>((m, a) => null));
+                composition.RegisterComponent(WorkspaceTests.Fake.Of<IFileManagementUIService>((m, a) => null));
+                composition.RegisterComponent(WorkspaceTests.Fake.Of<IToolWindowsService>((m, a) => null));
+                var projects = composition.Resolve<IProjectService>();
+                var solution = projects.CreateSolution();
+                var folder = solution.CreateFolder(solution.RootFolder);
+                folder.Name = "Work";
+                solution.RootFolder.Items.Add(folder);
+                var connection = projects.CreateProject(folder);
+                connection.SetFtpProjectType();
+                folder.Items.Add(connection);
+
+                var root = composition.Resolve<ICloudUIProviderService>().GetCloudUIProvider(solution.RootFolder);
+                root.AddUI(null, true);
+                Assert.Empty(added);
+                var work = root.CloudExplorerNodeProvider.GetChildProviders().Single();
+                work.AddUI(null);
+                var node = work.CloudExplorerNodeProvider.ProviderNode;
+                Assert.Equal((CloudExplorerNodeType.Folder, "Work", "folder image", (ISolutionItem)folder), (node.Type, node.Name, node.Image, node.SolutionItem));
+                Assert.Equal(new[] { "AddNodeProvider " }, added);
+                Assert.Same(connection, work.CloudExplorerNodeProvider.GetChildProviders().Single().Item);
             }
         }
     }
