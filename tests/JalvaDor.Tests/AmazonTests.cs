@@ -605,7 +605,7 @@ namespace JalvaDor.Tests
             Assert.Equal(("My S3", "image"), (root.Name, root.Image));
             Assert.Contains("AddNodeProvider", log);
             var blob = nodes.GetNodeByID(nodes.GetChildNodeIDs(nodes.ProviderNodeID).Single());
-            Assert.Equal("Blob Storage", blob.Name);
+            Assert.Equal(("Blob Storage", CloudExplorerNodeType.Connection, CloudExplorerNodeType.Other), (blob.Name, root.Type, blob.Type));
 
             blob.MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
             Assert.Equal(("the UI", "Amazon Blob Storage @ 'My S3'"), (window.UI, window.Header));

@@ -482,6 +482,8 @@ namespace JalvaDor.Tests
             Assert.Contains("AddNodeProvider", log);
             ICloudExplorerNode[] Children() => nodes.GetChildNodeIDs(nodes.ProviderNodeID).Select(nodes.GetNodeByID).ToArray();
             Assert.Equal(new[] { "Blob Storage", "Table Storage", "Queue Storage" }, Children().Select(n => n.Name));
+            Assert.Equal(CloudExplorerNodeType.Connection, root.Type);
+            Assert.All(Children(), n => Assert.Equal(CloudExplorerNodeType.Other, n.Type));
 
             Children()[0].MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
             Assert.Equal(("files", "Azure Blobs @ 'My Azure'"), (windows[0].UI, windows[0].Header));

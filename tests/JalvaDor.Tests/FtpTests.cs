@@ -394,7 +394,7 @@ namespace JalvaDor.Tests
             provider.AddUI(null);
             var nodes = provider.CloudExplorerNodeProvider;
             var node = nodes.GetNodeByID(nodes.ProviderNodeID);
-            Assert.Equal("My FTP", node.Name);
+            Assert.Equal(("My FTP", CloudExplorerNodeType.Connection), (node.Name, node.Type));
             Assert.Equal("image", node.Image);
             Assert.Empty(nodes.GetChildNodeIDs(nodes.ProviderNodeID));
             Assert.Contains("AddNodeProvider", log);

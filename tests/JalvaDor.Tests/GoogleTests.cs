@@ -354,7 +354,7 @@ namespace JalvaDor.Tests
             var root = nodes.ProviderNode;
             Assert.Equal("My GCS", root.Name);
             var storage = nodes.GetNodeByID(nodes.GetChildNodeIDs(root.ID).Single());
-            Assert.Equal("Cloud Storage", storage.Name);
+            Assert.Equal(("Cloud Storage", CloudExplorerNodeType.Connection, CloudExplorerNodeType.Other), (storage.Name, root.Type, storage.Type));
             Assert.Empty(nodes.GetChildNodeIDs(storage.ID));
         }
     }

@@ -86,7 +86,7 @@ ITreeCloudExplorerNode,ICloudExplorerNode {
 	Type {
 		get {
 			return this.isFile?
-				CloudExplorerNodeType.Other: CloudExplorerNodeType.Folder;
+				CloudExplorerNodeType.Other: CloudExplorerNodeType.Connection;
 		}
 	}
 

@@ -90,7 +90,7 @@ sealed class CloudExplorerNode : ITreeCloudExplorerNode {
 
   public CloudExplorerNodeType Type {
     get {
-      return this.isLeaf ? CloudExplorerNodeType.Other : CloudExplorerNodeType.Folder;
+      return this.isLeaf ? CloudExplorerNodeType.Other : CloudExplorerNodeType.Connection;
     }
   }
 

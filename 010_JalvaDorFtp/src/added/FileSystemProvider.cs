@@ -58,7 +58,7 @@ internal sealed class FileSystemProvider : ICloudUIProvider, ICloudExplorerNodeP
         var open = new MenuItemCommand { ID = 1000, Text = "Open", IsDefault = true };
         open.Executed += (sender, e) => ShowToolWindow();
 
-        var node = new CloudTreeNode(Project);
+        var node = new CloudTreeNode(Project, true);
         node.SetId(ProviderNodeID);
         node.SetName(Project.Name);
         node.SetImage(connectionUIService.CloudExplorerConnectionImage);

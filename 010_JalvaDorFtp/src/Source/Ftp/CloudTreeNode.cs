@@ -77,7 +77,7 @@ internal sealed class CloudTreeNode : ITreeCloudExplorerNode, ICloudExplorerNode
 
     public CloudExplorerNodeType Type
     {
-        get { return _isDirectory ? CloudExplorerNodeType.Folder : CloudExplorerNodeType.Other; }
+        get { return _isDirectory ? CloudExplorerNodeType.Connection : CloudExplorerNodeType.Other; }
     }
 
     public ICloudExplorerNodeProvider Provider

@@ -110,7 +110,7 @@ internal sealed class CloudExplorerNode : ITreeCloudExplorerNode
 
     public CloudExplorerNodeType Type
     {
-        get { return m_IsLeaf ? CloudExplorerNodeType.Leaf : CloudExplorerNodeType.Node; }
+        get { return m_IsLeaf ? CloudExplorerNodeType.Other : CloudExplorerNodeType.Connection; }
     }
 
     #endregion

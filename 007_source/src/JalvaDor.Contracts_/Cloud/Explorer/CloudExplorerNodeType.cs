@@ -18,8 +18,6 @@ namespace JalvaDor.Contracts.Cloud.Explorer
         /// <summary>
         /// The specified node has a type that's not described by <see cref="CloudExplorerNodeType"/>.
         /// </summary>
-        Other,
-        Leaf,
-        Node
+        Other
     }
 }
