@@ -68,8 +68,18 @@ namespace App.Shell
 
             public void CollectProvider(ICloudUIProvider provider) => providersToRemove.Add(provider);
 
-            /// <summary>Shows the provider's node again (its new name or place).</summary>
-            public void RefreshProvider(ICloudUIProvider provider) => controller.cloudExplorer.RefreshNode(provider.CloudExplorerNodeProvider.ProviderNodeID);
+            /// <summary>Applies the item's changes to the provider and shows its node again (its new name or place), or builds its UI again when the provider asks.</summary>
+            public void RefreshProvider(ICloudUIProvider provider)
+            {
+                provider.ApplyItemChanges(removedItem, out bool needToReloadUI);
+                if (needToReloadUI)
+                {
+                    controller.RemoveItemUI(removedItem, false);
+                    controller.AddItemUI(removedItem, removedItem.Parent, false);
+                }
+                else
+                    controller.cloudExplorer.RefreshNode(provider.CloudExplorerNodeProvider.ProviderNodeID);
+            }
         }
 
         private sealed partial class PasswordCancelContext
