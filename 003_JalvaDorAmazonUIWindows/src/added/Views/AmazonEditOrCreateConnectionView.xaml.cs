@@ -1,10 +1,14 @@
 // Missing from the first commit: the code-behind of the Amazon connection dialog that CloudConnectionUIProvider opens.
-// It shows the connection's name and keys and writes them back into the project as the connection service reads them.
+// It shows the connection's name and keys and writes them back into the project as the connection service reads them;
+// Test tries a copy of the connection with the fields written into it, through ConnectionTestWindow as Azure's and FTP's dialogs do.
 using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using JalvaDor.Amazon.Contracts.Connection;
+using JalvaDor.Contracts.Cloud.Connection.Testing;
 using JalvaDor.Contracts.Cloud.Provider.UI.EditOrCreateConnection;
+using JalvaDor.Contracts.Projects;
+using JalvaDor.Windows.Contracts.UI.MessageBox;
 
 namespace DirectoryCreation
 {
@@ -16,6 +20,12 @@ namespace DirectoryCreation
 
         [Import]
         private IAmazonConnectionService _connectionService = null;
+
+        [Import]
+        private ICloudConnectionTestingUIService _testingService = null;
+
+        [Import]
+        private IMessageBoxService _messageBoxService = null;
 
         private ProjectEditState _parameters;
 
@@ -44,7 +54,7 @@ namespace DirectoryCreation
 
         private void ValidateControls()
         {
-            OkButton.IsEnabled =
+            OkButton.IsEnabled = TestButton.IsEnabled =
                 NameTextBox.Text.Trim().Length != 0 &&
                 AccessKeyTextBox.Text.Trim().Length != 0 &&
                 SecretAccessKeyBox.Password.Length != 0;
@@ -56,7 +66,7 @@ namespace DirectoryCreation
                 ValidateControls();
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
+        private void Apply(IProject project)
         {
             var data = new AmazonConnectionData
             {
@@ -66,11 +76,25 @@ namespace DirectoryCreation
                 ServiceUrl = ServiceUrlTextBox.Text.Trim().Length == 0 ? null : ServiceUrlTextBox.Text.Trim()
             };
 
-            var project = _parameters.Project();
             project.Name = NameTextBox.Text.Trim();
             project.SetProperty(ProjectTypePropertyName, ProjectTypeName);
             project.SetProperty(ConnectionStringPropertyName, _connectionService.MakeConnectionString(data));
+        }
 
+        private void TestButton_Click(object sender, RoutedEventArgs e)
+        {
+            IProject project = _parameters.Project().Clone();
+            Apply(project);
+            var result = _testingService.ShowConnectionTestingUI(new CloudConnectionTestingParameters { Project = project, UIOwner = this, ConnectionService = _connectionService });
+            if (result.StopReason == CloudConnectionTestingStopReason.Success)
+                _messageBoxService.Show(this, "Test completed successfully!", "Connection Testing Results", MessageBoxUIButton.OK, MessageBoxUIImage.Information);
+            else if (result.StopReason == CloudConnectionTestingStopReason.Failure)
+                _messageBoxService.Show(this, "Test failed. " + result.Message, "Connection Testing Results", MessageBoxUIButton.OK, MessageBoxUIImage.Error);
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            Apply(_parameters.Project());
             _parameters.IsConfirmed(true);
             DialogResult = true;
         }

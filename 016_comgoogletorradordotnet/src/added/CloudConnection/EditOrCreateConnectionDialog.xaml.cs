@@ -1,8 +1,10 @@
 // Missing from the first commit: the code-behind of the Google connection dialog that CloudConnectionUIProvider opens.
-// It shows the connection's name and settings and writes them back into the project as GoogleConnectionService reads them.
+// It shows the connection's name and settings and writes them back into the project as GoogleConnectionService reads them;
+// Test tries a copy of the connection with the fields written into it, so that Cancel keeps the connection as it was.
 using System;
 using System.ComponentModel.Composition;
 using System.Windows;
+using JalvaDor.Contracts.Projects;
 using JalvaDor.Google.Contracts.Connection;
 
 namespace CloudConnection
@@ -59,7 +61,7 @@ namespace CloudConnection
                 ValidateControls();
         }
 
-        private void Apply()
+        private void Apply(IProject project)
         {
             var data = new GoogleConnectionData
             {
@@ -73,7 +75,6 @@ namespace CloudConnection
                 Endpoint = EndpointTextBox.Text.Trim().Length == 0 ? null : EndpointTextBox.Text.Trim()
             };
 
-            var project = _state.GetProject();
             project.Name = NameTextBox.Text.Trim();
             project.SetProperty(StringTable.GetString(-2010399047), StringTable.GetString(-2010399145));
             project.SetProperty(StringTable.GetString(-2010399012), _connectionService.MakeConnectionString(data));
@@ -81,10 +82,11 @@ namespace CloudConnection
 
         private void TestButton_Click(object sender, RoutedEventArgs e)
         {
-            Apply();
+            IProject project = _state.GetProject().Clone();
+            Apply(project);
             try
             {
-                _connectionService.Test(_state.GetProject());
+                _connectionService.Test(project);
                 MessageBox.Show(this, "The connection works.", Title, MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
@@ -95,7 +97,7 @@ namespace CloudConnection
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            Apply();
+            Apply(_state.GetProject());
             _state.SetIsReady(true);
             DialogResult = true;
         }
