@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalvaDor.Contracts.Cloud.RecentConnection;
 using JalvaDor.Contracts.ComponentModel.Composition;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Shell.StartPage;
@@ -30,6 +31,12 @@ namespace App.Shell {
       private IToolWindowsService _ToolWindowsService;
 
       /// <summary>
+      /// Gets or sets the <see cref="IRecentConnectionsService"/> instance, which lists the connections the start page offers.
+      /// </summary>
+      [Import]
+      private IRecentConnectionsService _RecentConnectionsService;
+
+      /// <summary>
       /// Holds preferred positioning for this instance.
       /// </summary>
       private ToolWindowPositioningInfo _InitialPositioningInfo = new ToolWindowPositioningInfo { DockLocation = ToolWindowDockLocation.LeftTop };
@@ -43,6 +50,15 @@ namespace App.Shell {
       /// <inheritdoc/>
       public void Initialize() {
          this._ToolWindowsService.ToolWindowCloseRequested += this.OnToolWindowsService_ToolWindowCloseRequested;
+         this._ToolWindowsService.ToolWindowActivated += this.OnToolWindowsService_ToolWindowActivated;
+      }
+
+      /// <summary>
+      /// Occurs when a tool window is activated: a connection's service window makes its node a recent connection
+      /// (windows of no connection carry no provider ID, which the service ignores).
+      /// </summary>
+      private void OnToolWindowsService_ToolWindowActivated( object sender, ToolWindowActivatedEventArgs e ) {
+         this._RecentConnectionsService.AddConnection( new RecentConnectionDescriptor( e.ProviderID, e.ServiceID ) );
       }
 
       /// <summary>
