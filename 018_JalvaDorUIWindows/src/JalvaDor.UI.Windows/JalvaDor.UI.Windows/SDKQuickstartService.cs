@@ -67,6 +67,7 @@ namespace App.Shell
 			application.Properties[ResourceStrings.GetString(1711088266)] = compositionService;
 
 			ComponentDispatcher.ThreadIdle += OnThreadIdle;
+			System.Windows.Media.CompositionTarget.Rendering += OnRendering;
 		}
 
 		public void AcquireApplicationLifetime()
@@ -311,6 +312,7 @@ namespace App.Shell
 		public void Dispose()
 		{
 			ComponentDispatcher.ThreadIdle -= OnThreadIdle;
+			System.Windows.Media.CompositionTarget.Rendering -= OnRendering;
 		}
 
 		#endregion
