@@ -15,9 +15,10 @@ namespace JalvaDor.Contracts.Shell.MessageBox
         MessageBoxResult Show(object owner, string messageBoxText, string caption, MessageBoxButton buttons, MessageBoxImage icon, MessageBoxResult defaultResult);
     }
 
-    public enum MessageBoxButton { OK, OKCancel, YesNoCancel, YesNo, RetryCancel }
+    // The values of 022's MessageBoxUIButton and MessageBoxUIImage, to which 018's MessageBoxMapper maps them (Warning is Exclamation).
+    public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4, RetryCancel = 5 }
 
-    public enum MessageBoxImage { None, Error, Question, Warning, Exclamation, Information }
+    public enum MessageBoxImage { None = 0x00, Error = 0x10, Question = 0x20, Warning = 0x30, Exclamation = 0x30, Information = 0x40 }
 
     public enum MessageBoxResult { None, OK, Cancel, Yes, No }
 }
