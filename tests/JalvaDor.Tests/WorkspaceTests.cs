@@ -258,6 +258,24 @@ namespace JalvaDor.Tests
         }
 
         [Fact]
+        public void SyncTurnedOffAfterARestartStopsUploading()
+        {
+            var first = Start();
+            first.Workspace.Initialize();
+            first.AddConnection("Local", "Host=local");
+            first.C.Resolve<IWorkspaceSyncConfigurationService>().ShowConfigurationUI(new WorkspaceSyncConfigurationParameters());
+
+            var second = Start();
+            second.Workspace.Initialize();
+            second.Answer = MessageBoxResult.Yes; // "stop syncing?"
+            second.C.Resolve<IWorkspaceSyncConfigurationService>().ShowConfigurationUI(new WorkspaceSyncConfigurationParameters { CancelSynchronization = true });
+            second.AddConnection("After", "Host=after");
+            second.Workspace.Save(new WorkspaceSaveParameters());
+
+            Assert.Equal(new[] { "Local" }, Names(second.Projects.LoadSolution(Path.Combine(root, "synced", "Workspace.jdws"))));
+        }
+
+        [Fact]
         public void SecretIsStoredEncryptedAndReadBack()
         {
             var first = Start();

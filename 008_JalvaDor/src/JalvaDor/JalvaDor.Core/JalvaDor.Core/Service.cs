@@ -91,6 +91,10 @@ namespace Services
                 {
                     Trace.TraceError(e.ToString());
                 }
+                finally
+                {
+                    fr.Dispose();
+                }
             }
 
             return new EmptyPropertyStore(handle);
