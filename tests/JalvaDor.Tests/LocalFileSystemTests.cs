@@ -298,6 +298,21 @@ namespace JalvaDor.Tests
         }
 
         [Fact]
+        public void UnsavedSettingsEditorLeavesTheSettingsAsTheyWere()
+        {
+            var key = "tests." + Guid.NewGuid().ToString("N");
+            var settings = composition.Resolve<ISettingsService>();
+            var editor = settings.EditSettings();
+            editor.SetValue(key, 1);
+            editor.Save();
+
+            settings.EditSettings().SetValue(key, 2); // a dialog cancelled
+
+            Assert.True(settings.TryGetValue(key, out int value));
+            Assert.Equal(1, value);
+        }
+
+        [Fact]
         public void WindowsServicesAnswerOnThisSystem()
         {
             var locations = composition.Resolve<IShellResourceLocationService>();

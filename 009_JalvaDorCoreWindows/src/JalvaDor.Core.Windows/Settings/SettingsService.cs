@@ -264,8 +264,7 @@ sealed class SettingsService : ISettingsService, ISettingsEditor
 			{
 				if (!AreValuesEqual(item.Value, value))
 				{
-					item.Value = value;
-					item.Data = null;
+					m_Items[key] = new SettingEntry { Value = value }; // an editor's own entry until Save
 					changed = true;
 
 					if (m_EditorParent != null)
