@@ -63,18 +63,20 @@ namespace JalvaDor.Tests
 
         IGoogleConnectionService Connections => composition.Resolve<IGoogleConnectionService>();
 
-        IProject Connection(string secret = GcsServer.SecretKey)
+        IProject Connection(string secret = GcsServer.SecretKey, Action<GoogleConnectionData> change = null)
         {
             var project = composition.NewProject();
             project.SetProperty("JalvaDor.ProjectType", "E0615683-938F-4512-8F68-B09CC4D25FEB");
-            project.SetProperty("ConnectionString", Connections.MakeConnectionString(new GoogleConnectionData
+            var data = new GoogleConnectionData
             {
                 ProjectID = "jd-test",
                 Authentication = GoogleAuthenticationType.AccessKeys,
                 AccessKey = GcsServer.AccessKey,
                 SecretKey = secret,
                 Endpoint = server.Endpoint.AbsoluteUri,
-            }));
+            };
+            change?.Invoke(data);
+            project.SetProperty("ConnectionString", Connections.MakeConnectionString(data));
             return project;
         }
 
@@ -328,6 +330,23 @@ namespace JalvaDor.Tests
             var refused = Assert.Throws<NoRetryException>(() => composition.Resolve<IGoogleOAuthService>().GetAuthorization(client));
             Assert.Equal("The permission to access Google Cloud Storage was not granted.", refused.Message);
             Assert.StartsWith("https://accounts.google.com/o/oauth2/auth?response_type=code&client_id=jd-client&redirect_uri=urn%3Aietf%3Awg%3Aoauth%3A2.0%3Aoob&scope=", shown.RequestUri.AbsoluteUri);
+        }
+
+        // An OAuth2 connection's request opens the sign-in window once: a refused sign-in is not retried.
+        [Fact]
+        public void OAuthSignInRefusedIsNotAskedAgain()
+        {
+            int shown = 0;
+            composition.RegisterComponent(WorkspaceTests.Fake.Of<IGoogleOAuthUserAuthorizationRequestUIService>((method, args) =>
+            {
+                shown++;
+                ((GoogleOAuthUserAuthorizationRequestParameters)args[0]).DocumentContent = "error=access_denied";
+                return null;
+            }));
+            var project = Connection(change: d => { d.Authentication = GoogleAuthenticationType.OAuth2; d.ClientID = "jd-refused"; d.ClientSecret = "jd-secret"; });
+            var refused = Assert.ThrowsAny<Exception>(() => Connections.Test(project));
+            Assert.Equal("The permission to access Google Cloud Storage was not granted.", refused.Message);
+            Assert.Equal(1, shown);
         }
 
         // The Cloud Explorer nodes of a connection: the connection node with its storage node, registered with the

@@ -99,7 +99,7 @@ namespace JalvaDor.Google.Client.Storage
                     var storageException = exception as StorageException ??
                         new StorageException(this.Result, exception.Message, exception);
                     TimeSpan pause;
-                    if (!policy.ShouldRetry(retryCount++, this.Result.HttpStatusCode, storageException, out pause, context))
+                    if (exception is Shared.NoRetryException || !policy.ShouldRetry(retryCount++, this.Result.HttpStatusCode, storageException, out pause, context))
                     {
                         throw storageException;
                     }
