@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using FluentFTP;
@@ -87,6 +88,7 @@ namespace Rebex.Net
             {
                 client.ValidateCertificate += OnValidateCertificate;
                 AddClientCertificate(config);
+                SendCloseNotify();
             }
             Run(() => client.Connect());
         }
@@ -114,6 +116,15 @@ namespace Rebex.Net
                 case FtpProxyType.FtpDoubleLogin: return new FtpClientBlueCoatProxy(profile);
                 default: throw new ArgumentException("This proxy type is not supported.", "Settings");
             }
+        }
+
+        // FluentFTP ends a TLS channel with SslStream.ShutdownAsync, which under Mono sends the close_notify only when its
+        // TLS settings ask for it (an internal member); vsftpd fails an upload whose data channel ends without it.
+        // .NET sends it anyway; there the Mono type is absent and this does nothing.
+        static void SendCloseNotify()
+        {
+            var settings = Type.GetType("Mono.Security.Interface.MonoTlsSettings, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756")?.GetProperty("DefaultSettings")?.GetValue(null);
+            settings?.GetType().GetProperty("SendCloseNotify", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(settings, true);
         }
 
         // FluentFTP takes the client certificate before the handshake: the handler is asked with the server

@@ -341,6 +341,18 @@ namespace JalvaDor.Tests
             Assert.Contains("CN=localhost", ui.Certificate.Subject);
         }
 
+        // FTPS uploads too: vsftpd takes a TLS data connection's file only when its TLS session is ended (close_notify).
+        [Fact]
+        public void FtpsUploadsAFolder()
+        {
+            ui.AcceptCertificate = true;
+            Write(Path.Combine(local, "tls", "z.txt"), "z");
+            var ftps = Connection(ssl: SslMode.Explicit);
+
+            Run(CopyOrMove(UniformBulkOperationType.Copy, Local, local, ftps, Provider(ftps).RootNodeID, Path.Combine(local, "tls")));
+            Assert.Equal("z", File.ReadAllText(Server("tls/z.txt")));
+        }
+
         // The password is given to the server's prompt; without one the prompt goes to the user, who answers or cancels.
         [Fact]
         public void SftpSignsInWithThePasswordOrThroughThePrompt()
