@@ -351,6 +351,19 @@ namespace JalvaDor.Tests
             Assert.Equal("x text", File.ReadAllText(Path.Combine(back, "a", "x.txt")));
         }
 
+        // A name with a space is stored as it is, not escaped.
+        [Fact]
+        public void BlobNameWithASpaceIsKept()
+        {
+            File.WriteAllText(Path.Combine(folder, "space name.txt"), "spaced");
+            Create("/", "/" + container);
+            Copy(local.Project, null, Path.Combine(folder, "space name.txt"), folder, project, "Blobs", ID("/" + container));
+
+            var stored = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project).GetContainerReference(ID("/" + container)).ListBlobs().OfType<CloudBlockBlob>();
+            Assert.Equal(new[] { "space name.txt" }, stored.Select(b => b.Name));
+            Assert.Equal(new[] { "space name.txt" }, Names(ID("/" + container)));
+        }
+
         [Fact]
         public void CopyDeleteAndRenameInTheStorage()
         {

@@ -126,7 +126,7 @@ abstract partial class AbstractFileSystemProvider : IFileSystemProvider, IFileSy
 	public virtual string GetRelativePathFromAbsolutePath( string rootPath, string path )
 	{
 		string rootPrefix = RootPath();
-		string rootPrefixSlashed = RootPath().ToString();
+		string rootPrefixSlashed = "file://" + RootPath(); // a file: address: Mono reads a bare "/..." as a file path and escapes its % again
 		if ( !rootPath.EndsWith( rootPrefix ) )
 			rootPath += rootPrefix;
 
