@@ -351,6 +351,17 @@ namespace JalvaDor.Tests
             Assert.Equal("x text", File.ReadAllText(Path.Combine(back, "a", "x.txt")));
         }
 
+        // A new folder is empty: the marker blob that makes it ("made/") is not listed as a file in it.
+        [Fact]
+        public void NewFolderListsEmpty()
+        {
+            Create("/", "/" + container);
+            Create("/" + container, "/" + container + "/made");
+
+            Assert.Equal(new[] { "made" }, Names(ID("/" + container)));
+            Assert.Empty(Names(ID("/" + container + "/made")));
+        }
+
         // A name with a space is stored as it is, not escaped.
         [Fact]
         public void BlobNameWithASpaceIsKept()

@@ -10,6 +10,8 @@ static class BlobFileSystemNodeIDs
     // Names of the zero-length blobs other tools leave as folder markers; the provider hides them as folders.
     public const string RawBlobIDPrefix = "/$$$.$$$";
     public const string ZipBlobIDPrefix = "_$folder$";
+    // The end of the marker blob this provider writes for a new folder ("made/", Blobs.cs CreateDirectory).
+    public const string DirectoryBlobIDSuffix = "/";
 }
 
 static class AzureProjectProperties

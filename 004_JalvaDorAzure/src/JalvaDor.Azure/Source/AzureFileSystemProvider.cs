@@ -371,6 +371,11 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
             return true;
         }
 
+        if (path.EndsWith(BlobFileSystemNodeIDs.DirectoryBlobIDSuffix, StringComparison.Ordinal))
+        {
+            return true;
+        }
+
         return false;
     }
 
