@@ -351,6 +351,30 @@ namespace JalvaDor.Tests
             Assert.Equal("x text", File.ReadAllText(Path.Combine(back, "a", "x.txt")));
         }
 
+        // A new folder is empty: the marker blob that makes it ("made/") is not listed as a file in it.
+        [Fact]
+        public void NewFolderListsEmpty()
+        {
+            Create("/", "/" + container);
+            Create("/" + container, "/" + container + "/made");
+
+            Assert.Equal(new[] { "made" }, Names(ID("/" + container)));
+            Assert.Empty(Names(ID("/" + container + "/made")));
+        }
+
+        // A name with a space is stored as it is, not escaped.
+        [Fact]
+        public void BlobNameWithASpaceIsKept()
+        {
+            File.WriteAllText(Path.Combine(folder, "space name.txt"), "spaced");
+            Create("/", "/" + container);
+            Copy(local.Project, null, Path.Combine(folder, "space name.txt"), folder, project, "Blobs", ID("/" + container));
+
+            var stored = composition.Resolve<IAzureFileSystemService>().GetBlobsProvider(project).GetContainerReference(ID("/" + container)).ListBlobs().OfType<CloudBlockBlob>();
+            Assert.Equal(new[] { "space name.txt" }, stored.Select(b => b.Name));
+            Assert.Equal(new[] { "space name.txt" }, Names(ID("/" + container)));
+        }
+
         [Fact]
         public void CopyDeleteAndRenameInTheStorage()
         {
