@@ -384,7 +384,8 @@ namespace JalvaDor.Tests
         }
 
         // The connection's node in the Cloud Explorer; its default command opens the file management UI with the FTP
-        // server on the left; a new name renames the node, new connection data asks for the UI to be built again.
+        // server on the left; a new name renames the node, new connection data asks for the UI to be built again, and the
+        // UI built again opens on the new data.
         [Fact]
         public void CloudExplorerNodeOpensTheFileManagementUI()
         {
@@ -423,9 +424,15 @@ namespace JalvaDor.Tests
             provider.ApplyItemChanges(project, out bool reload);
             Assert.False(reload);
             Assert.Equal("Renamed", node.Name);
-            project.SetPort(s.FtpPort + 1);
+            project.SetPassword("wrong");
             provider.ApplyItemChanges(project, out reload);
             Assert.True(reload);
+
+            provider.RemoveUI(); // the UI built again (RefreshProvider), then opened: on the new data
+            provider.AddUI(null);
+            nodes.ProviderNode.MenuItems.ItemCommands.Single(i => i.IsDefault).Execute(new MenuItemCommandExecutedEventArgs());
+            Assert.NotSame(ftp, panels["left"]);
+            Assert.ThrowsAny<Exception>(() => panels["left"].GetChildNodes(panels["left"].RootNodeID, FileSystemChildNodeRetrievalOptions.Default, FileSystemNodeProperties.Name));
         }
 
         // Settings the code refuses before it signs in: SFTP on the FTP port, a proxy kind the client lacks.

@@ -128,9 +128,12 @@ internal sealed class FileSystemProvider : ICloudUIProvider, ICloudExplorerNodeP
         view.SetIsEnabled(false);
     }
 
+    /// <summary>Lets go of the tool window and its UI too, so that the next Open builds them from the connection's current data.</summary>
     public void RemoveUI()
     {
         CloseToolWindow();
+        view.SetToolWindow(null);
+        Dispose();
         cloudExplorer.RemoveNodeProvider(this);
         toolWindows.ToolWindowCloseRequested -= OnToolWindowCloseRequested;
     }

@@ -23,7 +23,7 @@ internal static class ResourceStrings
         { 1711093801, "_Help" },
         { 1711093862, "Return" },
         { 1711088084, "Enter" },
-        { 1711083329, "E" },
+        { 1711083329, "C" },
         { 1711083353, "Control, Alt" },
         { 1711095473, "Start Page" },
         { 1711088052, "F4" },

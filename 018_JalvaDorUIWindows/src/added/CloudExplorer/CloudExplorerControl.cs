@@ -198,15 +198,11 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
             }
         }
 
-        /// <summary>Selects the loaded node and runs its default command, as a double click on it does (the start page's recent connections).</summary>
-        public void OpenNode(string nodeID)
+        /// <summary>Selects the node where it is loaded and runs its default command, as a double click on it does (the start page's recent connections).</summary>
+        public void OpenNode(ICloudExplorerNode node)
         {
-            NodeItem item;
-            if (nodeID != null && loadedItems.TryGetValue(nodeID, out item))
-            {
-                SelectNode(nodeID);
-                ExecuteDefaultCommand(item, CommandExecutionOrigin.Undefined);
-            }
+            SelectNode(node.ID);
+            ExecuteDefaultCommand(node, CommandExecutionOrigin.Undefined);
         }
 
         public void AddNodeDragStartHandler(EventHandler<CloudExplorerNodeDragStartEventArgs> handler)
@@ -479,14 +475,14 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
             e.Handled = true;
         }
 
-        private void ExecuteDefaultCommand(NodeItem item, CommandExecutionOrigin origin)
+        private void ExecuteDefaultCommand(ICloudExplorerNode node, CommandExecutionOrigin origin)
         {
-            MenuItemCommand command = GetMenuItemGroups(item.Node).SelectMany(g => g.ItemCommands)
+            MenuItemCommand command = GetMenuItemGroups(node).SelectMany(g => g.ItemCommands)
                 .FirstOrDefault(c => c.IsDefault && c.IsVisible && (c.SupportsIsEnabledDelegate ? c.IsEnabledDelegate(c) : c.IsEnabled));
             if (command != null)
             {
-                command.DataContext = item.Node;
-                command.Execute(new MenuItemCommandExecutedEventArgs { DataContext = item.Node, Origin = origin });
+                command.DataContext = node;
+                command.Execute(new MenuItemCommandExecutedEventArgs { DataContext = node, Origin = origin });
             }
         }
 
@@ -495,7 +491,7 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
             NodeItem item = ItemAt(e.OriginalSource as DependencyObject);
             if (item != null && e.ChangedButton == MouseButton.Left)
             {
-                ExecuteDefaultCommand(item, CommandExecutionOrigin.Undefined);
+                ExecuteDefaultCommand(item.Node, CommandExecutionOrigin.Undefined);
                 e.Handled = true;
             }
         }
@@ -505,7 +501,7 @@ namespace JalvaDor.UI.Windows.Cloud.CloudExplorer
             var item = tree.SelectedItem as NodeItem;
             if (item != null && e.Key == Key.Enter)
             {
-                ExecuteDefaultCommand(item, CommandExecutionOrigin.KeyGesture);
+                ExecuteDefaultCommand(item.Node, CommandExecutionOrigin.KeyGesture);
                 e.Handled = true;
             }
         }

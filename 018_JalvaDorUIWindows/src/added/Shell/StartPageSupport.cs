@@ -23,14 +23,25 @@ namespace App.Shell
 
         public string BuildNodePath(ICloudExplorerNode node) => cloudExplorerService.Value.BuildNodePath(node);
 
-        /// <summary>The node of a recent connection, or null when the workspace no longer has it.</summary>
-        public Task<ICloudExplorerNode> LoadNode(RecentConnectionDescriptor descriptor) => Task.FromResult(TryGetLoadedNodeByID(descriptor.ConnectionID));
+        /// <summary>
+        /// The node of a recent connection's service (whose window was open), through the connection node's provider;
+        /// the connection's own node where the provider has no such node; null when the workspace no longer has the connection.
+        /// </summary>
+        public async Task<ICloudExplorerNode> LoadNode(RecentConnectionDescriptor descriptor)
+        {
+            ICloudExplorerNode connectionNode = TryGetLoadedNodeByID(descriptor.ConnectionID);
+            if (connectionNode == null || descriptor.ServiceID == null)
+            {
+                return connectionNode;
+            }
+            return await connectionNode.Provider.GetNodeByIDAsync(descriptor.ServiceID).ConfigureAwait(false) ?? connectionNode;
+        }
 
         /// <summary>Brings the Cloud Explorer, where the node stands, to the front and opens the node there.</summary>
         public void OpenNodeOn(ICloudExplorerNode node, bool openInNewWindow, bool forceNew, bool activate)
         {
             cloudExplorerService.Value.BringUIToFront();
-            cloudExplorerService.Value.OpenNode(node.ID);
+            cloudExplorerService.Value.OpenNode(node);
         }
     }
 
