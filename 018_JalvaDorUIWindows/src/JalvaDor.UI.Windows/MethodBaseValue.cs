@@ -27,21 +27,16 @@ internal sealed class MethodBaseValue : TypedValue
 
 	#region TypedValue
 	public override object
-		GetValue ( )
+		Content
 	{
-		return GetMethod ( );
-	}
-
-	public override void
-		SetValue ( object value )
-	{
-		SetMethod ( ( MethodBase ) value );
+		get { return GetMethod ( ); }
+		set { SetMethod ( ( MethodBase ) value ); }
 	}
 
 	public override TypedValue
-		CopyFrom ( TypedValue source )
+		AssignFrom ( TypedValue source )
 	{
-		SetTypeId ( source.GetTypeId ( ) );
+		SetTag ( source.GetTag ( ) );
 
 		switch ( source.GetKind ( ) )
 		{
@@ -62,7 +57,7 @@ internal sealed class MethodBaseValue : TypedValue
 			result = new MethodBaseValue ( );
 
 		result.SetMethod ( this.Method_ );
-		result.SetTypeId ( this.GetTypeId ( ) );
+		result.SetTag ( this.GetTag ( ) );
 
 		return result;
 	}

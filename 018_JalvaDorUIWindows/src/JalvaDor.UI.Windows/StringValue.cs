@@ -19,21 +19,16 @@ internal sealed class StringValue : TypedValue
 
     #region TypedValue
     public override object
-        GetValue ( )
+        Content
     {
-        return GetStringValue ( );
-    }
-
-    public override void
-        SetValue ( object value )
-    {
-        SetStringValue ( ( string ) value );
+        get { return GetStringValue ( ); }
+        set { SetStringValue ( ( string ) value ); }
     }
 
     public override TypedValue
-        CopyFrom ( TypedValue source )
+        AssignFrom ( TypedValue source )
     {
-        SetTypeId ( source.GetTypeId ( ) );
+        SetTag ( source.GetTag ( ) );
 
         switch ( source.GetKind ( ) )
         {
@@ -42,7 +37,7 @@ internal sealed class StringValue : TypedValue
                 break;
 
             case 16:
-                SetStringValue ( ( string ) ( ( BooleanValue ) source ).GetBoxedValue ( ) );
+                SetStringValue ( ( string ) ( ( BooleanValue ) source ).GetValue ( ) );
                 break;
 
             default:
@@ -58,7 +53,7 @@ internal sealed class StringValue : TypedValue
             result = new StringValue ( );
 
         result.SetStringValue ( Value_ );
-        result.SetTypeId ( GetTypeId ( ) );
+        result.SetTag ( GetTag ( ) );
 
         return result;
     }

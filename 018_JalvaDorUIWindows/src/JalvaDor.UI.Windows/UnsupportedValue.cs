@@ -10,15 +10,10 @@ internal abstract class UnsupportedValue : TypedValue
     #region TypedValue
 
     public override object
-        GetValue ( )
+        Content
     {
-        throw new InvalidOperationException ( );
-    }
-
-    public override void
-        SetValue ( object value )
-    {
-        throw new InvalidOperationException ( );
+        get { throw new InvalidOperationException ( ); }
+        set { throw new InvalidOperationException ( ); }
     }
     #endregion
 }

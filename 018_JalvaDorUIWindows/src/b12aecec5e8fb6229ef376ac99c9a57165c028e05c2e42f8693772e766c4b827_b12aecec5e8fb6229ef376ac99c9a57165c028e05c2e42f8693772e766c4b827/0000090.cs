@@ -35,22 +35,22 @@ internal sealed class CharValue2 : TypedValue
 
     public override TypedValue AssignFrom(TypedValue source)
     {
-        this.brx(source.fmw());
-        switch (source.brx())
+        this.SetTag(source.GetTag());
+        switch (source.GetKind())
         {
             case 1:
             {
-                this.Value = (char)((BooleanValue2)source).bsl();
+                this.Value = (char)((BooleanValue2)source).GetValue();
                 break;
             }
             case 6:
             {
-                this.Value = (char)((ByteValue)source).aps();
+                this.Value = (char)((ByteValue)source).GetValue();
                 break;
             }
             case 7:
             {
-                this.Value = (char)((FloatValue)source).bej();
+                this.Value = (char)((FloatValue)source).GetValue();
                 break;
             }
             case 10:
@@ -60,12 +60,12 @@ internal sealed class CharValue2 : TypedValue
             }
             case 12:
             {
-                this.Value = (char)((DoubleValue)source).btg();
+                this.Value = (char)((DoubleValue)source).GetValue();
                 break;
             }
             case 13:
             {
-                this.Value = (char)(int)((PointerValue)source).bti();
+                this.Value = (char)(int)((PointerValue)source).GetValue();
                 break;
             }
             case 14:
@@ -75,17 +75,17 @@ internal sealed class CharValue2 : TypedValue
             }
             case 16:
             {
-                this.Value = Convert.ToChar(((BooleanValue)source).vy());
+                this.Value = Convert.ToChar(((BooleanValue)source).GetValue());
                 break;
             }
             case 19:
             {
-                this.Value = Convert.ToChar(((ConvertibleValue)source).uq());
+                this.Value = Convert.ToChar(((ConvertibleValue)source).GetValue());
                 break;
             }
             case 21:
             {
-                this.Value = Convert.ToChar(((ByteValue2)source).bjl());
+                this.Value = Convert.ToChar(((ByteValue2)source).GetValue());
                 break;
             }
             case 22:
@@ -105,7 +105,7 @@ internal sealed class CharValue2 : TypedValue
             }
             case 26:
             {
-                this.Value = (char)((DoubleValue2)source).vf();
+                this.Value = (char)((DoubleValue2)source).GetValue();
                 break;
             }
             default:
@@ -118,7 +118,7 @@ internal sealed class CharValue2 : TypedValue
     {
         CharValue2 clone = new CharValue2();
         clone.Value = this.charValue;
-        clone.brx(this.fmw());
+        clone.SetTag(this.GetTag());
         return clone;
     }
 }

@@ -92,7 +92,7 @@ internal static class FileTreeHelper
                 {
                     if (curNode.ParentNode.ChildNodes.Where(c => c.Value != null).Count() > 2)
                     {
-                        var grandChildren = new HashSet<string>(provider.GetChildNodeIDs(curNode.ParentNode.Value, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.Direct }), comparer);
+                        var grandChildren = new HashSet<string>(provider.GetChildNodeIDs(curNode.ParentNode.Value, new FileSystemChildNodeRetrievalOptions { RetrievalMode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly }), comparer);
                         foreach (TreeNode uncle in curNode.ParentNode.ChildNodes)
                         {
                             if (!grandChildren.Contains(uncle.Value))
