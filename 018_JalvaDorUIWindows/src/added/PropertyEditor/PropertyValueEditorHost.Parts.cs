@@ -48,128 +48,49 @@ internal abstract class TypedValue
 	}
 }
 
-internal sealed class BooleanValue2 : TypedValue
+/// <summary>A kind whose content is one value of type T, converted to it when assigned.</summary>
+internal abstract class ScalarValue<T> : TypedValue
 {
-	private sbyte value;
+	private readonly Func<object, T> convert;
 
-	public BooleanValue2() : base(1) { }
+	private T value;
 
-	public sbyte GetValue() { return value; }
+	protected ScalarValue(int kind, Func<object, T> convert) : base(kind)
+	{
+		this.convert = convert;
+	}
 
-	public override object Content { get { return value; } set { this.value = Convert.ToSByte(value); } }
+	public T GetValue() { return value; }
+
+	public override object Content { get { return value; } set { this.value = convert(value); } }
 }
 
-internal sealed class ByteValue : TypedValue
+internal sealed class BooleanValue2 : ScalarValue<sbyte> { public BooleanValue2() : base(1, Convert.ToSByte) { } }
+
+internal sealed class ByteValue : ScalarValue<byte> { public ByteValue() : base(6, Convert.ToByte) { } }
+
+internal sealed class FloatValue : ScalarValue<float> { public FloatValue() : base(7, Convert.ToSingle) { } }
+
+internal sealed class DoubleValue : ScalarValue<double> { public DoubleValue() : base(12, Convert.ToDouble) { } }
+
+internal sealed class PointerValue : ScalarValue<IntPtr>
 {
-	private byte value;
-
-	public ByteValue() : base(6) { }
-
-	public byte GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToByte(value); } }
-}
-
-internal sealed class FloatValue : TypedValue
-{
-	private float value;
-
-	public FloatValue() : base(7) { }
-
-	public float GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToSingle(value); } }
-}
-
-internal sealed class DoubleValue : TypedValue
-{
-	private double value;
-
-	public DoubleValue() : base(12) { }
-
-	public double GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToDouble(value); } }
-}
-
-internal sealed class PointerValue : TypedValue
-{
-	private IntPtr value;
-
-	public PointerValue() : base(13) { }
-
-	public IntPtr GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = value is IntPtr ? (IntPtr)value : new IntPtr(Convert.ToInt64(value)); } }
+	public PointerValue() : base(13, value => value is IntPtr ? (IntPtr)value : new IntPtr(Convert.ToInt64(value))) { }
 }
 
 /// <summary>A value of any type, boxed.</summary>
-internal sealed class BooleanValue : TypedValue
-{
-	private object value;
+internal sealed class BooleanValue : ScalarValue<object> { public BooleanValue() : base(16, value => value) { } }
 
-	public BooleanValue() : base(16) { }
+internal sealed class DecimalValue : ScalarValue<decimal> { public DecimalValue() : base(17, Convert.ToDecimal) { } }
 
-	public object GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = value; } }
-}
-
-internal sealed class DecimalValue : TypedValue
-{
-	private decimal value;
-
-	public DecimalValue() : base(17) { }
-
-	public decimal GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToDecimal(value); } }
-}
-
-internal sealed class ConvertibleValue : TypedValue
-{
-	private IConvertible value;
-
-	public ConvertibleValue() : base(19) { }
-
-	public IConvertible GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = (IConvertible)value; } }
-}
+internal sealed class ConvertibleValue : ScalarValue<IConvertible> { public ConvertibleValue() : base(19, value => (IConvertible)value) { } }
 
 /// <summary>A Boolean: its readers take it through Convert.ToByte.</summary>
-internal sealed class ByteValue2 : TypedValue
-{
-	private bool value;
+internal sealed class ByteValue2 : ScalarValue<bool> { public ByteValue2() : base(21, Convert.ToBoolean) { } }
 
-	public ByteValue2() : base(21) { }
+internal sealed class CharValue : ScalarValue<char> { public CharValue() : base(25, Convert.ToChar) { } }
 
-	public bool GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToBoolean(value); } }
-}
-
-internal sealed class CharValue : TypedValue
-{
-	private char value;
-
-	public CharValue() : base(25) { }
-
-	public char GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToChar(value); } }
-}
-
-internal sealed class DoubleValue2 : TypedValue
-{
-	private double value;
-
-	public DoubleValue2() : base(26) { }
-
-	public double GetValue() { return value; }
-
-	public override object Content { get { return value; } set { this.value = Convert.ToDouble(value); } }
-}
+internal sealed class DoubleValue2 : ScalarValue<double> { public DoubleValue2() : base(26, Convert.ToDouble) { } }
 
 internal sealed class CacheBlock
 {
