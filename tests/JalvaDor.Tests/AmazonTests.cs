@@ -392,13 +392,15 @@ namespace JalvaDor.Tests
             Assert.Equal(new[] { "keep.txt" }, Children(bucketID));
         }
 
-        // Renaming a folder (a prefix) through the host's rename plan: its objects move, the old folder and its marker go.
+        // Renaming a folder (a prefix) through the host's rename plan: its objects move, the old folder and its marker go;
+        // an empty folder, renamed or inside the renamed one, is kept under its new name.
         [Fact]
         public void RenameFolder()
         {
             S3.PutBucket(bucket);
-            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/z.txt" })
+            foreach (var key in new[] { "docs/", "docs/y.txt", "docs/sub/z.txt", "docs/empty/", "blank/" })
                 Put(key, key);
+            Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, SourceFileNodeID = Provider.GetNodeIDFromPath(bucket + "/blank", FileSystemNodeType.Container), TargetFileNodeID = Provider.GetNodeIDFromPath(bucket + "/blank2", FileSystemNodeType.Container) }));
             var e = Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters
             {
                 Project = project,
@@ -406,8 +408,8 @@ namespace JalvaDor.Tests
                 TargetFileNodeID = Provider.GetNodeIDFromPath(bucket + "/papers", FileSystemNodeType.Container)
             }));
             Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
-            Assert.Equal(new[] { "papers/sub/z.txt", "papers/y.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
-            Assert.Equal(new[] { "+papers" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
+            Assert.Equal(new[] { "blank2/", "papers/empty/", "papers/sub/z.txt", "papers/y.txt" }, S3.ListObjects(bucket).S3Objects.Select(o => o.Key));
+            Assert.Equal(new[] { "+blank2", "+papers" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));
         }
 
         // Properties saved through the host's saving provider for the connection: content type, storage class and

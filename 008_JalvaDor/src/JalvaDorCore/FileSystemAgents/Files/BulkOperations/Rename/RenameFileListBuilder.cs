@@ -120,6 +120,7 @@ internal sealed class RenameFileListBuilder :
                 var fileList = SourceNodeChildren.Where(node => node.NodeType != FileSystemNodeType.Container).ToArray();
 
                 var reparsePoints = new HashSet<IFileSystemNode>(from node in SourceNodeDirectories where node.Attributes.HasFlag(FileSystemNodeAttributes.VirtualDirectoryFile) select node);
+                var nonEmptyDirectoryIDs = new HashSet<string>(from node in SourceNodeChildren select thisSnapshot.FileSystemProvider.GetParentNodeID(node.ID));
 
                 foreach (var pathNode in SourceNodeDirectories)
                 {
@@ -139,7 +140,7 @@ internal sealed class RenameFileListBuilder :
                         pathAttributes = thisSnapshot.FileSystemProvider.GetNodeByID(targetNodeID, FileSystemNodeProperties.Attributes).Attributes;
                     }
 
-                    if (!pathAttributes.HasFlag(FileSystemNodeAttributes.VirtualDirectory) || reparsePoints.Contains(pathNode))
+                    if (!pathAttributes.HasFlag(FileSystemNodeAttributes.VirtualDirectory) || reparsePoints.Contains(pathNode) || !nonEmptyDirectoryIDs.Contains(pathNode.ID))
                         relateOperationItems.Add(new FileOperationParameters { OperationType     = FileOperationType.CreateDirectory,
                                                                                SourceLocation    = new FileOperationLocation { Project        = thisSnapshot.Parameters.Project,
                                                                                                                                ServiceName      = thisSnapshot.Parameters.ServiceName,
