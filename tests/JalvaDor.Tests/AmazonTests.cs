@@ -267,6 +267,8 @@ namespace JalvaDor.Tests
             Put("a.txt", "2");
             Put("gone.txt", "g");
             S3.DeleteObject(bucket, "gone.txt");
+            Put("gone.txt.old", "o");
+            S3.DeleteObject(bucket, "gone.txt.old");
 
             var bucketID = Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container);
             Assert.Equal(AmazonBucketVersioningStatus.Enabled, composition.Resolve<IAmazonFileVersioningService>().GetBucketVersioning(project, bucketID).Status);

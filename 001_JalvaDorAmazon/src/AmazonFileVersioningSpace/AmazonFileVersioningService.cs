@@ -77,7 +77,7 @@ IAmazonFileVersioningService {
 					response = client.ListVersions(request);
 
 					foreach(S3ObjectVersion version in response.Versions)
-						if(version.IsDeleteMarker)
+						if(version.IsDeleteMarker && (version.Key==objectName.Key || objectName.Key.EndsWith("/")))
 							deleteMarkerVersions.Add(version);
 
 					if(!response.IsTruncated)
