@@ -283,6 +283,11 @@ namespace JalvaDor.Tests
             composition.Resolve<IAmazonFileVersioningService>().RestoreDeletedFiles(new AmazonRestoreDeletedFilesConfiguration { Project = project, FileSystemNodeIDs = new[] { gone } });
             Assert.Equal(new[] { "a.txt", "gone.txt" }, Children(bucketID));
             Assert.Equal("g", Read("gone.txt"));
+
+            // All versions of one object go; an object whose key only starts with its key stays.
+            Put("a.txt.bak", "b");
+            composition.Resolve<IAmazonS3Helper>().DeleteAllVersions(S3, bucket, "a.txt");
+            Assert.Equal("b", Read("a.txt.bak"));
         }
 
         // Bucket properties: location, versioning, the public-read policy set and taken off, the default storage class and encryption kept in the bucket.

@@ -40,7 +40,7 @@ IAmazonS3Helper {
 
 		while(true) {
 			ListVersionsResponse response = client.ListVersions(request);
-			versions.AddRange(response.Versions);
+			versions.AddRange(response.Versions.Where(x => key==null || x.Key==key));
 
 			if(!response.IsTruncated)
 				break;
