@@ -169,7 +169,7 @@ internal sealed partial class AmazonFileSystemProvider : FileSystemBase, IAmazon
         }
         else
         {
-          foreach (string folderPath in this.ProjectObjectKeys(s3Objects, directoryPath, bucketName))
+          foreach (string folderPath in this.ProjectObjectKeys(objectsResponse.S3Objects, directoryPath, bucketName))
           {
             ObjectVersionInfo folder = new ObjectVersionInfo();
             folder.SetVersionId(folderPath);
