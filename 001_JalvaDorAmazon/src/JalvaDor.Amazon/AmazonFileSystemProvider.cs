@@ -1275,7 +1275,8 @@ internal sealed partial class AmazonFileSystemProvider :
 			var metadataRequest = new GetObjectMetadataRequest
 			{
 				BucketName = name.BucketName,
-				Key = name.Key
+				Key = name.Key,
+				VersionId = name.VersionID
 			};
 
 			return await AquireClient().GetObjectMetadataAsync(metadataRequest, ct);
