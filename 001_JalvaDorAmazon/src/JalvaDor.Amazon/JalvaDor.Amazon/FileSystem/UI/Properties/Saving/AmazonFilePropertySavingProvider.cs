@@ -78,6 +78,8 @@ namespace JalvaDor.Amazon.FileSystem.UI.Properties.Saving
 
                         try
                         {
+                            var existing = await client.GetObjectMetadataAsync(new GetObjectMetadataRequest { BucketName = id.BucketName, Key = id.Key }, cancellationToken).ConfigureAwait(false);
+
                             var request = new CopyObjectRequest
                             {
                                 SourceBucket = id.BucketName,
@@ -85,8 +87,21 @@ namespace JalvaDor.Amazon.FileSystem.UI.Properties.Saving
                                 SourceKey = id.Key,
                                 DestinationKey = id.Key, //specifying the bucket and the key to its self will make a copy over the existing
                                 MetadataDirective = S3MetadataDirective.REPLACE,
-                                ContentType = changeInfo.NewValue as string
+                                ContentType = changeInfo.NewValue as string,
+                                StorageClass = existing.StorageClass,
+                                ServerSideEncryptionMethod = existing.ServerSideEncryptionMethod,
+                                ServerSideEncryptionKeyManagementServiceKeyId = existing.ServerSideEncryptionKeyManagementServiceKeyId,
+                                WebsiteRedirectLocation = existing.WebsiteRedirectLocation
                             };
+
+                            foreach (var key in existing.Metadata.Keys)
+                                request.Metadata.Add(key, existing.Metadata[key]);
+
+                            foreach (var header in new[] { "Cache-Control", "Content-Disposition", "Content-Encoding", "Content-Language", "Expires" })
+                            {
+                                if (existing.Headers[header] != null)
+                                    request.Headers[header] = existing.Headers[header];
+                            }
 
                             await client.CopyObjectAsync(request, cancellationToken).ConfigureAwait(false);
                         }
