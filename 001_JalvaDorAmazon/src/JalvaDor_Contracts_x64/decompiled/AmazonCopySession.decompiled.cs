@@ -99,7 +99,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 					if (!version.IsDeleteMarker)
 					{
 						objectName.VersionID = version.VersionId;
-						Copy(parameters, sourceProvider, targetProvider, objectName, targetObject, default(long?), crossProject, defaultStorageClass, defaultServerSideEncryptionMethod);
+						Copy(parameters, sourceProvider, targetProvider, objectName, targetObject, version.Size, crossProject, defaultStorageClass, defaultServerSideEncryptionMethod);
 						copiedCount++;
 						OnProgressChanged(new FileOperationProgressChangeEventArgs
 						{
@@ -200,7 +200,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 					}
 					catch (AmazonS3Exception ex)
 					{
-						if (ex.StatusCode != HttpStatusCode.Forbidden)
+						if (ex.StatusCode != HttpStatusCode.Forbidden || attempt == 1)
 						{
 							throw;
 						}
@@ -233,7 +233,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			};
 			InitiateMultipartUploadResponse initiateResponse = S3.InitiateMultipartUpload(initiateRequest);
 			string uploadId = initiateResponse.UploadId;
-			long partSize = (long)(5 * 1024 * 1024);
+			long partSize = Math.Max((long)(5 * 1024 * 1024), (objectSize + 9999L) / 10000L);
 			int partNumber = 1;
 			long position;
 			for (position = 0L; position < objectSize; position += partSize)
