@@ -414,6 +414,7 @@ internal sealed partial class AmazonStorageUIProvider : ICloudUIProvider, ICloud
 				}
 				uiInfo.SetExternalRightPaneNode(null);
 				uiInfo.SetToolWindowComponentObject(null);
+				uiInfo.SetDeleteObjectsToggleAction(null);
 
 				if (isShowingTW)
 					ConnectAsNode(uiInfo, positioning, false);

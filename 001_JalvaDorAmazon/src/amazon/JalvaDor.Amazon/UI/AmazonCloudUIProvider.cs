@@ -442,6 +442,7 @@ internal sealed partial class AmazonProjectCloudProvider : ICloudUIProvider, ICl
 
                 node.SetToolWindow(null);
                 node.SetUI(null);
+                node.SetShowDeletedObjectsAction(null);
 
                 if (hasToolWindow)
                 {
