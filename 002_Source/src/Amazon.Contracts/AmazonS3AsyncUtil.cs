@@ -20,9 +20,9 @@ namespace JalvaDor.Amazon.Contracts
             tmp.Item1.StorageClass = sClass;
             CopyObjectResponse copyResponse = await s3Client.CopyObjectAsync(tmp.Item1, cancellationToken).ConfigureAwait(false);
 
-            if (!string.IsNullOrEmpty(copyResponse.SourceVersionId))
+            if (!string.IsNullOrEmpty(copyResponse.VersionId))
             {
-                tmp.Item2.VersionId = copyResponse.SourceVersionId;
+                tmp.Item2.VersionId = copyResponse.VersionId;
             }
 
             await s3Client.PutACLAsync(tmp.Item2, cancellationToken).ConfigureAwait(false);
@@ -41,9 +41,9 @@ namespace JalvaDor.Amazon.Contracts
             tmp.Item1.ServerSideEncryptionMethod = method;
             CopyObjectResponse copyResponse = await s3Client.CopyObjectAsync(tmp.Item1, cancellationToken).ConfigureAwait(false);
 
-            if (!string.IsNullOrEmpty(copyResponse.SourceVersionId))
+            if (!string.IsNullOrEmpty(copyResponse.VersionId))
             {
-                tmp.Item2.VersionId = copyResponse.SourceVersionId;
+                tmp.Item2.VersionId = copyResponse.VersionId;
             }
 
             await s3Client.PutACLAsync(tmp.Item2, cancellationToken).ConfigureAwait(false);
@@ -82,7 +82,7 @@ namespace JalvaDor.Amazon.Contracts
                 DestinationKey = key,
                 SourceBucket = bucketName,
                 SourceKey = key,
-                StorageClass = listResponse.S3Objects[0].StorageClass == "STANDARD" ? S3StorageClass.Standard : S3StorageClass.ReducedRedundancy,
+                StorageClass = S3StorageClass.FindValue(listResponse.S3Objects[0].StorageClass),
             };
 
             if (version != null)
