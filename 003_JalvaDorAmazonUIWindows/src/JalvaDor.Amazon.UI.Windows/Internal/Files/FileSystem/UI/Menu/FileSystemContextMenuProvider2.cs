@@ -203,7 +203,7 @@ internal sealed class FileSystemContextMenuProvider2 : IFileSystemContextMenuSer
         var project = provider.Project;
         var serviceName = provider.ServiceName;
         var fileNodeID = commandDataContext.FileNodeIDs[0];
-        provider.GetVersionlessNodeID(fileNodeID);
+        fileNodeID = provider.GetVersionlessNodeID(fileNodeID) ?? fileNodeID;
 
         var p = new FileBulkOperationParameters()
         {
