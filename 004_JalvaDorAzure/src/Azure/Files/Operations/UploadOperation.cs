@@ -54,7 +54,7 @@ sealed class FileCopier
                 progress.Report(new FileOperationProgress
                 {
                     BytesTransferred = progressData.TotalBytesTransferred,
-                    CompletionPercentage = (int)(progressData.TotalBytesTransferred * 100 / sourceStreamInfo.FileSize.Value),
+                    CompletionPercentage = sourceStreamInfo.FileSize.Value == 0 ? 100 : (int)(progressData.TotalBytesTransferred * 100 / sourceStreamInfo.FileSize.Value),
                 }));
         }
 
