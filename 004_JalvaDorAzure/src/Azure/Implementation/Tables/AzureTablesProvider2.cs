@@ -44,6 +44,7 @@ internal sealed class AzureTablesProvider2 : IAzureTablesProvider
 			m_Project = project;
 
 			m_ConnectionData = null;
+			m_Client = null;
 		}
 	}
 
