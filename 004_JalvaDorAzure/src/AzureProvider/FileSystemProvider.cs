@@ -46,6 +46,7 @@ internal sealed partial class AzureShareFileSystemProvider :
                 return;
 
             this.configuration = configuration;
+            fileClient = null;
         }
     }
 
