@@ -340,7 +340,10 @@ internal sealed partial class AzureStorageCloudProvider : ICloudUIProvider, IClo
         else
             throw new ArgumentOutOfRangeException(StringTable.Get(1536783744));
         toolWindowInfo = GetToolWindowInfo(toolWindowType);
-        CreateAzureStorageToolWindow(toolWindowInfo, storageName);
+        if (toolWindowInfo.GetToolWindowUI() == null)
+        {
+            CreateAzureStorageToolWindow(toolWindowInfo, storageName);
+        }
         switch (toolWindowType)
         {
             case AzureStorageServiceType.Table:
