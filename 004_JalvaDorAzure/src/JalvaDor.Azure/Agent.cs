@@ -203,6 +203,7 @@ sealed class FileCopyOperation
             catch
             {
             }
+            throw new OperationCanceledException(cancellationToken);
         }
     }
 

@@ -124,6 +124,7 @@ internal sealed class BlobFileCopier
          }
          catch
          { }
+         throw new OperationCanceledException (cancellationToken);
       }
    }
 
