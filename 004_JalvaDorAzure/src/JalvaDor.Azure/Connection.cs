@@ -94,6 +94,9 @@ sealed class AzureConnectionService : IAzureConnectionService, IConnectionServic
             i = end + 1;
         }
 
+        if (dictionary.Count > 0)
+            return dictionary;
+
         throw new Exception(StringLookup.GetString(988784863));
     }
 
