@@ -42,7 +42,7 @@ sealed partial class FileOperationAgentFactory2 : IFileOperationAgentFactory
             return false;
 
         Func<FileOperationParameters, CancellationToken, Task> executeNonCompositeAsync = (op, cancellationToken) =>
-            IsShareLocation(parameters) ?
+            IsShareLocation(op) ?
                 ExecuteDeleteShareCoreAsync(op, cancellationToken) :
                 ExecuteDeleteBlobCoreAsync(op, cancellationToken);
 
