@@ -118,6 +118,7 @@ sealed partial class AzureBlobFileSystemProvider : AbstractFileSystemProvider, I
                 return;
             configuration = value;
             connectionData = null;
+            blobClient = null;
         }
     }
 
