@@ -46,6 +46,9 @@ sealed class StorageNameValidator
             return (char.ToUpper(paramName.First()) + paramName.Substring(1)) + " names may contain only letters, dashes and digits.";
         }
 
+        if (lastWasDash)
+            return "The " + paramName + " name may not end with a dash.";
+
         return null;
     }
 }
