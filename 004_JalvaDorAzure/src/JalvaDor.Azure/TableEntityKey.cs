@@ -66,6 +66,8 @@ sealed class TableEntityKey : ITableEntityID
 
     public override int GetHashCode() => string.Format("{0}/{1}", GetPartitionKey() ?? string.Empty, GetRowKey() ?? string.Empty).GetHashCode();
 
+    public override bool Equals(object obj) => Equals(obj as ITableEntityID);
+
     public bool Equals(ITableEntityID other)
     {
         if (!(other is TableEntityKey id))
