@@ -410,6 +410,19 @@ namespace JalvaDor.Tests
             Assert.Equal((BlobType.PageBlob, 1024L), (properties.BlobType, properties.Length));
         }
 
+        // A source that reads short (a cloud file, read block by block) keeps all its bytes before the padding.
+        [Fact]
+        public void VirtualDiskPaddingKeepsShortReads()
+        {
+            var data = Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray();
+            var source = new JalvaDor.Framework.IO.BufferedReadStream(new JalvaDor.Framework.IO.BufferedReadStreamParameters
+                { Length = 1000, ReadSizeInBytes = 300, ReadToStreamCallback = (s, o, n, ct) => s.WriteAsync(data, (int)o, n, ct) });
+            var padded = (Stream)Activator.CreateInstance(Type.GetType("LengthLimitedStream, JalvaDor.Azure", true), 1024L, source, 1000L);
+            var read = new MemoryStream();
+            padded.CopyTo(read);
+            Assert.Equal(data.Concat(new byte[24]), read.ToArray());
+        }
+
         [Fact]
         public void PropertiesMetadataAccessLevelAndCors()
         {

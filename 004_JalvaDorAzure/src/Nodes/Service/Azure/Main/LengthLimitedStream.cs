@@ -80,7 +80,7 @@ sealed class LengthLimitedStream : Stream
 		{
 			r = sourceStream.Read(buffer, offset, count);
 			currentPosition += r;
-			if (r == count || //< Let higher levels to deal with the remaining few bytes
+			if (r > 0 || //< Let higher levels to deal with the remaining few bytes
 				currentPosition >= totalLength)
 			{
 				return r;
