@@ -37,6 +37,7 @@ sealed class AzureQueuesProvider :
 
       this.project = project;
       this.connectionData = null;
+      this.queueClient = null;
     }
   }
 

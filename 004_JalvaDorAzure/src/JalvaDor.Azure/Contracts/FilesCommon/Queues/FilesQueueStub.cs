@@ -42,6 +42,7 @@ internal sealed class AzureQueueStorageProvider : IAzureQueuesProvider, IQueuesP
                 return;
             m_Project = project!;
             m_ConnectionData = null!;
+            m_QueueClient = null!;
         }
     }
     #endregion
