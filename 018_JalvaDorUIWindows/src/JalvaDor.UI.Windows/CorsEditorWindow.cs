@@ -394,7 +394,7 @@ namespace Dialogs
 			var selectedIndex = originGrid.Items.IndexOf(originGrid.SelectedItem);
 			if (selectedIndex >= 0)
 			{
-				JalvaDor.UI.Windows.Presentation.Utilities.DataGridUtilities.GetCell(originGrid, selectedIndex, originColumn.DisplayIndex).Focus();
+				JalvaDor.UI.Windows.Presentation.Utilities.DataGridUtilities.GetCell(originGrid, selectedIndex, originColumn.DisplayIndex)?.Focus();
 			}
 		}
 

@@ -239,7 +239,7 @@ namespace App.Connections
             int num = this.metadataGrid.Items.IndexOf(this.metadataGrid.SelectedItem);
             if (num >= 0)
             {
-                DataGridUtilities.GetCell(this.metadataGrid, num, this.valueColumn.DisplayIndex).Focus();
+                DataGridUtilities.GetCell(this.metadataGrid, num, this.valueColumn.DisplayIndex)?.Focus();
             }
         }
 

@@ -606,7 +606,7 @@ namespace Dialogs
             var itemIndex = EntityGrid.Items.IndexOf(EntityGrid.SelectedItem);
             if (itemIndex >= 0)
             {
-                DataGridUtilities.GetCell(EntityGrid, itemIndex, NameColumn.DisplayIndex).Focus();
+                DataGridUtilities.GetCell(EntityGrid, itemIndex, NameColumn.DisplayIndex)?.Focus();
             }
         }
 
