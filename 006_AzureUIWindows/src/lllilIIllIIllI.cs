@@ -56,6 +56,8 @@ namespace App.Connections
 
 		private BlobContainerPublicAccessType savedContainerAccessType;
 
+		private bool accessCheckFailed;
+
 		public AzureConnectionWindow()
 		{
 			this.InitializeComponent();
@@ -149,9 +151,15 @@ namespace App.Connections
 			else
 			{
 				AzureConnectionData azureConnectionData = this.BuildConnectionData();
+				this.accessCheckFailed = false;
 				if (this.CheckAccountAccess(azureConnectionData))
 				{
 					this.editState.SetValid(true);
+				}
+				else if (this.accessCheckFailed)
+				{
+					this.messageBoxService.Show(this, "The storage account refused access with this account name and key.", "Connection", MessageBoxUIButton.OK, MessageBoxUIImage.Error);
+					return;
 				}
 				if (flag)
 				{
@@ -218,6 +226,7 @@ namespace App.Connections
 						if (args.IsSucceeded)
 						{
 							succeeded = args.Result == true;
+							this.accessCheckFailed = args.Result == false;
 						}
 					}
 				});
