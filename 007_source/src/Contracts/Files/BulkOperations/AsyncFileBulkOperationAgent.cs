@@ -35,7 +35,7 @@ namespace JalvaDor.Contracts.Files.BulkOperations
 
         public TParameters Parameters { get; set; }
 
-        public async void Start()
+        public void Start()
         {
             if ((object)Parameters == null)
                 throw new InvalidOperationException($"{nameof(Parameters)} is not initialized.");
@@ -47,6 +47,11 @@ namespace JalvaDor.Contracts.Files.BulkOperations
                 isBlocked = true;
             }
 
+            Run();
+        }
+
+        private async void Run()
+        {
             var cancellationSource = this.cancellationSource = isCancellable ? new CancellationTokenSource() : null;
 
             try

@@ -49,7 +49,7 @@ namespace JalvaDor.Contracts.Files.Operations
 			set { _parameters = value; }
 		}
 
-		public async void Start()
+		public void Start()
 		{
 			var parameters = Parameters;
 			if (parameters == null)
@@ -62,6 +62,11 @@ namespace JalvaDor.Contracts.Files.Operations
 				_isStarted = true;
 			}
 
+			Run(parameters);
+		}
+
+		private async void Run(FileOperationParameters parameters)
+		{
 			var cancellationTokenSource = _cancellationTokenSource = _isCancellable ? new CancellationTokenSource() : null;
 
 			try
