@@ -64,7 +64,7 @@ namespace JalvaDor.Contracts.Operations
 		}
 		public void Validate()
 		{
-			if (Worker is null)
+			if (Worker is null && AsyncWorker is null)
 				throw new InvalidOperationException("Cannot start an operation with no worker specified.");
 		}
 	}
