@@ -63,7 +63,7 @@ namespace JalvaDor.Contracts.FileSystem.Provider
 				 iterationNodeID != null;
 				 iterationNodeID = provider.GetParentNodeID(iterationNodeID))
 			{
-				if (parentNodeID.Equals(provider.GetNodeIDComparisonKey(iterationNodeID,
+				if (provider.GetNodeIDComparisonKey(parentNodeID, IDComparisonType.Normalized).Equals(provider.GetNodeIDComparisonKey(iterationNodeID,
 																		   IDComparisonType.Normalized),
 										  StringComparison.Ordinal))
 				{
@@ -104,7 +104,8 @@ namespace JalvaDor.Contracts.FileSystem.Provider
 					if (normalizedParentNodeID.Equals(normalizedCurrentNodeID, StringComparison.Ordinal))
 					{
 						// We have found the direct child
-						directChildNodeIDs.Add(lastNodeID);
+						if (!provider.ContainsNodeID(directChildNodeIDs, lastNodeID, IDComparisonType.Normalized))
+							directChildNodeIDs.Add(lastNodeID);
 						break;
 					}
 
