@@ -86,7 +86,7 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 
 			for (string testedNodeID = provider.GetParentNodeID(childNodeID); testedNodeID != null; testedNodeID = provider.GetParentNodeID(testedNodeID))
 			{
-				if (parentNodeID.Equals(provider.GetNodeIDComparisonKey(testedNodeID, IDComparisonType.Normalized), StringComparison.Ordinal))
+				if (provider.GetNodeIDComparisonKey(parentNodeID, IDComparisonType.Normalized).Equals(provider.GetNodeIDComparisonKey(testedNodeID, IDComparisonType.Normalized), StringComparison.Ordinal))
 					return true;
 			}
 
@@ -120,7 +120,8 @@ namespace JalvaDor.Contracts.Files.FileSystem.Provider
 					// found parent
 					if (tempParentNodeID.Equals(parentNodeIDTest, StringComparison.Ordinal))
 					{
-						result.Add(testedNodeID);
+						if (!provider.ContainsNodeID(result, testedNodeID, IDComparisonType.Normalized))
+							result.Add(testedNodeID);
 						break;
 					}
 					
