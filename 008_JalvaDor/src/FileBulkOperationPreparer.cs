@@ -491,7 +491,7 @@ sealed class FileBulkOperationPreparer : IUniformCopyOrMoveFileListBuilder, IFil
             {
                 if (!groupable || i == operations.Count - 1)
                 {
-                    AppendOperationGroup(p, r, groupingPosition, g, FileOperationType.Copy);
+                    AppendOperationGroup(p, r, groupingPosition, g, groupableOperationType);
 
                     groupingPosition = -1;
                     g.Clear();

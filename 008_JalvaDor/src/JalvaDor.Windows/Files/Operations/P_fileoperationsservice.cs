@@ -40,7 +40,7 @@ namespace Services
 
         public IFileOperationAgent GetDefaultMoveFileOperationAgent(FileOperationParameters parameters)
         {
-            if (parameters.OperationType != FileOperationType.Move)
+            if (parameters.OperationType != FileOperationType.Move || parameters.Mode != FileOperationMode.Single)
                 throw new ArgumentException();
 
             var agent = new FileOperationAgent();
