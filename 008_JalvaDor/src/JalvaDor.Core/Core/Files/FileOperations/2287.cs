@@ -135,6 +135,8 @@ internal sealed class FileOperationAgent : JalvaDor.Contracts.Files.Operations.I
 
     private void StartDelete()
     {
+      try
+      {
       var op = _fileOperationsService.GetFileOperationAgent(new JalvaDor.Contracts.Files.Operations.FileOperationParameters
       {
         OperationType = JalvaDor.Contracts.Files.Operations.FileOperationType.Delete,
@@ -160,6 +162,16 @@ internal sealed class FileOperationAgent : JalvaDor.Contracts.Files.Operations.I
       op.Stopped += OnDeleteStopped;
 
       op.Start();
+      }
+      catch (System.Exception ex)
+      {
+        _isRunning = false;
+        OnStopped(new JalvaDor.Contracts.Files.Operations.FileOperationStopEventArgs
+        {
+          Reason = JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Failure,
+          Exception = ex
+        });
+      }
     }
 
     /// <summary>
