@@ -8,7 +8,7 @@ internal abstract class DebouncedEditorLoader<TEditor> where TEditor : class
     protected TEditor GetOrCreateEditor(JalvaDor.Contracts.Projects.IProject project, string key)
     {
         System.Guid projectId = project.ID;
-        string editorKey = projectId.ToString() + key;
+        string editorKey = string.Intern(projectId.ToString() + key);
         return editors.GetValue(editorKey, (string unused) => CreateEditor(project, key));
     }
     protected abstract TEditor CreateEditor(JalvaDor.Contracts.Projects.IProject project, string key);
