@@ -40,6 +40,8 @@ namespace Services
                 {
                     lock (this)
                     {
+                        if (_providerCache.TryGetValue(project, out var cached))
+                            return cached;
                         _providerCache.Add(project, provider);
                     }
 
