@@ -187,6 +187,23 @@ namespace JalvaDor.Tests
         }
 
         [Fact]
+        public void LegacyConnectionListIsKeptWhenItCannotBeMigrated()
+        {
+            var session = Start();
+            var settings = session.C.Resolve<JalvaDor.Contracts.Shell.ResourceLocation.IShellResourceLocationService>().SettingsDirectoryPath;
+            var legacy = Path.Combine(settings, "Connections.xml");
+            File.WriteAllText(legacy,
+                "<ConnectionsStorage xmlns=\"\"><Connections>" +
+                "<Connection><ConnectionString>Provider=JalvaDor.Ftp.Project;Host=ftp.example;Password=pw</ConnectionString><DisplayName>Old FTP</DisplayName><Id>x</Id><Priority>1</Priority></Connection>" +
+                "</Connections></ConnectionsStorage>");
+            Directory.CreateDirectory(Path.Combine(settings, "Workspace.jdws")); // the new workspace file cannot be written
+
+            session.Workspace.Initialize();
+
+            Assert.True(File.Exists(legacy));
+        }
+
+        [Fact]
         public void CancelledPasswordAtStartShutsDownAndKeepsTheFile()
         {
             var first = Start();

@@ -139,7 +139,8 @@ partial class CloudConnectionStore
             }
             catch
             {
-                // ignore all errors
+                // ignore all errors, but keep the old connection file
+                return;
             }
 
             File.Delete(_oldFilePath);
