@@ -33,7 +33,7 @@ internal sealed class FallbackDeriveBytes : System.Security.Cryptography.DeriveB
     public override byte[] GetBytes(int count)
     {
         byte[] result = null;
-        if (!systemImplementationFailed)
+        if (!(inner is ManagedDeriveBytes))
         {
             try
             {
@@ -46,7 +46,8 @@ internal sealed class FallbackDeriveBytes : System.Security.Cryptography.DeriveB
         }
         if (result == null)
         {
-            inner = new ManagedDeriveBytes(password, salt, iterations);
+            if (!(inner is ManagedDeriveBytes))
+                inner = new ManagedDeriveBytes(password, salt, iterations);
             result = inner.GetBytes(count);
         }
         return result;
