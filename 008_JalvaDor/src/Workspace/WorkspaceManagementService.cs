@@ -424,6 +424,7 @@ namespace Services
 
 			if ((result.Flags & LoadResultFlags.CreateNew) == LoadResultFlags.CreateNew)
 			{
+				lock (_saveSyncRoot)
 				lock (_syncRoot)
 				{
 					UploadSolution(_solution, false);
@@ -612,6 +613,7 @@ namespace Services
 
 		public void Save(WorkspaceSaveParameters parameters)
 		{
+			lock (_saveSyncRoot)
 			lock (_syncRoot)
 			{
 				if (!_isSynchronizing)
