@@ -310,12 +310,24 @@ internal sealed partial class LocalFileSystemMonitor : ILocalFileSystemMonitorin
       EnableRaisingEvents = true
     };
     SubscribeWatcher(directoryWatcher);
+    bool added;
     lock (driveWatchers)
-      driveWatchers.Add(key, new DriveWatchers
-      {
-        fileWatcher = fileWatcher,
-        directoryWatcher = directoryWatcher
-      });
+    {
+      added = !driveWatchers.ContainsKey(key);
+      if (added)
+        driveWatchers.Add(key, new DriveWatchers
+        {
+          fileWatcher = fileWatcher,
+          directoryWatcher = directoryWatcher
+        });
+    }
+    if (!added)
+    {
+      UnsubscribeWatcher(fileWatcher);
+      fileWatcher.Dispose();
+      UnsubscribeWatcher(directoryWatcher);
+      directoryWatcher.Dispose();
+    }
   }
 
   private void SubscribeWatcher(FileSystemWatcher watcher)
