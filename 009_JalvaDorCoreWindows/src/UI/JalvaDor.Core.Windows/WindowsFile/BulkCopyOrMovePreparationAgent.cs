@@ -87,7 +87,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                 if (fileNodeInformation.Type == FileSystemNodeType.Container)
                 {
                     var childNodes =
-                        localFileSystemProvider.GetChildNodes(fileNodeInformation.ID,
+                        localFileSystemProvider.GetChildNodes(sourceFileNodeID,
                             new FileSystemChildNodeRetrievalOptions
                             {
                                 RetrievalMode = FileSystemChildNodeRetrievalMode.AllChildren,
@@ -129,7 +129,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
                         {
                             Project = parameters.SourceProject,
                             ServiceName = parameters.SourceServiceName,
-                            FileSystemNodeID = childNode.ID
+                            FileSystemNodeID = childNode.OriginalID
                         },
                         TargetLocation = new FileOperationLocation
                         {
@@ -230,6 +230,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
     private sealed class NodeInfo
     {
         public string ID { get; set; }
+        public string OriginalID { get; set; }
         public string NetworkPath { get; set; }
         public string OriginalPath { get; set; }
         public string Path { get; set; }
@@ -240,6 +241,7 @@ internal sealed class BulkCopyOrMovePreparationAgent : IUniformCopyOrMoveFileLis
             return new NodeInfo
             {
                 ID = node.ID,
+                OriginalID = node.ID,
                 OriginalPath = node.Path,
                 Path = node.Path,
                 Type = node.NodeType
