@@ -42,6 +42,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 	void StartCore(object state)
 	{
 		isRunning = true;
+		var targetMayBeIncomplete = false;
 		try
 		{
 			var parameters = (FileOperationParameters)state;
@@ -76,7 +77,9 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 				// ReSharper disable once AssignNullToNotNullAttribute
 				if (File.Exists(targetPath))
 					File.Delete(targetPath);
+				targetMayBeIncomplete = true;
 				File.Move(sourcePath, targetPath);
+				targetMayBeIncomplete = false;
 			}
 
 			StartCore(new FileOperationProgressChangeEventArgs {CompletionPercentage = 100});
@@ -92,7 +95,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 				var targetNode = fsProvider.GetNodeByID(parameters.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Path);
 				var targetPath = targetNode.Path;
 				// ReSharper disable once AssignNullToNotNullAttribute
-				if (File.Exists(targetPath))
+				if (targetMayBeIncomplete && File.Exists(targetPath))
 					File.Delete(targetPath);
 			}
 			catch
@@ -111,7 +114,7 @@ internal sealed class FileMoveOperation : IFileOperationAgent
 				var targetNode = fsProvider.GetNodeByID(parameters.TargetLocation.FileSystemNodeID, FileSystemNodeProperties.Path);
 				var targetPath = targetNode.Path;
 				// ReSharper disable once AssignNullToNotNullAttribute
-				if (File.Exists(targetPath))
+				if (targetMayBeIncomplete && File.Exists(targetPath))
 					File.Delete(targetPath);
 			}
 			catch
