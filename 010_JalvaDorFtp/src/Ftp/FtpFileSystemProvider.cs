@@ -575,7 +575,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 				}
 				else
 				{
-					path = path.Substring(0, slashIndex);
+					path = path.Substring(0, index + 1);
 				}
 			}
 			else if (path[index + 3] == '/')
@@ -606,7 +606,7 @@ internal sealed partial class FtpFileSystemProvider : IFtpFileSystemProvider, IF
 		while (true)
 		{
 			result = path;
-			result = regexCurrent.Replace(result, "");
+			result = regexCurrent.Replace(result, "/");
 			result = regexRoot.Replace(result, "/");
 
 			if (result.Equals(path, StringComparison.Ordinal))
