@@ -25,7 +25,14 @@ internal sealed class SerialDispatcher
                 action = m_Queue.Dequeue();
             }
 
-            action();
+            try
+            {
+                action();
+            }
+            catch
+            {
+                // An action failing must not stop the worker; continue with the next one.
+            }
         }
     }
 
