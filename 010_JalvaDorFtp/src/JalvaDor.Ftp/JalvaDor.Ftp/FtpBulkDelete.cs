@@ -78,7 +78,7 @@ internal sealed partial class DeletionFileListPlanner
             token.ThrowIfCancellationRequested();
 
             // prune 
-            foreach (IFileSystemNode parent in new HashSet<IFileSystemNode>(innerNodes.Where(x => x.NodeType == FileSystemNodeType.Folder)))
+            foreach (IFileSystemNode parent in new HashSet<IFileSystemNode>(innerNodes.Where(x => x.NodeType == FileSystemNodeType.Folder && infoProvider.CanDeleteNonEmpty(x.ID))))
             {
                 string parentPath = parent.Path.TrimEnd(provider.DirectorySeparatorChar) + provider.DirectorySeparatorChar;
 
@@ -104,7 +104,7 @@ internal sealed partial class DeletionFileListPlanner
 
             // test if self is there
             node = await provider.GetNodeByIDAsync(guid, FileSystemNodeProperties.Attributes | FileSystemNodeProperties.Path | FileSystemNodeProperties.Parent, token).ConfigureAwait(false);
-            if (((node.Attributes & FileAttributes.Directory) == FileAttributes.Directory) == false)
+            if ((node.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                 allParents.Add(node);
 
             string[] allParentsIDs = allParents.OrderByDescending(x => x.Path.Length).Select(x => x.ID).ToArray();
