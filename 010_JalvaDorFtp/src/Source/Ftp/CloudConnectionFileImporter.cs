@@ -88,7 +88,7 @@ internal sealed class CloudConnectionFileImporter : ICloudConnectionImportFromFi
 
         if ("NORMAL".Equals(mode, StringComparison.InvariantCultureIgnoreCase))
         {
-            item.SetIsSftp(true);
+            item.SetIsSftp(false);
         }
 
         try
