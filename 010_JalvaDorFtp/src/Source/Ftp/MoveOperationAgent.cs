@@ -72,17 +72,6 @@ internal sealed class MoveOperationAgent : IFileOperationAgent
         }
         catch (Exception ex)
         {
-            try
-            {
-                var parameters = (FileOperationParameters)data;
-                _fileSystemService
-                    .GetProvider(parameters.TargetLocation.Project)
-                    .Delete(parameters.TargetLocation.FileSystemNodeID);
-            }
-            catch
-            {
-            }
-
             Work(new FileOperationStopEventArgs
             {
                 Reason = FileOperationStopReason.Failure,
