@@ -109,7 +109,7 @@ namespace JalvaDor.Ftp.UI.Windows
         /// <inheritdoc/>
         public override object ProvideValue(System.IServiceProvider serviceProvider)
         {
-            var query = from object enumValue in Enum.GetValues(enumType)
+            var query = from object enumValue in Enum.GetValues(Nullable.GetUnderlyingType(enumType) ?? enumType)
                 select CreateMember(enumValue);
             return query.OrderBy(member => member.Value, new EnumerationComparer()).ToArray();
         }
