@@ -264,7 +264,7 @@ namespace App.Connections
 			ISolutionFolder solutionFolder = this.editState.GetProject().Parent as ISolutionFolder;
 			if (solutionFolder == null)
 			{
-				return true;
+				return false;
 			}
 			return (from item in solutionFolder.Items.OfType<ISolutionItem>()
 			where item != this.editState.GetProject()

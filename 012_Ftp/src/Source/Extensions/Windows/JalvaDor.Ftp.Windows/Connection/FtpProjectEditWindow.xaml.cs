@@ -352,7 +352,7 @@ namespace FtpConnectionUI
             var parent = this.mHost.GetProject().Parent as ISolutionFolder;
 
             if (parent == null)
-                return true;
+                return false;
 
             return parent.Items.OfType<ISolutionItem>().Any(itm => itm != this.mHost.GetProject() && itm.Name == name);
         }
@@ -454,7 +454,7 @@ namespace FtpConnectionUI
             int scheme_index = ftpHostAndPath.IndexOf("://");
             if (scheme_index != -1)
             {
-                ftpHostAndPath = ftpHostAndPath.Substring(scheme_index + 2);
+                ftpHostAndPath = ftpHostAndPath.Substring(scheme_index + 3);
                 this.mIsHostPathValid = mIsHostPortValid;
             }
 
