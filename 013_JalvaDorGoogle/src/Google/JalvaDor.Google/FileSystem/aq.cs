@@ -51,19 +51,10 @@ internal sealed partial class GoogleFileSystemProvider : FileSystemProviderBase,
             {
                 // NOTE: an object whose name ends with the delimiter marks a virtual directory,
                 // which is returned as a directory only the first time it is seen.
-                if (processedDirectories.Add(absoluteUri) & listDirectories)
-                {
-                    yield return this.GetDirectoryReference(GoogleAffinityBinding.Empty.Provider + absoluteUri.TrimEnd(delimiter[0]));
-                }
-
                 itemReturned = true;
-                if (shallowSearch)
-                {
-                    continue;
-                }
             }
 
-            string unknownParent = absoluteUri.Substring(0, absoluteUri.LastIndexOf(delimiter) + 1);
+            string unknownParent = itemReturned ? absoluteUri : absoluteUri.Substring(0, absoluteUri.LastIndexOf(delimiter) + 1);
             if (processedDirectories.Contains(unknownParent))
             {
                 if (!listFiles || (itemReturned && shallowSearch))

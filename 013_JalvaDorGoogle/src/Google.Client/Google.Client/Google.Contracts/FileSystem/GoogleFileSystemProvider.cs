@@ -128,16 +128,10 @@ internal sealed partial class GoogleFileSystemProvider : QueuedFileSystemProvide
 
                 if (path.EndsWith(delimiter))
                 {
-                    if (knownDirectories.Add(path) & includeDirectories)
-                        yield return _Provider.GetDirectoryReference(string.Concat(ResourceStrings.Get(-421969025), path.TrimEnd(delimiter[0])));
-
                     isMarker = true;
-
-                    if (!includeMarkers)
-                        continue;
                 }
 
-                string parent = path.Substring(0, path.LastIndexOf(delimiter) + 1);
+                string parent = isMarker ? path : path.Substring(0, path.LastIndexOf(delimiter) + 1);
 
                 if (knownDirectories.Contains(parent))
                 {
