@@ -204,7 +204,7 @@ internal sealed class GoogleAclService : IGoogleAclService
             default:
                 const int UserIdCharacterCount = 64;
 
-                if (Regex.Matches(id, @"\d").Count != UserIdCharacterCount)
+                if (!Regex.IsMatch(id, "^[0-9A-F]{" + UserIdCharacterCount + "}$", RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
                     return Res.InvalidUserScopeId;
 
                 break;
