@@ -61,7 +61,7 @@ namespace JalvaDor.Tests
             Assert.False(bucket.Client.GetBucketReference("nobucket" + Guid.NewGuid().ToString("N")).DeleteIfExists());
         }
 
-        // 503 and 500 are retried (and an upload's body sent again in full); 400 is not; NoRetry gives up at once.
+        // 503, 500 and 429 are retried (and an upload's body sent again in full); 400 is not; NoRetry gives up at once.
         [Fact]
         public void ServerErrorsAreRetriedClientErrorsAreNot()
         {
@@ -79,6 +79,11 @@ namespace JalvaDor.Tests
             var context400 = new OperationContext();
             Assert.Throws<StorageException>(() => bucket.GetStorageClass(null, null, context400));
             Assert.Single(context400.RequestResults);
+
+            server.FailNext(1, 429);
+            var context429 = new OperationContext();
+            bucket.GetStorageClass(null, null, context429);
+            Assert.Equal(new[] { 429, 200 }, context429.RequestResults.Select(r => r.HttpStatusCode));
 
             server.FailNext(1, 500);
             Assert.Equal(500, Assert.Throws<StorageException>(() => bucket.GetLocation(null, new ObjectRequestOptions { RetryPolicy = new NoRetry() })).RequestInformation.HttpStatusCode);

@@ -47,7 +47,7 @@ internal sealed class StatusCodeRetryPolicy : IRetryPolicy
         if (response != null)
         {
             int sc = (int)response.StatusCode;
-            if (sc >= 300 && sc < 500 && sc != 408 || sc == 501 || sc == 505)
+            if (sc >= 300 && sc < 500 && sc != 408 && sc != 429 || sc == 501 || sc == 505)
                 return false;
         }
 

@@ -280,5 +280,5 @@ internal sealed partial class FileOperationAgent : IFileOperationAgent
   private ISpeedMeasurementService _speedMeasurementService;
 
   private static HttpStatusCode[] retryCodes = new HttpStatusCode[] {System.Net.HttpStatusCode.RequestTimeout, System.Net.HttpStatusCode.InternalServerError, System.Net.HttpStatusCode.BadGateway
-      , System.Net.HttpStatusCode.ServiceUnavailable, System.Net.HttpStatusCode.GatewayTimeout };
+      , System.Net.HttpStatusCode.ServiceUnavailable, System.Net.HttpStatusCode.GatewayTimeout, (HttpStatusCode)429 };
 }

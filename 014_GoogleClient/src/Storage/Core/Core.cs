@@ -223,7 +223,7 @@ namespace JalvaDor.Google.Client.Storage.RetryPolicies
             {
                 return false;
             }
-            if (statusCode != 0 && statusCode != (int)HttpStatusCode.RequestTimeout &&
+            if (statusCode != 0 && statusCode != (int)HttpStatusCode.RequestTimeout && statusCode != 429 &&
                 (statusCode < 500 || statusCode == (int)HttpStatusCode.NotImplemented || statusCode == (int)HttpStatusCode.HttpVersionNotSupported))
             {
                 return false;
