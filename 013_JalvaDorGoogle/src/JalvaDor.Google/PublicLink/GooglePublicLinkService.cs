@@ -60,8 +60,8 @@ sealed class GooglePublicLinkService :
 
 	string GetPublicDirectoryLink(JalvaDor.Google.Client.Storage.Data.CloudDirectory directory)
 	{
-		var url = "https://www.googleapis.com/storage/v1/b/o?delimiter={1}&prefix={0}&fields=items/name{1}selfLink";
-		return string.Format(url, HttpUtility.UrlEncode(directory.Prefix), HttpUtility.UrlEncode(publicSeparator));
+		var url = "{2}?delimiter={1}&prefix={0}";
+		return string.Format(url, HttpUtility.UrlEncode(directory.Prefix), HttpUtility.UrlEncode(publicSeparator), directory.Bucket.Uri.AbsoluteUri);
 	}
 
 	string CombinePublicKeys(string prefix, string key)
@@ -87,7 +87,7 @@ sealed class GooglePublicLinkService :
 		{
 			var directoryRef = fileSystemProvider.GetDirectoryReference(id);
 
-			return CombinePublicKeys(directoryRef.Bucket.Uri.ToString(), GetPublicDirectoryLink(directoryRef));
+			return GetPublicDirectoryLink(directoryRef);
 		}
 		else
 		{
@@ -114,8 +114,8 @@ sealed class GooglePublicLinkService :
 		{
 			var directoryRef = fileSystemProvider.GetDirectoryReference(id);
 			var signature = directoryRef.GetSharedAccessSignature(sas);
-			var path = directoryRef.Bucket.Uri.AbsoluteUri + GetPublicDirectoryLink(directoryRef);
-			return string.Format("https://storage.cloud.google.com/{0}?{1}", path, signature.TrimStart(new char[] { '?' }));
+			var path = GetPublicDirectoryLink(directoryRef);
+			return string.Format("{0}&{1}", path, signature.TrimStart(new char[] { '?' }));
 		}
 		else if (fileSystemProvider.IsBucketID(id))
 		{
