@@ -92,7 +92,7 @@ internal sealed class GoogleOAuthRefreshTokenStorage : IGoogleOAuthRefreshTokenS
 
         EnsureLoaded();
 
-        lock (m_Entries)
+        lock (m_SyncObj)
         {
             Tuple<string, string> entry;
 
@@ -116,7 +116,7 @@ internal sealed class GoogleOAuthRefreshTokenStorage : IGoogleOAuthRefreshTokenS
 
         EnsureLoaded();
 
-        lock (m_Entries)
+        lock (m_SyncObj)
         {
             if (m_Entries.ContainsKey(uniqueIdentifier))
                 m_KeysOrder.Remove(uniqueIdentifier);
@@ -144,7 +144,7 @@ internal sealed class GoogleOAuthRefreshTokenStorage : IGoogleOAuthRefreshTokenS
 
         EnsureLoaded();
 
-        lock (m_Entries)
+        lock (m_SyncObj)
         {
             Tuple<string, string> entry;
             if (!m_Entries.TryGetValue(uniqueIdentifier, out entry) || clientId != entry.Item1)
