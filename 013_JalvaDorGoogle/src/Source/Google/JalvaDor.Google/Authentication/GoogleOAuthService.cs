@@ -187,7 +187,7 @@ namespace JalvaDor.Google.Authentication
             if (textIndex < 0)
                 return null;
 
-            textIndex += 7;
+            textIndex += 9;
             int textEndIndex = content.IndexOf("\"", textIndex);
             if (textEndIndex < 0 || textEndIndex == textIndex)
                 return null;
