@@ -49,7 +49,7 @@ internal sealed class FilePropertySavingProvider : IFilePropertySavingProvider
         {
             switch (c.ChangeType)
             {
-                case SecurityPropertyChangeInfo.SECURITY_CHANGE_NAME:
+                case FilePropertyChangeTypes.ContentType:
                     {
                         if (provider.GetNodeByID(c.FileNodeID, FileSystemNodeProperties.Type).NodeType != FileSystemNodeType.File) throw new Exception();
 
