@@ -62,9 +62,9 @@ namespace JalvaDor.Google.Client.Storage.Data
 
             if (!isEmptyElement)
             {
-                while (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
+                while (reader.MoveToContent() == XmlNodeType.Element)
                 {
-                    if (!reader.IsEmptyElement)
+                    if (!reader.IsEmptyElement || reader.Name == GoogleCloudStorageConstants.NextMarker)
                     {
                         switch (reader.Name)
                         {
