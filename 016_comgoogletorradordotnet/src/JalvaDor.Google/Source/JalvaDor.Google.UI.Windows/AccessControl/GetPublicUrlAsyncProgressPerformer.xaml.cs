@@ -201,8 +201,8 @@ namespace App.PublicLinks
                     {
                         this.linkTextBox.Visibility = Visibility.Collapsed;
                         this.linkPanel.Visibility = Visibility.Collapsed;
-                        this.secondaryText.Visibility = Visibility.Collapsed;
-                        this.loadingPanel.Visibility = Visibility.Visible;
+                        this.secondaryText.Visibility = Visibility.Visible;
+                        this.loadingPanel.Visibility = Visibility.Collapsed;
                         this.publishPanel.Visibility = Visibility.Visible;
 
                         // The ACL is made publicly readable only once the user confirms.
