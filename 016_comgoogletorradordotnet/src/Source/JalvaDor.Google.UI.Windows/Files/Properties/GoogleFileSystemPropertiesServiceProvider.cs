@@ -151,7 +151,7 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
                 var node = fileSystemNodes.First();
 
                 var savingService = FilePropertySavingUIService.Value;
-                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = new[] { new FilePropertyChangeInfo { FileNodeID = node.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.ContentType } } });
+                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = fileSystemNodes.Select(x => new FilePropertyChangeInfo { FileNodeID = x.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.ContentType }).ToArray() });
             };
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -172,7 +172,7 @@ internal sealed partial class PropertyLoader : FileSystemPropertiesServiceProvid
                 var node = fileSystemNodes.First();
 
                 var savingService = FilePropertySavingUIService.Value;
-                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = new[] { new FilePropertyChangeInfo { FileNodeID = node.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.CacheControl } } });
+                savingService.ShowSavingChangesUI(new FilePropertySavingChangesParameters { Project = Project, ServiceName = googleProvider.ServiceName, ChangeInfos = fileSystemNodes.Select(x => new FilePropertyChangeInfo { FileNodeID = x.ID, NewValue = e.NewValue, ChangeType = FilePropertyChangeTypes.CacheControl }).ToArray() });
             };
 
             cancellationToken.ThrowIfCancellationRequested();
