@@ -134,9 +134,9 @@ internal sealed partial class JalvaDorInstaller : IProductInstaller
         yield return Path.Combine(backupFolder, @"backup\Plugins\merge\JalvaDor.Worker.PDALAS.deps.json");
         yield return Path.Combine(backupFolder, @"backup\Plugins\merge\JalvaDor.Worker.PDALAS.runtimeconfig.json");
         yield return Path.Combine(backupFolder, @"backup\JalvaDor.Bootstrapper.exe");
-        yield return Path.Combine(backupFolder, @"\backup\JalvaDor.Bootstrapper.exe.config");
+        yield return Path.Combine(backupFolder, @"backup\JalvaDor.Bootstrapper.exe.config");
         yield return Path.Combine(backupFolder, @"backup\JalvaDor.Bootstrapper.deps.json");
-        yield return Path.Combine(backupFolder, @"\backup\JalvaDor.Bootstrapper.Core.dll");
+        yield return Path.Combine(backupFolder, @"backup\JalvaDor.Bootstrapper.Core.dll");
         yield return Path.Combine(backupFolder, @"backup\JalvaDor.Bootstrapper.deps.json");
         yield return Path.Combine(backupFolder, @"backup\JalvaDor.Domain.Core.dll");
         yield return Path.Combine(backupFolder, @"backup\JalvaDor.Common.Core.dll");
