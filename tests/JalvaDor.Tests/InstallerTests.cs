@@ -57,14 +57,15 @@ namespace JalvaDor.Tests
         }
 
         // Packages (strong-named assemblies) go to the global assembly cache, whose API (fusion.dll) Mono lacks:
-        // Install stops at the first failed package; Rollback goes on past each one and finishes.
+        // Install stops at the first failed package and fails; Rollback goes on past each one and finishes.
         [Fact]
         public void RollbackGoesOnPastFailedPackagesWhereInstallStops()
         {
             File.Copy(typeof(Assert).Assembly.Location, Path.Combine(root, "Serilog.dll"));
             File.Copy(typeof(FactAttribute).Assembly.Location, Path.Combine(root, "System.Buffers.dll"));
 
-            var install = Run("Action", "Install", "InstallRoot", root);
+            Assert.ThrowsAny<Exception>(() => Run("Action", "Install", "InstallRoot", root));
+            var install = log.ToString();
             Assert.Equal(1, Errors(install));
             Assert.DoesNotContain("File installation succeeded.", install);
 

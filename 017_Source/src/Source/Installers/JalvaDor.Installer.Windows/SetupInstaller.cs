@@ -72,6 +72,7 @@ internal sealed partial class SetupInstaller : IProductInstaller
         catch (Exception e)
         {
             Trace.TraceError(e.ToString());
+            throw;
         }
     }
 
