@@ -38,14 +38,24 @@ internal sealed partial class ProductInstaller : IProductInstaller
 
     private void RegisterTypeLibraries()
     {
+        Exception failure = null;
         try
         {
             ComRegistrar registrar = GetTypeLibManager();
             foreach (string file in FilesToRegister())
             {
-                if (!File.Exists(file))
-                    continue;
-                registrar.RegisterTypeLib(file, true, TypeRegistrationScope.GacAssembly);
+                try
+                {
+                    if (!File.Exists(file))
+                        continue;
+                    registrar.RegisterTypeLib(file, true, TypeRegistrationScope.GacAssembly);
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceError(ex.ToString());
+                    if (failure == null)
+                        failure = ex;
+                }
             }
             Trace.TraceInformation(ResourceStrings.GetString(250132290));
         }
@@ -53,6 +63,8 @@ internal sealed partial class ProductInstaller : IProductInstaller
         {
             Trace.TraceError(ex.ToString());
         }
+        if (failure != null)
+            throw new InvalidOperationException(failure.Message, failure);
     }
     
     private void UnregisterTypeLibraries()
