@@ -481,6 +481,8 @@ internal sealed partial class FileManagementControl : UserControl, IFileManageme
         if (this.SelectedPanel == null)
             return;
         IFileSystemContextInfoProvider contextInfoProvider = object.ReferenceEquals((object) this.SelectedPanel, (object) this.leftPanel) ? this.leftContextInfoProvider : this.rightContextInfoProvider;
+        if (contextInfoProvider == null)
+            return;
         string str;
         if (contextInfoProvider.CanCreateChildDirectory(this.SelectedPanel.FileSystemUI.CurrentLocationID))
         {
