@@ -78,6 +78,9 @@ namespace App.Shell
 
         void OnContexMenuItemClicked(object sender, RoutedEventArgs e)
         {
+            if (!ReferenceEquals(e.OriginalSource, sender))
+                return;
+
             MenuItem mnu = sender as MenuItem;
             var item = (MenuItemCommand)mnu.Tag;
 
