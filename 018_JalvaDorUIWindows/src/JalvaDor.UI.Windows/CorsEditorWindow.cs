@@ -105,6 +105,11 @@ namespace Dialogs
 				return;
 			}
 
+			if (corsConfiguration.Entries == null)
+			{
+				corsConfiguration.Entries = new System.Collections.Generic.List<JalvaDor.Contracts.Files.Cors.CorsEntry>();
+			}
+
 			originEntries = new System.Collections.ObjectModel.ObservableCollection<JalvaDor.Contracts.Files.Cors.CorsEntry>(corsConfiguration.Entries);
 		}
 
