@@ -566,7 +566,7 @@ namespace Dialogs
                 return true;
             }
 
-            if (paths != null && paths.Length == 0)
+            if (paths == null || paths.Length == 0)
                 return false;
 
             if (allowedTypesInTargetContainer == (FileSystemNodeType.File | FileSystemNodeType.Container))
