@@ -468,7 +468,6 @@ namespace App.Shell
 			FrameUpdated += updated;
 			GetMainWindow().Dispatcher.BeginInvoke(new Action(delegate
 			{
-				action();
 			}));
 		}
 
