@@ -106,7 +106,8 @@ namespace JalvaDor.UI.Windows.Tables.Operations {
          set {
             object outputValue;
 
-            TableValueParser.TryParseValue( this.Type, value, out outputValue );
+            if ( !TableValueParser.TryParseValue( this.Type, value, out outputValue ) )
+               return;
 
             this.Value = outputValue;
          }
