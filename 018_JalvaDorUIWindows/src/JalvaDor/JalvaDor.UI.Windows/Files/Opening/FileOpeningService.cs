@@ -169,9 +169,16 @@ namespace App.Shell
 						FileSystemNodeProperties.Path))
 					{
 						string str;
-						using (var s = new StreamReader(new FileStream(candNode.Path, FileMode.Open, FileAccess.Read)))
+						try
 						{
-							str = s.ReadToEnd();
+							using (var s = new StreamReader(new FileStream(candNode.Path, FileMode.Open, FileAccess.Read)))
+							{
+								str = s.ReadToEnd();
+							}
+						}
+						catch (IOException)
+						{
+							continue;
 						}
 						if (str == sourceNode.Checksum)
 						{
