@@ -227,6 +227,7 @@ namespace App.Shell
 
         private void OnMenuItemClick(object sender, RoutedEventArgs e)
         {
+            e.Handled = true;
             var command = (MenuItemCommand)((MenuItem)sender).Tag;
 
             if (command.IsCheckable)
