@@ -119,7 +119,7 @@ namespace Dialogs
             }
 
             if (previousList != null && fileList != null)
-                ((UIElement) fileList).Visibility = Visibility.Hidden;
+                ((UIElement) previousList).Visibility = Visibility.Hidden;
             if (fileList != null)
             {
                 rootGrid.Children.Add((UIElement) fileList);
