@@ -40,7 +40,7 @@ namespace App.Shell
         static string[] SplitModifiers(string modifiers)
         {
             return modifiers
-                .Replace(",", string.Empty)
+                .Replace(" ", string.Empty)
                 .Split(new[] { ',' });
         }
     }
