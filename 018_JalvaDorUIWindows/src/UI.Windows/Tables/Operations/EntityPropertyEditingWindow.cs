@@ -226,7 +226,7 @@ namespace Dialogs
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         private void OnOk(object sender, RoutedEventArgs eventArgs)
         {
-            foreach (var entry in m_columnEntries.Where(x => !string.IsNullOrEmpty(x.Value as string)))
+            foreach (var entry in m_columnEntries.Where(x => x.IsIDProperty && !string.IsNullOrEmpty(x.Value as string)))
             {
                 var validationResult = GetTablesContextInfoProvider().ValidateEntityKey(new TablesNameValidationParameters { ValueToValidate = (string)entry.Value });
 
@@ -450,7 +450,7 @@ namespace Dialogs
                 }
                 else
                 {
-                    for (int i = firstItemSelected; i < EntityGrid.Items.Count; ++i)
+                    for (int i = Math.Max(0, firstItemSelected); i < EntityGrid.Items.Count; ++i)
                     {
                         EntityGrid.SelectedItems.Add(EntityGrid.Items[i]);
                     }
