@@ -600,7 +600,7 @@ internal abstract partial class SelectableGridBase : UserControl, ICollectionVie
                 }
                 else
                 {
-                    for (int n = currentIndex; n < DataGridControl.Items.Count; ++n)
+                    for (int n = Math.Max(0, currentIndex); n < DataGridControl.Items.Count; ++n)
                         DataGridControl.SelectedItems.Add(DataGridControl.Items[n]);
 
                     currentIndex = DataGridControl.Items.Count - 1;
