@@ -77,7 +77,7 @@ namespace Dialogs
 
         private void CancelClicked(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            SetResolution(WorkspacePasswordProvidingCancelledResolution.CreateNew);
+            SetResolution(WorkspacePasswordProvidingCancelledResolution.Cancel);
             DialogResult = false;
         }
     }
