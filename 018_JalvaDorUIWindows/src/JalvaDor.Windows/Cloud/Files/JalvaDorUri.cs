@@ -94,11 +94,10 @@ namespace JalvaDor.UI.Windows.Files.FileManagement {
             return null;
          }
 
-         if ( idx == 0 || normalizedPath.Length == 1 )
+         if ( normalizedPath.Length == 1 )
             return null;
 
-         if ( idx > 0 )
-            normalizedPath = normalizedPath.Substring( 0, idx );
+         normalizedPath = normalizedPath.Substring( 0, idx > 0 ? idx : 1 );
 
          return new JalvaDorUri( normalizedPath, this.SeparatorChar );
       }

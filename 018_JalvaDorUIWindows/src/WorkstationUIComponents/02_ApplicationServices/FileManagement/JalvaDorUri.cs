@@ -139,7 +139,7 @@ namespace JalvaDor.UI.Windows.FileManagement
                 return null;
             }
 
-            if (lastIndexOfSeparator == 0 || parentFullPath.Length == 1)
+            if (parentFullPath.Length == 1)
             {
                 // We're dealing with a drive or other root path
                 return null;
