@@ -48,7 +48,10 @@ internal sealed class FallbackDeriveBytes : System.Security.Cryptography.DeriveB
 		}
 		if (bytes == null)
 		{
-			inner = new Pbkdf2DeriveBytes(password, salt, iterations);
+			if (!(inner is Pbkdf2DeriveBytes))
+			{
+				inner = new Pbkdf2DeriveBytes(password, salt, iterations);
+			}
 			bytes = inner.GetBytes(cb);
 		}
 		return bytes;
