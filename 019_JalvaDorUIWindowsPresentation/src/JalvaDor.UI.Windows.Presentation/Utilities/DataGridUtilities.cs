@@ -95,7 +95,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
 
                 if (presenter == null)
                 {
-                    dataGrid.ScrollIntoView(rowContainer, dataGrid.Columns[column]);
+                    dataGrid.ScrollIntoView(rowContainer.Item, dataGrid.Columns[column]);
                     presenter = rowContainer.GetVisualChild<DataGridCellsPresenter>();
                     if (presenter == null)
                     {
@@ -108,7 +108,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
                 if (cell == null)
                 {
                     // now try to bring into view and retreive the cell
-                    dataGrid.ScrollIntoView(rowContainer, dataGrid.Columns[column]);
+                    dataGrid.ScrollIntoView(rowContainer.Item, dataGrid.Columns[column]);
                     cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
                 }
 
@@ -128,7 +128,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
 
             if (presenter == null)
             {
-                dataGrid.ScrollIntoView(row, column);
+                dataGrid.ScrollIntoView(row.Item, column);
                 presenter = row.GetVisualChild<DataGridCellsPresenter>();
                 if (presenter == null)
                 {
@@ -142,7 +142,7 @@ namespace JalvaDor.UI.Windows.Presentation.Utilities
             if (cell == null)
             {
                 // now try to bring into view and retreive the cell
-                dataGrid.ScrollIntoView(row, column);
+                dataGrid.ScrollIntoView(row.Item, column);
                 cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
             }
 
