@@ -632,6 +632,7 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
                 {
                     CombinedGeometry cg2 = new CombinedGeometry();
                     cg2.GeometryCombineMode = GeometryCombineMode.Union;
+                    cg2.Geometry1 = geometry;
                     cg.Geometry2 = cg2;
                     cg = cg2;
                 }
