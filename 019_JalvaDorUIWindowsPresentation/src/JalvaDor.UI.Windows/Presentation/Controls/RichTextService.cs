@@ -39,7 +39,8 @@ namespace JalvaDor.UI.Windows.Presentation.Controls
             string xaml = (string)e.NewValue ?? string.Empty;
             XDocument doc = XDocument.Load(new XmlTextReader(new System.IO.StringReader(string.Format(@"<Span xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"">{0}</Span>", xaml))) { DtdProcessing = DtdProcessing.Prohibit });
             XmlStyleNormalizer.NormalizeElements(doc, StripPolicy);
-            FlowDocument flowDocument = (FlowDocument)XamlReader.Load(doc.CreateReader());
+            Span span = (Span)XamlReader.Load(doc.CreateReader());
+            FlowDocument flowDocument = new FlowDocument(new Paragraph(span));
             richTextBox.Document = flowDocument;
         }
 
