@@ -28,7 +28,7 @@ internal static class TimeFieldExtensions
     public static bool IsNumericField(this FrameworkElement element) => element.GetTimeField() == TimeSegment.HHour || element.GetTimeField() == TimeSegment.hhour || element.GetTimeField() == TimeSegment.mminute || element.GetTimeField() == TimeSegment.ssecond;
     private static string FormatTimeField(FrameworkElement element, DateTime dateTime)
     {
-        string format = element.IsNumericField() ? "00" : "0";
+        string format = element.IsNumericField() ? "{0:00}" : "{0:0}";
         switch (element.GetTimeField())
         {
             case TimeSegment.Hour:
@@ -161,6 +161,7 @@ internal static class TimeFieldExtensions
                 else f++;
 
                 if (isPM && hour < 12) hour = (hour + 12);
+                else if (!isPM && hour == 12) hour = 0;
             }
             else if (str[s] == format[f]) { s++; f++; }
             else ret = false;
