@@ -225,7 +225,7 @@ internal sealed class AutoScrollBehavior
       {
         hSpeed = Math.Min(distance, 20);
         double lineSizeForHorizontalChange = AutoScrollBehavior.GetLineSizeForHorizontalChange((DependencyObject) element);
-        if (!double.IsNaN(lineSizeForHorizontalChange) && lineSizeForHorizontalChange > 0.0)
+        if (!double.IsNaN(lineSizeForHorizontalChange) && lineSizeForHorizontalChange >= 1.0)
           hOffset /= (int) lineSizeForHorizontalChange;
         if (this.scrollInfo.ViewportWidth / (double) Math.Abs(hOffset) > 10.0)
           hOffset = (int) (this.scrollInfo.ViewportWidth / 10.0) * (hOffset > 0 ? 1 : -1);
@@ -271,7 +271,7 @@ internal sealed class AutoScrollBehavior
       {
         vSpeed = Math.Min(distance, 20);
         double verticalChange = AutoScrollBehavior.GetLineSizeForVerticalChange((DependencyObject) element);
-        if (!double.IsNaN(verticalChange) && verticalChange > 0.0)
+        if (!double.IsNaN(verticalChange) && verticalChange >= 1.0)
           vOffset /= (int) verticalChange;
         if (this.scrollInfo.ViewportHeight / (double) Math.Abs(vOffset) > 10.0)
           vOffset = (int) (this.scrollInfo.ViewportHeight / 10.0) * (vOffset > 0 ? 1 : -1);
