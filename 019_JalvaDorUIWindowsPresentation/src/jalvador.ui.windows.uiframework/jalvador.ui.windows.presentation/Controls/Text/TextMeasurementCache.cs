@@ -100,7 +100,8 @@ internal sealed class TextMeasurementCache
       return width;
     if (this.GetTextFormattingMode() == TextFormattingMode.Ideal)
     {
-      ushort glyphIndex = this.GetGlyphTypeface().CharacterToGlyphMap[(int) character];
+      ushort glyphIndex;
+      this.GetGlyphTypeface().CharacterToGlyphMap.TryGetValue((int) character, out glyphIndex);
       width = this.GetGlyphTypeface().AdvanceWidths[glyphIndex] * this.GetFontSize();
     }
     else
