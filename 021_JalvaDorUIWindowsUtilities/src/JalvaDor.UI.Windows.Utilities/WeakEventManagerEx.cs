@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Reflection;
 
 namespace JalvaDor.UI.Windows.Utilities.Events {
     public class WeakEventManagerEx<TEventSource, TEventArgs> : WeakEventManager {
         private static MethodInfo _handlerMethodInfo;
+
+        [ThreadStatic]
+        private static Dictionary<string, WeakEventManagerEx<TEventSource, TEventArgs>> _managers;
 
         private Delegate _handlerDelegate;
 
@@ -63,12 +67,14 @@ namespace JalvaDor.UI.Windows.Utilities.Events {
         }
 
         private static WeakEventManagerEx<TEventSource, TEventArgs> CurrentManager(string eventName) {
-            WeakEventManagerEx<TEventSource, TEventArgs> manager =
-                (WeakEventManagerEx<TEventSource, TEventArgs>) GetCurrentManager(typeof(WeakEventManagerEx<TEventSource, TEventArgs>));
+            if (_managers == null)
+                _managers = new Dictionary<string, WeakEventManagerEx<TEventSource, TEventArgs>>();
 
-            if (manager == null) {
+            WeakEventManagerEx<TEventSource, TEventArgs> manager;
+
+            if (!_managers.TryGetValue(eventName, out manager)) {
                 manager = new WeakEventManagerEx<TEventSource, TEventArgs>(eventName);
-                SetCurrentManager(typeof(WeakEventManagerEx<TEventSource, TEventArgs>), manager);
+                _managers[eventName] = manager;
             }
 
             return manager;
