@@ -51,6 +51,7 @@ namespace JalvaDor.Framework.Linq
             private IEnumerator<T> source;
             private T current;
             private bool terminated;
+            private bool sourceExhausted;
     
             public MemoizedEnumerator(IList<T> list, IEnumerator<T> source)
             {
@@ -81,8 +82,9 @@ namespace JalvaDor.Framework.Linq
                 this.list = null;
                 this.current = default(T);
                 // tell the source that it's done enumerating
-                // if we're going to dispose it.
-                this.source.Dispose();
+                // once it has been read to the end.
+                if (this.sourceExhausted)
+                    this.source.Dispose();
             }
     
             public bool MoveNext()
@@ -111,6 +113,7 @@ namespace JalvaDor.Framework.Linq
                 // Otherwise we've reached the end of the source sequence:
                 else
                 {
+                    this.sourceExhausted = true;
                     return false;
                 }
             }
