@@ -121,6 +121,20 @@ namespace JalvaDor.Tests
             Assert.Equal("new x", File.ReadAllText(Path.Combine(a, "tree", "x.txt")));
         }
 
+        // A move under a new name takes the files from the source folder itself.
+        [Fact]
+        public void MoveUnderANewNameTakesTheSourceFiles()
+        {
+            MakeTree();
+            var p = CopyOrMove(UniformBulkOperationType.Move, Path.Combine(a, "tree"));
+            p.NewNodeNamesBySourceID[Path.Combine(a, "tree")] = "moved";
+            var e = Run(Bulk.GetUniformCopyOrMoveFileListBuilder(p));
+
+            Assert.Equal(FileBulkOperationControllerStopReason.Completed, e.Reason);
+            Assert.Equal("y", File.ReadAllText(Path.Combine(b, "moved", "sub", "y.txt")));
+            Assert.False(File.Exists(Path.Combine(a, "tree", "sub", "y.txt")));
+        }
+
         // Overwrite replaces the target file; Cancel at the question stops the copy.
         [Theory]
         [InlineData(FileBulkOperationFileAlreadyExistsResolution.Overwrite, FileBulkOperationControllerStopReason.Completed, "new x")]
@@ -234,6 +248,27 @@ namespace JalvaDor.Tests
             Assert.Empty(Directory.GetFiles(a));
             Assert.Equal("one.txt", File.ReadAllText(Path.Combine(b, "one.txt")));
             Assert.Equal("two.txt", File.ReadAllText(Path.Combine(b, "two.txt")));
+        }
+
+        // A folder move that fails (a file stands at the target) leaves that file and the folder alone.
+        [Fact]
+        public void FailedFolderMoveKeepsTheTargetFile()
+        {
+            Write(Path.Combine(a, "dir", "in.txt"), "in");
+            Write(Path.Combine(b, "dir"), "a file");
+            var agent = composition.Resolve<IFileOperationsService>().GetFileOperationAgent(new FileOperationParameters
+            {
+                OperationType = FileOperationType.Move,
+                SourceLocation = new FileOperationLocation { Project = local.Project, FileSystemNodeID = Path.Combine(a, "dir") },
+                TargetLocation = new FileOperationLocation { Project = local.Project, FileSystemNodeID = Path.Combine(b, "dir") }
+            });
+            var stopped = new TaskCompletionSource<FileOperationStopEventArgs>();
+            agent.Stopped += (s, e) => stopped.TrySetResult(e);
+            agent.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(FileOperationStopReason.Failure, stopped.Task.Result.Reason);
+            Assert.Equal("a file", File.ReadAllText(Path.Combine(b, "dir")));
+            Assert.Equal("in", File.ReadAllText(Path.Combine(a, "dir", "in.txt")));
         }
     }
 }

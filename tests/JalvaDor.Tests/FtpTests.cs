@@ -17,6 +17,7 @@ using JalvaDor.Contracts.Files.FileSystem.Local;
 using JalvaDor.Contracts.Files.FileSystem.Provider;
 using JalvaDor.Contracts.Files.FileSystem.UI;
 using JalvaDor.Contracts.Files.ManagementUI;
+using JalvaDor.Contracts.Files.Operations;
 using JalvaDor.Contracts.Projects;
 using JalvaDor.Contracts.Shell.Menu;
 using JalvaDor.Contracts.Shell.ToolWindows;
@@ -219,6 +220,10 @@ namespace JalvaDor.Tests
             Assert.Equal(8, provider.GetNodeByID(provider.GetNodeIDFromPath("/browse/b.bin", FileSystemNodeType.File), FileSystemNodeProperties.Size).Size);
             Assert.True(provider.DoesNodeExist(children[1].ID));
             Assert.False(provider.DoesNodeExist(provider.GetNodeIDFromPath("/browse/none", FileSystemNodeType.File)));
+
+            // "." and ".." steps are resolved in place
+            Assert.Equal("/browse/docs", provider.NormalizePath("/browse/x/../docs"));
+            Assert.Equal("/browse/docs/", provider.NormalizePath("/browse/docs/./"));
         }
 
         [Fact]
@@ -278,6 +283,22 @@ namespace JalvaDor.Tests
 
             // a file that is already gone is no error (550 is taken as "deleted")
             ((IFtpFileSystemProvider)provider).Delete(id("/ren/gone.txt", FileSystemNodeType.File));
+
+            // a failed rename (its source is gone) leaves the existing target alone
+            Write(Server("ren/keep.txt"), "k");
+            s.Chown();
+            var agent = c.Resolve<IFileOperationsService>().GetFileOperationAgent(new FileOperationParameters
+            {
+                OperationType = FileOperationType.Move,
+                SourceLocation = new FileOperationLocation { Project = ftp, FileSystemNodeID = id("/ren/missing.txt", FileSystemNodeType.File) },
+                TargetLocation = new FileOperationLocation { Project = ftp, FileSystemNodeID = id("/ren/keep.txt", FileSystemNodeType.File) }
+            });
+            var stopped = new TaskCompletionSource<FileOperationStopEventArgs>();
+            agent.Stopped += (x, e) => stopped.TrySetResult(e);
+            agent.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal(FileOperationStopReason.Failure, stopped.Task.Result.Reason);
+            Assert.Equal("k", File.ReadAllText(Server("ren/keep.txt")));
         }
 
         // What the user may do with a node follows the owner's permissions the server lists (read: open, write: rename);
