@@ -163,6 +163,8 @@ namespace JalvaDor.Tests
             Assert.Throws<Exception>(() => Connections.GetConnectionData(Connection("AccountName=a;AccountName=b")));
             Assert.Throws<Exception>(() => Connections.GetConnectionData(Connection("AccountName")));
             Assert.True(Connections.GetConnectionData(Connection("BlobEndpoint=http://127.0.0.1:10000/devstoreaccount1")).IsDevelopmentStorage);
+            var trailing = Connections.GetConnectionData(Connection("DefaultEndpointsProtocol=https;AccountName=acct;AccountKey=a2V5;"));
+            Assert.Equal(("acct", "a2V5", true), (trailing.AccountName, trailing.AccountKey, trailing.UseSsl));
             Assert.False(Connections.IsProjectValid(Connection(server.ConnectionString).With("CloudProviderID", "Local")));
         }
 
@@ -475,6 +477,9 @@ namespace JalvaDor.Tests
             var back = Directory.CreateDirectory(Path.Combine(folder, "back")).FullName;
             Copy(project, "Files", S(share + "/a"), S(share), local.Project, null, back);
             Assert.Equal(new string('y', 3000000), File.ReadAllText(Path.Combine(back, "a", "sub", "y.txt")));
+            File.WriteAllText(Path.Combine(folder, "empty.txt"), "");
+            Copy(local.Project, null, Path.Combine(folder, "empty.txt"), folder, project, "Files", S(share + "/made"));
+            Assert.Equal(0, shares.GetNodeByID(S(share + "/made/empty.txt", FileSystemNodeType.File), FileSystemNodeProperties.Size).Size);
 
             Run(Bulk.GetRenameFileListBuilder(new RenameFileListBuilderParameters { Project = project, ServiceName = "Files", SourceFileNodeID = S(share + "/a/x.txt", FileSystemNodeType.File), TargetFileNodeID = S(share + "/a/z.txt", FileSystemNodeType.File) }));
             Assert.Equal(new[] { "sub", "z.txt" }, List(S(share + "/a")));
