@@ -8,7 +8,7 @@ internal static class ResourceStrings
 {
     static readonly Dictionary<int, string> Strings = new Dictionary<int, string>
     {
-        // GoogleStorageUIProvider (agy.cs): node IDs "CP:Google:{project}:{name}", the connection node's name part,
+        // GoogleStorageUIProvider: node IDs "CP:Google:{project}:{name}", the connection node's name part,
         // the storage node, its three commands (F5; Ctrl+F5; Ctrl+Alt+F5), the tool window and its panels' settings.
         { -421963018, "CP:Google:{0}:{1}" },
         { -421963213, "root" },

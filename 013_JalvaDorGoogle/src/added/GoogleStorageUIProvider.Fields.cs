@@ -1,5 +1,5 @@
-// Added: the fields of GoogleStorageUIProvider (agy.cs), lost with the first commit: its nodes, its windows and the
-// services it imports (named as agy.cs uses them).
+// Added: the fields of GoogleStorageUIProvider, lost with the first commit: its nodes, its windows and the
+// services it imports (named as its main file uses them).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

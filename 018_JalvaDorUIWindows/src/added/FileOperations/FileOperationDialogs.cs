@@ -3,7 +3,7 @@
 // file manager, FileOpeningService). Each asks what the operation needs (unless told to start without asking: the
 // target, the new name, the confirmation of a deletion), then runs the bulk operation of JalvaDor.Core under its
 // progress window and reports the end to the parameters' completion delegate. The rename is RenameCommand's
-// (0bfy_fn.cs), the creation of a folder CreateDirectoryOperation's (PropertyValueEditorHost.cs).
+// (RenameCommand.cs), the creation of a folder CreateDirectoryOperation's (PropertyValueEditorHost.cs).
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;

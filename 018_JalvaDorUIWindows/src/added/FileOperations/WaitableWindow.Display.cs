@@ -1,4 +1,4 @@
-// The rest of WaitableWindow (i18n/.../15dd66fa6666ec029a1f49e9.cs) that DialogDisplay needs: the handler run on the UI
+// The rest of WaitableWindow (WaitableWindow.cs) that DialogDisplay needs: the handler run on the UI
 // thread when the window's wait delay elapses (its DispatchState.Handler, which nothing set).
 using System;
 

@@ -1,4 +1,4 @@
-// The rest of MainMenuController's command adapter (NativeUI/UI.Windows/hh.cs): the controller tells the key
+// The rest of MainMenuController's command adapter (NativeUI/UI.Windows/MainMenuController.cs): the controller tells the key
 // bindings when a command's IsEnabled changed.
 using System;
 

@@ -1,4 +1,4 @@
-// The rest of WaitableWindow (i18n/.../15dd66fa6666ec029a1f49e9.cs): the close that waits out the window's minimum
+// The rest of WaitableWindow (WaitableWindow.cs): the close that waits out the window's minimum
 // duration, and the handler run on the UI thread when the wait delay elapses.
 using System;
 using System.Threading.Tasks;

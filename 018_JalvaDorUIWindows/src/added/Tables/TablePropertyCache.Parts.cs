@@ -1,4 +1,4 @@
-// Missing from the first commit: the selectors TablePropertyCache (0dfp_fp.cs) builds its per-entity caches with:
+// Missing from the first commit: the selectors TablePropertyCache builds its per-entity caches with:
 // one TimestampPropertyCache per row, keyed by the row's entity ID.
 using JalvaDor.Contracts.Tables.Provider;
 
