@@ -1,4 +1,4 @@
-// The rest of BulkOperationProgressWindow (calnoRen/.../BulkOperationProgressWindow.cs): the handlers its agent and
+// The rest of BulkOperationProgressWindow (Dialogs/BulkOperationProgressWindow.cs): the handlers its agent and
 // controller events hand on to the UI thread. The running operation's questions (a file already exists, an item failed)
 // open FileAlreadyExistsDialog and FileOperationErrorDialog, and their answers go back to the operation; a dialog closed
 // without an answer cancels the operation.
