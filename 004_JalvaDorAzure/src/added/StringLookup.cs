@@ -25,7 +25,7 @@ static class StringLookup
         { 988785450, "http" },
         { 988784741, "The connection string is not valid: '=' expected after a keyword." },
         { 988784820, "The connection string is not valid: the keyword '{0}' is repeated." },
-        { 988784863, "The connection string is not valid: it is empty or ends with ';'." },
+        { 988784863, "The connection string is not valid: it is empty." },
         { 988784870, "=" },
         { 988784878, "UseDevelopmentStorage=true" },
         { 988785421, "DefaultEndpointsProtocol={0}" },
