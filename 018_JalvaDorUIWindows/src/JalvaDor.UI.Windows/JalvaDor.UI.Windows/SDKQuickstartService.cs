@@ -466,9 +466,6 @@ namespace App.Shell
 			});
 
 			FrameUpdated += updated;
-			GetMainWindow().Dispatcher.BeginInvoke(new Action(delegate
-			{
-			}));
 		}
 
 		#endregion
