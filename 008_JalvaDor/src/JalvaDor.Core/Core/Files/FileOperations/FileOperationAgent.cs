@@ -137,31 +137,31 @@ internal sealed class FileOperationAgent : JalvaDor.Contracts.Files.Operations.I
     {
       try
       {
-      var op = _fileOperationsService.GetFileOperationAgent(new JalvaDor.Contracts.Files.Operations.FileOperationParameters
-      {
-        OperationType = JalvaDor.Contracts.Files.Operations.FileOperationType.Delete,
-        Annotations = Parameters.Annotations,
-        SourceLocation = Parameters.SourceLocation
-      });
-
-      if (_cancelRequested)
-      {
-        _isRunning = false;
-        OnStopped(new JalvaDor.Contracts.Files.Operations.FileOperationStopEventArgs
+        var op = _fileOperationsService.GetFileOperationAgent(new JalvaDor.Contracts.Files.Operations.FileOperationParameters
         {
-          Reason = JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Cancel
+          OperationType = JalvaDor.Contracts.Files.Operations.FileOperationType.Delete,
+          Annotations = Parameters.Annotations,
+          SourceLocation = Parameters.SourceLocation
         });
-        return;
-      }
 
-      lock (this)
-      {
-        _currentAgent = op;
-      }
+        if (_cancelRequested)
+        {
+          _isRunning = false;
+          OnStopped(new JalvaDor.Contracts.Files.Operations.FileOperationStopEventArgs
+          {
+            Reason = JalvaDor.Contracts.Files.Operations.FileOperationStopReason.Cancel
+          });
+          return;
+        }
 
-      op.Stopped += OnDeleteStopped;
+        lock (this)
+        {
+          _currentAgent = op;
+        }
 
-      op.Start();
+        op.Stopped += OnDeleteStopped;
+
+        op.Start();
       }
       catch (System.Exception ex)
       {
