@@ -64,7 +64,10 @@ namespace JalvaDor.Tests
             int blob = TestHost.FreePort(), queue = TestHost.FreePort(), table = TestHost.FreePort();
             process = Process.Start(new ProcessStartInfo("azurite",
                 $"--silent --skipApiVersionCheck --loose --location \"{folder}\" --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
-            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
+                EnvironmentVariables = { ["NODE_OPTIONS"] = $"--require \"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AzuriteNoContent.js")}\"" }
+            });
             int file = TestHost.FreePort();
             files = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(Stubs(), "AzureFileService", "server.js")}\" {file}") { UseShellExecute = false });
             foreach (var port in new[] { blob, queue, table, file })
