@@ -149,6 +149,19 @@ namespace JalvaDor.Tests
             return stopped.Task.Result;
         }
 
+        // Runs one file operation through the agent that IFileOperationsService hands out, to its stop.
+        FileOperationStopEventArgs RunSingle(FileOperationParameters parameters)
+        {
+            var agent = composition.Resolve<IFileOperationsService>().GetFileOperationAgent(parameters);
+            var stopped = new System.Threading.Tasks.TaskCompletionSource<FileOperationStopEventArgs>();
+            agent.Stopped += (s, e) => stopped.TrySetResult(e);
+            agent.Start();
+            Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)));
+            return stopped.Task.Result;
+        }
+
+        FileOperationLocation At(string path) => new FileOperationLocation { Project = project, FileSystemNodeID = Provider.GetNodeIDFromPath(path, FileSystemNodeType.File) };
+
         static readonly FileSystemNodeProperties NameAndType = FileSystemNodeProperties.ID | FileSystemNodeProperties.Name | FileSystemNodeProperties.Type | FileSystemNodeProperties.Path;
 
         string[] Children(string id, FileSystemChildNodeRetrievalMode mode = FileSystemChildNodeRetrievalMode.DirectChildrenOnly) =>
@@ -350,6 +363,11 @@ namespace JalvaDor.Tests
             Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetUniformCopyOrMoveFileListBuilder(BetweenBuckets(UniformBulkOperationType.Copy, other, "c.txt"))).Reason);
             Assert.Equal(("c", "c"), (Read("c.txt"), Read("c.txt", other)));
 
+            // A copy that fails takes back only what it wrote: the target's own file stays.
+            var failed = RunSingle(new FileOperationParameters { OperationType = FileOperationType.Copy, SourceLocation = At(bucket + "/missing.txt"), TargetLocation = At(other + "/c.txt") });
+            Assert.Equal(FileOperationStopReason.Failure, failed.Reason);
+            Assert.Equal("c", Read("c.txt", other));
+
             Assert.Equal(FileBulkOperationControllerStopReason.Completed, Run(Bulk.GetUniformCopyOrMoveFileListBuilder(BetweenBuckets(UniformBulkOperationType.Move, other, "m.txt"))).Reason);
             Assert.Equal("m", Read("m.txt", other));
             Assert.False(Provider.DoesNodeExist(Provider.GetNodeIDFromPath(bucket + "/m.txt", FileSystemNodeType.File)));
@@ -362,21 +380,12 @@ namespace JalvaDor.Tests
             S3.PutBucket(bucket);
             Put("x.txt", "x");
             Put("docs/y.txt", "y");
-            var operations = composition.Resolve<IFileOperationsService>();
-            void Delete(string id)
+            void Delete(string id) => Assert.Equal(FileOperationStopReason.Success, RunSingle(new FileOperationParameters
             {
-                var agent = operations.GetFileOperationAgent(new FileOperationParameters
-                {
-                    OperationType = FileOperationType.Delete,
-                    Mode = FileOperationMode.Single,
-                    SourceLocation = new FileOperationLocation { Project = project, FileSystemNodeID = id }
-                });
-                var stopped = new System.Threading.Tasks.TaskCompletionSource<FileOperationStopEventArgs>();
-                agent.Stopped += (s, e) => stopped.TrySetResult(e);
-                agent.Start();
-                Assert.True(stopped.Task.Wait(TimeSpan.FromSeconds(30)));
-                Assert.Equal(FileOperationStopReason.Success, stopped.Task.Result.Reason);
-            }
+                OperationType = FileOperationType.Delete,
+                Mode = FileOperationMode.Single,
+                SourceLocation = new FileOperationLocation { Project = project, FileSystemNodeID = id }
+            }).Reason);
 
             Delete(Provider.GetNodeIDFromPath(bucket + "/x.txt", FileSystemNodeType.File));
             Assert.Equal(new[] { "+docs" }, Children(Provider.GetNodeIDFromPath(bucket, FileSystemNodeType.Container)));

@@ -27,6 +27,9 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 
 	private Thread thread;
 
+	// The versions this copy wrote at the target: what a failed or cancelled copy takes back.
+	private readonly List<KeyVersion> copiedVersions = new List<KeyVersion>();
+
 	public FileOperationParameters Parameters { get; set; }
 
 	public bool IsRunning => isRunning;
@@ -40,7 +43,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 		IAmazonS3 S3 = provider.AquireClient();
 		try
 		{
-			s3Helper.DeleteAllVersions(S3, targetObject.BucketName, targetObject.Key);
+			s3Helper.DeleteObjects(S3, targetObject.BucketName, copiedVersions);
 		}
 		catch
 		{
@@ -195,7 +198,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 				{
 					try
 					{
-						S3.CopyObject(request);
+						copiedVersions.Add(new KeyVersion { Key = target.Key, VersionId = S3.CopyObject(request).VersionId });
 						return;
 					}
 					catch (AmazonS3Exception ex)
@@ -209,7 +212,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 			}
 			else
 			{
-				S3.CopyObject(request);
+				copiedVersions.Add(new KeyVersion { Key = target.Key, VersionId = S3.CopyObject(request).VersionId });
 			}
 		}
 		finally
@@ -260,7 +263,7 @@ internal sealed class AmazonFileOperationAgent : IFileOperationAgent
 				UploadId = initiateResponse.UploadId,
 				PartETags = ConvertPartsToETags(list)
 			};
-			S3.CompleteMultipartUpload(completeRequest);
+			copiedVersions.Add(new KeyVersion { Key = target.Key, VersionId = S3.CompleteMultipartUpload(completeRequest).VersionId });
 		}
 		finally
 		{
