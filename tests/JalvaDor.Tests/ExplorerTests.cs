@@ -80,6 +80,13 @@ namespace JalvaDor.Tests
                 Assert.True(names.Length >= 2, string.Join(", ", names));
                 Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCultureIgnoreCase), names);
                 Assert.NotEmpty(composition.Resolve<ICloudConnectionImportService>().Providers);
+
+                // A FileZilla site, as the drop hands it to the importer that takes its file: a connection to the bare server name.
+                var site = new CloudConnectionImportFromFileParameters { FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".FileZilla") };
+                System.IO.File.WriteAllText(site.FilePath, "<Servers><Server Name=\"site\" Host=\"ftp.example.com\" Port=\"21\" Protocol=\"PASV\"/></Servers>");
+                Assert.True(composition.ResolveAll<ICloudConnectionImportFromFileProvider>().Single(p => p.IsFileSupported(site.FilePath, out _)).ImportFromFile(site));
+                Assert.Equal("ftp.example.com", ((IProject)site.Item).GetHost());
+                System.IO.File.Delete(site.FilePath);
             }
         }
 

@@ -98,7 +98,7 @@ internal sealed class CloudConnectionFileImporter : ICloudConnectionImportFromFi
             {
                 var uri = new UriBuilder(host);
                 uri.Path = null;
-                var result = uri.Uri.AbsoluteUri ?? string.Empty;
+                var result = uri.Host;
                 result = result.TrimEnd(new[] { '\\', '/' });
                 item.SetHost(result);
             }
