@@ -298,6 +298,7 @@ namespace JalvaDor.Tests
             Assert.False(acls.IsPubliclyReadable(acl));
             acls.SetAclAsync(project, b, acls.Normalize(acls.MakePubliclyReadable(acl, true)), false).Wait();
             Assert.True(acls.IsPubliclyReadable(acls.GetAclAsync(project, b, false).Result));
+            Assert.Null(acls.ValidateAclScopeId("someone@example.com")); // a grantee's e-mail address, no category given
             var anonymous = new System.Net.WebClient();
             string publicLink = links.GetPublicLinkAsync(new GooglePublicLinkRetrievalConfiguration { Project = project, FileSystemNodeID = b, Mode = GooglePublicLinkRetrievalMode.Auto }).Result;
             Assert.Equal(server.Endpoint.AbsoluteUri + bucket + "/b.txt", publicLink);

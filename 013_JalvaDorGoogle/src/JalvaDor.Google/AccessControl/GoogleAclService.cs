@@ -197,6 +197,7 @@ internal sealed class GoogleAclService : IGoogleAclService
 
                 break;
 
+            case GoogleAclScopeIdCategory.Email:
             case GoogleAclScopeIdCategory.ProjectTeam:
                 // No validation.
                 break;
@@ -219,7 +220,7 @@ internal sealed class GoogleAclService : IGoogleAclService
             throw new ArgumentNullException(nameof(id));
 
         if (id.Contains("@"))
-            return GoogleAclScopeIdCategory.Domain;
+            return GoogleAclScopeIdCategory.Email;
 
         if (id.Contains("-"))
             return GoogleAclScopeIdCategory.ProjectTeam;
