@@ -286,7 +286,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 		var speed = speedProbe.ProbeSpeed2(processedBytes);
 
 		if (speed != null)
-			timeRemaining = TimeSpan.FromSeconds((totalQuantity - processedQuantity) / (speed.Value == 0.0 ? 1.0 : speed.Value));
+			timeRemaining = Double.IsNaN(speed.Value) ? TimeSpan.MaxValue : TimeSpan.FromSeconds((totalQuantity - processedQuantity) / (speed.Value == 0.0 ? 1.0 : speed.Value));
 
 		int totalCompletionPercentage;
 
@@ -779,7 +779,7 @@ internal sealed class FileBulkOperationAgent : IFileBulkOperationAgent, IBackgro
 						break;
 					}
 
-					if (currentOperation.SourceLocation.FileSystemNodeID != null &&
+					if (currentOperation.SourceLocation?.FileSystemNodeID != null &&
 						skippedSources.Contains(currentOperation.SourceLocation.FileSystemNodeID))
 					{
 						break;
