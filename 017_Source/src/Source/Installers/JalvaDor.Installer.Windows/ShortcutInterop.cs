@@ -24,7 +24,7 @@ internal static partial class ShortcutInterop
         /// <param name="cch">The size, in characters, of the buffer pointed to by pszFile.</param>
         /// <param name="pfd">Not used.</param>
         /// <param name="fFlags">The flags that specify the type of path to retrieve. Can be SLGP_SHORTPATH (8.3 format), SLGP_UNCPRIORITY, or SLGP_RAWPATH.</param>
-        void GetPath([Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder pszFile, int cch, out IntPtr pfd, int fFlags);
+        void GetPath([Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder pszFile, int cch, IntPtr pfd, int fFlags);
 
         /// <summary>
         /// Retrieves the list of item identifiers for a Shell link object.
