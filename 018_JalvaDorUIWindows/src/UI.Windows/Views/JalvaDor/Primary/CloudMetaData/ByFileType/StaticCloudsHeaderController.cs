@@ -663,7 +663,7 @@ internal abstract partial class SelectableGridBase : UserControl, ICollectionVie
         {
             DataGridControl.SelectedItems.Add(selectedDataContext);
         }
-        else if (selectedIndex >= DataGridControl.Items.Count - 1)
+        else
         {
             DataGridControl.SelectedItems.Remove(selectedDataContext);
         }
