@@ -55,7 +55,7 @@ internal sealed class AmazonBulkRenamer
 				{
 					if (config.Status.Value != VersionStatus.Off)
 					{
-						rootOp.Annotations[FileBulkOperationAnnotations.SourceObjectVersionId] = config.Status.Value;
+						rootOp.Annotations[FileBulkOperationAnnotations.SourceObjectVersionId] = sourceFileName.VersionID;
 					}
 
 					var loc = await client.GetBucketLocationAsync(sourceFileName.BucketName, cancellationToken).ConfigureAwait(false);
